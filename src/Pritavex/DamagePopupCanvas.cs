@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Pritavex
+{
+	/// <summary>
+	/// Singleton with no members of its own.
+	/// </summary>
+	public class DamagePopupCanvas : Core.Singleton<DamagePopupCanvas>
+	{
+	}
+}
