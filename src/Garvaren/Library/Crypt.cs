@@ -53,7 +53,7 @@ namespace Garvaren.Library
 
 	            byte[] bytes = new byte[encrypted.Length];
 	            CryptoStream decryptStream = new CryptoStream(new MemoryStream(encrypted), decrypt, CryptoStreamMode.Read);
-                int len = decryptStream.Read(bytes,0,bytes.Length);
+                int len = decryptStream.ReadAtLeast(bytes, bytes.Length, false);
 
 	            string decryptText = Encoding.UTF8.GetString(bytes, 0, len);
 	            return decryptText;
