@@ -1,5 +1,4 @@
 using Dogs.Core;
-using Dogs.Presenter;
 using UnityEngine;
 
 //プレイヤーの位置にサウンドリスナをつける

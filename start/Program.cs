@@ -1,20 +1,56 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
 
 namespace Start
 {
-    // The host's part: points the stand-in engine at a game's data, creates the first scene's root
-    // behaviour and runs the frame loop (filled as the engine stand-in lands).
-    public static class Program
-    {
-        public static int Main(string[] args)
-        {
-            if (args.Length == 0 || (args[0] != "dogs" && args[0] != "pritavex"))
-            {
-                Console.Error.WriteLine("usage: dotnet run --project start -- dogs|pritavex [buttons...]");
-                return 2;
-            }
-            Console.Error.WriteLine(args[0] + ": the game's start is not in the build yet (see README.md)");
-            return 1;
-        }
-    }
+	// The host's part and no more: points the stand-in engine at a game's data, puts in the first
+	// scene's root behaviours (and each later scene's, through EngineHost.OnSceneLoad), feeds the
+	// buttons of the command line and runs the frame loop; the engine stand-in prints the log.
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			if (args.Length == 0 || (args[0] != "dogs" && args[0] != "pritavex"))
+			{
+				Console.Error.WriteLine("usage: dotnet run --project start -- dogs|pritavex [buttons...]");
+				return 2;
+			}
+			Launch(args[0], FindRoot(), Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "standin", args[0]));
+			Play(args.Skip(1));
+			return 0;
+		}
+
+		/// <summary>Sets the engine up for a game and puts in its launch scene (the tests call this too).</summary>
+		public static void Launch(string game, string root, string saveFolder)
+		{
+			EngineHost.Reset();
+			EngineHost.DataFolders.Clear();
+			EngineHost.DataFolders.Add(Path.Combine(root, "src", game == "dogs" ? "Dogs" : "Pritavex", "Resources"));
+			Directory.CreateDirectory(saveFolder);
+			Application.persistentDataPath = saveFolder;
+			if (game == "dogs") DogsScenes.Launch(); else PritavexScenes.Launch();
+		}
+
+		/// <summary>Runs until the game waits for input, then presses each button in turn, one a frame, with frames between for the menus to answer.</summary>
+		public static void Play(IEnumerable<string> buttons, int framesBetween = 30)
+		{
+			EngineHost.Run(60 * 20);
+			foreach (var b in buttons)
+			{
+				EngineHost.QueueButtons(new[] { b });
+				EngineHost.Run(framesBetween);
+			}
+			EngineHost.Run(60 * 10);
+		}
+
+		static string FindRoot()
+		{
+			for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+				if (File.Exists(Path.Combine(d.FullName, "Game.slnx"))) return d.FullName;
+			return Directory.GetCurrentDirectory();
+		}
+	}
 }

@@ -20,6 +20,7 @@ namespace EasingLerps
       Back,
       Elastic,
       Bounce,
+      None,     // no easing: a straight line from a to a + b
     }
 
     public enum EaseType
@@ -67,6 +68,8 @@ namespace EasingLerps
           return EaseElastic(inOutType, time, a, b, lerpTotal);
         case EaseFunc.Bounce:
           return EaseBounce(inOutType, time, a, b, lerpTotal);
+        case EaseFunc.None:
+          return b * time / lerpTotal + a;
       }
 
       // Values outside EaseFunc fall back to Sine.

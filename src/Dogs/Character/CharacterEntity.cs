@@ -44,6 +44,7 @@ namespace Dogs.Character
 
 		public enum EquipSlot
 		{
+			NONE = -1,	// not in any slot
 			WEAPON_CENTER = 0,
 			WEAPON_LEFT = 1,
 			WEAPON_RIGHT = 2,

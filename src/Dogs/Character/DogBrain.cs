@@ -430,7 +430,7 @@ namespace Dogs.Character
         {
             CharacterEntity m_entity = GetEntity();
             //体力回復
-            if (effectParam.EffectType == ItemEffectType.HEAL)
+            if (effectParam.EffectType == ItemEffectType.HP_HEAL)
             {
                 Heal(effectParam.EffectValue);
 

@@ -312,7 +312,7 @@ namespace Dogs.Character
 
         void ProcSpecialAct(BulletSource ds)
         {
-            for (int i = 0; i < ds.Mods.Length; i++)
+            for (int i = 0; i < ds.Mods.Count; i++)
             {
                 ModEntity mod = ds.Mods[i];
                 switch (mod.MmMod.ProcessType)

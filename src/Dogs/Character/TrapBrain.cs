@@ -47,7 +47,7 @@ namespace Dogs.Character
                 var uvex = new EnemyActEntity(mm.ActOnKilled);
                 if (uvex != null)
                 {
-                    var source = BulletSource.Fire(uvex, GetEntity(), transform, transform, transform);
+                    BulletSource.Fire(uvex, GetEntity(), transform, transform, transform, 0, false);
                 }
             }
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using Dogs.Data;
 using Dogs.DLC;
 
 namespace Dogs.Core

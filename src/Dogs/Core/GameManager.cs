@@ -782,7 +782,7 @@ namespace Dogs.Core
                 return;
             }
             
-            CharacterEntity characterEntity1 = CharacterEntity.CreateAsDog(AddDogId);
+            CharacterEntity characterEntity1 = CharacterEntity.CreateAsDog(AddDogId, true);
             if (characterEntity1 != null)
             {
                 Instance.m_saveData.CharacterEntities.Add(characterEntity1);
@@ -880,6 +880,11 @@ namespace Dogs.Core
             }
             return toReturn;
         }
+
+        // マウスの左・右・中ボタンがこのフレームで押されたか
+        private static bool IsMouseLClick() { return Input.GetMouseButtonDown(0); }
+        private static bool IsMouseRClick() { return Input.GetMouseButtonDown(1); }
+        private static bool IsMouseMiddleClick() { return Input.GetMouseButtonDown(2); }
 
         /// <summary>
         /// マウスカーソルの表示を制御する

@@ -26,7 +26,7 @@ namespace Dogs.Core
 			{
 				supplier = MasterManager.ItemSuppliers.Find( itemSupplierId );
 			}
-			catch( Pritavex.Master.IdNotFoundException )
+			catch( Garvaren.Master.IdNotFoundException )
 			{
 				//	落してません。
 				gold	= 0;

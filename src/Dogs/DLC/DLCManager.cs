@@ -5,7 +5,6 @@ using Steamworks;
 using Garvaren.Core;
 using Dogs.Master;
 using Dogs.Core;
-using Dogs.Data;
 
 namespace Dogs.DLC
 {

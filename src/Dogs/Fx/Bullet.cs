@@ -123,7 +123,7 @@ namespace Dogs.Fx
         /// Resets all per-shot state so a pooled instance can be reused. The base values are set
         /// before OnInitialize, so a subclass's Set calls there override them.
         /// </summary>
-        public void Initialize(BulletSource source, Vector3 dest, bool noHit)
+        public void Initialize(BulletSource source, Vector3 dest, bool noHit = false)
         {
             m_source = source;
             m_launchPoint = transform.position;
@@ -211,7 +211,7 @@ namespace Dogs.Fx
             List<CharacterBrain> charas = new List<CharacterBrain>();
 
             // ヒット判定を取る
-            if (source.RangeType == BulletSource.eRangeType.SURFACE)
+            if (source.RangeType == RangeType.SINGLE)
             {
                 if (directChara != null)
                 {

@@ -197,7 +197,7 @@ namespace Dogs.Fx
 		/// <param name="weapon"></param>
 		/// <param name="delayOffset">エフェクト生成をdelayOffset秒遅らせる</param>
 		/// <param name="onActivated">生成したエフェクトがアクティブになったら呼び出す</param>
-		public static List<GameObject> Emit(FrameType type, Param define, ReferenceHelper owner, ReferenceHelper target, ReferenceHelper weapon, float delayOffset, int groupLocatorOrder, UnityAction<GameObject> onActivated)
+		public static List<GameObject> Emit(FrameType type, Param define, ReferenceHelper owner, ReferenceHelper target, ReferenceHelper weapon, float delayOffset = 0f, int groupLocatorOrder = 0, UnityAction<GameObject> onActivated = null)
 		{
 			// Falling back to owner means ShowEffect can read .Object from target and weapon
 			// without a null check.

@@ -577,6 +577,9 @@ namespace Dogs.Item
             return m_mmItem;
         }
 
+        /// <summary>The character this item is equipped on, or null.</summary>
+        public CharacterEntity GetOwner() => ((CharacterEntity.IItemOwnership)this).GetOwner();
+
         #region Implementation of IItemOwnership
 
         CharacterEntity CharacterEntity.IItemOwnership.GetOwner()

@@ -312,7 +312,7 @@ namespace Dogs.Map
         /// </summary>
         public static void Create(ItemEntity itemEntity, Vector3 position, string assetName, Callback createCallback = null)
         {
-            AssetUtils.Instantiate<GameObject>(assetName, delegate (GameObject instance)
+            AssetUtils.Instantiate(assetName, delegate (GameObject instance)
             {
                 if (instance == null)
                     return;

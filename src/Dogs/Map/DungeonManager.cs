@@ -5,8 +5,6 @@ using DunGen;
 using System.Linq;
 using Dogs.Core;
 using Dogs.Master;
-using GameMaster.Character;
-using Dogs.Master.Enums;
 using System;
 using DunGen.DungeonCrawler;
 using Garvaren.Core;
@@ -18,7 +16,6 @@ using Garvaren.UI;
 using Dogs.Library;
 using Dogs.Character;
 using Dogs.Item;
-using Dogs.Battle;
 using UnityEngine.AI;
 using Dogs.DLC;
 
@@ -2277,9 +2274,9 @@ namespace Dogs.Map
                 // spawned.
                 Destroy(spawnedPlayerInstance);
             }
-            // The first main-path tile must contain a PlayerSpawn; the player is placed at its
+            // The first main-path tile must contain a PlayerSpawner; the player is placed at its
             // position.
-            var playerSpawnPosition = generator.CurrentDungeon.MainPathTiles[0].GetComponentInChildren<PlayerSpawn>().transform.position;
+            var playerSpawnPosition = generator.CurrentDungeon.MainPathTiles[0].GetComponentInChildren<PlayerSpawner>().transform.position;
 
 
             spawnedPlayerInstance = Instantiate(playerPrefab, playerSpawnPosition, Quaternion.identity);

@@ -12,6 +12,7 @@ using Garvaren.Library;
 using Dogs.Core;
 using Dogs.Character;
 using Dogs.Master;
+using Dogs.UI;
 
 namespace Dogs.Map
 {

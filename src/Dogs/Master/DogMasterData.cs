@@ -76,6 +76,10 @@ namespace Dogs.Master
 		/// その他
 		/// </summary>
 		OTHER = 8,
+		/// <summary>
+		/// 頭盔 (head gear: the compare menu shows its plain arrow; no Dogs item has it yet)
+		/// </summary>
+		CIRCLET = 9,
 	}
 
 	/// <summary>

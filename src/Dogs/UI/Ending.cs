@@ -149,7 +149,7 @@ namespace Dogs.UI
 
             // System settings are saved first, when they changed, so the save finishes before the
             // fade and the title reset.
-            if (SystemConfig.IsSystemSaveDataChange(withReturnKeyConfigCache: true))
+            if (SystemConfig.IsSystemSaveDataChange(reset: true))
                 yield return StartCoroutine(WaitSystemSave());
 
             // フェード

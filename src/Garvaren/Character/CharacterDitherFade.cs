@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Dogs.Core;
+using Garvaren.Core;
 
 namespace Garvaren.Character
 {

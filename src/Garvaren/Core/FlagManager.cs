@@ -2,7 +2,6 @@ using UnityEngine;
 using Dogs.Core;
 using System.Collections.Generic;
 
-using Garvaren.Global;
 using Garvaren.Debugging;
 
 using Garvaren.Core;
@@ -17,6 +16,13 @@ public class FlagManager : Singleton<FlagManager>
 	public const string LOCAL_FLAG_PREFIX = "LF_";
 	// システムフラグ：セーブデータとして保存しない
 	public const string SYSTEM_FLAG_PREFIX = "SF_";
+
+	// 開放フラグの値：0 は未開放、NEW は開放直後（NEWマーク）、CLEARED は確認済み
+	public enum StoryFlg
+	{
+		NEW = 1,
+		CLEARED = 2,
+	}
 
 	private Dictionary<string, int> m_flags = new Dictionary<string, int>();
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
-using Garvaren.Global;
 using Garvaren.Debugging;
 using Dogs.Core;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Dogs.Core;
 using Garvaren.UI;
-using Garvaren.Global;
 using Garvaren.Library;
 using Garvaren.Platform;
 using Cinemachine;

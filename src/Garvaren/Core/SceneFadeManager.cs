@@ -71,14 +71,14 @@ public class SceneFadeManager : Singleton<SceneFadeManager> {
     /// Starts from the current alpha and lowers it; a negative time clears at once on the next
     /// frame.
     /// </summary>
-    public static void FadeIn(float fade_time = DEFAULT_FADE_TIME)
+    public static void FadeIn(float sec = DEFAULT_FADE_TIME)
     {
         if (s_fadeImage == null)
         {
             Init();
         }
 
-        s_fadeTime = fade_time;
+        s_fadeTime = sec;
         // Opaque black is shown only until the next Update rewrites the color from s_alpha.
         s_fadeImage.color = Color.black;
         s_isFadeIn = true;
@@ -87,13 +87,13 @@ public class SceneFadeManager : Singleton<SceneFadeManager> {
     /// <summary>
     /// A negative time goes fully black on the next frame.
     /// </summary>
-    public static void FadeOut(float fade_time = DEFAULT_FADE_TIME)
+    public static void FadeOut(float sec = DEFAULT_FADE_TIME)
     {
         if (s_fadeImage == null)
         {
             Init();
         }
-        s_fadeTime = fade_time;
+        s_fadeTime = sec;
         s_fadeImage.color = Color.clear;
         s_fadeCanvas.enabled = true;
         s_isFadeOut = true;

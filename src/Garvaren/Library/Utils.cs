@@ -142,7 +142,7 @@ public static class Utils
 		return vector.magnitude - chara.radius;
 	}
 
-	public static AsyncOperator Async( IEnumerator action, bool stopOnMapJump, UnityAction callback = null, string comment = "" )
+	public static AsyncOperator Async( IEnumerator action, bool stopOnMapJump = true, UnityAction callback = null, string comment = "" )
 	{
 		var op = new GameObject().AddComponent<AsyncOperator>();
 		s_operators.Add(op);

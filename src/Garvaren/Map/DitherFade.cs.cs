@@ -1,6 +1,5 @@
 using UnityEngine;
 using Cinemachine;
-using Garvaren.DbData;
 using Garvaren.Core;
 
 namespace Garvaren.Map

@@ -55,6 +55,13 @@ namespace Garvaren.Master
 	}
 
 	/// <summary>
+	/// A checkpoint reward row; each game's master defines its contents.
+	/// </summary>
+	public interface IRewardMaster
+	{
+	}
+
+	/// <summary>
 	/// Has CHN_S as 4, which the Language in Pritavex.Master lacks; the two enums are distinct
 	/// types.
 	/// </summary>

@@ -6,7 +6,6 @@ using Dogs.Quest;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Dogs.Quest.Parameters;
 using Dogs.Core;
 using Garvaren.Core;
 using Dogs.DLC;
@@ -285,17 +284,16 @@ namespace Garvaren.UI
         /// </summary>
         private bool HasEquipment()
         {
-            List<InventoryManager.InventoryInfo> inventory = InventoryManager.Instance.GetAllInventoryInfo();
+            IReadOnlyList<InventoryManager.InventoryInfo> inventory = InventoryManager.Instance.GetAllInventoryInfo();
             foreach (InventoryManager.InventoryInfo invenData in inventory)
             {
                 ItemType type = invenData.type;
                 switch (type)
                 {
                     case ItemType.WEAPON:
-                    case ItemType.EQUIPMENT_PRIMARY:
-                    case ItemType.EQUIPMENT_SECONDARY:
-                    case ItemType.EQUIPMENT_ARMOR:
-                    case ItemType.EQUIPMENT_ACC:
+                    case ItemType.PROTECTOR:
+                    case ItemType.COLLAR:
+                    case ItemType.ACCESSORY:
                         return true;
                     default:
                         break;

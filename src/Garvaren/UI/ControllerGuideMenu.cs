@@ -5,8 +5,6 @@ using Garvaren.Master;
 using Garvaren.Platform;
 using Garvaren.Sound;
 using Dogs.Core;
-using Dogs.Status;
-using Dogs.Unit;
 
 namespace Garvaren.UI
 {

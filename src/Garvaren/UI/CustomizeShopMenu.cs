@@ -7,12 +7,11 @@ using Dogs.Core;
 using Dogs.Character;
 using Dogs.Item;
 using Dogs.Master;
-using Dogs.Save;
 using Garvaren.Core;
 using TMPro;
 using UnityEngine.UI;
 using static MenuCloseButton;
-using static MenuDialog;
+using static Garvaren.UI.MenuDialog;
 
 namespace Garvaren.UI
 {

@@ -12,7 +12,7 @@ namespace Garvaren.UI
         /// </summary>
         protected override void SetTitle()
         {
-            SetMod(null);
+            SetMod(null, 0);
             SetRarity(-1);
             SetDogTypeIcon(DogType.NONE);
             _modEfficientPlate.SetActive(false);

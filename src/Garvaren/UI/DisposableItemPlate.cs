@@ -1,5 +1,4 @@
 using Dogs.Item;
-using Dogs.MasterConfigration;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,7 @@
 using Rewired;
 using Dogs;
 using Dogs.Character;
-using Dogs.DataControl;
 using Dogs.DLC;
-using Dogs.DogView;
 using Dogs.Master;
 using Dogs.Core;
 using Dogs.Item;

@@ -72,9 +72,6 @@ namespace Garvaren.UI
             // must handle it.
             if (item == null)
             {
-                // DISPOSABLE is not a key in the layout table, so this call returns false and
-                // changes neither the layout nor the stat lines; the consumable panel is updated
-                // whichever layout is showing.
                 ChangeDescriptionType(Dogs.Master.ItemType.DISPOSABLE);
                 _disposableItemDescription.SetItemDescription(item);
             }
@@ -176,19 +173,13 @@ namespace Garvaren.UI
         {
             if (_initialized) return;
 
-            // HEAL_ITEM, COMMAND_ITEM and MATERIAL_ITEM share the consumable layout, so switching
-            // among them still clears stat lines and re-runs SetElements on the same panel.
             _descriptions = new Dictionary<int, EquipItemDescriptionBase>
             {
-                { (int)ItemType.HEAL_ITEM,_disposableItemDescription},
-                { (int)ItemType.COMMAND_ITEM,_disposableItemDescription},
-                { (int)ItemType.MATERIAL_ITEM,_disposableItemDescription},
+                { (int)ItemType.DISPOSABLE,_disposableItemDescription},
                 { (int)ItemType.WEAPON,_weaponDesctiption},
                 { (int)ItemType.COLLAR,_collarDescription},
-                { (int)ItemType.ARMOR,_armorDescription}
+                { (int)ItemType.PROTECTOR,_armorDescription}
             };
-            // A layout mapped to several types is initialized once per type; here the consumable
-            // layout is initialized three times.
             foreach(var description in _descriptions)
             {
                 description.Value.Initialize();

@@ -134,7 +134,7 @@ namespace Garvaren.UI
         private bool _isFrozen = false;
 
         /// <summary>　■現在のソート方法　</summary>
-        private UiUtils.SortType _sortType = UiUtils.SortType.ID;
+        private UiUtils.SortType _sortType = UiUtils.SortType.OBTAINING;
 
         /// <summary>　■現在のプレイヤーIDを保持するフィールド　</summary>
         private string _previousCharacterId;
@@ -690,7 +690,7 @@ namespace Garvaren.UI
 
             if (_itemDescription != null)
             {
-                _itemDescription.SetItemDescription(null);
+                _itemDescription.SetItemDescription((ItemEntity)null);
             }
 
             if (Singleton<MenuManager>.Instance.GetSceneID() == MenuManager.SceneID.DUNGEON)

@@ -6,7 +6,6 @@ using UnityEngine.Events;
 using Garvaren.Core;
 using Garvaren.Library;
 using Dogs.Core;
-using Dogs.Info;
 using Dogs.Master;
 
 namespace Garvaren.UI
@@ -265,7 +264,7 @@ namespace Garvaren.UI
 			}
 			else
 			{
-				int defaultOpenFlag = MasterManager.Tutorials.Find(this._tutorialId).DefaultOpenFlag;
+				bool defaultOpenFlag = MasterManager.Tutorials.Find(this._tutorialId).DefaultOpenFlag;
 			}
 			Singleton<MenuManager>.Instance.MenuSequenceNext(this, null, null);
 		}

@@ -2,7 +2,6 @@ using Dogs.Character;
 using Garvaren.Core;
 using System.Collections.Generic;
 using UnityEngine;
-using Dogs.Battle;
 using Garvaren.Character;
 
 

@@ -32,7 +32,7 @@ namespace Garvaren.UI
         private float _maxValue;
 
         // 各ゲージの値変更処理
-        public void UpdateValue(float value, float maxValue)
+        public void UpdateValue(float value, float maxValue = 1f)
         {
             // Compares the raw inputs with the stored clamped values, so input that needed
             // clamping is never skipped as a repeat.

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Dogs.Character;
 using Dogs.Item;
 using Dogs.Master;
-using Dogs.Pad;
 using Garvaren.Core;
 using TMPro;
 using UnityEngine;

@@ -5,7 +5,6 @@ using Garvaren.Sound;
 using Dogs.Master;
 using Dogs.Core;
 using Garvaren.Core;
-using Garvaren.PlayMaker;
 
 namespace Garvaren.UI
 {

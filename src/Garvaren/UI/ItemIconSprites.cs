@@ -1,7 +1,6 @@
 using UnityEngine;
 using Dogs.Master;
 using Dogs.Item;
-using Dogs.Battle;
 
 namespace Garvaren.UI
 {

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Garvaren.Sound;
-using Garvaren.PlayMaker;
 using Dogs.Core;
 using Dogs.Master;
 

@@ -6,13 +6,11 @@ using Cinemachine;
 using UnityEngine;
 using Dogs.Core;
 using Dogs.Item;
-using Dogs.Field;
 using Dogs.Character;
 using Dogs.Master;
 using Cysharp.Threading.Tasks;
 using Garvaren.Core;
 using Garvaren.UI;
-using Garvaren.Field;
 using TMPro;
 
 namespace Garvaren.UI

@@ -1,4 +1,3 @@
-using Garvaren.Common;
 using Garvaren.Core;
 using Garvaren.Master;
 using System;

@@ -1,4 +1,3 @@
-using Garvaren.Common;
 using Garvaren.Core;
 using UnityEngine;
 using UnityEngine.UI;

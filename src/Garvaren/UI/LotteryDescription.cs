@@ -2,7 +2,6 @@ using Garvaren.Master;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Garvaren.Common;
 using Garvaren.Core;
 using Garvaren.UI;
 using Dogs.Core;

@@ -4,7 +4,6 @@ using System.Collections;
 using TMPro;
 using Dogs.Core;
 using Garvaren.Core;
-using Garvaren.Common;
 using Garvaren.Master;
 using Dogs.Master;
 

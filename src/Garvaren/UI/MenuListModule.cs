@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Dogs.Core;
 using System.Linq;
-using Garvaren.SoundManagement;
 using TMPro;
 
 namespace Garvaren.UI

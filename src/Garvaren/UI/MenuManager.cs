@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using ScriptEngine = Garvaren.ScriptEngine.EventScriptEngine;
 
 namespace Garvaren.UI
 {
+	using ScriptEngine = Garvaren.ScriptEngine.EventScriptEngine;
 	/// <summary>
 	/// メニュー全体を管理するマネージャー
 	/// UIの行き来＜MenuSequenceBase＞を見よ
@@ -1497,7 +1497,7 @@ namespace Garvaren.UI
 			}
 		}
 
-		public void DialogOpenOK(string messageText, MenuDialog.Callback okCallback, string yesDecideSeId = "CURSOR_DECIDE") {
+		public void DialogOpenOK(string messageText, MenuDialog.Callback okCallback = null, string yesDecideSeId = "CURSOR_DECIDE") {
 			if (_initialized == false) {
 				return;
 			}
@@ -1678,7 +1678,7 @@ namespace Garvaren.UI
 		/// </summary>
 		/// <param name="id">ID</param>
 		/// <param name="callback">終了時のコールバック</param>
-		public void OpenTutorialWindow(string id, MessageWindowsBase.Callback callback) {
+		public void OpenTutorialWindow(string id, MessageWindowsBase.Callback callback = null) {
 			if (_activeMenu == null) {
 				MenuOpen(MenuID.TUTORIAL, MenuOpenType.NORMAL);
 			} else {

@@ -1,5 +1,4 @@
 using Dogs.Core;
-using Media;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -2,7 +2,6 @@ using DG.Tweening;
 using Dogs.Character;
 using Dogs.Core;
 using Dogs.Map;
-using Dogs.Utility;
 using Garvaren.Core;
 using TMPro;
 using UnityEngine;

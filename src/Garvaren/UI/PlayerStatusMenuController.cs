@@ -1,5 +1,6 @@
 using DG.Tweening;
 using Dogs.Core;
+using Garvaren.Core;
 using Garvaren.UI;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using Dogs.Character;
 using Dogs.Core;
-using Dogs.Utility;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,6 +1,5 @@
 using Dogs.Core;
 using Dogs.Map;
-using Dogs.Utility;
 using Garvaren.Core;
 using UnityEngine;
 

@@ -59,7 +59,7 @@ namespace Garvaren.UI
                 string modColorTextTop = string.Empty;
                 string modColorTextBottom = string.Empty;
                 // modから作った装備品はModスコアに応じて色を変更する
-                if (item.ItemType == ItemType.NONE || item.ItemType == ItemType.PROTECTOR || item.ItemType == ItemType.COLLAR)
+                if (item.ItemType == ItemType.WEAPON || item.ItemType == ItemType.PROTECTOR || item.ItemType == ItemType.COLLAR)
                 {
                     modColorTextTop = UiUtils.GetModTextColorTag(item.GetModTotalScore());
                     modColorTextBottom = "</color>";

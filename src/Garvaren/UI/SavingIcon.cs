@@ -95,9 +95,9 @@ namespace Garvaren.UI
         {
             // ====================================================================
             // メニュー終了時の処理
-            if (axt != null)
+            if (_sequenceCallback != null)
             {
-                axt();
+                _sequenceCallback();
             }
             MenuManager.Instance.MenuSequenceNext(this);
         }

@@ -118,12 +118,12 @@ public class ShopMenuBase : MenuSequenceBase
 
 	protected void SetItemDescription(MmItem.Param item)
 	{
-		_itemDescription.SetItemDescription(item, nowMagicModified: true);
+		_itemDescription.SetItemDescription(item, descriptionVisible: true);
 	}
 
 	protected void SetItemDescription(ItemEntity item)
 	{
-		_itemDescription.SetItemDescription(item, nowMagicModified: true);
+		_itemDescription.SetItemDescription(item, descriptionVisible: true);
 	}
 
 	protected void SetBelongingDisposableItemCount(string itemId)

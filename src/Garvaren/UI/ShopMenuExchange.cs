@@ -5,7 +5,6 @@ using Dogs.Core;
 using Dogs.DLC;
 using Dogs.Item;
 using Dogs.Master;
-using Dogs.Master.MmShop;
 using Garvaren.Core;
 using TMPro;
 using UnityEngine;
@@ -164,7 +163,7 @@ namespace Garvaren.UI
 				this._listShopParameter.Add(shopParam);
 				// This runs once per listed item with the same callback, so the last call wins;
 				// with an empty list it never runs.
-				MenuManager.Instance.SetCloseButtonCallBack(() => this.BackItemCategory(category: 0));
+				MenuManager.Instance.SetCloseButtonCallBack(() => this.BackItemCategory(id: 0));
 			}
 			this._shopInfomationRoot.SetActive(true);
 			// When nothing passes the filters, one sold-out row with only a cancel callback is
@@ -246,9 +245,9 @@ namespace Garvaren.UI
 			if (currentHave < requiredNum)
 			{
 				MenuManager.Instance.DialogOpenOK(
-					message: UiUtils.GetTextMessageMaster("SHOP_MENU_EXCHANGE_DIALOG_ITEM_SHORTAGE"),
+					messageText: UiUtils.GetTextMessageMaster("SHOP_MENU_EXCHANGE_DIALOG_ITEM_SHORTAGE"),
 					okCallback: null,
-					decideSE: "CURSOR_DECIDE");
+					yesDecideSeId: "CURSOR_DECIDE");
 
 				return false;
 			}
@@ -280,12 +279,12 @@ namespace Garvaren.UI
 			// back in ItemExchange.
 			this._selectedItemID = id;
 			MenuManager.Instance.DialogOpen(
-				message: UiUtils.GetTextSwapStrings(UiUtils.GetTextMessageMaster("SHOP_MENU_EXCHANGE_DIALOG"), 
+				messageText: UiUtils.GetTextSwapStrings(UiUtils.GetTextMessageMaster("SHOP_MENU_EXCHANGE_DIALOG"), 
 				 requiredItemName, requiredItemNum.ToString(), exchangedItemName),
 				yesCallback: this.ItemExchange,
 				noCallback: this.ValueDialogCancelDummy,
-				yesSE: "CURSOR_DECIDE",
-				noSE: "CURSOR_CANCEL");
+				yesDecideSeId: "CURSOR_DECIDE",
+				noDecideSeId: "CURSOR_CANCEL");
 		}
 
 		/// <summary>アイテム交換処理（確定）</summary>
@@ -348,14 +347,13 @@ namespace Garvaren.UI
 
 			this._selectedItemID = id;
 			MenuManager.Instance.DialogOpenValue(
-				message: UiUtils.GetTextSwapStrings(UiUtils.GetTextMessageMaster("SHOP_MENU_EXCHANGE_DIALOG_DISPOSABLE"), exchangedItemName),
-				valueDecideCallback: this.DisposableItemExchange,
+				messageText: UiUtils.GetTextSwapStrings(UiUtils.GetTextMessageMaster("SHOP_MENU_EXCHANGE_DIALOG_DISPOSABLE"), exchangedItemName),
+				okCallback: this.DisposableItemExchange,
 				noCallback: this.ValueDialogCancelDummy,
 				min: 0,
 				max: max,
-				current: 0,
-				yesSE: "CURSOR_DECIDE",
-				noSE: "CURSOR_CANCEL");
+				yesDecideSeId: "CURSOR_DECIDE",
+				noDecideSeId: "CURSOR_CANCEL");
 		}
 
 		/// <summary>アイテム購入（消費アイテム）</summary>

@@ -1,7 +1,6 @@
 using Dogs.Character;
 using Dogs.Core;
 using Dogs.Item;
-using Dogs.Measurement;
 using Garvaren.Core;
 using System.Collections;
 using System.Collections.Generic;

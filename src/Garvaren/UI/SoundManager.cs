@@ -1114,7 +1114,7 @@ namespace Garvaren.UI
         /// <summary>
         /// FxSE再生
         /// </summary>
-        public void PlayFxEffectSe3D(GameObject obj, string seID, float distance)
+        public void PlayFxEffectSe3D(GameObject obj, string seID, float distance = 10f)
         {
             PlaySe3D(obj, seID, distance, SeType.FX);
         }

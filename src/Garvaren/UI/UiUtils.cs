@@ -3,7 +3,6 @@ using Dogs.Core;
 using Dogs.Item;
 using Dogs.Master;
 using Dogs.Quest;
-using Dogs.Util;
 using Garvaren.Core;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,7 +94,7 @@ namespace Garvaren.UI
         /// </summary>
         /// <param name="useSubFontAsset">サブフォント使用するか</param>
         /// <returns></returns>
-        public static TMP_FontAsset LoadFontAsset(bool useSubFontAsset)
+        public static TMP_FontAsset LoadFontAsset(bool useSubFontAsset = false)
         {
             // The font table is reloaded only when the configured language differs from the cached
             // one. Calling this again with the same language just returns the cached asset, and

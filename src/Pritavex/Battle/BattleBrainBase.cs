@@ -18,6 +18,9 @@ namespace Pritavex.Battle
 	[DisallowMultipleComponent]
 	public abstract partial class BattleBrainBase : MonoBehaviour, IBattleManagement, IDamageStatement
 	{
+		/// <summary>What an attack is calculated from (a weapon, item or skill); a marker only.</summary>
+		public interface IBattleCalculateSource { }
+
 		public abstract int HpMax { get; }
 
 		public abstract int Hp { get; set; }

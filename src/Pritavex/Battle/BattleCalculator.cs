@@ -238,7 +238,7 @@ namespace Pritavex.Battle
 					DamagePopupSpawner.BattleBrainTextIdPopup(defender, "HOID_WRECK_REPAIR_KIT", "BUFFCOLOR_010_10_0180", null);
 					// The wreck kit accepts anything up to HEAVY_BROKEN, a wider range than the
 					// damage kit.
-					if (wreckedVehicle.RequestDamagedCondition(statement.actionInfo.data2) != BrokenVehiclePartUtils.DamagedCondition.NORMAL && wreckedVehicle.RequestDamagedCondition(statement.actionInfo.data2) <= BrokenVehiclePartUtils.DamagedCondition.HEAVY_BROKEN)
+					if (wreckedVehicle.RequestDamagedCondition(statement.actionInfo.data2) != BrokenVehiclePartUtils.DamagedCondition.NORMAL && wreckedVehicle.RequestDamagedCondition(statement.actionInfo.data2) <= BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
 					{
 						wreckedVehicle.RepairParts(BrokenVehiclePartUtils.DamagedCondition.NORMAL, statement.actionInfo.data2);
 						return;
@@ -632,7 +632,7 @@ namespace Pritavex.Battle
 					}
 					// Assumes a vehicle defender; other brains throw an invalid cast.
 					VehicleEntity vehicle = ((VehicleBattleBrain)defender).GetEntity();
-					BrokenVehiclePartUtils.DamagedCondition damagedCondition = (skill.MasterData.Id == "DAMAGED_REPAIR") ? BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN : BrokenVehiclePartUtils.DamagedCondition.HEAVY_BROKEN;
+					BrokenVehiclePartUtils.DamagedCondition damagedCondition = (skill.MasterData.Id == "DAMAGED_REPAIR") ? BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN : BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN;
 					if (damagedCondition == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN)
 					{
 						DamagePopupSpawner.BattleBrainTextIdPopup(defender, "HOID_DAMAGE_REPAIR_KIT", "BUFFCOLOR_010_10_0180", null);

@@ -12,6 +12,9 @@ namespace Pritavex.Battle
     /// </summary>
     public class BattleManager : Singleton<BattleManager>
     {
+        /// <summary>Values of the SF_TUTORIAL_TARGETLINE flag (2, once shown, is set by FieldController).</summary>
+        public enum TutorialTargetLine { NotUsed = 0, NeedToShow = 1 }
+
         /// <summary>
         /// 対戦中のすべてのキャラクター
         /// </summary>

@@ -276,7 +276,7 @@ namespace Pritavex.Battle
         }
 
         public DamagePopup BrokenDamagedConditionPopup(
-            Vector3 position, BrokenVehiclePartUtils.DamagedCondition condition, BrokenVehiclePartUtils.IBrokenVhiclePart brokenSelectedPart, DamagePopup parent
+            Vector3 position, BrokenVehiclePartUtils.DamagedCondition condition, BrokenVehiclePartUtils.IBrokenVhiclePart brokenSelectedPart, DamagePopup parent = null
         ){
             // Maps the condition to an array index, for example enum value 1 becomes index 0.
             int column = (int)condition;
@@ -301,7 +301,7 @@ namespace Pritavex.Battle
             return popup2;
         }
 
-        public DamagePopup UnexplodedPopup(Vector3 position, ItemVehicleWeaponEntity weapon, DamagePopup parent)
+        public DamagePopup UnexplodedPopup(Vector3 position, ItemVehicleWeaponEntity weapon, DamagePopup parent = null)
         {
             Vector3 pos = position + MakePositionNoise();
             {

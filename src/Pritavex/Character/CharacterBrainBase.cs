@@ -83,6 +83,10 @@ namespace Pritavex.Character
 		public float ArrivalThreshold => Radius + 1.0f;
 		public float NarrowArrivalThreshold => ArrivalThreshold / 2f;
 
+		// A brain is set up as soon as it is instantiated, so the entity and movement can be given
+		// to it right after.
+		protected virtual void Awake() => Initialize();
+
 		public virtual void Initialize()
 		{
 			_name = gameObject.name;
@@ -351,7 +355,7 @@ namespace Pritavex.Character
 			{
 				if (this is VehicleBrain)
 				{
-					if (result.changeBoarding || result.actionType == SkillEntity.SkillType.IKARI)
+					if (result.changeBoarding || result.actionType == ActionType.SKILL)
 					{
 						switch ((this as VehicleBrain).GetEntity().ChassisId)
 						{

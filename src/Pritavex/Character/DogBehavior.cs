@@ -57,7 +57,7 @@ namespace Pritavex.Character
         /// completed is called exactly once on every path, though on the weapon path it may come
         /// later after an asset load.
         /// </summary>
-        public void RefreshEquipmentsAsync(UnityAction<HumanWeaponBehavior> completed)
+        public void RefreshEquipmentsAsync(UnityAction<HumanWeaponBehavior> completed = null)
         {
             var entity = GetComponent<HumanBrain>().GetEntity();
 

@@ -3,7 +3,7 @@ using System.Linq;
 using Pritavex.Battle;
 using Pritavex.Character.Movement;
 using Pritavex.Core;
-using Pritavex.Core.TimeManager;
+using static Pritavex.Core.TimeManager;
 using Pritavex.Library;
 using Pritavex.Map;
 using UnityEngine;

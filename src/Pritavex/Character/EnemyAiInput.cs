@@ -1,7 +1,7 @@
 using System;
 using Pritavex.Battle;
 using Pritavex.Core;
-using Pritavex.Core.TimeManager;
+using static Pritavex.Core.TimeManager;
 using Pritavex.Library;
 using Pritavex.Map;
 using UnityEngine;

@@ -340,9 +340,9 @@ namespace Pritavex.Character
 
 		public override void PlayBattleVoice(string name)
 		{
-			BattleBrainBase[] array = Singleton<GameManager>.Instance.GetAllPartyMembers(activeOnly: true).Select(delegate(HumanEntity x)
+			BattleBrainBase[] array = Singleton<GameManager>.Instance.GetAllPartyMembers(includeDog: true).Select(delegate(HumanEntity x)
 				{
-					GameObject obj = Singleton<GameManager>.Instance.FindHumanGameObject(x);
+					HumanBrain obj = Singleton<GameManager>.Instance.FindHumanGameObject(x);
 					return obj.GetComponent<BattleBrainBase>();
 				}).ToArray();
 			List<BattleBrainBase> list = new List<BattleBrainBase>();
@@ -388,7 +388,7 @@ namespace Pritavex.Character
 						yield return Singleton<EffectAssetManager>.Instance.WaitReady(various.EffectId);
 					}
 					AttackRangeParam attackRangeParam = new AttackRangeParam(various);
-					string text = GetFxListener().PrepareFxInfo(effectDefine, attackRangeParam, base.gameObject, actionInfo, actionInfo.decidedTargets, isAssumeThatTimeIsStop: true, act.Interceptable, UseBgTimeStop: false);
+					string text = GetFxListener().PrepareFxInfo(effectDefine, attackRangeParam, base.gameObject, actionInfo, actionInfo.decidedTargets, true, act.Interceptable, false);
 					fxAccessKeys[i] = text;
 					accessKeys.Add(text);
 				}
@@ -675,7 +675,7 @@ namespace Pritavex.Character
 		public string GetSupplierId(bool HIJACK = false)
 		{
 			string itemSupplierId;
-			if (Singleton<GameManager>.Instance.Difficulty == DifficultyLevel.Normal)
+			if (Singleton<GameManager>.Instance.Difficulty == GameManager.SaveData.Difficulty.NORMAL)
 			{
 				// The supplier index is 0 on the first kill at Normal difficulty and 1 after that.
 				// Other difficulties always use index 2. The destroy count is raised only after
@@ -710,7 +710,7 @@ namespace Pritavex.Character
 					// TREASURE_SCENT adds that skill's parameter. For example, 100 + 25 gives a
 					// factor of 1.25.
 					int num2 = 100;
-					HumanEntity[] allPartyMembers = Singleton<GameManager>.Instance.GetAllPartyMembers(activeOnly: true);
+					IReadOnlyList<HumanEntity> allPartyMembers = Singleton<GameManager>.Instance.GetAllPartyMembers(includeDog: true);
 					foreach (HumanEntity humanEntity in allPartyMembers)
 					{
 						if (humanEntity.Hp <= 0)
@@ -736,7 +736,7 @@ namespace Pritavex.Character
 							}
 						}
 					}
-					ItemSupplier.Supply(supplierId, out var expPoint, out var items, checkMakers: true, num2 * 0.01f);
+					ItemSupplier.Supply(supplierId, out var expPoint, out var items, dryRun: true, num2 * 0.01f);
 					if (items.Length != 0)
 					{
 						statement.isVoiceLvupItemBoss = true;

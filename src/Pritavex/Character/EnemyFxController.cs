@@ -97,7 +97,7 @@ namespace Pritavex.Character
         /// Also preloads acts of the enemy an act can turn into, so a mid-battle change has its
         /// effects ready.
         /// </summary>
-        public void PreloadEffects(UnityAction completed)
+        public void PreloadEffects(UnityAction completed = null)
         {
             MmEnemy.Param enemy = _myBrain.GetEntity().MasterData;
             if (!string.IsNullOrEmpty(enemy.EffectId))

@@ -551,7 +551,7 @@ namespace Pritavex.Character
                         if (target.IsAlive)
                         {
                             var statement = BattleCalculator.Calculate(_myBattleBrain, target.BattleBrain,
-                                info.actionInfo, decidedTargets: null, targetCursor: null, isTameBullet: false,
+                                info.actionInfo,
                                 ignoreNeutralizeAttackThreshold: info.ignoreNeutralizeAttackThreshold);
 
                             behaviours[0].AddDamageStatement(statement);

@@ -534,7 +534,7 @@ namespace Pritavex.Character
 			// The attacker's special buff effect fires only on a hit with actSpecialEnable set.
 			if (!damageStatement.isMiss && damageStatement.actSpecialEnable)
 			{
-				damageStatement.Attacker.ActSpecialBuffHit(damageStatement.actionInfo, null, ReferenceHelper.Get(damageStatement.Defender.gameObject, true, true));
+				((BattleBrainBase)damageStatement.Attacker).ActSpecialBuffHit(damageStatement.actionInfo, null, ReferenceHelper.Get(((BattleBrainBase)damageStatement.Defender).gameObject, true, true));
 			}
 		}
 

@@ -1,7 +1,6 @@
 using System;
 using Pritavex.Core;
 using Pritavex.Battle;
-using Pritavex.Character.Human;
 using Pritavex.Master;
 using UnityEngine;
 

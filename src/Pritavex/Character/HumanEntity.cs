@@ -1286,7 +1286,7 @@ namespace Pritavex.Character
 						human = Singleton<GameManager>.Instance.GetLeaderHumanEntity(false).LastPosition;
 					}
 
-					foreach (var point in LocatorFinder.Find(brain.gameObject, "__EXIT_POINTS", true, 0))
+					foreach (Transform point in LocatorFinder.Find(brain.gameObject, "__EXIT_POINTS", true, 0))
 					{
 						UnityEngine.AI.NavMeshPath path = new UnityEngine.AI.NavMeshPath();
 						// Distance is summed along the NavMesh path from the exit point, not in a
@@ -1357,7 +1357,7 @@ namespace Pritavex.Character
 			return prevOwner;
 		}
 
-		public bool IntoVehicle(string vehicleEntityId, bool force)
+		public bool IntoVehicle(string vehicleEntityId, bool force = false)
 		{
 			VehicleEntity vehicle = Singleton<GameManager>.Instance.GetVehicleEntity(vehicleEntityId, false);
 			if (force == false)

@@ -102,9 +102,9 @@ namespace Pritavex.Character
                         case ProcessType.RASH:
                             weaponEntitys = VehicleBrain.PickRashWeapons(vehicleEntity, orgChipEntity);
                             break;
-                        case ProcessType.RANGE_ATK:
-                        case ProcessType.RANGE_ATK_SLIP:
-                        case ProcessType.RANGE_ATK_KNOCKBACK:
+                        case ProcessType.CANNON_RASH:
+                        case ProcessType.VULCAN_RASH:
+                        case ProcessType.SE_RASH:
                             weaponEntitys = VehicleBrain.PickCVSRashWeapons(vehicleEntity, orgChipEntity);
                             break;
                         default:

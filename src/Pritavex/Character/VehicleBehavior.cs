@@ -865,7 +865,7 @@ namespace Pritavex.Character
 					minEngineCondition = engine.RequestDamagedCondition();
 				}
 
-				if (engine.RequestDamagedCondition() < BrokenVehiclePartUtils.DamagedCondition.FULL_BROKEN)
+				if (engine.RequestDamagedCondition() < BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
 				{
 					fullBroken = false;
 				}
@@ -874,7 +874,7 @@ namespace Pritavex.Character
 			var current = vehicleCondition > minEngineCondition ? vehicleCondition : minEngineCondition;
 			// All engines dead while the body itself still holds shows the not-runnable effect
 			// instead of the damage effect, and the remembered condition is reset to NORMAL.
-			if (vehicleCondition < BrokenVehiclePartUtils.DamagedCondition.FULL_BROKEN && fullBroken)
+			if (vehicleCondition < BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN && fullBroken)
 			{
 				if (!_lastIsRunnableEffect)
 				{
@@ -912,15 +912,15 @@ namespace Pritavex.Character
 			switch (condition)
 			{
 			case BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN:
-				frame = isTrigger ? MmBattleEffect.FrameType.VEHICLE_BROKEN : MmBattleEffect.FrameType.VEHICLE_BROKEN_NOLOOP;
+				frame = isTrigger ? MmBattleEffect.FrameType.BROKEN_1_TRIGGER : MmBattleEffect.FrameType.BROKEN_1_LOOP;
 				break;
 
 			case BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN:
-				frame = isTrigger ? MmBattleEffect.FrameType.VEHICLE_BROKEN_TRIGGER : MmBattleEffect.FrameType.VEHICLE_BROKEN_TRIGGER_NOLOOP;
+				frame = isTrigger ? MmBattleEffect.FrameType.BROKEN_2_TRIGGER : MmBattleEffect.FrameType.BROKEN_2_LOOP;
 				break;
 
 			case BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN:
-				frame = isTrigger ? MmBattleEffect.FrameType.VEHICLE_BROKEN_TRIGGER2 : MmBattleEffect.FrameType.VEHICLE_BROKEN_TRIGGER2_NOLOOP;
+				frame = isTrigger ? MmBattleEffect.FrameType.BROKEN_3_TRIGGER : MmBattleEffect.FrameType.BROKEN_3_LOOP;
 				break;
 			
 			case null:

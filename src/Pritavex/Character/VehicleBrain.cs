@@ -183,7 +183,7 @@ public class VehicleBrain : CharacterBrainBase
             driverAction._humanBehavior         = driverAction._humanBrain.GetComponent<HumanBehavior>();
 
             bool done = false;
-            driverAction.DriverActionSequence().Async(true, () => done = true);
+            Utils.Async(driverAction.DriverActionSequence(), true, () => done = true);
             
             yield return new WaitUntil(() => done);
         }
@@ -737,7 +737,7 @@ public class VehicleBrain : CharacterBrainBase
         // なんだこの戦車！いま戦車砲つかえねぇじゃねぇか!!
         name = maximumDamagedCondition == BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN
             ? HumanBrain.Voice.V_part_anxiety_L
-            : maximumDamagedCondition != BrokenVehiclePartUtils.DamagedCondition.INTENSIVE
+            : maximumDamagedCondition != BrokenVehiclePartUtils.DamagedCondition.NORMAL
             ? HumanBrain.Voice.V_part_anxiety
             : null
             ;
@@ -1593,10 +1593,10 @@ public class VehicleBrain : CharacterBrainBase
         if (!statement.isMiss && !statement.isOnBeHitVoiceOff)
         { 
             string name = null;
-            BattleBrainBase attacker = statement.Attacker;
+            BattleBrainBase attacker = (BattleBrainBase)statement.Attacker;
             // Damage that changes a part's condition takes priority over the attacker's special
             // voice. A large break of the vehicle body itself plays no wreck line.
-            if(statement.brokenDamagedCondition != BrokenVehiclePartUtils.DamagedCondition.INTENSIVE)
+            if(statement.brokenDamagedCondition != BrokenVehiclePartUtils.DamagedCondition.NORMAL)
             {
                 if (statement.brokenDamagedCondition == BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
                 {

@@ -368,16 +368,16 @@ namespace Pritavex.Character
 					// A mount costs weight only when its type differs from the chassis default: an
 					// open default that was closed adds the OPEN constant, and a closed default
 					// that was opened adds the CLOSE constant.
-					if (chassisMount.GetMountDefault(0, i) == VehicleMountEntity.MountType.OPEN_MOUNT)
+					if (chassisMount.GetMountDefault(0, i) == Master.MmItemVehicleWeapon.VehicleWeaponType.NONE)
 					{
-						if (_mounts[i].Type != VehicleMountEntity.MountType.OPEN_MOUNT)
+						if (_mounts[i].Type != Master.MmItemVehicleWeapon.VehicleWeaponType.NONE)
 						{
 							result += Const.Get("MOUNT_CUSTOM_WEIGHT_OPEN");
 						}
 					}
 					else
 					{
-						if (_mounts[i].Type == VehicleMountEntity.MountType.OPEN_MOUNT)
+						if (_mounts[i].Type == Master.MmItemVehicleWeapon.VehicleWeaponType.NONE)
 						{
 							result += Const.Get("MOUNT_CUSTOM_WEIGHT_CLOSE");
 						}
@@ -633,7 +633,7 @@ namespace Pritavex.Character
 			return -1;
 		}
 
-		public List<ItemVehicleWeaponEntity> GetAllWeapons(bool includeBroken, bool includeNull = false)
+		public List<ItemVehicleWeaponEntity> GetAllWeapons(bool includeBroken = false, bool includeNull = false)
 		{
 			var result = new List<ItemVehicleWeaponEntity>();
 			for (int i = 0; i < MOUNT_ARRAY_LENGTH; ++i)
@@ -661,7 +661,7 @@ namespace Pritavex.Character
 		/// The returned list is a reused field and is cleared on the next call. Callers that need
 		/// to keep the result must copy it, as TotalWeight does.
 		/// </summary>
-		public IReadOnlyList<ItemVehicleEngineEntity> GetAllEngines(bool includeBroken, bool includeNull = false)
+		public IReadOnlyList<ItemVehicleEngineEntity> GetAllEngines(bool includeBroken = false, bool includeNull = false)
 		{
 			_tmpGetAllEnginesBuff.Clear();
 			for (int i = 0; i < ENGINE_ARRAY_LENGTH; ++i)

@@ -61,7 +61,7 @@ namespace Pritavex.Character
                   //ードカジ画面は車のダメージ表現をしないため、判定を追加する
                   if (
                 Singleton<MapJumpManager>.Instance.CurrentSceneName != Const.IRONBASE_SCENE && gameObject.layer == LayerMask.NameToLayer("Characters")
-                || BrokenVehiclePartUtils.GetDamagedCondition(vehicleEntity) != ItemConstants.PartsLevelType.LEVEL4)
+                || BrokenVehiclePartUtils.GetDamagedCondition(vehicleEntity) != BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
                   {
                         if (!String.IsNullOrEmpty(brokenEffectId))
                         {

@@ -135,13 +135,13 @@ namespace Pritavex.Character
 			switch (condition)
 			{
 			case BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN:
-				soundType = (isTrigger ? MmBattleEffect.FrameType.SMALL_TRIG : MmBattleEffect.FrameType.SMALL_CONST);
+				soundType = (isTrigger ? MmBattleEffect.FrameType.BROKEN_1_TRIGGER : MmBattleEffect.FrameType.BROKEN_1_LOOP);
 				break;
 			case BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN:
-				soundType = (isTrigger ? MmBattleEffect.FrameType.MEDIUM_TRIG : MmBattleEffect.FrameType.MEDIUM_CONST);
+				soundType = (isTrigger ? MmBattleEffect.FrameType.BROKEN_2_TRIGGER : MmBattleEffect.FrameType.BROKEN_2_LOOP);
 				break;
 			case BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN:
-				soundType = (isTrigger ? MmBattleEffect.FrameType.LARGE_TRIG : MmBattleEffect.FrameType.LARGE_CONST);
+				soundType = (isTrigger ? MmBattleEffect.FrameType.BROKEN_3_TRIGGER : MmBattleEffect.FrameType.BROKEN_3_LOOP);
 				break;
 			}
 			if (soundType.HasValue)

@@ -22,17 +22,10 @@ using Pritavex.Core;
 using Pritavex.Item;
 using Pritavex.Map;
 using Pritavex.Master;
-using Pritavex.Message;
 using Pritavex.UI;
-using Pritavex.UI.SharedUtils;
-using Pritavex.UI.InventoryMenu;
 using Pritavex.UI.MainMenu;
-using Pritavex.UI.Status;
 using Pritavex.UI.Hud;
 using Pritavex.Library;
-using Pritavex.UI.Detail;
-using Pritavex.StoryMessage;
-using Pritavex.UI.MiniGame;
 
 namespace Pritavex.Core
 {
@@ -162,7 +155,12 @@ namespace Pritavex.Core
                 HARD,
                 HELL,
                 HEAVEN,
-                RAGNAROK
+                RAGNAROK,
+                // Read by code shared with other titles; this game never selects them.
+                VERYHARD,
+                EXTREME,
+                EASY = -1,
+                INVALID = -2
             }
 
             /// <summary>
@@ -1697,6 +1695,9 @@ namespace Pritavex.Core
             }
             return result;
         }
+
+        /// <summary>Party slots by name; the back slot 3 is the dog's.</summary>
+        public enum Position { BACK3 = 3 }
 
         /// <summary>
         /// 

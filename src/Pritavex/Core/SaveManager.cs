@@ -1,4 +1,5 @@
 using Garvaren.Platform;
+using Crypt = Garvaren.Library.Crypt;
 using Pritavex.Item;
 using Pritavex.Library;
 using Pritavex.Master;

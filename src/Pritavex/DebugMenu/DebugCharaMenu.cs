@@ -148,7 +148,7 @@ namespace Pritavex.DebugMenu
             {
                 // The PcId is given as both arguments of Create. The party list is refreshed only
                 // when someone joins.
-                HumanEntity entity = HumanEntity.Create(playerCharacter.PcId, playerCharacter.PcId);
+                HumanEntity entity = HumanEntity.Create(playerCharacter.PcId, playerCharacter.PcId, true);
                 GameManager.Instance.JoinHuman(entity, false);
 
                 RefreshPcEntityList();

@@ -5,13 +5,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using Pritavex.Core;
 using Pritavex.Master;
-using Pritavex.Audio;
 using Pritavex.UI;
 using Pritavex.Map;
 using Pritavex.Character;
-using Pritavex.Factory;
-using Pritavex.Sequence.Handler;
-using Pritavex.Extensions;
 using Pritavex.Item;
 using UniRx;
 

@@ -473,7 +473,7 @@ namespace Pritavex.DebugMenu
 
 		private void OnDecideQuestBit_ActiveQuest(string questId)
 		{
-			Singleton<GameManager>.Instance.ActivateQuest(questId, isActive: true);
+			Singleton<GameManager>.Instance.ActivateQuest(questId, active: true);
 			Singleton<QuestMarkerManager>.Instance.Refresh();
 			// The cursor's sibling index is read before the list is rebuilt. The rebuilt list has
 			// the same row layout, so the same index points at the same row again. This holds only

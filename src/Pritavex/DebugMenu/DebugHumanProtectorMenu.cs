@@ -41,7 +41,7 @@ namespace Pritavex.DebugMenu
             var armList = new List<ItemHumanProtectorEntity>();
             var footList = new List<ItemHumanProtectorEntity>();
             var acceList = new List<ItemHumanProtectorEntity>();
-            foreach (var entity in GameManager.Instance.GetInventoryItems<ItemHumanProtectorEntity>())
+            foreach (ItemHumanProtectorEntity entity in GameManager.Instance.GetInventoryItems<ItemHumanProtectorEntity>())
             {
                 switch (entity.MasterData.Type)
                 {

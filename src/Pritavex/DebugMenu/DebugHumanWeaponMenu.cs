@@ -189,7 +189,7 @@ namespace Pritavex.DebugMenu
                 var syujin = GameManager.Instance.GetPartyMenber(3);
                 if(syujin != null)
                 {
-                    (GameManager.Instance.FindHumanGameObject(syujin) as DogBrain).GetComponent<DogBehavior>().RefreshEquipments();
+                    (GameManager.Instance.FindHumanGameObject(syujin) as DogBrain).GetComponent<DogBehavior>().RefreshEquipmentsAsync();
                 }
             }
         }

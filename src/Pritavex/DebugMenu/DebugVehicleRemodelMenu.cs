@@ -178,7 +178,7 @@ namespace Pritavex.DebugMenu
 
 			// A type is offered only when the chassis gives this slot a hard point of that kind.
 			// _currentHallIndex must already have been set by OnFocusHall.
-			if (record.HallTypes[_currentHallIndex].Cannon != MmChassisMount.MountRecord.HardPointType.NONE)
+			if (record.HallTypes[_currentHallIndex].Cannon != MmChassisMount.HallType.DISABLE)
 			{
 				mmcItem = Instantiate(_prefabItem).GetComponent<MenuCursorTarget>();
 				mmcItem.transform.Find("Text").GetComponent<Text>().text = "CANNON";
@@ -193,7 +193,7 @@ namespace Pritavex.DebugMenu
 				mmcItem.OnDecide.AddListener((MenuCursorTarget cursor) => OnDecideHallType(entity, MmItemVehicleWeapon.VehicleWeaponType.CANNON));
 				mmcItem.OnCancel.AddListener((MenuCursorTarget cursor) => MenuCursor.Instance.MoveBack());
 			}
-			if (record.HallTypes[_currentHallIndex].MachineGun != MmChassisMount.MountRecord.HardPointType.NONE)
+			if (record.HallTypes[_currentHallIndex].MachineGun != MmChassisMount.HallType.DISABLE)
 			{
 				mmcItem = Instantiate(_prefabItem).GetComponent<MenuCursorTarget>();
 				mmcItem.transform.Find("Text").GetComponent<Text>().text = "MACHINE_GUN";
@@ -208,7 +208,7 @@ namespace Pritavex.DebugMenu
 				mmcItem.OnDecide.AddListener((MenuCursorTarget cursor) => OnDecideHallType(entity, MmItemVehicleWeapon.VehicleWeaponType.MACHINE_GUN));
 				mmcItem.OnCancel.AddListener((MenuCursorTarget cursor) => MenuCursor.Instance.MoveBack());
 			}
-			if (record.HallTypes[_currentHallIndex].Se != MmChassisMount.MountRecord.HardPointType.NONE)
+			if (record.HallTypes[_currentHallIndex].Se != MmChassisMount.HallType.DISABLE)
 			{
 				mmcItem = Instantiate(_prefabItem).GetComponent<MenuCursorTarget>();
 				mmcItem.transform.Find("Text").GetComponent<Text>().text = "SE";

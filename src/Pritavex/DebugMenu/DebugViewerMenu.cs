@@ -548,7 +548,7 @@ namespace Pritavex.DebugMenu
 				}
 				else if (vehicleWeaponType == MmItemVehicleWeapon.VehicleWeaponType.CANNON)
 				{
-					if (vehicleWeaponAble.Cannon == MmChassisMount.Able.DISABLE)
+					if (vehicleWeaponAble.Cannon == MmChassisMount.HallType.DISABLE)
 					{
 						text.color = Color.gray;
 					}
@@ -559,7 +559,7 @@ namespace Pritavex.DebugMenu
 				}
 				else if (vehicleWeaponType == MmItemVehicleWeapon.VehicleWeaponType.MACHINE_GUN)
 				{
-					if (vehicleWeaponAble.MachineGun == MmChassisMount.Able.DISABLE)
+					if (vehicleWeaponAble.MachineGun == MmChassisMount.HallType.DISABLE)
 					{
 						text.color = Color.gray;
 					}
@@ -570,7 +570,7 @@ namespace Pritavex.DebugMenu
 				}
 				else if (vehicleWeaponType == MmItemVehicleWeapon.VehicleWeaponType.SE)
 				{
-					if (vehicleWeaponAble.Se == MmChassisMount.Able.DISABLE)
+					if (vehicleWeaponAble.Se == MmChassisMount.HallType.DISABLE)
 					{
 						text.color = Color.gray;
 					}

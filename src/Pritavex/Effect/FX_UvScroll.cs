@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Pritavex.Core.TimeManager;
+using static Pritavex.Core.TimeManager;
 
 namespace Pritavex.Effect
 {

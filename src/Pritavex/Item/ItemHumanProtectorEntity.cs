@@ -3,7 +3,6 @@ using UnityEngine;
 using Pritavex.Character;
 using Pritavex.Core;
 using Pritavex.Master;
-using Pritavex.Utility;
 
 namespace Pritavex.Item {
 	[Serializable]
@@ -36,7 +35,7 @@ namespace Pritavex.Item {
 		/// Null when there is no owner id. Otherwise the lookup goes through GameManager by the
 		/// stored id.
 		/// </summary>
-		HumanEntity HumanEntity.IHumanOwnership.GetOwner() {
+		public HumanEntity GetOwner() {
 			if(!string.IsNullOrEmpty(_owner)) {
 				return Singleton<GameManager>.Instance.GetHumanEntity(_owner, true);
 			}

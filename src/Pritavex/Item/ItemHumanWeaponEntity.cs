@@ -4,7 +4,6 @@ using Pritavex.Battle;
 using Pritavex.Character;
 using Pritavex.Core;
 using Pritavex.Master;
-using Pritavex.Utility;
 
 namespace Pritavex.Item {
 	[Serializable]
@@ -40,7 +39,7 @@ namespace Pritavex.Item {
 		/// Returns null when no owner is set. Otherwise the stored id is resolved through
 		/// GameManager.
 		/// </summary>
-		HumanEntity HumanEntity.IHumanOwnership.GetOwner() {
+		public HumanEntity GetOwner() {
 			if(!string.IsNullOrEmpty(_owner)) {
 				return Singleton<GameManager>.Instance.GetHumanEntity(_owner, true);
 			}

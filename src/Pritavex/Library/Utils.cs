@@ -150,7 +150,7 @@ namespace Pritavex.Library
         /// StopAllAsyncOperations can end it. Exceptions thrown by the callback are swallowed, so a
         /// failing callback never stops the job from cleaning itself up.
         /// </summary>
-        public static AsyncOperator Async(IEnumerator action, bool stopOnMapJump,
+        public static AsyncOperator Async(IEnumerator action, bool stopOnMapJump = true,
             UnityAction callback = null, string comment = "")
         {
             AsyncOperator asyncOperator = new GameObject().AddComponent<AsyncOperator>();
@@ -437,7 +437,7 @@ namespace Pritavex.Library
         /// Children are handled before this object's own exclusion check. An excluded object
         /// therefore keeps its layer, but its children still change.
         /// </summary>
-        public static void SetLayer(Transform p, int layer, int[] excludes)
+        public static void SetLayer(Transform p, int layer, params int[] excludes)
         {
             foreach (Transform p1 in p)
                 SetLayer(p1, layer, excludes);

@@ -200,7 +200,7 @@ namespace Pritavex.Map
 			}
 		}
 
-		public void ResetToDefaultCamera(CinemachineVirtualCameraBase.BlendHint? blendHint)
+		public void ResetToDefaultCamera(CinemachineVirtualCameraBase.BlendHint? blendHint = null)
 		{
 			ResetEventCameras();
 			GameManager instance = Singleton<GameManager>.Instance;
@@ -216,7 +216,7 @@ namespace Pritavex.Map
 			}
 		}
 
-		public void RelocateSceneBehaviors(UnityAction completed)
+		public void RelocateSceneBehaviors(UnityAction completed = null)
 		{
 			Singleton<GameManager>.Instance.AutoUpdateLeader();
 			StartCoroutine(RelocateSceneBehaviorsCoroutine(completed));
@@ -227,7 +227,7 @@ namespace Pritavex.Map
 			Singleton<GameManager>.Instance.AutoUpdateLeader();
 			yield return Singleton<GameManager>.Instance.RelocateAll();
 			ResetToDefaultCamera(null);
-			Singleton<CamController>.Instance.Recenter(smoothing: false);
+			Singleton<CamController>.Instance.Recenter(immediate: true);
 			Singleton<GameManager>.Instance.RecordReachedMap(Singleton<MapJumpManager>.Instance.CurrentSceneName);
 			Singleton<MiniMapController>.Instance.SetMiniMap(Singleton<MapJumpManager>.Instance.CurrentSceneName);
 			switch (Singleton<MapJumpManager>.Instance.CurrentSceneName)

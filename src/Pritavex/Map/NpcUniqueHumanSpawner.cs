@@ -47,7 +47,7 @@ namespace Pritavex.Map
 		private string _identityForScript;
 		[SerializeField]
 		private string _fsmTemplate;
-		[SerializeField, Tooltip("Add this spawner's Transform automatically if empty.")]
+		[SerializeField, UnityEngine.Tooltip("Add this spawner's Transform automatically if empty.")]
 		private List<PositionInfo> _positionInfomations = null;
 		[SerializeField]
 		private NpcUniqueHumanSpawner[] _precedenceSpawners = null;

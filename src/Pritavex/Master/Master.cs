@@ -647,7 +647,7 @@ namespace Pritavex.Master
 				{
 					result = Find(flagId).FlagPatterns[num];
 				}
-				catch (MasterData<Param>.IdNotFoundException)
+				catch (IdNotFoundException)
 				{
 				}
 			}
@@ -1000,7 +1000,7 @@ namespace Pritavex.Master
 				{
 					result = Find(itemId).Skills[num];
 				}
-				catch (MasterData<Param>.IdNotFoundException)
+				catch (IdNotFoundException)
 				{
 				}
 			}
@@ -1021,7 +1021,7 @@ namespace Pritavex.Master
 				{
 					result = Find(itemId).AiPatterns[num];
 				}
-				catch (MasterData<Param>.IdNotFoundException)
+				catch (IdNotFoundException)
 				{
 				}
 			}

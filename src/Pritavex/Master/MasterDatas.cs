@@ -168,7 +168,9 @@ namespace Pritavex.Master
 		SONIC = 4,
 		COLD = 5,
 		INSTADEATH = 6,
-		MAX
+		MAX,
+		/// <summary>Attribute-less (a failed instant death): dealt and shown as plain physical damage.</summary>
+		INVALID = PHYSICAL
 	}
 
 	/// <summary>

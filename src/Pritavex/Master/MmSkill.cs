@@ -144,7 +144,7 @@ namespace Pritavex.Master
         _selectItem    = string.IsNullOrEmpty(selectItem) ? SelectItem.NONE : (SelectItem)int.Parse(selectItem.Substring(0, 1));
         // TargetType reads two characters, for example "03" becomes 3. A value shorter than two
         // characters throws. An empty value maps to Invalid.
-        _targetType   = string.IsNullOrEmpty(targetType) ? TargetType.Invalid : (TargetType)int.Parse(targetType.Substring(0, 2));
+        _targetType   = string.IsNullOrEmpty(targetType) ? TargetType.NONE : (TargetType)int.Parse(targetType.Substring(0, 2));
         _selfBuff    = selfBuff;
         _targetsBuff = targetsBuff;
         // The five loose columns become fixed five-element arrays. Unused slots keep whatever the

@@ -20,6 +20,7 @@ namespace Pritavex.Master
     public enum SkillTreeRestrictType
     {
       NOT_RESTRICTED = 0,
+      NONE = NOT_RESTRICTED,
       JOB,
       CHARACTER,
       SEX,

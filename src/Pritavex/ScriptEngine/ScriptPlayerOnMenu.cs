@@ -1,8 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Pritavex.Nodes;
 using Pritavex.Core;
-using Pritavex.ScriptEngine.PlayScript;
+using Pritavex.UI;
 
 namespace Pritavex.ScriptEngine
 {

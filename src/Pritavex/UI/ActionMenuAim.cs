@@ -106,11 +106,11 @@ public class ActionMenuAim : ActionMenuBase
             // size.
             _info.decidedTargets = AttackRangeTarget.FindTargetsInAttackRange
             (
-                origin:      vehicleBattleBrain,
-                target       : _info.selectTarget,
-                weaponType   : weaponEntity.MasterData.RangeShapeType,
-                size         : weaponEntity.MasterData.RangeSize,
-                attackRange  : attackRange
+                actor:      vehicleBattleBrain,
+                mainTarget   : _info.selectTarget,
+                rangeType    : weaponEntity.MasterData.RangeShapeType,
+                rangeSize    : weaponEntity.MasterData.RangeSize,
+                rangeDistance: attackRange
             );
 
             Decide(0);

@@ -109,7 +109,7 @@ namespace Pritavex.UI {
 			{
 				// Outside battle the same entry becomes the board/leave menu, shown only when any
 				// vehicle exists.
-				if (GameManager.Instance.GetAllVehicleEntities().Count != 0)
+				if (GameManager.Instance.GetAllVehicleEntities().Length != 0)
 				{
 					rideFactor.Initialize(ListController.FactorType.RIDE, _firstCommandDictionary[ListController.FactorType.RIDE_MENU], false, -1, -1, 0, false, false);
                     rideFactor.SetCanCancel(cancelFlag);

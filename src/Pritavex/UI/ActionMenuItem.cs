@@ -161,7 +161,7 @@ namespace Pritavex.UI
 			// The cursor index is taken before the list is initialised, so information lookups
 			// start at the saved position.
 			_cursorID = _cursorPositon;
-			_listController.SetPageFowerdIcon(flag: false);
+			_listController.SetPageFowerdIcon(false);
 			_listController.SetSortType(ListController.SortType.TEXT_A);
 			_listController.Initialize(list, 0, 5, Decide, Cancel, Focus);
 			_listController.gameObject.SetActive(value: true);
@@ -192,7 +192,7 @@ namespace Pritavex.UI
 			if (!_nowLoadingFlag && Input.GetButtonDown("ActionMenuInformation") && _itemListData[_cursorID].GetFactorType() == ListController.FactorType.ITEM)
 			{
 				_InformationComponent.Initialize(_itemListData[_cursorID].itemEntity);
-				_InformationComponent.ChangeActive(flag: false);
+				_InformationComponent.ChangeActive(false);
 			}
 		}
 
@@ -240,7 +240,7 @@ namespace Pritavex.UI
 				if (!flag2)
 				{
 					CharacterBrainBase characterBrainBase = Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity);
-					_info.actionCharacter = ReferenceHelper.Get(characterBrainBase.gameObject, addActionPoints: true, addResourceComponent: true);
+					_info.actionCharacter = ReferenceHelper.Get(characterBrainBase.gameObject, true, true);
 					_decideCallBack(ActionMenuRoot.MenuListType.ACTION, 0);
 				}
 				else
@@ -255,13 +255,13 @@ namespace Pritavex.UI
 			case TargetType.MYSELF:
 			{
 				CharacterBrainBase characterBrainBase = Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity);
-				_info.actionCharacter = ReferenceHelper.Get(characterBrainBase.gameObject, addActionPoints: true, addResourceComponent: true);
+				_info.actionCharacter = ReferenceHelper.Get(characterBrainBase.gameObject, true, true);
 				// For a self-targeted item, the user is the actor, the selected target and the
 				// only decided target.
-				_info.selectTarget = ReferenceHelper.Get(Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity).gameObject, addActionPoints: true, addResourceComponent: true);
+				_info.selectTarget = ReferenceHelper.Get(Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity).gameObject, true, true);
 				_info.decidedTargets = new List<ReferenceHelper>
 				{
-					ReferenceHelper.Get(Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity).gameObject, addActionPoints: true, addResourceComponent: true)
+					ReferenceHelper.Get(Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity).gameObject, true, true)
 				};
 				_decideCallBack(ActionMenuRoot.MenuListType.ACTION, 0);
 				break;
@@ -272,12 +272,12 @@ namespace Pritavex.UI
 			case TargetType.PARTY_ALL:
 			case TargetType.PARTY_WALKING_ALL:
 				// Every party member becomes a target, with the user as the selected target.
-				_info.selectTarget = ReferenceHelper.Get(Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity).gameObject, addActionPoints: true, addResourceComponent: true);
+				_info.selectTarget = ReferenceHelper.Get(Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity).gameObject, true, true);
 				_info.decidedTargets = new List<ReferenceHelper>();
 				{
 					foreach (HumanEntity allPartyMember in Singleton<GameManager>.Instance.GetAllPartyMembers())
 					{
-						_info.decidedTargets.Add(ReferenceHelper.Get(Singleton<GameManager>.Instance.FindHumanGameObject(allPartyMember).gameObject, addActionPoints: true, addResourceComponent: true));
+						_info.decidedTargets.Add(ReferenceHelper.Get(Singleton<GameManager>.Instance.FindHumanGameObject(allPartyMember).gameObject, true, true));
 					}
 					_decideCallBack(ActionMenuRoot.MenuListType.ACTION, 0);
 					break;
@@ -288,7 +288,7 @@ namespace Pritavex.UI
 			case TargetType.PARTY_VEHICLE_ALL:
 			{
 				CharacterBrainBase characterBrainBase = Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity);
-				_info.actionCharacter = ReferenceHelper.Get(characterBrainBase.gameObject, addActionPoints: true, addResourceComponent: true);
+				_info.actionCharacter = ReferenceHelper.Get(characterBrainBase.gameObject, true, true);
 				IReadOnlyList<HumanEntity> allPartyMembers = Singleton<GameManager>.Instance.GetAllPartyMembers();
 				List<ReferenceHelper> list = new List<ReferenceHelper>();
 				foreach (HumanEntity item in allPartyMembers)
@@ -299,7 +299,7 @@ namespace Pritavex.UI
 					if (lastVehicle != null && item.CanRide)
 					{
 						GameObject gameObject = Singleton<GameManager>.Instance.FindVehicleGameObject(lastVehicle).gameObject;
-						list.Add(ReferenceHelper.Get(gameObject, addActionPoints: true, addResourceComponent: true));
+						list.Add(ReferenceHelper.Get(gameObject, true, true));
 					}
 				}
 				_info.decidedTargets = list;
@@ -319,7 +319,7 @@ namespace Pritavex.UI
 		protected override void Cancel(int id)
 		{
 			_cancelCallBack(id);
-			Exit(id, flag: true);
+			Exit(id, true);
 		}
 
 		/// <summary>
@@ -497,7 +497,7 @@ namespace Pritavex.UI
 		{
 			_itemListData.Clear();
 			ListControllerParamItem listControllerParamItem = new ListControllerParamItem();
-			listControllerParamItem.Initialize(ListController.FactorType.BLANK, "使えるアイテムがありません", flag: true, -1, -1, 0, lockFlag: false, isSelectable: false);
+			listControllerParamItem.Initialize(ListController.FactorType.BLANK, "使えるアイテムがありません", true, -1, -1, 0, false, false);
 			_itemListData.Add(listControllerParamItem);
 		}
 

@@ -48,6 +48,8 @@ namespace Pritavex.UI
 
 		// ゲームインスタンス
 		private static BoardingMenu _instance;
+		/// <summary>Set by Open; runs once the menu has closed.</summary>
+		private UnityAction onDecision;
 
 		// カーソルオブジェクト
 		[SerializeField]
@@ -85,7 +87,7 @@ namespace Pritavex.UI
 		private Dictionary<ButtonGuideMessage, string> _buttonGuideDictionary;
 
 		// オープン
-		public static BoardingMenu Open( Transform root, UnityAction callback )
+		public static BoardingMenu Open( Transform root, UnityAction callback = null )
 		{
 			// User input stays locked while the menu is built, so no cursor input reaches a
 			// half-initialized menu.

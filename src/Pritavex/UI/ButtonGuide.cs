@@ -277,7 +277,7 @@ namespace Pritavex.UI
 		/// <param name="textIcon">ボタンアイコン</param>
 		/// <param name="textGuide">説明文</param>
 		/// <param name="isLongPress">長押し可能フラグ</param>
-		public void InitializeElement( int index, bool visible, string textIcon, string textGuide, bool isLongPress = false)
+		public void InitializeElement( int index, bool visible, string textIcon = "", string textGuide = "", bool isLongPress = false)
 		{
 			// Init sets visibility before the all-inactive check below, so that check sees this
 			// element's new state.

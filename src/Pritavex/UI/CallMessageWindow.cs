@@ -19,7 +19,7 @@ namespace Pritavex.UI
 		//キャラクター画像を表示
 		public void ShowImage( string messageId, UnityEngine.Events.UnityAction<bool> completed)
 		{
-			IMstMessageText textEntity = MasterManager.Instance.MessageTexts.Find(messageId);
+			var textEntity = MasterManager.Instance.MessageTexts.Find(messageId);
 			string spriteId = textEntity.ImageId;
 
 			if( spriteId != null && spriteId.Length > 0)

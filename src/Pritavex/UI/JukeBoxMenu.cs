@@ -35,7 +35,7 @@ namespace Pritavex.UI
             // Starts transparent; MenuIn is expected to fade it in.
             _instance._canvasGroup.alpha = 0.0f;
             _instance._menuRoot = root;
-            _instance._callback = callback;
+            _instance._onHideComplete = callback;
             _instance.Init();
             Singleton<MenuCursor>.Instance.UnlockUserInput();
             return _instance;

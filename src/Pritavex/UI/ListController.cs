@@ -259,7 +259,7 @@ namespace Pritavex.UI
         }
 
         // Token: 0x060056A3 RID: 22179 RVA: 0x0009227A File Offset: 0x0000747A
-        public void SetExtensionCallBack(CallBack left, CallBack right)
+        public void SetExtensionCallBack(CallBack left, CallBack right = null)
         {
             this._leftCallback = left;
             this._rightCallback = right;

@@ -2,7 +2,6 @@ using UnityEngine;
 using TMPro;
 using System.Collections.Generic;
 using Pritavex.Core;
-using Pritavex.UI.Message;
 using Pritavex.UI.MainMenu;
 
 namespace Pritavex.UI

@@ -99,7 +99,7 @@ namespace Pritavex.UI
             _semaphoreUserInput = 0;
         }
 
-        public void ResetCurrent(MenuCursorTarget target)
+        public void ResetCurrent(MenuCursorTarget target = null)
         {
             if (_semaphore >= 1)
             {

@@ -1,10 +1,10 @@
 using Pritavex.Core;
 using Pritavex.Item;
-using Pritavex.Character.HumanEntity;
+using static Pritavex.Character.HumanEntity;
 using Pritavex.Master;
 using System.Collections.Generic;
 using UnityEngine;
-using Pritavex.Character.VehicleEntity;
+using static Pritavex.Character.VehicleEntity;
 
 namespace Pritavex.UI
 {

@@ -1,9 +1,9 @@
 using Pritavex.Core;
 using Pritavex.Item;
-using Pritavex.Character.HumanEntity;
+using static Pritavex.Character.HumanEntity;
 using TMPro;
 using UnityEngine;
-using Pritavex.Character.VehicleEntity;
+using static Pritavex.Character.VehicleEntity;
 
 namespace Pritavex.UI
 {
@@ -95,7 +95,7 @@ namespace Pritavex.UI
                     {
                         if (item is ItemHumanWeaponEntity)
                         {
-                            Character.HumanEntity.HumanEntityBase human_entity = ((IHumanOwnership)(ItemHumanWeaponEntity)item).GetOwner();
+                            Character.HumanEntity human_entity = ((IHumanOwnership)(ItemHumanWeaponEntity)item).GetOwner();
                             if (human_entity != null)
                             {
                                 w_equipFlg = true;
@@ -103,7 +103,7 @@ namespace Pritavex.UI
                         }
                         else if (item is ItemHumanProtectorEntity)
                         {
-                            Character.HumanEntity.HumanEntityBase human_entity = ((IHumanOwnership)(ItemHumanProtectorEntity)item).GetOwner();
+                            Character.HumanEntity human_entity = ((IHumanOwnership)(ItemHumanProtectorEntity)item).GetOwner();
                             if (human_entity != null)
                             {
                                 w_equipFlg = true;
@@ -119,7 +119,7 @@ namespace Pritavex.UI
                 // どれか一種の車両装備
                 if (ItemEntity is ItemVehicleWeaponEntity)
                 {
-                    VehicleEntityBase ve = ((IVehicleOwnership)(ItemVehicleWeaponEntity)ItemEntity).GetOwner();
+                    Character.VehicleEntity ve = ((IVehicleOwnership)(ItemVehicleWeaponEntity)ItemEntity).GetOwner();
                     if (ve != null)
                     {
                         w_equipFlg = true;
@@ -127,7 +127,7 @@ namespace Pritavex.UI
                 }
                 else if (ItemEntity is ItemVehicleEngineEntity)
                 {
-                    VehicleEntityBase ve = ((IVehicleOwnership)(ItemVehicleEngineEntity)ItemEntity).GetOwner();
+                    Character.VehicleEntity ve = ((IVehicleOwnership)(ItemVehicleEngineEntity)ItemEntity).GetOwner();
                     if (ve != null)
                     {
                         w_equipFlg = true;
@@ -135,7 +135,7 @@ namespace Pritavex.UI
                 }
                 else if (ItemEntity is ItemVehicleTraitChipEntity)
                 {
-                    VehicleEntityBase ve = ((IVehicleOwnership)(ItemVehicleTraitChipEntity)ItemEntity).GetOwner();
+                    Character.VehicleEntity ve = ((IVehicleOwnership)(ItemVehicleTraitChipEntity)ItemEntity).GetOwner();
                     if (ve != null)
                     {
                         w_equipFlg = true;

@@ -44,6 +44,14 @@ namespace Pritavex.UI
             UpdateTitle();
         }
 
+        /// <summary>An entry counted from the end of the history: LAST_PREV is the one added last.</summary>
+        public enum HistoryPosition { LAST_PREV = 1 }
+
+        public void Change(string text, HistoryPosition position)
+        {
+            Change(text, _title.Count - (int)position);
+        }
+
         public void RemoveLastTitle()
         {
             _title.RemoveAt(_title.Count - 1);

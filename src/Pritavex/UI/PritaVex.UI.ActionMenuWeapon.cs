@@ -86,8 +86,8 @@ namespace Pritavex.UI
                 }
                 list.Add(listControllerParamWeapon);
             }
-            _listController.SetPageFowerdIcon(isActive: true);
-            _listController.SetCategorizeMode(isActive: true);
+            _listController.SetPageFowerdIcon(true);
+            _listController.SetCategorizeMode(true);
             _listController.Initialize(list, _cursorPositon, 5, Decide, Cancel, Focus);
         }
 
@@ -97,7 +97,7 @@ namespace Pritavex.UI
         /// </summary>
         protected override void Decide(int id)
         {
-            _listController.SetCategorizeMode(isActive: false);
+            _listController.SetCategorizeMode(false);
             // Stays true when no branch forwards the choice, so Exit closes the menu. Blank rows
             // fall through this way.
             bool exit = true;
@@ -197,7 +197,7 @@ namespace Pritavex.UI
         /// </summary>
         protected override void Cancel(int id)
         {
-            _listController.SetCategorizeMode(isActive: false);
+            _listController.SetCategorizeMode(false);
             _cautionComponent.gameObject.SetActive(value: false);
             _info.actionType = _actionTypeBackUp;
             _cancelCallBack(id);
@@ -264,7 +264,7 @@ namespace Pritavex.UI
                     }
                     // The slot index i is passed along, so it still refers to the vehicle slot
                     // even when earlier slots were skipped.
-                    listControllerParamWeapon.Initialize(ListController.FactorType.VEHICLE_WEAPON, weapon.MasterData.PublicName, iconFlag: false, weapon.BulletCount, weapon.MasterData.Magazine, i, damaged);
+                    listControllerParamWeapon.Initialize(ListController.FactorType.VEHICLE_WEAPON, weapon.MasterData.PublicName, false, weapon.BulletCount, weapon.MasterData.Magazine, i, damaged);
                     if (weapon.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN)
                     {
                         listControllerParamWeapon.SetTextColor(UiUtils.ColorType.YELLOW);
@@ -314,7 +314,7 @@ namespace Pritavex.UI
                     }
                     ListControllerParamWeapon listControllerParamWeapon = new ListControllerParamWeapon();
                     // -1 for both counts means there is no ammunition display.
-                    listControllerParamWeapon.Initialize(ListController.FactorType.VEHICLE_CHIP, traitChip.MasterData.PublicName, iconFlag: false, -1, -1, i, damaged);
+                    listControllerParamWeapon.Initialize(ListController.FactorType.VEHICLE_CHIP, traitChip.MasterData.PublicName, false, -1, -1, i, damaged);
                     if (damaged)
                     {
                         listControllerParamWeapon.SetTextColor(UiUtils.ColorType.RED);
@@ -349,7 +349,7 @@ namespace Pritavex.UI
                 if (weapon != null)
                 {
                     ListControllerParamWeapon listControllerParamWeapon = new ListControllerParamWeapon();
-                    listControllerParamWeapon.Initialize(ListController.FactorType.HUMAN_WEAPON, weapon.MasterData.PublicName, iconFlag: false, -1, -1, i);
+                    listControllerParamWeapon.Initialize(ListController.FactorType.HUMAN_WEAPON, weapon.MasterData.PublicName, false, -1, -1, i);
                     listControllerParamWeapon.humanWeaponEntity = weapon;
                     listControllerParamWeapon.itemID = weapon.MasterData.ItemId;
                     _weaponListData.Add(listControllerParamWeapon);
@@ -384,7 +384,7 @@ namespace Pritavex.UI
             if (weaponEntity != null)
             {
                 ListControllerParamWeapon listControllerParamWeapon = new ListControllerParamWeapon();
-                listControllerParamWeapon.Initialize(ListController.FactorType.HUMAN_WEAPON, weaponEntity.MasterData.PublicName, iconFlag: false, -1, -1, 0);
+                listControllerParamWeapon.Initialize(ListController.FactorType.HUMAN_WEAPON, weaponEntity.MasterData.PublicName, false, -1, -1, 0);
                 listControllerParamWeapon.humanWeaponEntity = weaponEntity;
                 _weaponListData.Add(listControllerParamWeapon);
             }

@@ -349,9 +349,8 @@ namespace Pritavex.UI
 
 					_state = State.Run;
 				},
-				doRelease: true,
 				// ゲーム終了時まで解放しない
-				doCacheLeak: true);
+				selfManagement: true);
 		}
 
 		public static void Open(string questId,

@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using Pritavex.Core;
-using MmUtils;
 using Cinemachine;
 using Cinemachine.Utility;
 using Pritavex.UI.MainMenu;

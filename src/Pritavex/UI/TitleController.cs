@@ -250,7 +250,7 @@ namespace Pritavex.UI
             Singleton<MenuCursor>.Instance.ResetCurrent(null);
             // When the highest difficulty reached is Normal, mode select is skipped and the
             // opening map starts at once. Otherwise the player chooses a mode first.
-            if(GameManager.Instance.systemSaveData._selectMaxDifficulty == GameManager.SystemSaveData.Difficulty.Normal){
+            if(GameManager.Instance.systemSaveData._selectMaxDifficulty == GameManager.SaveData.Difficulty.NORMAL){
                  Singleton<MenuCursor>.Instance.ResetCurrent(null);
                 Singleton<GameManager>.Instance.InitializeAsNewGame();
                 MapJumpManager.Instance.Jump("OP", "OP_0010");

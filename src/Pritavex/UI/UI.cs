@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Pritavex.Character.HumanEntity;
-using Pritavex.Character.VehicleEntity;
+using static Pritavex.Character.HumanEntity;
+using static Pritavex.Character.VehicleEntity;
 using Pritavex.Core;
 using Pritavex.Item;
 using Pritavex.Master;
@@ -132,61 +132,61 @@ namespace Pritavex.UI
 						{
 							if (((IHumanOwnership)itemEntityBase).GetOwner() == null)
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
 							}
 							else
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: true);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(true);
 							}
 						}
 						else if (itemEntityBase is ItemHumanProtectorEntity)
 						{
 							if (((IHumanOwnership)itemEntityBase).GetOwner() == null)
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
 							}
 							else
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: true);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(true);
 							}
 						}
 						else if (itemEntityBase is ItemVehicleWeaponEntity)
 						{
 							if (((IVehicleOwnership)itemEntityBase).GetOwner() == null)
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
 							}
 							else
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: true);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(true);
 							}
 						}
 						else if (itemEntityBase is ItemVehicleEngineEntity)
 						{
 							if (((IVehicleOwnership)itemEntityBase).GetOwner() == null)
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
 							}
 							else
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: true);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(true);
 							}
 						}
 						else if (itemEntityBase is ItemVehicleTraitChipEntity)
 						{
 							if (((IVehicleOwnership)itemEntityBase).GetOwner() == null)
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
 							}
 							else
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: true);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(true);
 							}
 						}
 					}
 					else
 					{
-						((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
+						((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
 					}
 					((MainMenuItemElement)(object)_elements[j]).SetItemEntity(itemEntityBase);
 				}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using Garvaren.Core;
-using Garvaren.Feature.Tools;
 using Garvaren.UI;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -1,5 +1,4 @@
 using HutongGames.PlayMaker;
-using Garvaren.Feature.Tools;
 using Garvaren.UI;
 using UnityEngine;
 using UnityEngine.Serialization;

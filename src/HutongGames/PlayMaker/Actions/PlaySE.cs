@@ -1,6 +1,5 @@
 using HutongGames.PlayMaker;
 using Garvaren.Core;
-using Garvaren.Feature.Tools;
 using Garvaren.UI;
 using UnityEngine;
 using UnityEngine.Serialization;

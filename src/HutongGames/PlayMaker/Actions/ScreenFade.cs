@@ -1,7 +1,5 @@
 using HutongGames.PlayMaker;
 using Garvaren.Core;
-using Garvaren.Feature.Tools;
-using Garvaren.Fx.Core;
 using Garvaren.UI;
 using UnityEngine;
 

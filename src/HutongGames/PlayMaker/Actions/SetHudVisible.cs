@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using Garvaren.Core;
-using Garvaren.Fx.Core;
 using Garvaren.UI;
 using UnityEngine;
 

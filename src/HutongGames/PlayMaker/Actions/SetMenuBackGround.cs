@@ -1,9 +1,7 @@
 using HutongGames.PlayMaker;
 using Dogs.Map;
 using UnityEngine;
-using Dogs.Story;
 using Dogs.Item;
-using Dogs.Battle;
 using Garvaren.Core;
 using Garvaren.UI;
 

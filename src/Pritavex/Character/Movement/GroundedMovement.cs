@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Pritavex.Core.TimeManager;
+using Pritavex.Core;
 using UnityEngine.AI;
 using Pritavex.Library;
 

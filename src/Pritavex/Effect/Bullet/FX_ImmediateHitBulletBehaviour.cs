@@ -1,6 +1,6 @@
 using System.Linq;
 using Pritavex.Battle;
-using Pritavex.Core.TimeManager;
+using static Pritavex.Core.TimeManager;
 using UnityEngine;
 
 namespace Pritavex.Effect.Bullet

@@ -1,4 +1,4 @@
-using Pritavex.Core.TimeManager;
+using static Pritavex.Core.TimeManager;
 using Pritavex.Battle;
 using UnityEngine;
 using EasingLerps;
@@ -18,7 +18,7 @@ namespace Pritavex.Effect.Bullet
         [Header("Vanish")]
         [SerializeField] private float _vanishDuration = 0.5f;
         [SerializeField] private Easing.EaseFunc _vanishEaseFunc = Easing.EaseFunc.None;
-        [SerializeField] private Easing.EaseType _vanishEaseType = Easing.EaseType.InOut;
+        [SerializeField] private Easing.EaseType _vanishEaseType = Easing.EaseType.EaseInOut;
         /*
          * Option
          */

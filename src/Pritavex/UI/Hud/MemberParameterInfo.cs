@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Animation;
 using System.Collections.Generic;
 using System;
 using Pritavex.Core;

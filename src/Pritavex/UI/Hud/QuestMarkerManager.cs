@@ -146,7 +146,7 @@ namespace Pritavex.UI.Hud
 			foreach (var item in pathList.Paths) {
 				//全部直接経路データ上にあるのでこれで無限ループすることはない
 				var next = MasterManager.Instance.MapPaths.list.Where(x => x.Owner == item).FirstOrDefault();
-				if (next != null && PathFinding(next, goal)) {
+				if (next.Owner != null && PathFinding(next, goal)) {
 					// Each return pops the owner it pushed, leaving _passed empty for the next
 					// search.
 					_passed.RemoveAt(_passed.Count - 1);

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Pritavex.Core;
-using Pritavex.Gameplay;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -45,6 +44,8 @@ namespace Pritavex.UI.MainMenu
 		private static GameObject _instanceGameObject;
 
 		private static DataMenu _instance;
+		/// <summary>Set by Open; runs once the menu has closed.</summary>
+		private UnityAction aoz;
 
 		[SerializeField]
 		private MenuCursorTarget _defaultCursorTarget;

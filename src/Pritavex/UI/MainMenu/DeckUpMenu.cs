@@ -105,7 +105,7 @@ namespace Pritavex.UI.MainMenu
             // in.
             _instance._canvasGroup.alpha = 0;
             _instance._menuRoot = root;
-            _instance._callback_Back = callback;
+            _instance._onHideComplete = callback;
             _instance._callback_Go = callback_Go;
 
             _instance.Init();

@@ -153,7 +153,7 @@ namespace Pritavex.UI.MainMenu
             // The menu starts fully transparent; MenuIn in Init is what shows it.
             _instance._canvasGroup.alpha = 0.0f;
             _instance._menuRoot = root;
-            _instance._endCallBack = callback;
+            _instance._onHideComplete = callback;
             _instance.Init();
 
             Singleton<MenuCursor>.Instance.UnlockUserInput();

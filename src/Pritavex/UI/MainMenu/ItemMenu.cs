@@ -42,6 +42,8 @@ namespace Pritavex.UI.MainMenu
         private static GameObject _instanceGameObject;
 
         private static ItemMenu _instance;
+        /// <summary>Set by Open; runs once the menu has closed.</summary>
+        private UnityAction aoz;
 
         private const int ITEM_LIST_ELEMENT_COUNT = 8;
 
@@ -244,36 +246,36 @@ namespace Pritavex.UI.MainMenu
                 switch (type)
                 {
                     case ButtonGuideType.CANCEL_ONLY:
-                        _buttonGuide.InitializeElement(0, active: true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B, isGrey: false, isArrow: false);
-                        _buttonGuide.InitializeElement(1, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(2, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(3, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(4, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(5, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(0, true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B);
+                        _buttonGuide.InitializeElement(1, false, "", "");
+                        _buttonGuide.InitializeElement(2, false, "", "");
+                        _buttonGuide.InitializeElement(3, false, "", "");
+                        _buttonGuide.InitializeElement(4, false, "", "");
+                        _buttonGuide.InitializeElement(5, false, "", "");
                         break;
                     case ButtonGuideType.CANCEL_DECISION:
-                        _buttonGuide.InitializeElement(0, active: true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B, isGrey: false, isArrow: false);
-                        _buttonGuide.InitializeElement(1, active: true, _buttonGuideDictionary[ButtonGuideMessage.DECISION], UiUtils.IconType.TYPE_A, isGrey: false, isArrow: false);
-                        _buttonGuide.InitializeElement(2, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(3, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(4, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(5, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(0, true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B);
+                        _buttonGuide.InitializeElement(1, true, _buttonGuideDictionary[ButtonGuideMessage.DECISION], UiUtils.IconType.TYPE_A);
+                        _buttonGuide.InitializeElement(2, false, "", "");
+                        _buttonGuide.InitializeElement(3, false, "", "");
+                        _buttonGuide.InitializeElement(4, false, "", "");
+                        _buttonGuide.InitializeElement(5, false, "", "");
                         break;
                     case ButtonGuideType.ITEM:
-                        _buttonGuide.InitializeElement(0, active: true, _buttonGuideDictionary[ButtonGuideMessage.SORT], UiUtils.IconType.TYPE_X, isGrey: false, isArrow: false);
-                        _buttonGuide.InitializeElement(1, active: true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B, isGrey: false, isArrow: false);
-                        _buttonGuide.InitializeElement(2, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(3, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(4, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(5, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(0, true, _buttonGuideDictionary[ButtonGuideMessage.SORT], UiUtils.IconType.TYPE_X);
+                        _buttonGuide.InitializeElement(1, true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B);
+                        _buttonGuide.InitializeElement(2, false, "", "");
+                        _buttonGuide.InitializeElement(3, false, "", "");
+                        _buttonGuide.InitializeElement(4, false, "", "");
+                        _buttonGuide.InitializeElement(5, false, "", "");
                         break;
                     case ButtonGuideType.NONE:
-                        _buttonGuide.InitializeElement(0, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(1, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(2, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(3, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(4, active: false, "", "", isArrow: false);
-                        _buttonGuide.InitializeElement(5, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(0, false, "", "");
+                        _buttonGuide.InitializeElement(1, false, "", "");
+                        _buttonGuide.InitializeElement(2, false, "", "");
+                        _buttonGuide.InitializeElement(3, false, "", "");
+                        _buttonGuide.InitializeElement(4, false, "", "");
+                        _buttonGuide.InitializeElement(5, false, "", "");
                         break;
                 }
             }
@@ -411,7 +413,7 @@ namespace Pritavex.UI.MainMenu
         public override void MenuStart()
         {
             LightControllerForUI3DModels.Instance.ShowRequest();
-            MenuCursor.Instance.SetAutoButtonSoundPlay(play: true);
+            MenuCursor.Instance.SetAutoButtonSoundPlay(true);
         }
 
         public override void MenuEnd()
@@ -472,8 +474,8 @@ namespace Pritavex.UI.MainMenu
         public void OnFocusSubMenu_Tank()
         {
             _currentlistGroup = _listGroupTank;
-            _listGroupTank.SetVisible(visible: true);
-            _listGroupHuman.SetVisible(visible: false);
+            _listGroupTank.SetVisible(true);
+            _listGroupHuman.SetVisible(false);
             _listGroupTank.StandBy();
             InitListTitle(MessageType.VEHICLE);
         }
@@ -481,8 +483,8 @@ namespace Pritavex.UI.MainMenu
         public void OnFocusSubMenu_Human()
         {
             _currentlistGroup = _listGroupHuman;
-            _listGroupTank.SetVisible(visible: false);
-            _listGroupHuman.SetVisible(visible: true);
+            _listGroupTank.SetVisible(false);
+            _listGroupHuman.SetVisible(true);
             _listGroupHuman.StandBy();
             InitListTitle(MessageType.HUMAN);
         }
@@ -528,7 +530,7 @@ namespace Pritavex.UI.MainMenu
                 // getCount is the position in the inventory enumeration and serves as the
                 // "obtained" sort key. Here it sits in slot E, which is why the GET entries below
                 // use VALUE_E.
-                listControllerParameterItem.SetSeal(seal: true);
+                listControllerParameterItem.SetSeal(true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 // Yields one frame after every 31st item. listCount climbs from 0 to 30 and is
@@ -549,7 +551,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerCannon.ClearSortType();
@@ -590,7 +592,7 @@ namespace Pritavex.UI.MainMenu
                 // truncated to int. The sort types below follow this layout, not the cannon's.
                 listControllerParameterItem.SetSortValue(((ItemVehicleWeaponEntity)item).Attack, ((ItemVehicleWeaponEntity)item).Defence, (int)(((ItemVehicleWeaponEntity)item).Weight * 100f), (int)((ItemVehicleWeaponEntity)item).MasterData.RangeDistance, getCount);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(seal: true);
+                listControllerParameterItem.SetSeal(true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -604,7 +606,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerMachineGun.ClearSortType();
@@ -642,7 +644,7 @@ namespace Pritavex.UI.MainMenu
                 listControllerParameterItem.SetSortValue(((ItemVehicleWeaponEntity)item).Attack, ((ItemVehicleWeaponEntity)item).Defence, UiUtils.GetSortParamMagazine((ItemVehicleWeaponEntity)item),
                     (int)(((ItemVehicleWeaponEntity)item).Weight * 100f), getCount);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(seal: true);
+                listControllerParameterItem.SetSeal(true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -656,7 +658,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerSe.ClearSortType();
@@ -695,7 +697,7 @@ namespace Pritavex.UI.MainMenu
                 listControllerParameterItem.SetSortValue((int)(((ItemVehicleEngineEntity)item).LoadCapability * 100f), ((ItemVehicleEngineEntity)item).Defence, (int)(((ItemVehicleEngineEntity)item).Weight * 100f),
                     getCount, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(seal: true);
+                listControllerParameterItem.SetSeal(true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -709,7 +711,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerEngine.ClearSortType();
@@ -741,13 +743,13 @@ namespace Pritavex.UI.MainMenu
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 // Count is floored, so a fractional quantity such as 2.7 shows as 2.
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
                 listControllerParameterItem.SetItem(item);
                 // Only acquisition order is sortable besides name, in slot A, matching the GET
                 // entries below.
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(seal: true);
+                listControllerParameterItem.SetSeal(true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -761,7 +763,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerChip.ClearSortType();
@@ -790,7 +792,7 @@ namespace Pritavex.UI.MainMenu
                 // here.
                 listControllerParameterItem.SetSortValue(((VehicleEntity)item).MasterData.BaseHp, getCount, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(seal: true);
+                listControllerParameterItem.SetSeal(true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -804,7 +806,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerChassis.ClearSortType();
@@ -835,10 +837,10 @@ namespace Pritavex.UI.MainMenu
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 listControllerParameterItem.SetItem(item);
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(seal: true);
+                listControllerParameterItem.SetSeal(true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -852,7 +854,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerOther.ClearSortType();
@@ -880,14 +882,14 @@ namespace Pritavex.UI.MainMenu
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
                 listControllerParameterItem.SetItem(item);
                 // Stats come from master data: A attack, B range (truncated), C accuracy, D
                 // critical rate, E acquisition order. The cast assumes every entry from both
                 // sources is an ItemHumanWeaponEntity.
                 listControllerParameterItem.SetSortValue(((ItemHumanWeaponEntity)item).MasterData.Attack, (int)((ItemHumanWeaponEntity)item).MasterData.RangeDistance, ((ItemHumanWeaponEntity)item).MasterData.Accuracy, ((ItemHumanWeaponEntity)item).MasterData.CriticalRate, getCount);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(seal: true);
+                listControllerParameterItem.SetSeal(true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -901,7 +903,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerWeapon.ClearSortType();
@@ -937,14 +939,14 @@ namespace Pritavex.UI.MainMenu
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
                 listControllerParameterItem.SetItem(item);
                 // A defence, B accuracy growth, C dodge rate, D critical growth, E acquisition
                 // order. The sort types below name these slots as DEFENSE, ACCURACY, DODGE and
                 // CRITICAL.
                 listControllerParameterItem.SetSortValue(((ItemHumanProtectorEntity)item).MasterData.Defence, ((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth, ((ItemHumanProtectorEntity)item).MasterData.DodgeRate, ((ItemHumanProtectorEntity)item).MasterData.CriticalRateGrowth, getCount);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(seal: true);
+                listControllerParameterItem.SetSeal(true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -958,7 +960,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerProtector.ClearSortType();
@@ -990,11 +992,11 @@ namespace Pritavex.UI.MainMenu
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
                 listControllerParameterItem.SetItem(item);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(seal: true);
+                listControllerParameterItem.SetSeal(true);
                 getCount++;
                 // The two scrap materials show a total weight taken from GameManager in addition
                 // to their count. Every other material shows the count only.
@@ -1018,7 +1020,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerMaterial.ClearSortType();
@@ -1042,11 +1044,11 @@ namespace Pritavex.UI.MainMenu
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
                 listControllerParameterItem.SetItem(item);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(seal: true);
+                listControllerParameterItem.SetSeal(true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -1060,7 +1062,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerValuables.ClearSortType();

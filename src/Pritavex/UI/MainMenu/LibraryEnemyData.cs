@@ -4,10 +4,10 @@ using UnityEngine.UI;
 using UnityEngine.Assertions;
 using Pritavex.Character;
 using Pritavex.Core;
+using Pritavex.Master;
 using System.Collections.Generic;
 using System;
 using Cysharp.Threading.Tasks;
-using Pritavex.Rewired;
 using Pritavex.UI;
 
 namespace Pritavex.UI.MainMenu{

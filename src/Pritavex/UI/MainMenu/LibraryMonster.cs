@@ -265,7 +265,7 @@ namespace Pritavex.UI.MainMenu
         this._menuTitle.Change(Singleton<MasterManager>.Instance.Skills.Find(this._skillID).PublicName, 0);
       // Tabs are registered in TabType order, so Open(0) starts on BIO and Back and Next step
       // through this same order.
-      this._listGroup.Initialize((ListController.CallBack) null);
+      this._listGroup.Initialize();
       this._listGroup.AddListGroup(this._listControllerBio, this._tabObjectBio);
       this._listGroup.AddListGroup(this._listControllerMachine, this._tabObjectMachine);
       this._listGroup.AddListGroup(this._listControllerCyber, this._tabObjectCyber);

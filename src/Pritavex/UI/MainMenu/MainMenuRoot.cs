@@ -58,7 +58,7 @@ namespace Pritavex.UI.MainMenu
         /// Player control and cursor input stay locked while the menu is built, and cursor input is
         /// unlocked again before returning.
         /// </summary>
-        public static MenuRoot Open(UnityAction callback)
+        public static MenuRoot Open(UnityAction callback = null)
         {
             Singleton<CamController>.Instance.LockPlayerControl();
 

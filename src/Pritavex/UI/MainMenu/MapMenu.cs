@@ -87,6 +87,8 @@ namespace Pritavex.UI.MainMenu {
         /// インスタンス
         /// </summary>
         private static MapMenu _instance = null;
+        /// <summary>Set by Open; runs once the menu has closed.</summary>
+        private UnityAction finishCallback;
 
         /// <summary>
         /// リストコントローラ
@@ -350,7 +352,7 @@ namespace Pritavex.UI.MainMenu {
                     _menuTitle.Change(_menuTitleDictionary[TitleType.TRAVEL], 0);
                     // INIT immediately advances to MAP_OR_QUEST, so a second ChangeStep call would
                     // run the MAP_OR_QUEST branch, not INIT again.
-                    MenuIn(null);
+                    MenuIn();
                     SetStep(MenuMapQuestStep.MAP_OR_QUEST);
                     break;
                 case MenuMapQuestStep.MAP_OR_QUEST:

@@ -88,8 +88,8 @@ namespace Pritavex.UI.MainMenu {
                 } else {
                     _elements[i].SetName("");
                 }
-                _elements[i].HideIcon();
-                _elements[i].HideCount();
+                ((MainMenuElement)_elements[i]).HideIcon();
+                ((MainMenuElement)_elements[i]).HideCount();
                 ((MenuHumanElement)_elements[i]).SetEntity(entity);
             }
             return base.RefreshElements();

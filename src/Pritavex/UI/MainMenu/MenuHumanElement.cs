@@ -1,6 +1,5 @@
 using Pritavex.Character;
 using Pritavex.Core;
-using Pritavex.Data;
 using UnityEngine;
 
 namespace Pritavex.UI.MainMenu {

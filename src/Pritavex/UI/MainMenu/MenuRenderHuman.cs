@@ -2,6 +2,7 @@ using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Pritavex.Character;
+using Pritavex.Library;
 
 namespace Pritavex.UI.MainMenu
 {

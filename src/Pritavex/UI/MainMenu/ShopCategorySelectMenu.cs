@@ -46,7 +46,7 @@ namespace Pritavex.UI.MainMenu
             // Must be set before Init, which reads it to pick the buy or sell visuals.
             _instance._isSell = isSell;
 
-            _instance._callback = callback;
+            _instance._onHideComplete = callback;
             _instance.Init();
 
             //カーソル操作の許可
@@ -110,7 +110,7 @@ namespace Pritavex.UI.MainMenu
             // The chooser slides out while the shop is open and slides back in when the shop's
             // callback runs.
             StartCoroutine(MenuOut(null));
-            ShopMenu.Open(_menuRoot, _isSell? ShopMenu.Type.SELL: ShopMenu.Type.BUY, ShopMenu.Category.Vehicle, "DEFAULT_SHOP_ID", (ret) =>
+            ShopMenu.Open(_menuRoot, _isSell? ShopMenu.Type.Sell: ShopMenu.Type.Buy, ShopMenu.Category.Vehicle, "DEFAULT_SHOP_ID", (ret) =>
             {
                 MenuIn();
             });
@@ -122,7 +122,7 @@ namespace Pritavex.UI.MainMenu
         public void OnDecide_Human()
         {
             StartCoroutine(MenuOut(null));
-            ShopMenu.Open(_menuRoot, _isSell ? ShopMenu.Type.SELL : ShopMenu.Type.BUY, ShopMenu.Category.Human, "DEFAULT_SHOP_ID", (ret) =>
+            ShopMenu.Open(_menuRoot, _isSell ? ShopMenu.Type.Sell : ShopMenu.Type.Buy, ShopMenu.Category.Human, "DEFAULT_SHOP_ID", (ret) =>
             {
                 MenuIn();
             });
@@ -140,13 +140,13 @@ namespace Pritavex.UI.MainMenu
         /// </summary>
         private void SetButtonGuide()
         {
-            _buttonGuide.InitializeElement(Type.CONTROL, true, TextUtils.GetMessage("ui_000_00_0087"), UiUtils.IconType.TYPE_B, false, false);
-            _buttonGuide.InitializeElement(Type.DOT, true, TextUtils.GetMessage("ui_000_00_0086"), UiUtils.IconType.TYPE_A, false, false);
+            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_B, true, TextUtils.GetMessage("ui_000_00_0087"), UiUtils.IconType.TYPE_B, false, false);
+            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_A, true, TextUtils.GetMessage("ui_000_00_0086"), UiUtils.IconType.TYPE_A, false, false);
             // Hides the trigger and bumper guides that this menu does not use.
-            _buttonGuide.InitializeElement(Type.RIGHT_TRIGGER, false, "", "", false);
-            _buttonGuide.InitializeElement(Type.LEFT_TRIGGER, false, "", "", false);
-            _buttonGuide.InitializeElement(Type.RIGHT_BUMPE, false, "", "", false);
-            _buttonGuide.InitializeElement(Type.LEFT_BUMPE, false, "", "", false);
+            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_R2, false, "", "", false);
+            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_L2, false, "", "", false);
+            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_R1, false, "", "", false);
+            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_L1, false, "", "", false);
         }
 
         #endregion

@@ -30,7 +30,7 @@ namespace Pritavex.UI.MainMenu
 			// Starts fully transparent; MenuIn inside Init is expected to fade it in.
 			_instance._canvasGroup.alpha = 0;
 			_instance._menuRoot = root;
-			_instance._callback = callback;
+			_instance._onHideComplete = callback;
 			_instance.Init();
 			Singleton<MenuCursor>.Instance.UnlockUserInput();
 			return _instance;

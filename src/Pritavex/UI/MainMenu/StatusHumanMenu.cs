@@ -21,6 +21,8 @@ namespace Pritavex.UI.MainMenu
         static GameObject _instanceMainMenu;
 
         static StatusHumanMenu _instance;
+        /// <summary>Set by Open; runs once the menu has closed.</summary>
+        private UnityAction _closeCallback;
 
         [SerializeField]
         MenuCursorTarget _subMenuDefaultCursorTarget;
@@ -1337,7 +1339,7 @@ namespace Pritavex.UI.MainMenu
                             var param = new ListControllerParameterItem();
 
                             param.SetItem(item);
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, isOwner: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, equip: IsOwner(item));
                             param.SetSortValue(
                                  ((ItemHumanWeaponEntity)item).MasterData.Attack,
                                 (int)((ItemHumanWeaponEntity)item).MasterData.RangeDistance,
@@ -1368,7 +1370,7 @@ namespace Pritavex.UI.MainMenu
                             // all shows 0 instead of a negative number.
                             int itemCount = Singleton<GameManager>.Instance.HasItem(item.ItemId) ? Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId) - calcCount) : 0;
 
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, count: (int)itemCount, isOwner: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, now: (int)itemCount, equip: IsOwner(item));
                             param.SetSortValue(
                                 ((ItemHumanWeaponEntity)item).MasterData.Attack,
                                 (int)((ItemHumanWeaponEntity)item).MasterData.RangeDistance,
@@ -1458,7 +1460,7 @@ namespace Pritavex.UI.MainMenu
                             var param = new ListControllerParameterItem();
 
                             param.SetItem(item);
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, isOwner: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, equip: IsOwner(item));
                             // Protector and accessory rows reuse the four sort values as defence,
                             // accuracy growth, dodge rate and critical growth. That pairs them
                             // with the DEFENSE, ACCURACY, DODGE and CRITICAL sort names added
@@ -1487,7 +1489,7 @@ namespace Pritavex.UI.MainMenu
                             int calcCount = GetItemCount(all_item_list.ToList(), item);
                             int itemCount = Singleton<GameManager>.Instance.HasItem(item.ItemId) ? Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId) - calcCount) : 0;
 
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, count: itemCount, isOwner: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, now: itemCount, equip: IsOwner(item));
                             param.SetSortValue(
                                 (int)((ItemHumanProtectorEntity)item).MasterData.Defence,
                                 (int)((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
@@ -1542,7 +1544,7 @@ namespace Pritavex.UI.MainMenu
                             var param = new ListControllerParameterItem();
 
                             param.SetItem(item);
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, isOwner: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, equip: IsOwner(item));
                             param.SetSortValue(
                                 (int)((ItemHumanProtectorEntity)item).MasterData.Defence,
                                 (int)((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
@@ -1567,7 +1569,7 @@ namespace Pritavex.UI.MainMenu
                             int calcCount = GetItemCount(all_item_list.ToList(), item);
                             int itemCount = Singleton<GameManager>.Instance.HasItem(item.ItemId) ? Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId) - calcCount) : 0;
 
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, count: itemCount, isOwner: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, now: itemCount, equip: IsOwner(item));
                             param.SetSortValue(
                                 (int)((ItemHumanProtectorEntity)item).MasterData.Defence,
                                 (int)((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,

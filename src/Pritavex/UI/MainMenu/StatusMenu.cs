@@ -526,6 +526,8 @@ namespace Pritavex.UI.MainMenu
         static StatusMenu _instancePreLoad;
         static GameObject _instanceGameObject;
         static StatusMenu _instance;
+        /// <summary>Set by Open; runs once the menu has closed.</summary>
+        private UnityAction Callback;
 
         [SerializeField] List<PartyCharaStatus> _partyCharaStatus = default;
         [SerializeField] PartyDogStatus _partyDogStatus = default;

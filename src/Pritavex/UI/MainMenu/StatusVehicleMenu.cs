@@ -2171,6 +2171,8 @@ namespace Pritavex.UI.MainMenu
         private static GameObject _instanceMainMenu;
 
         private static StatusVehicleMenu _instance;
+        /// <summary>Set by Open; runs once the menu has closed.</summary>
+        private UnityAction _closeCallback;
 
         [SerializeField]
         private MenuCursorTarget _subMenuDefaultCursorTarget;

@@ -13,7 +13,7 @@ using ItemVehicleEngineMasterData = Pritavex.Master.MmItemVehicleEngine.Param;
 using ItemVehicleWeaponMasterData = Pritavex.Master.MmItemVehicleWeapon.Param;
 using ItemHumanWeaponMasterData = Pritavex.Master.MmItemHumanWeapon.Param;
 using ItemHumanProtectorMasterData = Pritavex.Master.MmItemHumanProtector.Param;
-using ItemVehicleChipMasterData = Pritavex.Master.MmItemVehicleChip.Param;
+using ItemVehicleChipMasterData = Pritavex.Master.MmItemVehicleTraitChip.Param;
 
 namespace Pritavex.UI.MainMenu
 {
@@ -473,7 +473,7 @@ namespace Pritavex.UI.MainMenu
         }
 
         // 人防具の取得
-        public static IEnumerable<ItemEntityBase> GetInventoryHumanProtector(MmItemHumanProtector.ProtectorType type, bool dogFlag, bool ownerFlag, bool checkType = true, bool checkDog = true, bool checkOwner = true)
+        public static IEnumerable<ItemEntityBase> GetInventoryHumanProtector(MmItemHumanProtector.ProtectorType type, bool dogFlag, bool ownerFlag = false, bool checkType = true, bool checkDog = true, bool checkOwner = true)
         {
             IEnumerable<ItemEntityBase> result = new List<ItemEntityBase>();
 
@@ -1252,7 +1252,7 @@ namespace Pritavex.UI.MainMenu
         /// Joins the localized sort label and order label with no separator. Both tables are
         /// rebuilt and localized on every call.
         /// </summary>
-        public static string GetSortName(SortType sort, OrderType order)
+        public static string GetSortName(SortType sort, OrderType order = OrderType.ASCENDING)
         {
             Dictionary<SortType, string> sortTypeTable = new Dictionary<SortType, string>();
             sortTypeTable.Add(SortType.DEFAULT, TextUtils.GetMessage("ui_000_00_0090"));
@@ -1401,6 +1401,9 @@ namespace Pritavex.UI.MainMenu
 
             return result;
         }
+
+        /// <summary>Slots of the six-element button guide, in the order the menus fill them.</summary>
+        public enum ElementType { TYPE_B, TYPE_A, TYPE_R1, TYPE_L1, TYPE_R2, TYPE_L2 }
 
         //--------------------------------
         // ボタンアイコン

@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 
-using static Pritavex.UI.MainMenu.ListController;
+using static Pritavex.UI.ListController;
 
 namespace Pritavex.UI.MainMenu
 {
@@ -320,7 +320,7 @@ namespace Pritavex.UI.MainMenu
             // The menu begins fully transparent; MenuIn in Init is expected to fade it in.
             _instance._canvasGroup.alpha = 0f;
             _instance._menuRoot = root;
-            _instance._callback = callback;
+            _instance._onHideComplete = callback;
             _instance.Init();
             
             Singleton<MenuCursor>.Instance.UnlockUserInput();
@@ -944,8 +944,8 @@ namespace Pritavex.UI.MainMenu
             //リストデータのクリア
             _listMountCustom.Clear();
             
-            VehicleMountEntity[] mounts = _targetVehicleEntity.Mounts;
-            for(int i = 0; i < mounts.Length; i++){
+            var mounts = _targetVehicleEntity.Mounts;
+            for(int i = 0; i < mounts.Count; i++){
                 ListControllerParameterMountCustom listData = new ListControllerParameterMountCustom();
                 
                 if(mounts[i].Type == MmItemVehicleWeapon.VehicleWeaponType.CANNON){
@@ -1046,8 +1046,8 @@ namespace Pritavex.UI.MainMenu
             //リストデータのクリア
             _listSocketCustom.Clear();
             
-            VehicleSocketEntity[] sockets = _targetVehicleEntity.Sockets;
-            for(int i = 0; i < sockets.Length; i++){
+            var sockets = _targetVehicleEntity.Sockets;
+            for(int i = 0; i < sockets.Count; i++){
                 ListControllerParameterSokcetCustom listData = new ListControllerParameterSokcetCustom();
 
                 if(sockets[i].IsOpen){

@@ -76,7 +76,7 @@ namespace Pritavex.UI.MainMenu
 				this.Decide();
 				return;
 			}
-			if (result != PlatformDialogManager.Resut.CANCEL && result != PlatformDialogManager.Resut.ERR)
+			if (result != PlatformDialogManager.Resut.CANCEL && result != PlatformDialogManager.Resut.ERROR)
 			{
 				return;
 			}

@@ -44,7 +44,7 @@ namespace Pritavex.UI.MainMenu
 				_libraryWantedInfo.gameObject.SetActive(true);
 				Singleton<MenuCursor>.Instance.MoveInto(_listControllerWanted.GetComponent<MenuCursorTarget>());
 				Singleton<MenuCursor>.Instance.MoveHistoryPush();
-				_listControllerWanted.SetActive(isActive: true);
+				_listControllerWanted.SetActive(true);
 			}
 		}
 
@@ -83,8 +83,8 @@ namespace Pritavex.UI.MainMenu
 						listControllerParameterMonster.openFlag = false;
 						listControllerParameterMonster.destroyedFlag = false;
 					}
-					listControllerParameterMonster.Initialize(ListController.FactorType.NAME_ONLY, text, draw: false);
-					listControllerParameterMonster.SetSeal(flag: true);
+					listControllerParameterMonster.Initialize(ListController.FactorType.NAME_ONLY, text, false);
+					listControllerParameterMonster.SetSeal(true);
 					listControllerParameterMonster.masterData = param;
 					listControllerParameterMonster.SetSortValue(param.HpMax, param.Attack, param.Defend, param.Agility, param.Exp);
 					listMonster.Add(listControllerParameterMonster);
@@ -95,14 +95,14 @@ namespace Pritavex.UI.MainMenu
 			if (listMonster.Count == 0)
 			{
 				ListControllerParameterMonster listControllerParameterMonster2 = new ListControllerParameterMonster();
-				listControllerParameterMonster2.Initialize(ListController.FactorType.NAME_ONLY, "このタイプがマスターデータにいない", draw: false);
+				listControllerParameterMonster2.Initialize(ListController.FactorType.NAME_ONLY, "このタイプがマスターデータにいない", false);
 				listMonster.Add(listControllerParameterMonster2);
 			}
 			EnemyEntity entity = null;
-			_libraryWantedInfo.SetUpParameter(entity, isNew: false, enable: true);
+			_libraryWantedInfo.SetUpParameter(entity, false, true);
 			List<ListControllerParameterBase> list2 = new List<ListControllerParameterBase>();
 			list2.AddRange(listMonster);
-			listControllerMonster.SetMode(ListController.Mode.MAIN_MENU, isEquipMode: false);
+			listControllerMonster.SetMode(ListController.Mode.MAIN_MENU, false);
 			// The list starts at index 0; callback ids index _listMonster, which holds the same
 			// items in the same order as list2.
 			listControllerMonster.Initialize(list2, 0, 8, DecideMonster, CancelMonster, FocusMonster);
@@ -154,11 +154,11 @@ namespace Pritavex.UI.MainMenu
 			if (!openFlag)
 			{
 				EnemyEntity entity2 = null;
-				_libraryWantedInfo.SetUpParameter(entity2, isNew: false, enable: true);
+				_libraryWantedInfo.SetUpParameter(entity2, false, true);
 			}
 			else
 			{
-				_libraryWantedInfo.SetUpParameter(entity, isNew: false, enable: false);
+				_libraryWantedInfo.SetUpParameter(entity, false, false);
 			}
 			float paramUpdateWaitTime = 0f;
 			// Waits half a second of unscaled time, so the delay still runs when Time.timeScale is
@@ -172,13 +172,13 @@ namespace Pritavex.UI.MainMenu
 			if (!openFlag)
 			{
 				EnemyEntity entity3 = null;
-				_libraryWantedInfo.SetUpParameter(entity3, isNew: false, enable: true);
+				_libraryWantedInfo.SetUpParameter(entity3, false, true);
 			}
 			else
 			{
 				// The detail is enabled only after the wait; destroyFlag is passed as isNew for
 				// the defeat mark.
-				_libraryWantedInfo.SetUpParameter(entity, destroyFlag, enable: true);
+				_libraryWantedInfo.SetUpParameter(entity, destroyFlag, true);
 			}
 			yield return null;
 		}

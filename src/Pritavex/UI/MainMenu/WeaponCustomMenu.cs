@@ -4,9 +4,6 @@ using Pritavex.Core;
 using Pritavex.Character;
 using Pritavex.Item;
 using Pritavex.Master;
-using Pritavex.Quest;
-using Pritavex.UI.GarageMenu;
-using Pritavex.UI.GarageMenu.InventoryParam;
 using Rewired;
 using UnityEngine;
 using UnityEngine.Events;
@@ -307,7 +304,7 @@ namespace Pritavex.UI.MainMenu
             WeaponCustomMenu._instance = Object.Instantiate<GameObject>( Resources.Load<GameObject>("Prefabs/Garage/WeaponCustom"), root).GetComponent<WeaponCustomMenu>();
             WeaponCustomMenu._instance._canvasGroup.alpha = 0.0f;
             WeaponCustomMenu._instance._menuRoot = root;
-            WeaponCustomMenu._instance.closeCallback = callback;
+            WeaponCustomMenu._instance._onHideComplete = callback;
             WeaponCustomMenu._instance.Init();
             Singleton<MenuCursor>.Instance.UnlockUserInput();
             return WeaponCustomMenu._instance;
@@ -1481,7 +1478,7 @@ namespace Pritavex.UI.MainMenu
             LibraryMonster component = this._monsterSelect.transform.Find("LeftPanel/Library_Monster").gameObject.GetComponent<LibraryMonster>();
             this._monsterSelect.GetComponent<RectTransform>().localPosition = new Vector3(0.0f, 0.0f, 0.0f);
             component.SetDropItemTarget(itemID);
-            component.Initialize((ListController.CallBack)null, Singleton<MenuCursor>.Instance.Current, new LibraryMonster.DecideCallback(this.DecideMonsterList), new LibraryMonster.DecideCallback(this.CancelMonsterList));
+            component.Initialize((DataMenu)null, Singleton<MenuCursor>.Instance.Current, new LibraryMonster.DecideCallback(this.DecideMonsterList), new LibraryMonster.DecideCallback(this.CancelMonsterList));
         }
         /// <summary>
         /// Choosing a monster does nothing; the list is left only through cancel.

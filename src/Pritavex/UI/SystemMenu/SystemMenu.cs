@@ -104,7 +104,7 @@ namespace Pritavex.UI.SystemMenu
 
     /**************************************/
 
-    public static SystemMenu Open(Transform root, UnityAction callback)
+    public static SystemMenu Open(Transform root, UnityAction callback = null)
     {
       // インスタンスを作成
       MenuCursor.Instance.LockUserInput();
@@ -115,7 +115,7 @@ namespace Pritavex.UI.SystemMenu
       // Starts fully transparent; the visible fade-in is left to MenuIn.
       _instance._canvasGroup.alpha = 0.0f;
       _instance._menuRoot = root;
-      _instance.aoz = callback;
+      _instance._onHideComplete = callback;
       _instance.Init();
       // Player control is locked here and released only in OnDestroy, so the menu must be
       // destroyed for the player to move again.
@@ -364,7 +364,7 @@ namespace Pritavex.UI.SystemMenu
       // With Easy as the highest unlocked difficulty, the difficulty and visual rows are hidden
       // and the message speed row gets no up or down neighbours, so the cursor cannot move to the
       // hidden rows.
-      if (GameManager.Instance.systemSaveData._selectMaxDifficulty == GameManager.SaveData.Difficulty.Easy)
+      if (GameManager.Instance.systemSaveData._selectMaxDifficulty == GameManager.SaveData.Difficulty.EASY)
       {
         _cursorDifficulty.gameObject.SetActive(false);
         _cursorVisual.gameObject.SetActive(false);

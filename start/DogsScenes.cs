@@ -1,0 +1,28 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Start
+{
+	// The Dogs game's scenes as the host knows them: the launch scene's roots, and the root
+	// behaviours put in when each later scene loads (one line a scene). A scene whose roots carry
+	// set fields comes as a view file, Resources/Scenes/<name>.prefab.json.
+	public static class DogsScenes
+	{
+		public static void Launch()
+		{
+			EngineHost.OnSceneLoad("Launch", s => Roots(s, typeof(Garvaren.UI.CompanyLogo), typeof(Dogs.Core.AppInitializer)));
+			EngineHost.OnSceneLoad("Menu", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/Menu")).name = s.name);
+			EngineHost.OnSceneLoad("Title", s => Roots(s, typeof(Dogs.UI.Title)));
+			EngineHost.OnSceneLoad("Camp", s => Roots(s, typeof(Dogs.UI.Town)));
+			SceneManager.LoadScene("Launch");
+		}
+
+		// The scene's root object, named after the scene, holding its root behaviours.
+		static void Roots(Scene s, params Type[] types)
+		{
+			var root = new GameObject(s.name);
+			foreach (var t in types) root.AddComponent(t);
+		}
+	}
+}

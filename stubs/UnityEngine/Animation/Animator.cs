@@ -1,0 +1,126 @@
+// Stand-in for UnityEngine's Animator and its state types (plain: no animation runs; parameters are kept, a started state counts as finished at once).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
+	public enum HumanBodyBones { LeftToes = 19, RightToes = 20 }
+
+	public class RuntimeAnimatorController : Object { }
+
+	public class AnimationEvent
+	{
+		public string functionName { get; set; } = "";
+		public float time { get; set; }
+	}
+
+	public class AnimationClip : Object
+	{
+		public float length => 0f;
+		public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+		public void SampleAnimation(GameObject go, float time) { }
+	}
+
+	public class AnimatorControllerParameter
+	{
+		public string name { get; set; }
+	}
+
+	// The state is finished (normalizedTime 1). A null state name stands for the unknown state the
+	// controller's graph has moved on to: every name counts as reached.
+	public struct AnimatorStateInfo
+	{
+		readonly string state;
+		internal AnimatorStateInfo(string state) { this.state = state; }
+		public float normalizedTime => 1f;
+		public bool IsName(string name) => state == null || state == name;
+	}
+
+	public struct AnimatorClipInfo
+	{
+		internal AnimatorClipInfo(AnimationClip clip) { this.clip = clip; }
+		public AnimationClip clip { get; }
+	}
+
+	public struct AnimatorTransitionInfo
+	{
+		public float normalizedTime => 1f;
+	}
+
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, object> values = new Dictionary<string, object>();
+		readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+		string state;
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		public float speed { get; set; } = 1f;
+		public bool applyRootMotion { get; set; }
+		public bool logWarnings { get; set; } = true;
+		public bool keepAnimatorControllerStateOnDisable { get; set; }
+		public AnimatorUpdateMode updateMode { get; set; }
+		public AnimatorCullingMode cullingMode { get; set; }
+		// No root motion: the root stays where the transform is.
+		public Vector3 rootPosition => transform.position;
+		public Quaternion rootRotation => transform.rotation;
+
+		public AnimatorControllerParameter[] parameters
+		{
+			get
+			{
+				var list = new List<AnimatorControllerParameter>();
+				foreach (var k in values.Keys) list.Add(new AnimatorControllerParameter { name = k });
+				return list.ToArray();
+			}
+		}
+
+		// A changed parameter moves the graph on to a state the stand-in does not know.
+		void Set(string name, object value)
+		{
+			if (!values.TryGetValue(name, out var old) || !Equals(old, value)) state = null;
+			values[name] = value;
+		}
+
+		T Get<T>(string name) => values.TryGetValue(name, out var v) && v is T t ? t : default;
+
+		public void SetBool(string name, bool value) => Set(name, value);
+		public bool GetBool(string name) => Get<bool>(name);
+		public void SetFloat(string name, float value) => Set(name, value);
+		// Damped: moves the kept value toward the target by the share of dampTime that deltaTime covers.
+		public void SetFloat(string name, float value, float dampTime, float deltaTime)
+		{
+			float cur = Get<float>(name);
+			Set(name, dampTime > 0f ? cur + (value - cur) * Math.Min(1f, deltaTime / dampTime) : value);
+		}
+		public void SetInteger(string name, int value) => Set(name, value);
+		public void SetTrigger(string name) { values[name] = true; state = null; }
+		public void ResetTrigger(string name) => values[name] = false;
+
+		public void Play(string stateName) => state = stateName;
+		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) => state = stateName;
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(state);
+		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => default;
+		public bool IsInTransition(int layerIndex) => false;
+
+		// One blank clip named after the state last played.
+		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+		{
+			string key = state ?? "";
+			if (!clips.TryGetValue(key, out var clip)) clips[key] = clip = new AnimationClip { name = key };
+			return new[] { new AnimatorClipInfo(clip) };
+		}
+
+		public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+
+		// No avatar: no bone transforms.
+		public Transform GetBoneTransform(HumanBodyBones humanBoneId) => null;
+	}
+
+	public abstract class StateMachineBehaviour : ScriptableObject
+	{
+		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+	}
+}

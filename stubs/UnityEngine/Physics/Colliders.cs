@@ -1,0 +1,89 @@
+// Stand-in for UnityEngine's colliders and rigidbody (plain: they keep their settings, nothing simulates).
+using System;
+
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+        public PhysicMaterial sharedMaterial { get; set; }
+        public PhysicMaterial material { get => sharedMaterial; set => sharedMaterial = value; }
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        // Without shapes, a collider's bounds is the point where its transform stands.
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.one * (2f * radius * transform.lossyScale.x));
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public int direction { get; set; } = 1;
+        public override Bounds bounds
+        {
+            get
+            {
+                Vector3 s = Vector3.one * (2f * radius); s[direction] = Math.Max(height, 2f * radius);
+                return new Bounds(transform.TransformPoint(center), Vector3.Scale(s, transform.lossyScale));
+            }
+        }
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+    }
+
+    public struct WheelFrictionCurve
+    {
+        public float extremumSlip { get; set; }
+        public float extremumValue { get; set; }
+        public float asymptoteSlip { get; set; }
+        public float asymptoteValue { get; set; }
+        public float stiffness { get; set; }
+    }
+
+    public class WheelCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f;
+        public float motorTorque { get; set; }
+        public float brakeTorque { get; set; }
+        public float rpm => 0f;
+        public WheelFrictionCurve sidewaysFriction { get; set; }
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public Vector3 centerOfMass { get; set; }
+        public bool isKinematic { get; set; }
+        public bool detectCollisions { get; set; } = true;
+        public RigidbodyConstraints constraints { get; set; }
+        public CollisionDetectionMode collisionDetectionMode { get; set; }
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
+    }
+
+    public class PhysicMaterial : Object
+    {
+        public float dynamicFriction { get; set; } = 0.6f;
+        public float staticFriction { get; set; } = 0.6f;
+        public float bounciness { get; set; }
+    }
+}
