@@ -20,6 +20,7 @@ namespace Start
 			}
 			Launch(args[0], FindRoot(), Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "standin", args[0]));
 			Play(args.Skip(1));
+			Console.WriteLine($"[scene] active: {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}");
 			return 0;
 		}
 
@@ -31,6 +32,7 @@ namespace Start
 			EngineHost.DataFolders.Add(Path.Combine(root, "src", game == "dogs" ? "Dogs" : "Pritavex", "Resources"));
 			Directory.CreateDirectory(saveFolder);
 			Application.persistentDataPath = saveFolder;
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"[scene] {scene.name} ({mode})");
 			if (game == "dogs") DogsScenes.Launch(); else PritavexScenes.Launch();
 		}
 

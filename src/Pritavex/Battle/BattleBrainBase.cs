@@ -947,6 +947,9 @@ namespace Pritavex.Battle
 			}
 		}
 
+		// Set up once the character's brain has been given its entity (right after instantiation).
+		protected virtual void Start() => Initialize();
+
 		public void Initialize()
 		{
 			this._brain = base.GetComponent<CharacterBrainBase>();

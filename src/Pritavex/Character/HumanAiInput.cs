@@ -453,14 +453,14 @@ namespace Pritavex.Character
                     Vector3 target = fightingTarget.GetTarget().transform.position - fightingTarget.transform.position;
                     float degree = Utils.GetSignedAngleOnPlane(Vector3.forward, target) - 30.0f;
                     float distance = vehicle.Radius + 3.0f;
-                    position = Utils.FindSafePositionForHuman(vehicle, distance, radiusStep: 0.5f, pathLengthLimit: 15.0f, targetAngle: degree, angleStep: 60.0f);
+                    position = Utils.FindSafePositionForHuman(vehicle, distance, distanceError: 0.5f, maxPathLength: 15.0f, degree: degree, degreeRange: 60.0f);
                 }
                 else
                 {
                     float vehicleDegree = transform.rotation.eulerAngles.y + 90.0f;
 
                     float distance = vehicle.Radius + 0.75f;
-                    position = Utils.FindSafePositionForHuman(vehicle, distance, radiusStep: 0.5f, pathLengthLimit: 15.0f, targetAngle: vehicleDegree, angleStep: 30.0f);
+                    position = Utils.FindSafePositionForHuman(vehicle, distance, distanceError: 0.5f, maxPathLength: 15.0f, degree: vehicleDegree, degreeRange: 30.0f);
                 }
             }
 
@@ -554,7 +554,7 @@ namespace Pritavex.Character
                     float distance = FieldController.IsDungeon(false) ? Const.Get("BATTLE-IN_HUMAN_DUNGEON_DISTANCE") : Const.Get("BATTLE-IN_HUMAN_FIELD_DISTANCE");
                     if (Vector3.Distance(transform.position, player.transform.position) > distance)
                     {
-                        Vector3 position = Utils.FindSafePositionForHuman(player, 7.0f, radiusStep: 1.0f, pathLengthLimit: 15.0f, angleStep: 30.0f);
+                        Vector3 position = Utils.FindSafePositionForHuman(player, 7.0f, distanceError: 1.0f, maxPathLength: 15.0f, degreeRange: 30.0f);
                         _brain.Movement.MoveToImmediate(position);
 
                         // 非表示になる事があるので明示的に表示させます。
@@ -712,14 +712,14 @@ namespace Pritavex.Character
                 Vector3 target = fightingTarget.GetTarget().transform.position - fightingTarget.transform.position;
                 float degree = Utils.GetSignedAngleOnPlane(Vector3.forward, target) - 30.0f;
                 float distance = _sitting.Radius + 3.0f;
-                position = Utils.FindSafePositionForHuman(_sitting, distance, radiusStep: 0.5f, pathLengthLimit: 15.0f, targetAngle: degree, angleStep: 60.0f);
+                position = Utils.FindSafePositionForHuman(_sitting, distance, distanceError: 0.5f, maxPathLength: 15.0f, degree: degree, degreeRange: 60.0f);
             }
             else
             {
                 float vehicleDegree = transform.rotation.eulerAngles.y + 90.0f;
 
                 float distance = _sitting.Radius + 0.75f;
-                position = Utils.FindSafePositionForHuman(_sitting, distance, radiusStep: 0.5f, pathLengthLimit: 15.0f, targetAngle: vehicleDegree, angleStep: 30.0f);
+                position = Utils.FindSafePositionForHuman(_sitting, distance, distanceError: 0.5f, maxPathLength: 15.0f, degree: vehicleDegree, degreeRange: 30.0f);
             }
 
             _fixed = null;
@@ -781,7 +781,7 @@ namespace Pritavex.Character
                 float tooFarAwayThreshold = FieldController.IsDungeon(false) ? Const.Get("TOO_FAR_AWAY_DUNGEON_THRESHOLD") : Const.Get("TOO_FAR_AWAY_FIELD_THRESHOLD");
                 if (Vector3.Distance(player.transform.position, transform.position) > tooFarAwayThreshold)
                 {
-                    Vector3 position = Utils.FindSafePositionForHuman(player, 10.0f, radiusStep: 1.0f, pathLengthLimit: 15.0f, angleStep: 30.0f);
+                    Vector3 position = Utils.FindSafePositionForHuman(player, 10.0f, distanceError: 1.0f, maxPathLength: 15.0f, degreeRange: 30.0f);
                     _brain.Movement.MoveToImmediate(position);
 
                     _ditherFade.Show(true);

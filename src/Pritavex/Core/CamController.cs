@@ -257,7 +257,7 @@ namespace Pritavex.Core
             ResetPriority(_initialCamera);
         }
 
-        public void Recenter(bool immediate = false)
+        public void Recenter(bool immediate = false, bool smoothing = true)
         {
             if (_isExclusiveMode)
             {

@@ -580,9 +580,10 @@ namespace Pritavex.Library
         /// the current radius. Returns the character's own position when nothing is found.
         /// </summary>
         public static Vector3 FindSafePositionForHuman(CharacterBrainBase center, float radiusStart = 5f,
-            float radiusStep = 1f, float radiusMax = 15f, float pathLengthLimit = float.NaN,
-            float targetAngle = float.NaN, float angleStep = 30f, bool strict = false)
+            float distanceError = 1f, float radiusMax = 15f, float maxPathLength = float.NaN,
+            float degree = float.NaN, float degreeRange = 30f, bool strict = false)
         {
+            float radiusStep = distanceError, pathLengthLimit = maxPathLength, targetAngle = degree, angleStep = degreeRange;
             Vector3? nullable1 = new Vector3?();
             Vector3? nullable2 = new Vector3?();
             float num = float.MaxValue;

@@ -227,7 +227,7 @@ namespace Pritavex.Map
 			Singleton<GameManager>.Instance.AutoUpdateLeader();
 			yield return Singleton<GameManager>.Instance.RelocateAll();
 			ResetToDefaultCamera(null);
-			Singleton<CamController>.Instance.Recenter(immediate: true);
+			Singleton<CamController>.Instance.Recenter(smoothing: false);
 			Singleton<GameManager>.Instance.RecordReachedMap(Singleton<MapJumpManager>.Instance.CurrentSceneName);
 			Singleton<MiniMapController>.Instance.SetMiniMap(Singleton<MapJumpManager>.Instance.CurrentSceneName);
 			switch (Singleton<MapJumpManager>.Instance.CurrentSceneName)

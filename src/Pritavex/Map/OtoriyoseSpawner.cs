@@ -95,7 +95,7 @@ namespace Pritavex.Map {
 			var maxDistance = 30;
 			var sightDistance = em.EyesightDistance;
 
-			var position = Utils.FindSafePositionForHuman( player, minDistance, 1, sightDistance, pathLengthLimit: maxDistance );
+			var position = Utils.FindSafePositionForHuman( player, minDistance, 1, sightDistance, maxPathLength: maxDistance );
 			// FindSafePositionForHuman returning the player's own position is treated as no safe
 			// spot found.
 			if( position == player.transform.position ) {

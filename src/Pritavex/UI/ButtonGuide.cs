@@ -273,15 +273,15 @@ namespace Pritavex.UI
 		/// 個別初期化
 		/// </summary>
 		/// <param name="index">インデックス</param>
-		/// <param name="visible">表示フラグ</param>
+		/// <param name="isShown">表示フラグ</param>
 		/// <param name="textIcon">ボタンアイコン</param>
 		/// <param name="textGuide">説明文</param>
 		/// <param name="isLongPress">長押し可能フラグ</param>
-		public void InitializeElement( int index, bool visible, string textIcon = "", string textGuide = "", bool isLongPress = false)
+		public void InitializeElement( int index, bool isShown, string textIcon = "", string textGuide = "", bool isLongPress = false)
 		{
 			// Init sets visibility before the all-inactive check below, so that check sees this
 			// element's new state.
-			_buttonGuideElements[index].Init( visible, textIcon, textGuide);
+			_buttonGuideElements[index].Init( isShown, textIcon, textGuide);
 			_buttonGuideElements[index].SetLongPress( isLongPress);
 
 			// すべての検証
@@ -315,16 +315,16 @@ namespace Pritavex.UI
 		/// 個別初期化
 		/// </summary>
 		/// <param name="index">インデックス</param>
-		/// <param name="visible">表示フラグ</param>
+		/// <param name="isShown">表示フラグ</param>
 		/// <param name="textIcon">ボタンアイコン</param>
 		/// <param name="textGuide">説明文</param>
 		/// <param name="iconType">アイコンタイプ type</param>
 		/// <param name="isLongPress">長押し可能フラグ</param>
-		public void InitializeElement( int index, bool visible, string textGuide, UiUtils.IconType iconType, bool isLongPress = false, bool notSwapped = false)
+		public void InitializeElement( int index, bool isShown, string textGuide, UiUtils.IconType iconType, bool isLongPress = false, bool notSwapped = false)
 		{
 			// The icon text is blanked first and then replaced by the platform key from the icon
 			// type on the next lines.
-			InitializeElement( index, visible, "", textGuide, isLongPress); //通常通り
+			InitializeElement( index, isShown, "", textGuide, isLongPress); //通常通り
 			SetImageIcon( index, iconType, notSwapped);
 			SetTextIcon( index, iconType, notSwapped);
 		}

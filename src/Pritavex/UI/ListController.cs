@@ -1060,9 +1060,9 @@ namespace Pritavex.UI
         }
 
         // Token: 0x060056BF RID: 22207 RVA: 0x0009244B File Offset: 0x0000764B
-        public void SetCategorizeMode(bool setFlag)
+        public void SetCategorizeMode(bool isActive)
         {
-            this._categorizeMode = setFlag;
+            this._categorizeMode = isActive;
         }
 
         // Token: 0x060056C0 RID: 22208 RVA: 0x00092454 File Offset: 0x00007654

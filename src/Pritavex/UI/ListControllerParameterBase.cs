@@ -54,17 +54,17 @@ public class ListControllerParameterBase
     /// Resets every field; -1 and "" mark unset values. Call this before the setters, since it
     /// overwrites them, and cancelFlag defaults to true.
     /// </summary>
-    public void Initialize(ListController.FactorType factorType,string factorName, bool empty = false, int now = -1, int max = -1, int index = 0, bool seal = false, bool equip = false)
+    public void Initialize(ListController.FactorType factorType,string factorName, bool empty = false, int count = -1, int max = -1, int index = 0, bool seal = false, bool isOwner = false)
     {
         type = factorType;
         name = factorName;
-        nowCount = now;
+        nowCount = count;
         maxCount = max;
         typeIndex = index;
         sealFlag = seal;
         emptyFlag = empty;
         cancelFlag = true;
-        equipFlag = equip;
+        equipFlag = isOwner;
         followFlag = false;
         price = -1;
         bgName = "";
@@ -106,9 +106,9 @@ public class ListControllerParameterBase
 		cancelFlag = flag;
 	}
 
-    public void SetSeal(bool flag)
+    public void SetSeal(bool seal)
     {
-        sealFlag = flag;
+        sealFlag = seal;
     }
 
     public void SetFollow(bool flag)

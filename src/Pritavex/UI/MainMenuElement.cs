@@ -40,11 +40,11 @@ namespace Pritavex.UI
                 textMesh.text = name;
         }
 
-        public void SetEquip(bool setbool)
+        public void SetEquip(bool equip)
         {
             // The equipped marker is optional, so entries without one ignore this call.
             if (_equip)
-                _equip.SetActive(setbool);
+                _equip.SetActive(equip);
         }
 
         /// <summary>

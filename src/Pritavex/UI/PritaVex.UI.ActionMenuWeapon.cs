@@ -87,7 +87,7 @@ namespace Pritavex.UI
                 list.Add(listControllerParamWeapon);
             }
             _listController.SetPageFowerdIcon(true);
-            _listController.SetCategorizeMode(true);
+            _listController.SetCategorizeMode(isActive: true);
             _listController.Initialize(list, _cursorPositon, 5, Decide, Cancel, Focus);
         }
 
@@ -97,7 +97,7 @@ namespace Pritavex.UI
         /// </summary>
         protected override void Decide(int id)
         {
-            _listController.SetCategorizeMode(false);
+            _listController.SetCategorizeMode(isActive: false);
             // Stays true when no branch forwards the choice, so Exit closes the menu. Blank rows
             // fall through this way.
             bool exit = true;
@@ -197,7 +197,7 @@ namespace Pritavex.UI
         /// </summary>
         protected override void Cancel(int id)
         {
-            _listController.SetCategorizeMode(false);
+            _listController.SetCategorizeMode(isActive: false);
             _cautionComponent.gameObject.SetActive(value: false);
             _info.actionType = _actionTypeBackUp;
             _cancelCallBack(id);

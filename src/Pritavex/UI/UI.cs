@@ -132,61 +132,61 @@ namespace Pritavex.UI
 						{
 							if (((IHumanOwnership)itemEntityBase).GetOwner() == null)
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
 							}
 							else
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(true);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: true);
 							}
 						}
 						else if (itemEntityBase is ItemHumanProtectorEntity)
 						{
 							if (((IHumanOwnership)itemEntityBase).GetOwner() == null)
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
 							}
 							else
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(true);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: true);
 							}
 						}
 						else if (itemEntityBase is ItemVehicleWeaponEntity)
 						{
 							if (((IVehicleOwnership)itemEntityBase).GetOwner() == null)
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
 							}
 							else
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(true);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: true);
 							}
 						}
 						else if (itemEntityBase is ItemVehicleEngineEntity)
 						{
 							if (((IVehicleOwnership)itemEntityBase).GetOwner() == null)
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
 							}
 							else
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(true);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: true);
 							}
 						}
 						else if (itemEntityBase is ItemVehicleTraitChipEntity)
 						{
 							if (((IVehicleOwnership)itemEntityBase).GetOwner() == null)
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
 							}
 							else
 							{
-								((MainMenuItemElement)(object)_elements[j]).SetEquip(true);
+								((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: true);
 							}
 						}
 					}
 					else
 					{
-						((MainMenuItemElement)(object)_elements[j]).SetEquip(false);
+						((MainMenuItemElement)(object)_elements[j]).SetEquip(equip: false);
 					}
 					((MainMenuItemElement)(object)_elements[j]).SetItemEntity(itemEntityBase);
 				}

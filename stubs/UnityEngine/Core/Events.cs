@@ -18,35 +18,55 @@ namespace UnityEngine.Events
 		internal void Remove(Delegate d) { int i = calls.LastIndexOf(d); if (i >= 0) calls.RemoveAt(i); }
 		internal Delegate[] Snapshot() => calls.ToArray();
 		public void RemoveAllListeners() => calls.Clear();
-		public int GetPersistentEventCount() => 0;
+		[SerializeField] internal PersistentCallGroup m_PersistentCalls = new PersistentCallGroup();
+		public int GetPersistentEventCount() => m_PersistentCalls.m_Calls.Count;
+		/// <summary>The calls set in the view: a target object ("./path" in the view), its component class and a method (m_Mode 1: no argument, else the event's).</summary>
+		internal void InvokePersistent(object[] args)
+		{
+			foreach (var pc in m_PersistentCalls.m_Calls)
+			{
+				var go = pc.m_Target as GameObject ?? (pc.m_Target as Component)?.gameObject;
+				if (go == null || string.IsNullOrEmpty(pc.m_MethodName)) continue;
+				foreach (var c in go.GetComponents<Component>())
+				{
+					if (!string.IsNullOrEmpty(pc.m_TargetAssemblyTypeName) && c.GetType().FullName != pc.m_TargetAssemblyTypeName) continue;
+					var m = c.GetType().GetMethod(pc.m_MethodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, pc.m_Mode == 1 ? Type.EmptyTypes : Array.ConvertAll(args, a => a?.GetType() ?? typeof(object)), null);
+					if (m == null) continue;
+					try { m.Invoke(c, System.Reflection.BindingFlags.DoNotWrapExceptions, null, pc.m_Mode == 1 ? null : args, null); } catch (Exception e) { Debug.LogException(e); }
+					break;
+				}
+			}
+		}
 	}
+	[Serializable] public class PersistentCall { public Object m_Target; public string m_TargetAssemblyTypeName; public string m_MethodName; public int m_Mode; }
+	[Serializable] public class PersistentCallGroup { public List<PersistentCall> m_Calls = new List<PersistentCall>(); }
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => Add(call);
 		public void RemoveListener(UnityAction call) => Remove(call);
-		public void Invoke() { foreach (UnityAction d in Snapshot()) d(); }
+		public void Invoke() { InvokePersistent(new object[0]); foreach (UnityAction d in Snapshot()) d(); }
 	}
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) => Add(call);
 		public void RemoveListener(UnityAction<T0> call) => Remove(call);
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> d in Snapshot()) d(arg0); }
+		public void Invoke(T0 arg0) { InvokePersistent(new object[] { arg0 }); foreach (UnityAction<T0> d in Snapshot()) d(arg0); }
 	}
 	[Serializable]
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1> call) => Add(call);
 		public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> d in Snapshot()) d(arg0, arg1); }
+		public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(new object[] { arg0, arg1 }); foreach (UnityAction<T0, T1> d in Snapshot()) d(arg0, arg1); }
 	}
 	[Serializable]
 	public class UnityEvent<T0, T1, T2> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
 		public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> d in Snapshot()) d(arg0, arg1, arg2); }
+		public void Invoke(T0 arg0, T1 arg1, T2 arg2) { InvokePersistent(new object[] { arg0, arg1, arg2 }); foreach (UnityAction<T0, T1, T2> d in Snapshot()) d(arg0, arg1, arg2); }
 	}
 }

@@ -176,6 +176,8 @@ namespace UnityEngine
 			{
 				var c = base.CreateContract(t);
 				if (typeof(Object).IsAssignableFrom(t)) c.Converter = new ObjectRef();
+				else if (c is JsonObjectContract oc && !t.IsValueType && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+				{ oc.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); oc.DefaultCreatorNonPublic = false; }
 				return c;
 			}
 		}

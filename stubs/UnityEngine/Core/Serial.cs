@@ -146,8 +146,15 @@ namespace UnityEngine
 				foreach (var x in l) n.Add(Copy(x, map, depth + 1));
 				return n;
 			}
+			if (v is UnityEventBase ev)
+			{
+				var ne = (UnityEventBase)New(t);
+				foreach (var pc in ev.m_PersistentCalls.m_Calls)
+					ne.m_PersistentCalls.m_Calls.Add(new PersistentCall { m_Target = (Object)Remap(pc.m_Target, map), m_TargetAssemblyTypeName = pc.m_TargetAssemblyTypeName, m_MethodName = pc.m_MethodName, m_Mode = pc.m_Mode });
+				return ne;
+			}
 			if (t.Assembly == stubs)
-				return v is UnityEventBase ? New(t) : t.IsValueType ? v : typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+				return t.IsValueType ? v : typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
 			if (!Serializable(t, 1)) return t.IsValueType ? v : null;
 			var c = t.IsValueType ? v : New(t);
 			foreach (var f in Fields(t)) f.SetValue(c, Copy(f.GetValue(v), map, depth + 1));

@@ -77,30 +77,30 @@ namespace Pritavex.UI.MainMenu
 			switch (type)
 			{
 			case ButtonGuideType.CANCEL_ONLY:
-				_buttonGuide.InitializeElement(0, true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B);
+				_buttonGuide.InitializeElement(0, isShown: true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B);
 				// All six guide slots are set every time so no label from the previous type stays
 				// visible.
-				_buttonGuide.InitializeElement(1, false, "", "");
-				_buttonGuide.InitializeElement(2, false, "", "");
-				_buttonGuide.InitializeElement(3, false, "", "");
-				_buttonGuide.InitializeElement(4, false, "", "");
-				_buttonGuide.InitializeElement(5, false, "", "");
+				_buttonGuide.InitializeElement(1, isShown: false, "", "");
+				_buttonGuide.InitializeElement(2, isShown: false, "", "");
+				_buttonGuide.InitializeElement(3, isShown: false, "", "");
+				_buttonGuide.InitializeElement(4, isShown: false, "", "");
+				_buttonGuide.InitializeElement(5, isShown: false, "", "");
 				break;
 			case ButtonGuideType.CANCEL_DECISION:
-				_buttonGuide.InitializeElement(0, true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B);
-				_buttonGuide.InitializeElement(1, true, _buttonGuideDictionary[ButtonGuideMessage.DECISION], UiUtils.IconType.TYPE_A);
-				_buttonGuide.InitializeElement(2, false, "", "");
-				_buttonGuide.InitializeElement(3, false, "", "");
-				_buttonGuide.InitializeElement(4, false, "", "");
-				_buttonGuide.InitializeElement(5, false, "", "");
+				_buttonGuide.InitializeElement(0, isShown: true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B);
+				_buttonGuide.InitializeElement(1, isShown: true, _buttonGuideDictionary[ButtonGuideMessage.DECISION], UiUtils.IconType.TYPE_A);
+				_buttonGuide.InitializeElement(2, isShown: false, "", "");
+				_buttonGuide.InitializeElement(3, isShown: false, "", "");
+				_buttonGuide.InitializeElement(4, isShown: false, "", "");
+				_buttonGuide.InitializeElement(5, isShown: false, "", "");
 				break;
 			case ButtonGuideType.NONE:
-				_buttonGuide.InitializeElement(0, false, "", "");
-				_buttonGuide.InitializeElement(1, false, "", "");
-				_buttonGuide.InitializeElement(2, false, "", "");
-				_buttonGuide.InitializeElement(3, false, "", "");
-				_buttonGuide.InitializeElement(4, false, "", "");
-				_buttonGuide.InitializeElement(5, false, "", "");
+				_buttonGuide.InitializeElement(0, isShown: false, "", "");
+				_buttonGuide.InitializeElement(1, isShown: false, "", "");
+				_buttonGuide.InitializeElement(2, isShown: false, "", "");
+				_buttonGuide.InitializeElement(3, isShown: false, "", "");
+				_buttonGuide.InitializeElement(4, isShown: false, "", "");
+				_buttonGuide.InitializeElement(5, isShown: false, "", "");
 				break;
 			}
 		}

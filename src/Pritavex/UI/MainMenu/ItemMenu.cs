@@ -530,7 +530,7 @@ namespace Pritavex.UI.MainMenu
                 // getCount is the position in the inventory enumeration and serves as the
                 // "obtained" sort key. Here it sits in slot E, which is why the GET entries below
                 // use VALUE_E.
-                listControllerParameterItem.SetSeal(true);
+                listControllerParameterItem.SetSeal(seal: true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 // Yields one frame after every 31st item. listCount climbs from 0 to 30 and is
@@ -592,7 +592,7 @@ namespace Pritavex.UI.MainMenu
                 // truncated to int. The sort types below follow this layout, not the cannon's.
                 listControllerParameterItem.SetSortValue(((ItemVehicleWeaponEntity)item).Attack, ((ItemVehicleWeaponEntity)item).Defence, (int)(((ItemVehicleWeaponEntity)item).Weight * 100f), (int)((ItemVehicleWeaponEntity)item).MasterData.RangeDistance, getCount);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(true);
+                listControllerParameterItem.SetSeal(seal: true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -644,7 +644,7 @@ namespace Pritavex.UI.MainMenu
                 listControllerParameterItem.SetSortValue(((ItemVehicleWeaponEntity)item).Attack, ((ItemVehicleWeaponEntity)item).Defence, UiUtils.GetSortParamMagazine((ItemVehicleWeaponEntity)item),
                     (int)(((ItemVehicleWeaponEntity)item).Weight * 100f), getCount);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(true);
+                listControllerParameterItem.SetSeal(seal: true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -697,7 +697,7 @@ namespace Pritavex.UI.MainMenu
                 listControllerParameterItem.SetSortValue((int)(((ItemVehicleEngineEntity)item).LoadCapability * 100f), ((ItemVehicleEngineEntity)item).Defence, (int)(((ItemVehicleEngineEntity)item).Weight * 100f),
                     getCount, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(true);
+                listControllerParameterItem.SetSeal(seal: true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -749,7 +749,7 @@ namespace Pritavex.UI.MainMenu
                 // entries below.
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(true);
+                listControllerParameterItem.SetSeal(seal: true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -792,7 +792,7 @@ namespace Pritavex.UI.MainMenu
                 // here.
                 listControllerParameterItem.SetSortValue(((VehicleEntity)item).MasterData.BaseHp, getCount, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(true);
+                listControllerParameterItem.SetSeal(seal: true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -840,7 +840,7 @@ namespace Pritavex.UI.MainMenu
                 listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(true);
+                listControllerParameterItem.SetSeal(seal: true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -889,7 +889,7 @@ namespace Pritavex.UI.MainMenu
                 // sources is an ItemHumanWeaponEntity.
                 listControllerParameterItem.SetSortValue(((ItemHumanWeaponEntity)item).MasterData.Attack, (int)((ItemHumanWeaponEntity)item).MasterData.RangeDistance, ((ItemHumanWeaponEntity)item).MasterData.Accuracy, ((ItemHumanWeaponEntity)item).MasterData.CriticalRate, getCount);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(true);
+                listControllerParameterItem.SetSeal(seal: true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -946,7 +946,7 @@ namespace Pritavex.UI.MainMenu
                 // CRITICAL.
                 listControllerParameterItem.SetSortValue(((ItemHumanProtectorEntity)item).MasterData.Defence, ((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth, ((ItemHumanProtectorEntity)item).MasterData.DodgeRate, ((ItemHumanProtectorEntity)item).MasterData.CriticalRateGrowth, getCount);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(true);
+                listControllerParameterItem.SetSeal(seal: true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)
@@ -996,7 +996,7 @@ namespace Pritavex.UI.MainMenu
                 listControllerParameterItem.SetItem(item);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(true);
+                listControllerParameterItem.SetSeal(seal: true);
                 getCount++;
                 // The two scrap materials show a total weight taken from GameManager in addition
                 // to their count. Every other material shows the count only.
@@ -1048,7 +1048,7 @@ namespace Pritavex.UI.MainMenu
                 listControllerParameterItem.SetItem(item);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
-                listControllerParameterItem.SetSeal(true);
+                listControllerParameterItem.SetSeal(seal: true);
                 getCount++;
                 listItemParam.Add(listControllerParameterItem);
                 if (listCount < 30)

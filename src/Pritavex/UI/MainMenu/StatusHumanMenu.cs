@@ -1339,7 +1339,7 @@ namespace Pritavex.UI.MainMenu
                             var param = new ListControllerParameterItem();
 
                             param.SetItem(item);
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, equip: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, isOwner: IsOwner(item));
                             param.SetSortValue(
                                  ((ItemHumanWeaponEntity)item).MasterData.Attack,
                                 (int)((ItemHumanWeaponEntity)item).MasterData.RangeDistance,
@@ -1370,7 +1370,7 @@ namespace Pritavex.UI.MainMenu
                             // all shows 0 instead of a negative number.
                             int itemCount = Singleton<GameManager>.Instance.HasItem(item.ItemId) ? Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId) - calcCount) : 0;
 
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, now: (int)itemCount, equip: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, count: (int)itemCount, isOwner: IsOwner(item));
                             param.SetSortValue(
                                 ((ItemHumanWeaponEntity)item).MasterData.Attack,
                                 (int)((ItemHumanWeaponEntity)item).MasterData.RangeDistance,
@@ -1460,7 +1460,7 @@ namespace Pritavex.UI.MainMenu
                             var param = new ListControllerParameterItem();
 
                             param.SetItem(item);
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, equip: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, isOwner: IsOwner(item));
                             // Protector and accessory rows reuse the four sort values as defence,
                             // accuracy growth, dodge rate and critical growth. That pairs them
                             // with the DEFENSE, ACCURACY, DODGE and CRITICAL sort names added
@@ -1489,7 +1489,7 @@ namespace Pritavex.UI.MainMenu
                             int calcCount = GetItemCount(all_item_list.ToList(), item);
                             int itemCount = Singleton<GameManager>.Instance.HasItem(item.ItemId) ? Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId) - calcCount) : 0;
 
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, now: itemCount, equip: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, count: itemCount, isOwner: IsOwner(item));
                             param.SetSortValue(
                                 (int)((ItemHumanProtectorEntity)item).MasterData.Defence,
                                 (int)((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
@@ -1544,7 +1544,7 @@ namespace Pritavex.UI.MainMenu
                             var param = new ListControllerParameterItem();
 
                             param.SetItem(item);
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, equip: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, isOwner: IsOwner(item));
                             param.SetSortValue(
                                 (int)((ItemHumanProtectorEntity)item).MasterData.Defence,
                                 (int)((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
@@ -1569,7 +1569,7 @@ namespace Pritavex.UI.MainMenu
                             int calcCount = GetItemCount(all_item_list.ToList(), item);
                             int itemCount = Singleton<GameManager>.Instance.HasItem(item.ItemId) ? Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId) - calcCount) : 0;
 
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, now: itemCount, equip: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, count: itemCount, isOwner: IsOwner(item));
                             param.SetSortValue(
                                 (int)((ItemHumanProtectorEntity)item).MasterData.Defence,
                                 (int)((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,

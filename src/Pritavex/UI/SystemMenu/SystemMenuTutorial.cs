@@ -379,7 +379,7 @@ namespace Pritavex.UI.SystemMenu
                 ListControllerParameterBase parameter = new ListControllerParameterBase();
                 parameter.Initialize(factorType: ListController.FactorType.NAME_ONLY,
                                      factorName: tutorial.GetTextTitle(),
-                                     now: -1,
+                                     count: -1,
                                      max: -1,
                                      index: 0,
                                      seal: false);
@@ -392,7 +392,7 @@ namespace Pritavex.UI.SystemMenu
                 ListControllerParameterBase parameter = new ListControllerParameterBase();
                 parameter.Initialize(factorType: ListController.FactorType.NAME_ONLY,
                                      factorName: "Error",
-                                     now: -1,
+                                     count: -1,
                                      max: -1,
                                      index: 0,
                                      seal: true); ;
