@@ -28,6 +28,7 @@ namespace EasingLerps
       EaseIn,
       EaseOut,
       EaseInOut,
+      InOut = EaseInOut, // the name some callers use
     }
 
     #region Easing Function List

@@ -201,4 +201,9 @@ namespace DunGen.DungeonCrawler
 	public class ObjectCollector : MonoBehaviour
 	{
 	}
+
+	/// <summary>Marks where the sample's player is placed in the first tile.</summary>
+	public class PlayerSpawn : MonoBehaviour
+	{
+	}
 }

@@ -39,6 +39,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FadeInCalledDuringAFadeOutEndsClear()
+		{
+			Clear();
+			SceneFadeManager.FadeOut(1f);
+			EngineHost.Run(20);
+			SceneFadeManager.FadeIn(0.25f);
+			Assert.True(EngineHost.RunUntil(() => !SceneFadeManager.IsFading(), 60));
+			Assert.False(SceneFadeManager.IsBlackOut());
+			Assert.Equal(0f, Canvas().Find("ImageFade").GetComponent<Image>().color.a);
+		}
+
+		[Fact]
 		public void LoadingScreenShowsOnlyAfterTheScreenStaysBlackLongerThanTheWaitAndGoesWithTheFadeIn()
 		{
 			Clear();

@@ -430,7 +430,7 @@ namespace Dogs.Character
         {
             CharacterEntity m_entity = GetEntity();
             //体力回復
-            if (effectParam.EffectType == ItemEffectType.HP_HEAL)
+            if (effectParam.EffectType == ItemEffectType.HEAL)
             {
                 Heal(effectParam.EffectValue);
 

@@ -527,6 +527,7 @@ namespace Dogs.Core
 			HELL,
 			HEAVEN,		//	使われない
 			RAGNAROK,	//		〃	
+			HellBlazing = HELL,	//	ReleaseHigherDifficulty の上限
 		}
 	}
 }

@@ -146,13 +146,13 @@ namespace Dogs.Core
         }
 
         /// <summary>
-        /// Unlocks the next difficulty when the current one is below HELL and not below the
+        /// Unlocks the next difficulty when the current one is below HellBlazing and not below the
         /// stored maximum. For example, clearing Max-level play raises the maximum by exactly one
         /// step.
         /// </summary>
         public static void ReleaseHigherDifficulty()
         {
-            if ((int)GameManager.Difficulty < (int)GameSaveData.Difficulty.HELL &&
+            if ((int)GameManager.Difficulty < (int)GameSaveData.Difficulty.HellBlazing &&
                  (int)s_instance.MaxDifficulty <= (int)GameManager.Difficulty)
             {
                 SetMaxDifficulty(GameManager.Difficulty + 1);

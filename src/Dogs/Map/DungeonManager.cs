@@ -2274,9 +2274,9 @@ namespace Dogs.Map
                 // spawned.
                 Destroy(spawnedPlayerInstance);
             }
-            // The first main-path tile must contain a PlayerSpawner; the player is placed at its
+            // The first main-path tile must contain a PlayerSpawn; the player is placed at its
             // position.
-            var playerSpawnPosition = generator.CurrentDungeon.MainPathTiles[0].GetComponentInChildren<PlayerSpawner>().transform.position;
+            var playerSpawnPosition = generator.CurrentDungeon.MainPathTiles[0].GetComponentInChildren<PlayerSpawn>().transform.position;
 
 
             spawnedPlayerInstance = Instantiate(playerPrefab, playerSpawnPosition, Quaternion.identity);

@@ -18,6 +18,7 @@ namespace Dogs.Master
 		BULLDOG = 3,
 		LABRADOR = 4,
 		CHIHUAHUA = 5,
+		_NULL = NONE,
 	}
 
 	/// <summary>
@@ -123,6 +124,7 @@ namespace Dogs.Master
 		/// 機動低下/浸水.
 		/// </summary>
 		SLOW_HEAL = 8,
+		HEAL = HP_HEAL, HP_RECOVERY = HP_HEAL,
 	}
 
 	/// <summary>
@@ -187,6 +189,7 @@ namespace Dogs.Master
 		/// 即時対象
 		/// </summary>
 		IMMEDIATE_TARGET = 4,
+		NORMAL = NORMAL_SHOOTING,
 	}
 
 	/// <summary>

@@ -82,6 +82,7 @@ public class SceneFadeManager : Singleton<SceneFadeManager> {
         // Opaque black is shown only until the next Update rewrites the color from s_alpha.
         s_fadeImage.color = Color.black;
         s_isFadeIn = true;
+        s_isFadeOut = false; // a fade-out under way is called off, or it resumes once this ends
     }
 
     /// <summary>

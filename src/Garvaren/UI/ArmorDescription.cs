@@ -85,7 +85,7 @@ namespace Garvaren.UI
 			this.SetRarity(-1);
 			this.SetMod(null, 0);
 			this.SetDogTypeIcon(DogType.NONE);
-			this.SetHpAdd(hyphen);
+			this.SetHpAdd(this.hyphen);
 			this.SetDescriptionVisible(false);
 			this.SetModEfficientsText(null);
 		}
@@ -130,7 +130,7 @@ namespace Garvaren.UI
 			// "(+-3)".
 			if (num != 0f)
 			{
-				this.stringBuilder.Append(fontSizeTag);
+				this.stringBuilder.Append(this.fontSizeTag);
 				this.stringBuilder.Append("(");
 				this.stringBuilder.Append("+");
 				this.stringBuilder.Append(num);
@@ -151,7 +151,7 @@ namespace Garvaren.UI
 			this.stringBuilder.Append(hpAdd + (int)num);
 			if (num != 0f)
 			{
-				this.stringBuilder.Append(fontSizeTag);
+				this.stringBuilder.Append(this.fontSizeTag);
 				this.stringBuilder.Append("(");
 				this.stringBuilder.Append("+");
 				this.stringBuilder.Append(num);

@@ -77,7 +77,7 @@ namespace Garvaren.UI
         [SerializeField, Header("MOD追加効果ルート")]
         protected GameObject _modEfficientPlate = null;
 
-        protected const string hyphen = " - ";
+        protected readonly string hyphen = " - ";
         protected const string star = "★";
         protected const string cross = "×";
         protected const string space = " ";
@@ -89,7 +89,7 @@ namespace Garvaren.UI
         protected const string plus = "+";
         protected const string minus = "-";
 
-        protected const string fontSizeTag = " <size=80%>";
+        protected readonly string fontSizeTag = " <size=80%>";
 
         private System.Text.StringBuilder _strBuilder = new System.Text.StringBuilder();
 

@@ -591,7 +591,7 @@ namespace Garvaren.UI
                 return true;
             }
 
-            if (itemEffectParam.EffectType == ItemEffectType.HP_HEAL)
+            if (itemEffectParam.EffectType == ItemEffectType.HP_RECOVERY)
             {
                 ////HP回復
                 CharacterEntity characterEntity = GameManager.GetActivePc();

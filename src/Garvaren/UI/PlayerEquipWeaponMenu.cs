@@ -546,9 +546,9 @@ namespace Garvaren.UI
             this._selectCandidateIndex = id;
 
             var equipableDogType = MasterManager.Items.Find(this._inventoryItems[id].id).EquipableDogType;
-            // An item may be worn if it has no dog restriction (NONE) or is restricted to the
+            // An item may be worn if it has no dog restriction (_NULL) or is restricted to the
             // selected dog's type; otherwise a dialog explains that it cannot be equipped.
-            if (equipableDogType == Dogs.Master.DogType.NONE || equipableDogType == UiUtils.PcIdToDogType(this._selectCharacter.CharacterId))
+            if (equipableDogType == Dogs.Master.DogType._NULL || equipableDogType == UiUtils.PcIdToDogType(this._selectCharacter.CharacterId))
             {
                 // 装備リストと選択中の装備リストタイプが同じなら装備可能.
                 if (this.ConvertIntToItemType(this._selectEquipIndex) == this._inventoryItems[id].type)

@@ -107,7 +107,7 @@ namespace Garvaren.UI
                     if (questParam.ChallengesInfo[challengeCount].TypeId == killWanted)
                     {
                         var value = questParam.ChallengesInfo[challengeCount].SelectString;
-                        challengeText = UiUtils.GetTextSwapStrings(challengeMessage, new string[] {MasterManager.Enemies.Find(value).Name});
+                        challengeText = UiUtils.GetTextSwapStrings(challengeMessage, new [] {MasterManager.Enemies.Find(value).Name});
                     }
                     else
                     {
@@ -237,7 +237,7 @@ namespace Garvaren.UI
                     {
                         var value = info.SelectString;
                         buff = UiUtils.GetTextSwapStrings(UiUtils.GetChallengeQuestMessage(info.TypeId, true)
-                       , new string[] { MasterManager.Enemies.Find(value).Name });
+                       , new[] { MasterManager.Enemies.Find(value).Name });
                     }
                     else
                     {
@@ -259,7 +259,7 @@ namespace Garvaren.UI
                 }
                 else
                 {
-                    str = str + UiUtils.GetTextSwapStrings(MasterManager.MessageTexts.Find("QUEST_MENU_GET_ITEM").Text, new string[] { MasterManager.Items.Find(questParam.EventItemId).PublicName }) + "・";
+                    str = str + UiUtils.GetTextSwapStrings(MasterManager.MessageTexts.Find("QUEST_MENU_GET_ITEM").Text, new[] { MasterManager.Items.Find(questParam.EventItemId).PublicName }) + "・";
                 }
             }
             if (string.IsNullOrEmpty(str))

@@ -345,6 +345,8 @@ namespace Garvaren.UI
 
             return retText;
         }
+        // Master names (LocalizableString) are swapped in as their text in the current language.
+        public static string GetTextSwapStrings(string baseText, LocalizableString[] listString) => GetTextSwapStrings(baseText, System.Array.ConvertAll(listString, s => (string)s));
 
 
 

@@ -421,7 +421,7 @@ namespace Garvaren.UI
             {
                 _fireTypeDictioary = new Dictionary<int, string>()
                 {
-                    { (int)FireType.NORMAL_SHOOTING, MasterManager.MessageTexts.Find("WEAPON_SHOOTING_NORMAL").Text } ,
+                    { (int)FireType.NORMAL, MasterManager.MessageTexts.Find("WEAPON_SHOOTING_NORMAL").Text } ,
                     { (int)FireType.RADIAL_SHOOTING, MasterManager.MessageTexts.Find("WEAPON_SHOOTING_RADIAL").Text } ,
                     { (int)FireType.RANDOM_SHOOTING, MasterManager.MessageTexts.Find("WEAPON_SHOOTING_RANDOM").Text }
                 };

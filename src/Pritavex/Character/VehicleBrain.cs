@@ -183,7 +183,7 @@ public class VehicleBrain : CharacterBrainBase
             driverAction._humanBehavior         = driverAction._humanBrain.GetComponent<HumanBehavior>();
 
             bool done = false;
-            Utils.Async(driverAction.DriverActionSequence(), true, () => done = true);
+            driverAction.DriverActionSequence().Async(true, () => done = true);
             
             yield return new WaitUntil(() => done);
         }

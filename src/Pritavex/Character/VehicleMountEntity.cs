@@ -2,6 +2,7 @@ using System;
 using Pritavex.Core;
 using Pritavex.Item;
 using Pritavex.Master;
+using Pritavex.Save;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -120,7 +120,7 @@ namespace Pritavex.Core
         /// Accessing this lazily loads MmQuestGuide if it is not cached yet. It throws if that
         /// table is missing, because Interface is read on a null reference.
         /// </summary>
-        public IReadOnlyDictionary<string, IQuestGuideMaster> Quests { get { return QuestGuides.Interface; } }
+        public Dictionary<string, IQuestGuideMaster> Quests { get { return QuestGuides.Interface; } }
         
         /// <summary>
         /// Before loading is complete, the listener is queued on _onLoaded. After completion, it is

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Pritavex.Core;
 using Pritavex.Master;
+using Pritavex.Audio;
 using Pritavex.UI;
 using Pritavex.Map;
 using Pritavex.Character;

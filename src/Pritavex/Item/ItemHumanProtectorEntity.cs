@@ -3,6 +3,7 @@ using UnityEngine;
 using Pritavex.Character;
 using Pritavex.Core;
 using Pritavex.Master;
+using Pritavex.Utility;
 
 namespace Pritavex.Item {
 	[Serializable]

@@ -150,7 +150,7 @@ namespace Pritavex.Library
         /// StopAllAsyncOperations can end it. Exceptions thrown by the callback are swallowed, so a
         /// failing callback never stops the job from cleaning itself up.
         /// </summary>
-        public static AsyncOperator Async(IEnumerator action, bool stopOnMapJump = true,
+        public static AsyncOperator Async(this IEnumerator action, bool stopOnMapJump = true,
             UnityAction callback = null, string comment = "")
         {
             AsyncOperator asyncOperator = new GameObject().AddComponent<AsyncOperator>();

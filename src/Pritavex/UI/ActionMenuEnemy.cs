@@ -8,7 +8,7 @@ using Pritavex.Item;
 using Pritavex.Library;
 using Pritavex.Master;
 using static Pritavex.Master.MmItemHumanWeapon;
-using static Pritavex.Master.MmSkill;
+using SelectItem = Pritavex.Master.MmSkill.SelectItem;
 using Pritavex.UI.MainMenu;
 
 namespace Pritavex.UI
@@ -475,7 +475,7 @@ namespace Pritavex.UI
                     else if (((SkillEntity)_info.data1).MasterData.SkillId == "SMOKE_BOMB")
                     {
                         // If no entry matches, the reach stays at the 99.9 default.
-                        foreach (MmItemHumanWeapon.Param param in MasterManager.Instance.ItemHumanWeapons.List)
+                        foreach (Param param in MasterManager.Instance.ItemHumanWeapons.List)
                         {
                             if (param.ItemId == "HWID_RPG-7")
                             {
@@ -557,10 +557,10 @@ namespace Pritavex.UI
         /// </summary>
         private float GetSudeAttackRange()
         {
-            IReadOnlyList<MmItemHumanWeapon.Param> weapons = MasterManager.Instance.ItemHumanWeapons.List;
+            IReadOnlyList<Param> weapons = MasterManager.Instance.ItemHumanWeapons.List;
             float range = 0.0f;
 
-            foreach (MmItemHumanWeapon.Param param in weapons)
+            foreach (Param param in weapons)
             {
                 if (param.ItemId == "HUMAN_WEAPON_SUDE")
                 {
@@ -824,7 +824,7 @@ namespace Pritavex.UI
                             }
                             else if (((SkillEntity)_info.data1).MasterData.SkillId == "SMOKE_BOMB")
                             {
-                                foreach (MmItemHumanWeapon.Param param in MasterManager.Instance.ItemHumanWeapons.List)
+                                foreach (Param param in MasterManager.Instance.ItemHumanWeapons.List)
                                 {
                                     if (param.ItemId == "HWID_RPG-7")
                                     {
@@ -836,7 +836,7 @@ namespace Pritavex.UI
                             {
                                 // Every other skill falls back to HUMAN_WEAPON_SUDE. If that entry
                                 // is absent, weaponData stays null and no effect is drawn.
-                                foreach (MmItemHumanWeapon.Param param in MasterManager.Instance.ItemHumanWeapons.List)
+                                foreach (Param param in MasterManager.Instance.ItemHumanWeapons.List)
                                 {
                                     if (param.ItemId == "HUMAN_WEAPON_SUDE")
                                     {

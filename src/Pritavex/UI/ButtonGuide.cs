@@ -330,6 +330,16 @@ namespace Pritavex.UI
 		}
 
 		/// <summary>
+		/// 個別初期化 in the item menu's form: icon is the UiUtils.IconType of the guide text, or the
+		/// guide text that follows the icon text. Elements are never drawn grey or with an arrow.
+		/// </summary>
+		public void InitializeElement( int index, bool active, string text, object icon, bool isGrey = false, bool isArrow = false)
+		{
+			if( icon is UiUtils.IconType iconType) InitializeElement( index, active, text, iconType);
+			else InitializeElement( index, active, text, (string)icon);
+		}
+
+		/// <summary>
 		/// 表示フラグを設定
 		/// </summary>
 		/// <param name="visible">必要とするフラグ(TRUE:表示/FALSE:非表示)</param>

@@ -1548,6 +1548,7 @@ namespace Pritavex.UI
             EQUIP_WEAPON,
             // Token: 0x04003FB0 RID: 16304
             EQUIP_EMARK,
+            EQUIP = EQUIP_EMARK, // the shop lists' name for the equipped-mark row
             // Token: 0x04003FB1 RID: 16305
             MENU_CHARACTERSTIC_THREE,
             // Token: 0x04003FB2 RID: 16306

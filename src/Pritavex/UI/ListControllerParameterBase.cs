@@ -86,6 +86,10 @@ public class ListControllerParameterBase
         colorTag = "";
     }
 
+    /// <summary>The tutorial list's form: digit, coefficient and limit are the count, max and index; a disabled row is sealed.</summary>
+    public void Initialize(ListController.FactorType type, string nameText, int digit, int coefficient, int limit, bool isDisable)
+        => Initialize(type, nameText, false, digit, coefficient, limit, isDisable);
+
     public void SetTextColor(UiUtils.ColorType colorType)
     {
         colorTag = UiUtils.GetTextColorTag(colorType);

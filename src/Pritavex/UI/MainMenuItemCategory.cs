@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Pritavex.Item;
 using UnityEngine;
+using Pritavex.Utility;
 using Pritavex.Character;
 using Pritavex.Core;
 

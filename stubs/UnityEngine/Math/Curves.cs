@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's AnimationCurve, Keyframe and Gradient (real key interpolation).
+// Stand-in for UnityEngine's AnimationCurve and Keyframe (real key interpolation).
 using System;
 using System.Collections.Generic;
 
@@ -51,31 +51,6 @@ namespace UnityEngine
         public static AnimationCurve Constant(float t0, float t1, float v) => new AnimationCurve(new Keyframe(t0, v), new Keyframe(t1, v));
     }
 
-    [Serializable]
-    public struct GradientColorKey { public Color color; public float time; public GradientColorKey(Color col, float time) { color = col; this.time = time; } }
-    [Serializable]
-    public struct GradientAlphaKey { public float alpha, time; public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; } }
 
     // Colour and alpha keys blended linearly; outside the keys the end keys hold.
-    [Serializable]
-    public class Gradient
-    {
-        public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
-        public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
-        public Color Evaluate(float t)
-        {
-            Color c = Blend(colorKeys.Length, i => colorKeys[i].time, i => colorKeys[i].color, t, Color.white);
-            c.a = Blend(alphaKeys.Length, i => alphaKeys[i].time, i => new Color(0, 0, 0, alphaKeys[i].alpha), t, Color.white).a;
-            return c;
-        }
-        static Color Blend(int n, Func<int, float> time, Func<int, Color> col, float t, Color none)
-        {
-            if (n == 0) return none;
-            if (t <= time(0)) return col(0);
-            for (int i = 1; i < n; i++)
-                if (t <= time(i)) return Color.LerpUnclamped(col(i - 1), col(i), (t - time(i - 1)) / Math.Max(1e-6f, time(i) - time(i - 1)));
-            return col(n - 1);
-        }
-    }
 }

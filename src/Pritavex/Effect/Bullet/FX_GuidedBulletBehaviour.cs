@@ -15,13 +15,13 @@ namespace Pritavex.Effect.Bullet
         [SerializeField, Range(0, 1)] private float _initialHeading = 0f;
         [SerializeField] private float _timeHeading = 1f;
         [SerializeField] private Easing.EaseFunc _headingEaseFunc = Easing.EaseFunc.None;
-        [SerializeField] private Easing.EaseType _headingEaseType = Easing.EaseType.EaseInOut;
+        [SerializeField] private Easing.EaseType _headingEaseType = Easing.EaseType.InOut;
         [Header("Velocity")]
         [SerializeField] private float _initialVelocity = 100f;
         [SerializeField] private float _maxVelocity = 100f;
         [SerializeField] private float _timeVelocity = 1f;
         [SerializeField] private Easing.EaseFunc _velocityEaseFunc = Easing.EaseFunc.None;
-        [SerializeField] private Easing.EaseType _velocityEaseType = Easing.EaseType.EaseInOut;
+        [SerializeField] private Easing.EaseType _velocityEaseType = Easing.EaseType.InOut;
         [Header("Release")]
         [SerializeField] private bool _release = false;
         [SerializeField] private float _timeToRelease = 2f;

@@ -18,7 +18,7 @@ namespace Pritavex.Effect.Bullet
         [Header("Vanish")]
         [SerializeField] private float _vanishDuration = 0.5f;
         [SerializeField] private Easing.EaseFunc _vanishEaseFunc = Easing.EaseFunc.None;
-        [SerializeField] private Easing.EaseType _vanishEaseType = Easing.EaseType.EaseInOut;
+        [SerializeField] private Easing.EaseType _vanishEaseType = Easing.EaseType.InOut;
         /*
          * Option
          */

@@ -246,36 +246,36 @@ namespace Pritavex.UI.MainMenu
                 switch (type)
                 {
                     case ButtonGuideType.CANCEL_ONLY:
-                        _buttonGuide.InitializeElement(0, true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B);
-                        _buttonGuide.InitializeElement(1, false, "", "");
-                        _buttonGuide.InitializeElement(2, false, "", "");
-                        _buttonGuide.InitializeElement(3, false, "", "");
-                        _buttonGuide.InitializeElement(4, false, "", "");
-                        _buttonGuide.InitializeElement(5, false, "", "");
+                        _buttonGuide.InitializeElement(0, active: true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B, isGrey: false, isArrow: false);
+                        _buttonGuide.InitializeElement(1, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(2, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(3, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(4, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(5, active: false, "", "", isArrow: false);
                         break;
                     case ButtonGuideType.CANCEL_DECISION:
-                        _buttonGuide.InitializeElement(0, true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B);
-                        _buttonGuide.InitializeElement(1, true, _buttonGuideDictionary[ButtonGuideMessage.DECISION], UiUtils.IconType.TYPE_A);
-                        _buttonGuide.InitializeElement(2, false, "", "");
-                        _buttonGuide.InitializeElement(3, false, "", "");
-                        _buttonGuide.InitializeElement(4, false, "", "");
-                        _buttonGuide.InitializeElement(5, false, "", "");
+                        _buttonGuide.InitializeElement(0, active: true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B, isGrey: false, isArrow: false);
+                        _buttonGuide.InitializeElement(1, active: true, _buttonGuideDictionary[ButtonGuideMessage.DECISION], UiUtils.IconType.TYPE_A, isGrey: false, isArrow: false);
+                        _buttonGuide.InitializeElement(2, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(3, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(4, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(5, active: false, "", "", isArrow: false);
                         break;
                     case ButtonGuideType.ITEM:
-                        _buttonGuide.InitializeElement(0, true, _buttonGuideDictionary[ButtonGuideMessage.SORT], UiUtils.IconType.TYPE_X);
-                        _buttonGuide.InitializeElement(1, true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B);
-                        _buttonGuide.InitializeElement(2, false, "", "");
-                        _buttonGuide.InitializeElement(3, false, "", "");
-                        _buttonGuide.InitializeElement(4, false, "", "");
-                        _buttonGuide.InitializeElement(5, false, "", "");
+                        _buttonGuide.InitializeElement(0, active: true, _buttonGuideDictionary[ButtonGuideMessage.SORT], UiUtils.IconType.TYPE_X, isGrey: false, isArrow: false);
+                        _buttonGuide.InitializeElement(1, active: true, _buttonGuideDictionary[ButtonGuideMessage.RETURN], UiUtils.IconType.TYPE_B, isGrey: false, isArrow: false);
+                        _buttonGuide.InitializeElement(2, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(3, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(4, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(5, active: false, "", "", isArrow: false);
                         break;
                     case ButtonGuideType.NONE:
-                        _buttonGuide.InitializeElement(0, false, "", "");
-                        _buttonGuide.InitializeElement(1, false, "", "");
-                        _buttonGuide.InitializeElement(2, false, "", "");
-                        _buttonGuide.InitializeElement(3, false, "", "");
-                        _buttonGuide.InitializeElement(4, false, "", "");
-                        _buttonGuide.InitializeElement(5, false, "", "");
+                        _buttonGuide.InitializeElement(0, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(1, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(2, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(3, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(4, active: false, "", "", isArrow: false);
+                        _buttonGuide.InitializeElement(5, active: false, "", "", isArrow: false);
                         break;
                 }
             }

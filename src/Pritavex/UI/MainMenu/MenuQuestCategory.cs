@@ -386,7 +386,7 @@ namespace Pritavex.UI.MainMenu
 
             // All three list builders walk the full quest master. The release flag at bit 0 admits
             // a quest, and SetQuestData keeps only the entries whose guide type matches this tab.
-            var keys = Singleton<MasterManager>.Instance.Quests.Keys;
+            Dictionary<string, Master.IQuestGuideMaster>.KeyCollection keys = Singleton<MasterManager>.Instance.Quests.Keys;
             foreach (string key in keys)
             {
                 Master.IQuestGuideMaster value = Singleton<MasterManager>.Instance.Quests[key];
@@ -468,7 +468,7 @@ namespace Pritavex.UI.MainMenu
             bool errorFlag = false;
 
 
-            var keys = Singleton<MasterManager>.Instance.Quests.Keys;
+            Dictionary<string, Master.IQuestGuideMaster>.KeyCollection keys = Singleton<MasterManager>.Instance.Quests.Keys;
             foreach (var key in keys)
             {
                 Master.IQuestGuideMaster value = Singleton<MasterManager>.Instance.Quests[key];
@@ -516,7 +516,7 @@ namespace Pritavex.UI.MainMenu
 
             bool errorFlag = false;
 
-            var keys = Singleton<MasterManager>.Instance.Quests.Keys;
+            Dictionary<string, Master.IQuestGuideMaster>.KeyCollection keys = Singleton<MasterManager>.Instance.Quests.Keys;
             foreach (var key in keys)
             {
                 Master.IQuestGuideMaster value = Singleton<MasterManager>.Instance.Quests[key];

@@ -26,6 +26,13 @@ namespace Pritavex.UI.MainMenu
         [SerializeField]
         private GameObject _sellTextObj;
         private bool _isSell;
+        /// <summary>Button guide slots by the button they show.</summary>
+        private static class Type
+        {
+            public const int CONTROL = (int)UiUtils.ElementType.TYPE_B, DOT = (int)UiUtils.ElementType.TYPE_A,
+                RIGHT_BUMPE = (int)UiUtils.ElementType.TYPE_R1, LEFT_BUMPE = (int)UiUtils.ElementType.TYPE_L1,
+                RIGHT_TRIGGER = (int)UiUtils.ElementType.TYPE_R2, LEFT_TRIGGER = (int)UiUtils.ElementType.TYPE_L2;
+        }
 
         /// <summary>
         /// メニューを開く
@@ -140,13 +147,13 @@ namespace Pritavex.UI.MainMenu
         /// </summary>
         private void SetButtonGuide()
         {
-            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_B, true, TextUtils.GetMessage("ui_000_00_0087"), UiUtils.IconType.TYPE_B, false, false);
-            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_A, true, TextUtils.GetMessage("ui_000_00_0086"), UiUtils.IconType.TYPE_A, false, false);
+            _buttonGuide.InitializeElement(Type.CONTROL, true, TextUtils.GetMessage("ui_000_00_0087"), UiUtils.IconType.TYPE_B, false, false);
+            _buttonGuide.InitializeElement(Type.DOT, true, TextUtils.GetMessage("ui_000_00_0086"), UiUtils.IconType.TYPE_A, false, false);
             // Hides the trigger and bumper guides that this menu does not use.
-            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_R2, false, "", "", false);
-            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_L2, false, "", "", false);
-            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_R1, false, "", "", false);
-            _buttonGuide.InitializeElement((int)UiUtils.ElementType.TYPE_L1, false, "", "", false);
+            _buttonGuide.InitializeElement(Type.RIGHT_TRIGGER, false, "", "", false);
+            _buttonGuide.InitializeElement(Type.LEFT_TRIGGER, false, "", "", false);
+            _buttonGuide.InitializeElement(Type.RIGHT_BUMPE, false, "", "", false);
+            _buttonGuide.InitializeElement(Type.LEFT_BUMPE, false, "", "", false);
         }
 
         #endregion

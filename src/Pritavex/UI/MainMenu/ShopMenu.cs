@@ -905,7 +905,7 @@ namespace Pritavex.UI.MainMenu
 						ListController.FactorType factorType = ListController.FactorType.NAME_ONLY;
 
 						listItemParam.SetItem(itemMemberCannon);
-						factorType = (GetOwnerVehicle(itemMemberCannon) != null) ? ListController.FactorType.EQUIP_EMARK : ListController.FactorType.NAME_ONLY;
+						factorType = (GetOwnerVehicle(itemMemberCannon) != null) ? ListController.FactorType.EQUIP : ListController.FactorType.NAME_ONLY;
 						listItemParam.SetShop(true, true);
 						listItemParam.Initialize(factorType, itemMemberCannon.MasterData.PublicName, false, -1, -1, 0, false, false);
 
@@ -937,7 +937,7 @@ namespace Pritavex.UI.MainMenu
 						ListController.FactorType factorType = ListController.FactorType.NAME_ONLY;
 
 						listItemParam.SetItem(vehicleGun);
-						factorType = (GetOwnerVehicle(vehicleGun) != null) ? ListController.FactorType.EQUIP_EMARK : ListController.FactorType.NAME_ONLY;
+						factorType = (GetOwnerVehicle(vehicleGun) != null) ? ListController.FactorType.EQUIP : ListController.FactorType.NAME_ONLY;
 						listItemParam.SetShop(true, true);
 						listItemParam.Initialize(factorType, vehicleGun.MasterData.PublicName, false, -1, -1, 0, false, false);
 						listItemParam.SetSortValue(((ItemVehicleWeaponEntity)vehicleGun).Attack, ((ItemVehicleWeaponEntity)vehicleGun).Defence, (int)(((ItemVehicleWeaponEntity)vehicleGun).Weight * 100), getCount, ShopItem.GetItemSellPrice(vehicleGun.ItemId, vehicleGun.Rarity));
@@ -966,7 +966,7 @@ namespace Pritavex.UI.MainMenu
 						ListController.FactorType factorType = ListController.FactorType.NAME_ONLY;
 
 						listItemParam.SetItem(vehicleSE);
-						factorType = (GetOwnerVehicle(vehicleSE) != null) ? ListController.FactorType.EQUIP_EMARK : ListController.FactorType.NAME_ONLY;
+						factorType = (GetOwnerVehicle(vehicleSE) != null) ? ListController.FactorType.EQUIP : ListController.FactorType.NAME_ONLY;
 						listItemParam.SetShop(true, true);
 						listItemParam.Initialize(factorType, vehicleSE.MasterData.PublicName, false, -1, -1, 0, false, false);
 						listItemParam.SetSortValue(((ItemVehicleWeaponEntity)vehicleSE).Attack, ((ItemVehicleWeaponEntity)vehicleSE).Defence, UiUtils.GetSortParamMagazine((ItemVehicleWeaponEntity)vehicleSE), getCount, ShopItem.GetItemSellPrice(vehicleSE.ItemId, vehicleSE.Rarity));
@@ -1177,7 +1177,7 @@ namespace Pritavex.UI.MainMenu
 						ListController.FactorType factorType = ListController.FactorType.NAME_ONLY;
 
 						paramItem.SetItem(itemMemberEngine2);
-						factorType = (GetOwnerVehicle(itemMemberEngine2) != null) ? ListController.FactorType.EQUIP_EMARK : ListController.FactorType.NAME_ONLY;
+						factorType = (GetOwnerVehicle(itemMemberEngine2) != null) ? ListController.FactorType.EQUIP : ListController.FactorType.NAME_ONLY;
 						paramItem.SetShop(true, true);
 						paramItem.Initialize(factorType, itemMemberEngine2.MasterData.PublicName, false, -1, -1, 0, false, false);
 						paramItem.SetSortText(itemMemberEngine2.MasterData.SortName);

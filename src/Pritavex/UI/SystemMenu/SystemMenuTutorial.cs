@@ -377,12 +377,12 @@ namespace Pritavex.UI.SystemMenu
             foreach (var tutorial in _tutorial)
             {
                 ListControllerParameterBase parameter = new ListControllerParameterBase();
-                parameter.Initialize(factorType: ListController.FactorType.NAME_ONLY,
-                                     factorName: tutorial.GetTextTitle(),
-                                     count: -1,
-                                     max: -1,
-                                     index: 0,
-                                     seal: false);
+                parameter.Initialize(type: ListController.FactorType.NAME_ONLY,
+                                     nameText: tutorial.GetTextTitle(),
+                                     digit: -1,
+                                     coefficient: -1,
+                                     limit: 0,
+                                     isDisable: false);
                 listControllerParameter.Add(parameter);
             }
             // With no tutorials configured, a single disabled "Error" row is added so the list
@@ -390,12 +390,12 @@ namespace Pritavex.UI.SystemMenu
             if (listControllerParameter.Count == 0)
             {
                 ListControllerParameterBase parameter = new ListControllerParameterBase();
-                parameter.Initialize(factorType: ListController.FactorType.NAME_ONLY,
-                                     factorName: "Error",
-                                     count: -1,
-                                     max: -1,
-                                     index: 0,
-                                     seal: true); ;
+                parameter.Initialize(type: ListController.FactorType.NAME_ONLY,
+                                     nameText: "Error",
+                                     digit: -1,
+                                     coefficient: -1,
+                                     limit: 0,
+                                     isDisable: true); ;
                 listControllerParameter.Add(parameter);
             }
 
