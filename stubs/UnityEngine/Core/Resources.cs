@@ -109,6 +109,8 @@ namespace UnityEngine
 					EngineHost.Call(so, "OnEnable");
 					return so;
 				}
+				if (t != null && typeof(Object).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject) && !t.IsAbstract)
+				{ var a = (Object)Activator.CreateInstance(t, true); a.name = Last(path); JsonUtility.Populate(jo, a); return a; }
 				return null;
 			}
 			var dir = Path.GetDirectoryName(path.Replace('/', Path.DirectorySeparatorChar));
