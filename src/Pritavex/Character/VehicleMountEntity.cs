@@ -2,7 +2,6 @@ using System;
 using Pritavex.Core;
 using Pritavex.Item;
 using Pritavex.Master;
-using Pritavex.Save;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -3,7 +3,6 @@ using Pritavex.Core;
 using Pritavex.Item;
 using Pritavex.Library;
 using Pritavex.Master;
-using Pritavex.Save;
 using UnityEngine;
 using UnityEngine.Events;
 

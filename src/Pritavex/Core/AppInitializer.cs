@@ -5,7 +5,6 @@ using System;
 using Pritavex.UI;
 using Pritavex.Library;
 using Pritavex;
-using Pritavex.Audio;
 using System.Collections.Generic;
 using TMPro;
 

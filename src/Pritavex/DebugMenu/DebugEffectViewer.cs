@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Pritavex.Core;
 using Pritavex.Master;
-using Pritavex.Audio;
 using Pritavex.UI;
 using Pritavex.Map;
 using Pritavex.Character;

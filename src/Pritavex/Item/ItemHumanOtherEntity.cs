@@ -4,7 +4,6 @@ using Pritavex.Battle;
 using Pritavex.Character;
 using Pritavex.Core;
 using Pritavex.Master;
-using Pritavex.Utility;
 using Random = UnityEngine.Random;
 
 namespace Pritavex.Item {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Pritavex.Item;
 using UnityEngine;
-using Pritavex.Utility;
 using Pritavex.Character;
 using Pritavex.Core;
 

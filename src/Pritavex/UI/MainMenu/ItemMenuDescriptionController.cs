@@ -5,7 +5,6 @@ using Pritavex.Character;
 using Pritavex.Core;
 using Pritavex.Item;
 using Pritavex.Master;
-using Pritavex.Rewired;
 using UnityEngine.Assertions;
 using Rewired;
 

@@ -8,7 +8,6 @@ using Pritavex.Master;
 using System.Collections.Generic;
 using System;
 using Cysharp.Threading.Tasks;
-using Pritavex.Rewired;
 using Pritavex.UI;
 
 namespace Pritavex.UI.MainMenu{
