@@ -57,6 +57,7 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		internal GameObject go;
+		internal System.Collections.Generic.ICollection<string> setNull; // fields a view set to null on purpose
 		public GameObject gameObject => go;
 		public Transform transform => go?.transform;
 		public string tag { get => go.tag; set => go.tag = value; }

@@ -136,7 +136,7 @@ namespace UnityEngine
 				JsonUtility.viewRoot = g.transform;
 				try { foreach (var (c, j) in fill) JsonUtility.Populate(j, c); }
 				finally { JsonUtility.viewRoot = null; }
-				foreach (var (c, j) in fill) { Serial.FillDefaults(c, 0); Serial.Placeholders(c); Serial.AfterLoad(c); }
+				foreach (var (c, j) in fill) { Serial.FillDefaults(c, 0); c.setNull = j.Properties().Where(p => p.Value.Type == JTokenType.Null).Select(p => p.Name).ToList(); Serial.Placeholders(c); Serial.AfterLoad(c); }
 				return g;
 			}
 			finally { EngineHost.assetMode--; }

@@ -70,7 +70,8 @@ namespace UnityEngine
 		}
 
 		/// <summary>Fields of GameObject or component type that nothing set get a blank child placeholder (one level deep);
-		/// a live component's field of a project type that has exactly one live instance (a manager) gets that instance.</summary>
+		/// a live component's field of a project type that has exactly one live instance (a manager) gets that instance.
+		/// A field that a view sets to null on purpose (`"field": null`) stays null.</summary>
 		internal static void Placeholders(Component c)
 		{
 			if (c is Transform || c.GetType().Assembly == stubs) return;
@@ -78,7 +79,7 @@ namespace UnityEngine
 			{
 				var t = f.FieldType;
 				if (!(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) || t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) continue;
-				if (!(f.GetValue(c) is null)) continue;
+				if (!(f.GetValue(c) is null) || (c.setNull != null && c.setNull.Contains(f.Name))) continue;
 				if (!c.go.isAsset && t.Assembly != stubs && t != typeof(GameObject))
 				{
 					var one = EngineHost.FindAll(t, true);
@@ -216,6 +217,7 @@ namespace UnityEngine
 				if (c is Transform || c.destroyed) continue;
 				var d = (Component)Activator.CreateInstance(c.GetType(), true);
 				d.go = g;
+				d.setNull = c.setNull;
 				if (c is Behaviour b) ((Behaviour)d)._enabled = b._enabled;
 				g.components.Add(d);
 				map[c] = d;
