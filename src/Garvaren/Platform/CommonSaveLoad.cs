@@ -162,6 +162,7 @@ namespace Garvaren.Platform
 						binaryReader.Close();
 						fileStream.Close();
 						File.Delete(filePath);
+						ms_state = STATE.BROKEN_ERROR;
 						return;
 					}
 					binaryReader.Close();

@@ -226,6 +226,8 @@ public class SaveManager : MonoBehaviour
 				yield return null;
 			}
 			SetReadFile(false);
+			// GameManager.Start has run before this read ends, so the settings are applied here.
+			SetSystemSaveData();
 			yield return null;
 		}
 		for (int i = 0; i < 10; i++)

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -243,10 +244,12 @@ namespace UnityEngine
 			try { return m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null); }
 			catch (Exception e) { Debug.LogException(e); return null; }
 		}
+		/// <summary>Calls the behaviours live when the phase begins (one enabled during it waits for the next frame's) and still live.</summary>
 		static void Broadcast(string name)
 		{
-			foreach (var mb in behaviours.ToArray())
-				if (mb.started && !mb.destroyed && mb._enabled && mb.go.activeInHierarchy) Call(mb, name);
+			Func<MonoBehaviour, bool> live = mb => mb.started && !mb.destroyed && mb._enabled && mb.go.activeInHierarchy;
+			foreach (var mb in behaviours.Where(live).ToArray())
+				if (live(mb)) Call(mb, name);
 		}
 
 		// ---- coroutines ----

@@ -20,13 +20,18 @@ namespace UnityEngine.Events
 		public void RemoveAllListeners() => calls.Clear();
 		[SerializeField] internal PersistentCallGroup m_PersistentCalls = new PersistentCallGroup();
 		public int GetPersistentEventCount() => m_PersistentCalls.m_Calls.Count;
-		/// <summary>The calls set in the view: a target object ("./path" in the view), its component class and a method (m_Mode 1: no argument, else the event's).</summary>
-		internal void InvokePersistent(object[] args)
+		/// <summary>The calls set in the view: a target object ("./path" in the view), its component class and a method (m_Mode 1: no argument,
+		/// 2: m_Arguments' object (the component of m_ObjectArgumentAssemblyTypeName on it), 3: its int, else the event's).</summary>
+		internal void InvokePersistent(object[] eventArgs)
 		{
 			foreach (var pc in m_PersistentCalls.m_Calls)
 			{
 				var go = pc.m_Target as GameObject ?? (pc.m_Target as Component)?.gameObject;
 				if (go == null || string.IsNullOrEmpty(pc.m_MethodName)) continue;
+				var ac = pc.m_Arguments;
+				var o = ac.m_ObjectArgument as Component;
+				var args = pc.m_Mode == 3 ? new object[] { ac.m_IntArgument } : pc.m_Mode != 2 ? eventArgs
+					: new object[] { o != null && !string.IsNullOrEmpty(ac.m_ObjectArgumentAssemblyTypeName) ? o.GetComponent(Assets.ResolveType(ac.m_ObjectArgumentAssemblyTypeName)) : ac.m_ObjectArgument };
 				foreach (var c in go.GetComponents<Component>())
 				{
 					if (!string.IsNullOrEmpty(pc.m_TargetAssemblyTypeName) && c.GetType().FullName != pc.m_TargetAssemblyTypeName) continue;
@@ -38,7 +43,8 @@ namespace UnityEngine.Events
 			}
 		}
 	}
-	[Serializable] public class PersistentCall { public Object m_Target; public string m_TargetAssemblyTypeName; public string m_MethodName; public int m_Mode; }
+	[Serializable] public class PersistentCall { public Object m_Target; public string m_TargetAssemblyTypeName; public string m_MethodName; public int m_Mode; public ArgumentCache m_Arguments = new ArgumentCache(); }
+	[Serializable] public class ArgumentCache { public Object m_ObjectArgument; public string m_ObjectArgumentAssemblyTypeName; public int m_IntArgument; }
 	[Serializable] public class PersistentCallGroup { public List<PersistentCall> m_Calls = new List<PersistentCall>(); }
 
 	[Serializable]

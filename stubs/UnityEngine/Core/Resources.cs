@@ -79,7 +79,7 @@ namespace UnityEngine
 			for (int pass = 0; pass < 2 && t == null; pass++)
 			{
 				if (pass == 1) try { Assembly.Load("Game"); } catch (Exception) { }
-				foreach (var a in AppDomain.CurrentDomain.GetAssemblies()) if ((t = a.GetType(name)) != null) break;
+				foreach (var a in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Assets).Assembly).Assemblies) if ((t = a.GetType(name)) != null) break;
 			}
 			if (t == null) Debug.LogError("Unknown class '" + name + "' in an asset file.");
 			return types[name] = t;
@@ -133,9 +133,10 @@ namespace UnityEngine
 				if (file == null) return new GameObject(Last(path)) { placeholder = true };
 				var fill = new List<(Component, JObject)>();
 				var g = View(JObject.Parse(File.ReadAllText(file)), fill, Last(path));
+				var outer = JsonUtility.viewRoot; // a view that names another view reads on in its own after that one
 				JsonUtility.viewRoot = g.transform;
 				try { foreach (var (c, j) in fill) JsonUtility.Populate(j, c); }
-				finally { JsonUtility.viewRoot = null; }
+				finally { JsonUtility.viewRoot = outer; }
 				foreach (var (c, j) in fill) { Serial.FillDefaults(c, 0); c.setNull = j.Properties().Where(p => p.Value.Type == JTokenType.Null).Select(p => p.Name).ToList(); Serial.Placeholders(c); Serial.AfterLoad(c); }
 				return g;
 			}

@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using Dogs.Core;
+using Dogs.Item;
+using Garvaren.Core;
+using Garvaren.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The Dogs camp shop: after New Game, with the first quest done, the camp menu's shop sells an
+	// item for its price in gold into the bag and buys it back for gold; and the rules it rests on.
+	[Collection("EngineHost")]
+	public class DogsShopTests
+	{
+		const string Enter = "Decide KeyBoard", Back = "Cancel KeyBoard", Down = "Cursor Down", Left = "Cursor Left";
+
+		// The program from its start through New Game; as the camp loads, the state the first quest
+		// leaves (quest done, shop open, a reward in gold) is put in through the game's own calls.
+		static void ToTheCamp(int gold)
+		{
+			bool done = false;
+			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> arrive = (s, m) =>
+			{
+				if (s.name != "Camp" || done) return;
+				done = true;
+				FlagManager.SetFlag("SF_QUEST_000", 3);
+				FlagManager.SetFlag("SF_CAMP_OPEN_SHOP", 1);
+				GameManager.AddGold(gold);
+			};
+			Start.Program.Launch("dogs", World.Root, System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dogs-shop-" + System.Guid.NewGuid().ToString("N")));
+			SceneManager.sceneLoaded += arrive;
+			try { Start.Program.Play(new[] { Enter, Enter, Enter }); }
+			finally { SceneManager.sceneLoaded -= arrive; }
+			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
+			Assert.True(MenuManager.Instance.IsActiveMenuID(MenuManager.MenuID.CAMP_ROOT));
+		}
+
+		static void Press(params string[] buttons)
+		{
+			foreach (var b in buttons) { EngineHost.QueueButtons(new[] { b }); EngineHost.Run(30); }
+		}
+
+		static InventoryManager Bag => Singleton<InventoryManager>.Instance;
+
+		// Camp menu: Quest, Shop, ...; shop: Buy, Sell, ...; buy: Weapons first, the Main Cannon (100 G) first.
+		static readonly string[] ToTheCannon = { Down, Enter, Enter, Enter, Enter };
+
+		[Fact]
+		public void TheShopSellsTheCannonForItsPriceAndBuysItBackForHalf()
+		{
+			ToTheCamp(300);
+			var faults = new List<string>();
+			Application.LogCallback seen = (m, st, t) => { if (t == LogType.Exception) faults.Add(m); };
+			Application.logMessageReceived += seen;
+			try
+			{
+				Press(ToTheCannon);
+				Press(Left, Enter);	// the dialog's Yes
+				Assert.Equal(200, GameManager.Gold);
+				var cannon = Assert.Single(Bag.GetInventoryItems(), i => i.ItemId == "WP_CANNON_01");
+				Press(Back, Back, Down, Enter, Enter, Enter, Left, Enter);	// back to the shop, Sell, the bag, the cannon, Yes
+				Assert.Equal(250, GameManager.Gold);
+				Assert.DoesNotContain(cannon, Bag.GetInventoryItems());
+				Assert.True(MenuManager.Instance.IsActiveMenuID(MenuManager.MenuID.SHOP_SELL));
+			}
+			finally { Application.logMessageReceived -= seen; }
+			Assert.Empty(faults);
+		}
+
+		// A buy the shop refuses shows why, in an OK dialog, and takes neither gold nor a slot.
+		[Theory]
+		[InlineData(99, false, "SHOP_MENU_EMPTYGOLD")]
+		[InlineData(300, true, "INVENTORY_FULL")]
+		public void ABuyTheShopRefusesKeepsGoldAndBag(int gold, bool fullBag, string why)
+		{
+			ToTheCamp(gold);
+			if (fullBag) while (!Bag.IsInventoryMax()) Bag.SendToInventory(new ItemEntity("PR_BODY_01"));
+			int held = Bag.GetInventoryItemCount();
+			Press(ToTheCannon);
+			var dialog = (MenuDialog)typeof(MenuManager).GetField("_activeDialog", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(MenuManager.Instance);
+			Assert.Equal(MenuManager.MenuID.DIALOG_OK, dialog.GetMenuID());
+			var text = (MenuText)typeof(MenuDialog).GetField("_textMessage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
+			Assert.Equal(MasterManager.MessageTexts.Find(why).Text, text.text);
+			Press(Left, Enter);
+			Assert.False(MenuManager.Instance.IsDialogOpen());
+			Assert.Equal(gold, GameManager.Gold);
+			Assert.Equal(held, Bag.GetInventoryItemCount());
+			Assert.DoesNotContain(Bag.GetInventoryItems(), i => i.ItemId == "WP_CANNON_01");
+		}
+
+		// The sell price: the item's price times DOGS_SALE_CORRECTION (0.5), raised by the mods' total
+		// score as a percentage (a score of 20 gives 1.2).
+		[Fact]
+		public void AnItemsModsRaiseItsSellPriceByTheirScore()
+		{
+			World.Dogs("ShopSell");
+			var cannon = new ItemEntity("WP_CANNON_01");
+			cannon.AddModEntity(new ModEntity("MOD_TEST_20"));
+			Assert.Equal(60, UiUtils.GetSellPrice(cannon));
+		}
+	}
+}

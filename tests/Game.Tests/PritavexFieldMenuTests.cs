@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using Pritavex.Core;
+using Pritavex.ScriptEngine;
+using Pritavex.UI;
+using Pritavex.UI.MainMenu;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The Pritavex main menu on the first map: the field's button opens it, the status page shows the
+	// party's first member from the master data, and closing hands control back to the field.
+	[Collection("EngineHost")]
+	public class PritavexFieldMenuTests : IDisposable
+	{
+		// An open menu pauses the process-wide system time; closing it (its OnDisable) resumes it for the next test.
+		public void Dispose() => UnityEngine.Object.FindObjectOfType<MainMenuRoot>()?.gameObject.SetActive(false);
+
+		/// <summary>New Game through the start, then (once the map has loaded) the given buttons on the field.</summary>
+		static void OnTheField(params string[] buttons)
+		{
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-menu-" + Guid.NewGuid().ToString("N")));
+			Start.Program.Play(new[] { "Decide", "Decide" });
+			foreach (var b in buttons) Press(b);
+		}
+
+		static void Press(string button)
+		{
+			EngineHost.QueueButtons(new[] { button });
+			EngineHost.Run(30);
+		}
+
+		static string Text(Component panel, string field) => panel.transform.Find(field).GetComponent<TMP_Text>().text;
+		static bool MenuOpen => UnityEngine.Object.FindObjectOfType<MainMenuRoot>() != null;
+		static MenuCursorTarget Cursor => MenuCursor.Instance.Current;
+
+		[Fact]
+		public void TheMenuShowsTheFirstMembersStatusAndItsKeyClosesItBackToTheField()
+		{
+			OnTheField("OpenMainMenu", "Decide");
+			var taris = GameManager.Instance.GetPartyMenber(0);
+			var data = UnityEngine.Object.FindObjectOfType<StatusHumanData>();
+			Assert.Equal(taris.PublicName, Text(data, "_textCaharaName"));
+			Assert.Equal(taris.Hp.ToString(), Text(data, "_textCurrentHP"));
+			Assert.Equal(taris.HpMax.ToString(), Text(data, "_textMaxHP"));
+			// the equipped weapons' list: the main weapon's name from MmItemHumanWeapon, then the empty sub slot
+			var rows = UnityEngine.Object.FindObjectOfType<StatusHumanMenu>().transform.Find("Weapon/L").Cast<Transform>().Where(t => t.name == "Row(Clone)").ToList();
+			Assert.Equal(2, rows.Count);
+			Assert.Equal("Handgun</color>", Text(rows[0], "_publicName_focus"));
+			Assert.True(GameManager.Instance.IsUserControlLocked);
+			Assert.True(TimeManager.SystemTime.IsStopped);
+
+			Press("OpenMainMenu");
+			Assert.False(MenuOpen);
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+			Assert.False(TimeManager.SystemTime.IsStopped);
+			// the field reads its buttons again: the same key opens the menu anew
+			Press("OpenMainMenu");
+			Assert.True(MenuOpen);
+		}
+
+		[Fact]
+		public void CancelClosesOneLevelAtATime()
+		{
+			OnTheField("OpenMainMenu", "Decide");
+			Assert.Equal("Weapon", Cursor.name);
+			Press("Cancel");
+			Assert.True(MenuOpen);
+			Assert.Equal("C0", Cursor.transform.parent.name);
+			Press("Cancel");
+			Assert.False(MenuOpen);
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
+		public void AnEmptyPartySlotOpensNoStatus()
+		{
+			OnTheField("OpenMainMenu", "Cursor Down", "Decide");
+			Assert.Equal("C1", Cursor.transform.parent.name);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<StatusHumanMenu>());
+		}
+
+		[Fact]
+		public void TheMenuDoesNotOpenWhileAnEventRuns()
+		{
+			OnTheField();
+			var owner = new GameObject("Event");
+			EventScriptEngine.Instance.EnterExclusive(owner, () => { });
+			Press("OpenMainMenu");
+			Assert.False(MenuOpen);
+			EventScriptEngine.Instance.ExitExclusive(owner);
+			Press("OpenMainMenu");
+			Assert.True(MenuOpen);
+		}
+	}
+}
