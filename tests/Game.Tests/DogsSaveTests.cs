@@ -79,14 +79,14 @@ namespace Game.Tests
 			run.Run(60 * 20);
 			foreach (var b in new[] { Enter, Enter, Enter }) { run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { b }); run.Run(30); }
 			Assert.True((bool)run.Call("UnityEngine.EngineHost", "RunUntil", (Func<bool>)(() => r.Scene == "Camp"), 60 * 10));
-			// the camp sends a new game on to its first quest at once; the save is made on this frame, in the camp
+			// the camp sends a new game on to its first quest at once; the save starts on this frame, in the camp
 			var start = State(run);
 			run.Call("Dogs.Core.GameManager", "AddGold", 1234);
 			run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_OPENING_000", 1); // the opening seen: the camp keeps the bag as it is
 			dynamic bag = run.Get("Garvaren.Core.Singleton`1", "Instance", run.T("Garvaren.UI.InventoryManager"));
 			bag.SendToInventoryAutoDivide((dynamic)Activator.CreateInstance(run.T("Dogs.Item.ItemEntity"), "WP_MG_01", null));
 			var saved = State(run);
-			Assert.Equal((start.gold + 1234, "DC001", 1, string.Join(",", (start.items + ",WP_MG_01").Split(',').OrderBy(i => i))), saved);
+			Assert.Equal((start.gold + 1234, "DC001", 1, string.Join(",", start.items.Split(',', StringSplitOptions.RemoveEmptyEntries).Append("WP_MG_01").OrderBy(i => i))), saved);
 			dynamic gm = run.Get("Garvaren.Core.Singleton`1", "Instance", run.T("Dogs.Core.GameManager"));
 			gm.StartCoroutine((System.Collections.IEnumerator)run.Call("Dogs.Core.GameManager", "ManualSave", 1));
 			run.Run(10);

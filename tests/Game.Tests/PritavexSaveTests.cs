@@ -9,9 +9,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The Pritavex save: what is saved on the first map, a new start of the program continues from the
-	// title; the save files' rules: a damaged file is skipped, the system slot keeps the highest
-	// difficulty reached, the headers tell what each slot holds.
+	// The Pritavex save: what the system menu saves on the first map, a new start of the program
+	// continues from the title or loads from its slot list, and the system menu loads in play; the
+	// save files' rules: a damaged file is skipped, the system slot keeps the highest difficulty reached,
+	// a save that needs an add-on not installed is refused.
 	[Collection("EngineHost")]
 	public class PritavexSaveTests : IDisposable
 	{
@@ -67,6 +68,7 @@ namespace Game.Tests
 			gm.SetFlag("F_OP_TALKED", 2);
 			taris.Hp = taris.HpMax - 25;
 			Player.Movement.ResetTransform(new Vector3(4f, 0.5f, -2f), Quaternion.identity);
+			EngineHost.Step();
 			// the system menu: Save, its first row (a new save), yes, close the message, close the menu
 			Press("OpenSystemMenu", "Decide", "Decide", "Decide");
 			Assert.True(File.Exists(Path.Combine(_folder, "save_data4")));
@@ -115,11 +117,16 @@ namespace Game.Tests
 		{
 			StartAnew("Decide", "Decide");
 			var gm = GameManager.Instance;
-			// a clear on the highest difficulty so far unlocks the next; the system menu saves changed settings
+			// a clear on the highest difficulty so far unlocks the next; leaving a settings page of the
+			// system menu saves changed settings to the system slot
 			gm.systemSaveData.GameClearUpdate();
-			Assert.True(gm.IsSystemSaveDataChange(true));
-			SaveManager.SystemSave();
+			Press("OpenSystemMenu");
+			var menu = UnityEngine.Object.FindObjectOfType<Pritavex.UI.SystemMenu.SystemMenu>();
+			menu.OnCancelWithSystemSave(menu.transform.Find("Main").gameObject);
 			Assert.True(EngineHost.RunUntil(() => !SaveManager.IsCurrentSaveLoad(), 600));
+			Assert.True(File.Exists(Path.Combine(_folder, "save_data10")));
+			Press("OpenSystemMenu");
+			Assert.False(TimeManager.SystemTime.IsStopped);
 
 			StartAnew("Decide", "Decide");
 			Assert.Equal(GameManager.SaveData.Difficulty.HARD, GameManager.Instance.systemSaveData._selectMaxDifficulty);
@@ -151,11 +158,56 @@ namespace Game.Tests
 				Assert.Equal(SaveManager.GetSaveDataHeader(4 + row).m_time.ToString(), RowText(row, "BG/Text_Date"));
 			}
 			Assert.Null(GameObject.Find("TitleMain/Load/ListMask/List/Select_2"));
-			// the first row is slot 4, the older save; yes in the popup loads it
-			Start.Program.Play(new[] { "Decide", "Decide" });
+			// cancel leaves the list for the title's menu, on Load
+			Press("Cancel");
+			Assert.Null(GameObject.Find("TitleMain/Load"));
+			Assert.Equal("Load", Pritavex.UI.MenuCursor.Instance.Current.name);
+			// back in: the first row is slot 4, the older save; yes in the popup loads it
+			Start.Program.Play(new[] { "Decide", "Decide", "Decide" });
 			Assert.Equal("OP", MapJumpManager.Instance.CurrentSceneName);
 			Assert.True(GameManager.IsPlaying());
 			Assert.Equal(300, GameManager.Instance.Gold);
+		}
+
+		[Fact]
+		public void LoadingFromTheSystemMenuPutsTheSavedGameBackInPlay()
+		{
+			StartAnew("Decide", "Decide");
+			var gm = GameManager.Instance;
+			gm.AddGold(300);
+			SaveAsTheMenuDoes(4);
+			gm.AddGold(5000);
+			gm.SetFlag("F_OP_TALKED", 1);
+			// the system menu: down to Load, its first row, yes
+			Press("OpenSystemMenu", "Cursor Down", "Decide", "Decide", "Decide");
+			EngineHost.Run(900);
+			Assert.True(GameManager.IsPlaying());
+			Assert.Equal("OP", MapJumpManager.Instance.CurrentSceneName);
+			Assert.Equal(300, gm.Gold);
+			Assert.Equal(0, gm.GetIntegerFlag("F_OP_TALKED"));
+			// the menu is gone with the old map and hands control and time back
+			Assert.Null(UnityEngine.Object.FindObjectOfType<Pritavex.UI.MenuRoot>());
+			Assert.False(gm.IsUserControlLocked);
+			Assert.False(TimeManager.SystemTime.IsStopped);
+		}
+
+		[Fact]
+		public void ContinueRefusesAGameSavedWithAnAddOnThatIsNotInstalled()
+		{
+			StartAnew("Decide", "Decide");
+			GameManager.Instance.SetFlag("F_DLC_GET_010", 1);
+			SaveAsTheMenuDoes(4);
+			Assert.True(SaveManager.GetSaveDataHeader(4).m_dlc[0]);
+
+			StartAnew("Decide", "Decide");
+			Assert.Equal("Title", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.False(GameManager.IsPlaying());
+			var dialog = UnityEngine.Object.FindObjectOfType<Pritavex.UI.PopupDialog>();
+			Assert.Equal(MasterManager.Instance.MessageTexts.Find("MSGID_SAVEDATA_DISABLE_BY_DLC").TextSelectLanguage, dialog.transform.Find("Text").GetComponent<TMPro.TMP_Text>().text);
+			// its OK closes it back to Continue
+			Press("Decide");
+			Assert.Null(UnityEngine.Object.FindObjectOfType<Pritavex.UI.PopupDialog>());
+			Assert.Equal("Continue", Pritavex.UI.MenuCursor.Instance.Current.name);
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace UnityEngine.Events
 		[SerializeField] internal PersistentCallGroup m_PersistentCalls = new PersistentCallGroup();
 		public int GetPersistentEventCount() => m_PersistentCalls.m_Calls.Count;
 		/// <summary>The calls set in the view: a target object ("./path" in the view), its component class and a method (m_Mode 1: no argument,
-		/// 2: m_Arguments' object (the component of m_ObjectArgumentAssemblyTypeName on it), 3: its int, else the event's).</summary>
+		/// 2: m_Arguments' object (its GameObject or the component of m_ObjectArgumentAssemblyTypeName on it), 3: its int, else the event's).</summary>
 		internal void InvokePersistent(object[] eventArgs)
 		{
 			foreach (var pc in m_PersistentCalls.m_Calls)
@@ -30,8 +30,9 @@ namespace UnityEngine.Events
 				if (go == null || string.IsNullOrEmpty(pc.m_MethodName)) continue;
 				var ac = pc.m_Arguments;
 				var o = ac.m_ObjectArgument as Component;
+				var ty = o != null && !string.IsNullOrEmpty(ac.m_ObjectArgumentAssemblyTypeName) ? Assets.ResolveType(ac.m_ObjectArgumentAssemblyTypeName) : null;
 				var args = pc.m_Mode == 3 ? new object[] { ac.m_IntArgument } : pc.m_Mode != 2 ? eventArgs
-					: new object[] { o != null && !string.IsNullOrEmpty(ac.m_ObjectArgumentAssemblyTypeName) ? o.GetComponent(Assets.ResolveType(ac.m_ObjectArgumentAssemblyTypeName)) : ac.m_ObjectArgument };
+					: new object[] { ty == null ? ac.m_ObjectArgument : ty == typeof(GameObject) ? o.gameObject : o.GetComponent(ty) };
 				foreach (var c in go.GetComponents<Component>())
 				{
 					if (!string.IsNullOrEmpty(pc.m_TargetAssemblyTypeName) && c.GetType().FullName != pc.m_TargetAssemblyTypeName) continue;
