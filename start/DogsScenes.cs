@@ -15,6 +15,7 @@ namespace Start
 			EngineHost.OnSceneLoad("Menu", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/Menu")).name = s.name);
 			EngineHost.OnSceneLoad("Title", s => Roots(s, typeof(Dogs.UI.Title)));
 			EngineHost.OnSceneLoad("Camp", s => Roots(s, typeof(Dogs.UI.Town)));
+			EngineHost.OnSceneLoad("Result", s => Roots(s, typeof(Dogs.UI.Result)));
 			EngineHost.OnSceneLoad("dungeon", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/dungeon")).name = s.name);
 			SceneManager.LoadScene("Launch");
 		}

@@ -18,7 +18,7 @@ namespace Start
 				Console.Error.WriteLine("usage: dotnet run --project start -- dogs|pritavex [buttons...]");
 				return 2;
 			}
-			Launch(args[0], FindRoot(), Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "standin", args[0]));
+			Launch(args[0], FindRoot(), Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "standin", args[0]));
 			Play(args.Skip(1));
 			Console.WriteLine($"[scene] active: {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}");
 			return 0;

@@ -236,7 +236,7 @@ namespace Pritavex.Battle
 					VehicleEntity wreckedVehicle = ((VehicleBattleBrain)defender).GetEntity();
 					statement.isMiss = false;
 					DamagePopupSpawner.BattleBrainTextIdPopup(defender, "HOID_WRECK_REPAIR_KIT", "BUFFCOLOR_010_10_0180", null);
-					// The wreck kit accepts anything up to HEAVY_BROKEN, a wider range than the
+					// The wreck kit accepts anything up to LARGE_BROKEN, a wider range than the
 					// damage kit.
 					if (wreckedVehicle.RequestDamagedCondition(statement.actionInfo.data2) != BrokenVehiclePartUtils.DamagedCondition.NORMAL && wreckedVehicle.RequestDamagedCondition(statement.actionInfo.data2) <= BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
 					{

@@ -108,7 +108,7 @@ namespace Pritavex.Character
                             weaponEntitys = VehicleBrain.PickCVSRashWeapons(vehicleEntity, orgChipEntity);
                             break;
                         default:
-                            // Trait processes other than rash and range attacks are not repeated.
+                            // Trait processes other than the rash kinds are not repeated.
                             return null;
                     }
 

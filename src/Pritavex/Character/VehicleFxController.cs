@@ -55,7 +55,7 @@ namespace Pritavex.Character
             VehicleEntity vehicleEntity = _myBrain.GetEntity();
             string brokenEffectId = _myBrain.GetEntity().MasterData.BrokenEffectId;
             // Loads the broken effect unless the scene is the iron base on the character layer and
-            // the vehicle is at LEVEL4 damage; either condition alone still allows loading.
+            // the vehicle is at LARGE_BROKEN damage; either condition alone still allows loading.
             if (!string.IsNullOrEmpty(brokenEffectId))
             {
                   //ードカジ画面は車のダメージ表現をしないため、判定を追加する

@@ -144,10 +144,14 @@ namespace Pritavex.Library
 					if (hasHandle) Addressables.Release(held);
 					return;
 				}
+				// The copy wakes only once it holds its entity: the brain sets itself up from it.
+				prefab.SetActive(false);
 				var obj = Instantiate(prefab, spawner.transform.position, spawner.transform.rotation);
+				prefab.SetActive(true);
 				if (hasHandle) s_enemyHandles[obj] = held;
 				var brain = obj.GetComponent<EnemyBrain>();
 				brain.SetEntity(entity);
+				obj.SetActive(true);
 				completed?.Invoke(brain);
 			}, true, important, false, h => { held = h; hasHandle = true; });
 		}

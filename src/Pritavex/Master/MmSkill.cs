@@ -143,7 +143,7 @@ namespace Pritavex.Master
         _condition    = string.IsNullOrEmpty(condition) ? Condition.NONE : (Condition)int.Parse(condition.Substring(0, 1));
         _selectItem    = string.IsNullOrEmpty(selectItem) ? SelectItem.NONE : (SelectItem)int.Parse(selectItem.Substring(0, 1));
         // TargetType reads two characters, for example "03" becomes 3. A value shorter than two
-        // characters throws. An empty value maps to Invalid.
+        // characters throws. An empty value maps to NONE.
         _targetType   = string.IsNullOrEmpty(targetType) ? TargetType.NONE : (TargetType)int.Parse(targetType.Substring(0, 2));
         _selfBuff    = selfBuff;
         _targetsBuff = targetsBuff;

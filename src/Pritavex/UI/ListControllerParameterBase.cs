@@ -54,15 +54,15 @@ public class ListControllerParameterBase
     /// Resets every field; -1 and "" mark unset values. Call this before the setters, since it
     /// overwrites them, and cancelFlag defaults to true.
     /// </summary>
-    public void Initialize(ListController.FactorType factorType,string factorName, bool empty = false, int count = -1, int max = -1, int index = 0, bool seal = false, bool isOwner = false)
+    public void Initialize(ListController.FactorType factorType,string factorName, bool isFocus = false, int count = -1, int max = -1, int index = 0, bool informationFlg = false, bool isOwner = false)
     {
         type = factorType;
         name = factorName;
         nowCount = count;
         maxCount = max;
         typeIndex = index;
-        sealFlag = seal;
-        emptyFlag = empty;
+        sealFlag = informationFlg;
+        emptyFlag = isFocus;
         cancelFlag = true;
         equipFlag = isOwner;
         followFlag = false;

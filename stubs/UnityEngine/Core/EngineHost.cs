@@ -57,6 +57,7 @@ namespace UnityEngine
 				float dt = Time._delta;
 				Time._delta = Time.fixedDeltaTime;
 				Broadcast("FixedUpdate");
+				Physics.Triggers();
 				RunRoutines(Fixed);
 				Time._delta = dt;
 			}

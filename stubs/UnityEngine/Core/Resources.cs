@@ -149,6 +149,7 @@ namespace UnityEngine
 			if (jo["tag"] != null) g.tag = (string)jo["tag"];
 			if (jo["layer"] != null) g.layer = (int)jo["layer"];
 			if (jo["active"] != null && !(bool)jo["active"]) g.SetActive(false);
+			if (jo["position"] is JArray pos) g.transform.localPosition = new Vector3((float)pos[0], (float)pos[1], (float)pos[2]);
 			if (jo["components"] is JArray comps)
 				foreach (var cj in comps.OfType<JObject>())
 				{

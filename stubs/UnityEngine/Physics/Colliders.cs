@@ -6,7 +6,8 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
+        [SerializeField] bool m_IsTrigger; // a view may set it
+        public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         // Without shapes, a collider's bounds is the point where its transform stands.
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);

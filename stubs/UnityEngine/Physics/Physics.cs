@@ -1,5 +1,8 @@
-// Stand-in for UnityEngine's physics queries (plain: no physics world, so every query hits nothing).
+// Stand-in for UnityEngine's physics queries (plain: no physics world, so every query hits nothing; triggers meet by bounds).
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -32,6 +35,32 @@ namespace UnityEngine
         public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = G) => false;
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = G) => new Collider[0];
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction q = G) => 0;
+
+        // Each fixed step: enabled colliders with a shape on different objects, one of them a trigger, whose bounds meet get
+        // OnTriggerEnter (then OnTriggerStay each step, OnTriggerExit when they part) on both objects' behaviours.
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        internal static void Triggers()
+        {
+            var all = Object.FindObjectsOfType<Collider>().Where(c => c.enabled && c.bounds.size != Vector3.zero).ToList();
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < all.Count; i++)
+                for (int j = i + 1; j < all.Count; j++)
+                    if ((all[i].isTrigger || all[j].isTrigger) && all[i].gameObject != all[j].gameObject && all[i].bounds.Intersects(all[j].bounds)) now.Add((all[i], all[j]));
+            foreach (var p in now) { var m = touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter"; Send(p.Item1, m, p.Item2); Send(p.Item2, m, p.Item1); }
+            foreach (var p in touching) if (!now.Contains(p) && p.Item1 && p.Item2) { Send(p.Item1, "OnTriggerExit", p.Item2); Send(p.Item2, "OnTriggerExit", p.Item1); }
+            touching = now;
+        }
+        static void Send(Collider to, string name, Collider other)
+        {
+            foreach (var mb in to.GetComponents<MonoBehaviour>())
+                for (var t = mb.GetType(); t != null && mb.isActiveAndEnabled; t = t.BaseType)
+                {
+                    var m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { typeof(Collider) }, null);
+                    if (m == null) continue;
+                    try { m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, new object[] { other }, null); } catch (Exception e) { Debug.LogException(e); }
+                    break;
+                }
+        }
     }
 
     public struct RaycastHit

@@ -551,7 +551,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerCannon.ClearSortType();
@@ -606,7 +606,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerMachineGun.ClearSortType();
@@ -658,7 +658,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerSe.ClearSortType();
@@ -711,7 +711,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerEngine.ClearSortType();
@@ -743,7 +743,7 @@ namespace Pritavex.UI.MainMenu
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 // Count is floored, so a fractional quantity such as 2.7 shows as 2.
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
                 listControllerParameterItem.SetItem(item);
                 // Only acquisition order is sortable besides name, in slot A, matching the GET
                 // entries below.
@@ -763,7 +763,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerChip.ClearSortType();
@@ -806,7 +806,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerChassis.ClearSortType();
@@ -837,7 +837,7 @@ namespace Pritavex.UI.MainMenu
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 listControllerParameterItem.SetItem(item);
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
                 listControllerParameterItem.SetSeal(seal: true);
@@ -854,7 +854,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerOther.ClearSortType();
@@ -882,7 +882,7 @@ namespace Pritavex.UI.MainMenu
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
                 listControllerParameterItem.SetItem(item);
                 // Stats come from master data: A attack, B range (truncated), C accuracy, D
                 // critical rate, E acquisition order. The cast assumes every entry from both
@@ -903,7 +903,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerWeapon.ClearSortType();
@@ -939,7 +939,7 @@ namespace Pritavex.UI.MainMenu
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
                 listControllerParameterItem.SetItem(item);
                 // A defence, B accuracy growth, C dodge rate, D critical growth, E acquisition
                 // order. The sort types below name these slots as DEFENSE, ACCURACY, DODGE and
@@ -960,7 +960,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerProtector.ClearSortType();
@@ -992,7 +992,7 @@ namespace Pritavex.UI.MainMenu
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
                 listControllerParameterItem.SetItem(item);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
@@ -1020,7 +1020,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerMaterial.ClearSortType();
@@ -1044,7 +1044,7 @@ namespace Pritavex.UI.MainMenu
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, false, num);
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
                 listControllerParameterItem.SetItem(item);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
@@ -1062,7 +1062,7 @@ namespace Pritavex.UI.MainMenu
             if (listItemParam.Count == 0)
             {
                 ListControllerParameterItem listControllerParameterItem2 = new ListControllerParameterItem();
-                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], false, -1, -1, 0, true);
+                listControllerParameterItem2.Initialize(ListController.FactorType.NAME_ONLY, _createMessageDictionary[MessageType.LIST_COUNT_ZERO], isFocus: false, -1, -1, 0, informationFlg: true);
                 listItemParam.Add(listControllerParameterItem2);
             }
             _listControllerValuables.ClearSortType();

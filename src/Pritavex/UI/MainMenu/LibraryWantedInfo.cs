@@ -36,10 +36,10 @@ namespace Pritavex.UI.MainMenu
         }
 
         /// <summary>
-        /// loadModal false refreshes the texts but leaves the current model and render state as
+        /// enable false refreshes the texts but leaves the current model and render state as
         /// they are. The stamp is set in both branches.
         /// </summary>
-        public void SetUpParameter(EnemyEntity entity, bool isFinished = false, bool loadModal = true)
+        public void SetUpParameter(EnemyEntity entity, bool isNew = false, bool enable = true)
         {
             _enemyEntity = entity;
             if (entity == null)
@@ -48,9 +48,9 @@ namespace Pritavex.UI.MainMenu
             }
             else
             {
-                UpdateEnemy(loadModal);
+                UpdateEnemy(enable);
             }
-            SetStamp(isFinished);
+            SetStamp(isNew);
         }
 
         private void UpdateEnemy(bool loadModel)

@@ -99,7 +99,7 @@ namespace Pritavex.UI.MainMenu
 				listMonster.Add(listControllerParameterMonster2);
 			}
 			EnemyEntity entity = null;
-			_libraryWantedInfo.SetUpParameter(entity, false, true);
+			_libraryWantedInfo.SetUpParameter(entity, isNew: false, enable: true);
 			List<ListControllerParameterBase> list2 = new List<ListControllerParameterBase>();
 			list2.AddRange(listMonster);
 			listControllerMonster.SetMode(ListController.Mode.MAIN_MENU, false);
@@ -154,11 +154,11 @@ namespace Pritavex.UI.MainMenu
 			if (!openFlag)
 			{
 				EnemyEntity entity2 = null;
-				_libraryWantedInfo.SetUpParameter(entity2, false, true);
+				_libraryWantedInfo.SetUpParameter(entity2, isNew: false, enable: true);
 			}
 			else
 			{
-				_libraryWantedInfo.SetUpParameter(entity, false, false);
+				_libraryWantedInfo.SetUpParameter(entity, isNew: false, enable: false);
 			}
 			float paramUpdateWaitTime = 0f;
 			// Waits half a second of unscaled time, so the delay still runs when Time.timeScale is
@@ -172,13 +172,13 @@ namespace Pritavex.UI.MainMenu
 			if (!openFlag)
 			{
 				EnemyEntity entity3 = null;
-				_libraryWantedInfo.SetUpParameter(entity3, false, true);
+				_libraryWantedInfo.SetUpParameter(entity3, isNew: false, enable: true);
 			}
 			else
 			{
 				// The detail is enabled only after the wait; destroyFlag is passed as isNew for
 				// the defeat mark.
-				_libraryWantedInfo.SetUpParameter(entity, destroyFlag, true);
+				_libraryWantedInfo.SetUpParameter(entity, destroyFlag, enable: true);
 			}
 			yield return null;
 		}

@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Combat on the first quest's first floor: the new dog's cannon and machine gun hang on its
+	// mounts, the floor's enemy stands at the room tile's spawner, and the fire button sends a cannon
+	// shell at the auto-targeted enemy; where it lands it bursts, the enemy's HP falls by the damage
+	// the game works out from the side it was struck on, and at 0 the enemy dies.
+	[Collection("EngineHost")]
+	public class DogsCombatTests
+	{
+		const string Enter = "Decide KeyBoard", FireCannon = "Fire Right KeyBoard";
+
+		// The program loaded afresh, as a new process would (see DogsDungeonTests).
+		sealed class ProgramRun : AssemblyLoadContext
+		{
+			static readonly string Dir = Path.GetDirectoryName(typeof(Start.Program).Assembly.Location);
+
+			public ProgramRun() : base(true) { }
+
+			protected override Assembly Load(AssemblyName name) =>
+				name.Name is "Start" or "Game" or "Stubs" ? LoadFromAssemblyPath(Path.Combine(Dir, name.Name + ".dll")) : null;
+
+			public Type T(string name) => LoadFromAssemblyName(new AssemblyName(name.StartsWith("UnityEngine") ? "Stubs" : name.StartsWith("Start") ? "Start" : "Game")).GetType(name, true);
+
+			public object Call(string type, string method, params object[] args) =>
+				T(type).GetMethods(BindingFlags.Public | BindingFlags.Static).First(m => m.Name == method && !m.IsGenericMethodDefinition && m.GetParameters().Length == args.Length).Invoke(null, args);
+
+			public dynamic Find(string type) => Call("UnityEngine.Object", "FindObjectOfType", T(type));
+
+			public bool RunUntil(Func<bool> cond, int frames) => (bool)Call("UnityEngine.EngineHost", "RunUntil", cond, frames);
+
+			public dynamic Vector(float x, float z) => Activator.CreateInstance(T("UnityEngine.Vector3"), x, 0f, z);
+
+			public dynamic Turn(float y) => Call("UnityEngine.Quaternion", "Euler", 0f, y, 0f);
+		}
+
+		// New Game through the start, into the first floor with the dog at the start tile (z 0, facing +z).
+		static (ProgramRun run, dynamic dog, dynamic enemy, dynamic cannon) NewGame()
+		{
+			var run = new ProgramRun();
+			run.Call("Start.Program", "Launch", "dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-combat-" + Guid.NewGuid().ToString("N")));
+			run.Call("Start.Program", "Play", new[] { Enter, Enter, Enter }, 30);
+			var dog = ((dynamic)run.Call("Dogs.Core.GameManager", "GetPlayerGameObject", 0)).GetComponent(run.T("Dogs.Character.DogBrain"));
+			var cannon = dog.GetEntity().GetEquipment((dynamic)Enum.ToObject(run.T("Dogs.Character.CharacterEntity+EquipSlot"), 0), true);
+			return (run, dog, run.Find("Dogs.Character.EnemyBrain"), cannon);
+		}
+
+		// Presses fire once the cannon is loaded and ready, does what the test asks while the new shell
+		// flies, and runs until the shell has burst or stopped.
+		static dynamic Fire(ProgramRun run, dynamic cannon, Action inFlight = null)
+		{
+			Assert.True(run.RunUntil(() => cannon.CanAction() && !cannon.IsBulletEmpty(), 300));
+			var before = Shells(run);
+			run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { FireCannon });
+			run.Call("UnityEngine.EngineHost", "Step");
+			Assert.True(cannon.IsBulletEmpty()); // its one round went out
+			dynamic shell = Assert.Single(Shells(run).Except(before));
+			inFlight?.Invoke();
+			var halted = run.T("Dogs.Fx.Bullet").GetField("m_disabled", BindingFlags.NonPublic | BindingFlags.Instance);
+			Assert.True(run.RunUntil(() => (bool)halted.GetValue(shell), 300));
+			return shell;
+		}
+
+		static List<object> Shells(ProgramRun run) =>
+			((Array)run.Call("UnityEngine.Object", "FindObjectsOfType", run.T("Dogs.Fx.FX_ParabolaBulletBehaviour"))).Cast<object>().ToList();
+
+		[Fact]
+		public void TheDogsCannonKillsTheFirstFloorsEnemy()
+		{
+			var (run, dog, enemy, cannon) = NewGame();
+
+			// the new game's cannon and machine gun are mounted; the right mount stays empty
+			var mounts = new[] { "center", "left", "right" }.Select(m => dog.transform.Find("vest/mount_" + m).GetComponent(run.T("Dogs.Character.DogMount"))).ToList();
+			Assert.StartsWith("WP_CANNON_01:", (string)mounts[0].GetWeapon().name);
+			Assert.Equal("cannon", (string)mounts[0].GetWeapon().transform.parent.name);
+			Assert.StartsWith("WP_MG_01:", (string)mounts[1].GetWeapon().name);
+			Assert.Equal("machinegun", (string)mounts[1].GetWeapon().transform.parent.name);
+			Assert.Null(mounts[2].GetWeapon());
+
+			// the floor's one enemy (PG_ENEMY_000) stands at the room tile's spawner with its back to
+			// the dog, at full HP, and the dog's auto lock-on has it
+			var entity = enemy.GetEntity();
+			Assert.Equal("EC00001", (string)entity.CharacterId);
+			Assert.Equal(run.Find("Dogs.Map.EnemySpawner").transform.position, enemy.transform.position);
+			Assert.Equal(40, (int)entity.Hp);
+			Assert.Same(enemy, dog.GetTarget());
+
+			// the shell lands on it: struck from behind, the cannon's 20-30 doubles, enough to kill
+			var shell = Fire(run, cannon);
+			Assert.True(((dynamic)(shell.transform.position - enemy.transform.position)).magnitude < 0.5f);
+			Assert.Equal(0, (int)entity.Hp);
+			Assert.True(run.RunUntil(() => run.Find("Dogs.Character.EnemyBrain") == null, 60));
+			Assert.Null(dog.GetTarget());
+
+			// the first quest gives neither experience nor drops for it
+			Assert.Equal(0, (int)dog.GetEntity().Exp);
+			Assert.Null(run.Find("Dogs.Map.DropItem"));
+		}
+
+		[Fact]
+		public void AHitDealsTheRollOnTheFrontAndMoreOnTheSide()
+		{
+			var (run, dog, enemy, cannon) = NewGame();
+			var entity = enemy.GetEntity();
+
+			// facing the dog: the cannon's own roll, 20 to 30; the enemy lives on
+			enemy.transform.rotation = run.Turn(180f);
+			Fire(run, cannon);
+			Assert.InRange((int)entity.Hp, 10, 20);
+
+			// healed back to full and turned side-on: the roll times 150%, 30 to 45
+			enemy.Heal(40);
+			enemy.transform.rotation = run.Turn(90f);
+			Fire(run, cannon);
+			Assert.InRange((int)entity.Hp, 0, 10);
+		}
+
+		[Fact]
+		public void AShellHurtsOnlyWhatIsWithinItsReachRangeAndBurst()
+		{
+			var (run, dog, enemy, cannon) = NewGame();
+			var entity = enemy.GetEntity();
+			enemy.transform.rotation = run.Turn(180f);
+
+			// 45 away is past the lock-on reach of 40: with no target the shell flies straight ahead
+			// and lands at the cannon's range of 30, far from the enemy
+			enemy.transform.position = run.Vector(0f, 45f);
+			run.Call("UnityEngine.EngineHost", "Run", 10);
+			Assert.Null(dog.GetTarget());
+			var shell = Fire(run, cannon);
+			Assert.InRange((float)shell.transform.position.z, 29.5f, 30f);
+			Assert.Equal(40, (int)entity.Hp);
+
+			// 35 away is within lock-on reach, but past the cannon's 30 (+10%): the shell stops in the
+			// air at 33 and nobody is hit
+			enemy.transform.position = run.Vector(0f, 35f);
+			run.Call("UnityEngine.EngineHost", "Run", 10);
+			Assert.Same(enemy, dog.GetTarget());
+			shell = Fire(run, cannon);
+			Assert.InRange((float)shell.transform.position.z, 33f, 33.5f);
+			Assert.True((float)shell.transform.position.y > 1f);
+			Assert.Equal(40, (int)entity.Hp);
+
+			// a shell aimed at the enemy at z 20 bursts where it lands, with a radius of 2: an enemy
+			// that steps 3 aside while it flies is missed, one that steps 1.5 aside is hit
+			enemy.transform.position = run.Vector(0f, 20f);
+			Fire(run, cannon, (Action)(() => enemy.transform.position = run.Vector(3f, 20f)));
+			Assert.Equal(40, (int)entity.Hp);
+			enemy.transform.position = run.Vector(0f, 20f);
+			Fire(run, cannon, (Action)(() => enemy.transform.position = run.Vector(1.5f, 20f)));
+			Assert.True((int)entity.Hp < 40);
+		}
+	}
+}

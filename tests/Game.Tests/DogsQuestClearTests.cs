@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Runtime.Loader;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The Dogs game's quests to their end: in the first, the dog walks to the goal tile's stairs and
+	// goes down to the dungeon's last floor, where the opening's timed death ends it and the game goes
+	// back to the camp, which then stays; the next quest, taken in the camp, ends at its last floor's
+	// goal point in the result screen with its rewards, and the game goes back to the camp. The floors'
+	// enemies are left out (tests/Game.Tests/Data/QuestNoEnemies): fighting is its own job.
+	[Collection("EngineHost")]
+	public class DogsQuestClearTests
+	{
+		const string Enter = "Decide KeyBoard", Left = "Cursor Left", Interact = "Interact KeyBoard";
+
+		// One run of the program, loaded afresh as a new process would be (see DogsDungeonTests).
+		sealed class ProgramRun : AssemblyLoadContext
+		{
+			static readonly string Dir = Path.GetDirectoryName(typeof(Start.Program).Assembly.Location);
+			public ProgramRun() : base(true) { }
+			protected override Assembly Load(AssemblyName name) =>
+				name.Name is "Start" or "Game" or "Stubs" ? LoadFromAssemblyPath(Path.Combine(Dir, name.Name + ".dll")) : null;
+			public Type T(string name) => LoadFromAssemblyName(new AssemblyName(name.StartsWith("UnityEngine") ? "Stubs" : name.StartsWith("Start") ? "Start" : "Game")).GetType(name, true);
+			public object Call(string type, string method, params object[] args) =>
+				T(type).GetMethods(BindingFlags.Public | BindingFlags.Static).First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(null, args);
+			public dynamic Find(string type) => Call("UnityEngine.Object", "FindObjectOfType", T(type));
+			public void Run(int frames) => Call("UnityEngine.EngineHost", "Run", frames);
+			public void Press(params string[] buttons) { foreach (var b in buttons) { Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { b }); Run(30); } }
+			public string Scene => ((dynamic)Call("UnityEngine.SceneManagement.SceneManager", "GetActiveScene")).name;
+			public int Floor => (int)Call("Dogs.Map.DungeonManager", "GetNowFloor");
+			public int Flag(string name) => (int)Call("Garvaren.Core.FlagManager", "GetIntegerFlag", name);
+			public int Gold => (int)T("Dogs.Core.GameManager").GetProperty("Gold").GetValue(null);
+			public bool Enabled(dynamic c) => c.GetComponent(T("UnityEngine.Collider")).enabled;
+		}
+
+		// New Game through the start into the first quest's first floor; or, with the state the
+		// opening leaves put in as the camp loads (first quest done, the next one open), into the camp.
+		static ProgramRun NewGame(bool openingDone = false)
+		{
+			var run = new ProgramRun();
+			run.Call("Start.Program", "Launch", "dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-clear-" + Guid.NewGuid().ToString("N")));
+			((List<string>)run.T("UnityEngine.EngineHost").GetProperty("DataFolders").GetValue(null)).Insert(0, Path.Combine(World.Root, "tests", "Game.Tests", "Data", "QuestNoEnemies"));
+			if (openingDone)
+			{
+				var ev = run.T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
+				var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+				Action<dynamic> arrive = scene =>
+				{
+					if (scene.name != "Camp" || run.Flag("SF_QUEST_000") != 0) return;
+					run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_000", 3);
+					run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_010", 1);
+				};
+				ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(arrive), Expression.Convert(ps[0], typeof(object))), ps).Compile());
+			}
+			run.Call("Start.Program", "Play", new[] { Enter, Enter, Enter }, 30);
+			Assert.Equal(openingDone ? "Camp" : "dungeon", run.Scene);
+			return run;
+		}
+
+		// The player walks the dog with the move stick (one push a frame) until it stands at the target.
+		static void WalkTo(ProgramRun run, dynamic target)
+		{
+			var dog = (dynamic)run.Call("Dogs.Core.GameManager", "GetPlayerGameObject", 0);
+			for (int i = 0; i < 6000; i++)
+			{
+				var d = target.transform.position - dog.transform.position;
+				if (Math.Abs(d.x) < 0.3 && Math.Abs(d.z) < 0.3) return;
+				run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { Math.Abs(d.x) >= 0.3 ? (d.x > 0 ? "+Move Horizontal" : "-Move Horizontal") : (d.z > 0 ? "+Move Vertical" : "-Move Vertical") });
+				run.Run(1);
+			}
+			Assert.Fail("the dog did not reach " + target.name);
+		}
+
+		[Fact]
+		public void TheFirstQuestGoesDownToItsLastFloorWhereTheOpeningEndsItBackAtTheCamp()
+		{
+			var run = NewGame();
+			Assert.Equal(3, run.Flag("SF_QUEST_000"));	// set as the camp sends the new dog off
+			int gold = run.Gold;
+
+			// DG_000 has two floors: on the first, the goal tile's stairs lead on and its goal point is shut
+			var stairs = run.Find("Dogs.Map.Stairs");
+			Assert.True(run.Enabled(stairs));
+			Assert.False(run.Enabled(run.Find("Dogs.Map.GoalPoint")));
+			run.Press(Interact);	// out of reach from the start tile: nothing to act on
+			Assert.False(run.Find("Garvaren.UI.MenuManager").IsDialogOpen());
+
+			WalkTo(run, stairs);
+			run.Press(Interact, Left, Enter);	// "Go down the stairs?" Yes
+			run.Run(120);
+			Assert.Equal(("dungeon", 1), (run.Scene, run.Floor));
+			Assert.False(run.Enabled(run.Find("Dogs.Map.Stairs")));
+			Assert.True(run.Enabled(run.Find("Dogs.Map.GoalPoint")));
+
+			// the opening's last floor: the dog falls after OPENING_AUTO_DEAD_TIME, and the game over
+			// screen fades in the logo and waits for a press to go back to the camp
+			run.Run(600);
+			Assert.True(((dynamic)run.Call("Dogs.Core.GameManager", "GetActivePc")).IsDead());
+			Assert.Equal("dungeon", run.Scene);
+			run.Press(Enter);
+			run.Run(600);
+
+			// the camp now stays: the quest counts as done and the next is open, with no quest reward
+			Assert.Equal("Camp", run.Scene);
+			Assert.False((bool)run.Call("DunGen.RuntimeDungeon", "IsDungeonStarted"));
+			Assert.Equal((3, 1), (run.Flag("SF_QUEST_000"), run.Flag("SF_QUEST_010")));
+			Assert.Equal(gold, run.Gold);
+		}
+
+		[Fact]
+		public void AnsweringNoAtTheStairsKeepsTheDogOnItsFloor()
+		{
+			var run = NewGame();
+			WalkTo(run, run.Find("Dogs.Map.Stairs"));
+			run.Press(Interact);
+			Assert.True(run.Find("Garvaren.UI.MenuManager").IsDialogOpen());
+			run.Press(Enter);	// the dialog opens on No
+			run.Run(120);
+			Assert.Equal(("dungeon", 0), (run.Scene, run.Floor));
+			Assert.False(run.Find("Garvaren.UI.MenuManager").IsDialogOpen());
+			Assert.False((bool)run.T("Dogs.Core.GameManager").GetProperty("IsUserControlLocked").GetValue(null));
+		}
+
+		[Fact]
+		public void TheNextQuestsGoalOpensTheResultWithItsRewardsAndTheGameGoesBackToTheCamp()
+		{
+			var run = NewGame(openingDone: true);
+			run.Press(Enter, Enter, Left, Enter);	// Quest, QUEST_010 (the only one listed), "Set off?" Yes
+			run.Run(600);
+			Assert.Equal(("dungeon", "QUEST_010", 2), (run.Scene, (string)run.Call("Dogs.Map.DungeonManager", "GetLastPlayDungeonQuestID"), run.Flag("SF_QUEST_010")));
+			run.Press(Enter);	// the clear-terms tutorial that opens on arrival
+			int gold = run.Gold;
+
+			// DG_010 has one floor: its goal point is open; after its tutorial, "Complete the quest?" Yes
+			var goal = run.Find("Dogs.Map.GoalPoint");
+			Assert.True(run.Enabled(goal));
+			WalkTo(run, goal);
+			run.Press(Interact, Enter, Left, Enter);
+			run.Run(300);
+
+			// the result: the quest is cleared and its reward gold is paid; the reward panel lists it
+			Assert.Equal("Result", run.Scene);
+			Assert.Equal((3, gold + 200), (run.Flag("SF_QUEST_010"), run.Gold));
+			run.Press(Enter);
+			var reward = (string)run.Find("Garvaren.UI.RewardPanel").transform.Find("_rewardText0").GetComponent(run.T("Garvaren.UI.MenuText")).text;
+			Assert.StartsWith("200G\n", reward);
+			Assert.Contains("Cloth Vest", reward);
+
+			// the next press hands the reward item over and the camp comes back, and stays
+			run.Press(Enter);
+			run.Run(300);
+			Assert.Equal("Camp", run.Scene);
+			Assert.False((bool)run.Call("DunGen.RuntimeDungeon", "IsDungeonStarted"));
+			Assert.True(run.Find("Garvaren.UI.InventoryManager").IsFindInventory("PR_BODY_01"));
+		}
+	}
+}
