@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 using Xunit;
 
 namespace Game.Tests
@@ -16,30 +15,6 @@ namespace Game.Tests
 	public class DogsCombatTests
 	{
 		const string Enter = "Decide KeyBoard", FireCannon = "Fire Right KeyBoard";
-
-		// The program loaded afresh, as a new process would (see DogsDungeonTests).
-		sealed class ProgramRun : AssemblyLoadContext
-		{
-			static readonly string Dir = Path.GetDirectoryName(typeof(Start.Program).Assembly.Location);
-
-			public ProgramRun() : base(true) { }
-
-			protected override Assembly Load(AssemblyName name) =>
-				name.Name is "Start" or "Game" or "Stubs" ? LoadFromAssemblyPath(Path.Combine(Dir, name.Name + ".dll")) : null;
-
-			public Type T(string name) => LoadFromAssemblyName(new AssemblyName(name.StartsWith("UnityEngine") ? "Stubs" : name.StartsWith("Start") ? "Start" : "Game")).GetType(name, true);
-
-			public object Call(string type, string method, params object[] args) =>
-				T(type).GetMethods(BindingFlags.Public | BindingFlags.Static).First(m => m.Name == method && !m.IsGenericMethodDefinition && m.GetParameters().Length == args.Length).Invoke(null, args);
-
-			public dynamic Find(string type) => Call("UnityEngine.Object", "FindObjectOfType", T(type));
-
-			public bool RunUntil(Func<bool> cond, int frames) => (bool)Call("UnityEngine.EngineHost", "RunUntil", cond, frames);
-
-			public dynamic Vector(float x, float z) => Activator.CreateInstance(T("UnityEngine.Vector3"), x, 0f, z);
-
-			public dynamic Turn(float y) => Call("UnityEngine.Quaternion", "Euler", 0f, y, 0f);
-		}
 
 		// New Game through the start, into the first floor with the dog at the start tile (z 0, facing +z).
 		static (ProgramRun run, dynamic dog, dynamic enemy, dynamic cannon) NewGame()

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Loader;
 using Xunit;
 
 namespace Game.Tests
@@ -16,26 +14,6 @@ namespace Game.Tests
 	public class DogsDungeonTests
 	{
 		const string Enter = "Decide KeyBoard";
-
-		// One run of the program with the start, the game and the engine stand-in loaded afresh (as a
-		// new process would): a run that ends in the dungeon leaves static state (saves, flags) that
-		// would steer a later run in the same load context.
-		sealed class ProgramRun : AssemblyLoadContext
-		{
-			static readonly string Dir = Path.GetDirectoryName(typeof(Start.Program).Assembly.Location);
-
-			public ProgramRun() : base(true) { }
-
-			protected override Assembly Load(AssemblyName name) =>
-				name.Name is "Start" or "Game" or "Stubs" ? LoadFromAssemblyPath(Path.Combine(Dir, name.Name + ".dll")) : null;
-
-			public Type T(string name) => LoadFromAssemblyName(new AssemblyName(name.StartsWith("UnityEngine") ? "Stubs" : name.StartsWith("Start") ? "Start" : "Game")).GetType(name, true);
-
-			public object Call(string type, string method, params object[] args) =>
-				T(type).GetMethods(BindingFlags.Public | BindingFlags.Static).First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(null, args);
-
-			public dynamic Find(string type) => Call("UnityEngine.Object", "FindObjectOfType", T(type));
-		}
 
 		// New Game through the start; a test data folder (tests/Game.Tests/Data/<name>) may stand before the game's data.
 		static ProgramRun NewGame(string testData = null)

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
-using System.Reflection;
-using System.Runtime.Loader;
 using Xunit;
 
 namespace Game.Tests
@@ -18,26 +16,6 @@ namespace Game.Tests
 	public class DogsQuestClearTests
 	{
 		const string Enter = "Decide KeyBoard", Left = "Cursor Left", Interact = "Interact KeyBoard";
-
-		// One run of the program, loaded afresh as a new process would be (see DogsDungeonTests).
-		sealed class ProgramRun : AssemblyLoadContext
-		{
-			static readonly string Dir = Path.GetDirectoryName(typeof(Start.Program).Assembly.Location);
-			public ProgramRun() : base(true) { }
-			protected override Assembly Load(AssemblyName name) =>
-				name.Name is "Start" or "Game" or "Stubs" ? LoadFromAssemblyPath(Path.Combine(Dir, name.Name + ".dll")) : null;
-			public Type T(string name) => LoadFromAssemblyName(new AssemblyName(name.StartsWith("UnityEngine") ? "Stubs" : name.StartsWith("Start") ? "Start" : "Game")).GetType(name, true);
-			public object Call(string type, string method, params object[] args) =>
-				T(type).GetMethods(BindingFlags.Public | BindingFlags.Static).First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(null, args);
-			public dynamic Find(string type) => Call("UnityEngine.Object", "FindObjectOfType", T(type));
-			public void Run(int frames) => Call("UnityEngine.EngineHost", "Run", frames);
-			public void Press(params string[] buttons) { foreach (var b in buttons) { Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { b }); Run(30); } }
-			public string Scene => ((dynamic)Call("UnityEngine.SceneManagement.SceneManager", "GetActiveScene")).name;
-			public int Floor => (int)Call("Dogs.Map.DungeonManager", "GetNowFloor");
-			public int Flag(string name) => (int)Call("Garvaren.Core.FlagManager", "GetIntegerFlag", name);
-			public int Gold => (int)T("Dogs.Core.GameManager").GetProperty("Gold").GetValue(null);
-			public bool Enabled(dynamic c) => c.GetComponent(T("UnityEngine.Collider")).enabled;
-		}
 
 		// New Game through the start into the first quest's first floor; or, with the state the
 		// opening leaves put in as the camp loads (first quest done, the next one open), into the camp.

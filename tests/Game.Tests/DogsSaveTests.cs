@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 using Xunit;
 
 namespace Game.Tests
@@ -16,45 +15,6 @@ namespace Game.Tests
 	public class DogsSaveTests : IDisposable
 	{
 		const string Enter = "Decide KeyBoard", Down = "-Move Vertical", Left = "-Move Horizontal";
-
-		// One run of the program: the start, the game and the engine stand-in loaded afresh (as a new
-		// process would), so no static state of an earlier run is left; it reads the given save folder.
-		sealed class ProgramRun : AssemblyLoadContext
-		{
-			static readonly string Dir = Path.GetDirectoryName(typeof(Start.Program).Assembly.Location);
-
-			public ProgramRun(string saveFolder) : base(true)
-			{
-				foreach (var n in new[] { "Stubs", "Game", "Start" }) LoadFromAssemblyName(new AssemblyName(n));
-				Call("Start.Program", "Launch", "dogs", World.Root, saveFolder);
-			}
-
-			protected override Assembly Load(AssemblyName name) =>
-				name.Name is "Start" or "Game" or "Stubs" ? LoadFromAssemblyPath(Path.Combine(Dir, name.Name + ".dll")) : null;
-
-			public Type T(string name) => Assemblies.Select(a => a.GetType(name)).First(t => t != null);
-
-			// A static method of the run's own code, its optional parameters left to their defaults.
-			public object Call(string type, string method, params object[] args)
-			{
-				var m = T(type).GetMethods(BindingFlags.Public | BindingFlags.Static)
-					.Where(x => x.Name == method && !x.IsGenericMethodDefinition && x.GetParameters().Length >= args.Length).OrderBy(x => x.GetParameters().Length).First();
-				return m.Invoke(null, args.Concat(Enumerable.Repeat(Type.Missing, m.GetParameters().Length - args.Length)).ToArray());
-			}
-
-			public object Get(string type, string member, params Type[] generic)
-			{
-				var t = T(type);
-				if (generic.Length > 0) t = t.MakeGenericType(generic);
-				return t.GetProperty(member, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
-			}
-
-			public void Run(int frames) => Call("UnityEngine.EngineHost", "Run", frames);
-
-			public void Play(params string[] buttons) => Call("Start.Program", "Play", (IEnumerable<string>)buttons, 30);
-
-			public string Scene => (string)((dynamic)Call("UnityEngine.SceneManagement.SceneManager", "GetActiveScene")).name;
-		}
 
 		// The save folder of a test's runs, gone after it.
 		readonly string folder = Path.Combine(Path.GetTempPath(), "dogs-save-" + Guid.NewGuid().ToString("N"));

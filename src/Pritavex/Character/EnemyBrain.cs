@@ -48,6 +48,7 @@ namespace Pritavex.Character
 		protected override void InitializeOnInstantiated()
 		{
 			_behavior = GetComponent<EnemyBehavior>();
+			_behavior?.Initialize();
 			_ai = GetComponent<EnemyAiController>();
 			// Effects are attached to the first Animator's object, so they follow the animated
 			// model. Without one they go on this object.

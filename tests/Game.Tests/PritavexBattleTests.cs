@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using System.Linq;
+using Pritavex.Battle;
+using Pritavex.Character;
+using Pritavex.Core;
+using Pritavex.Map;
+using Pritavex.UI;
+using Pritavex.Item;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The first battle on the Pritavex field: the first map's spawner puts out its enemy, the enemy
+	// sees the player and the battle starts, and the player's turn asks the action menu.
+	[Collection("EngineHost")]
+	public class PritavexBattleTests : IDisposable
+	{
+		// The player's waiting turn pauses the process-wide system time; its brain's OnDestroy resumes it for the next test.
+		public void Dispose()
+		{
+			foreach (var b in UnityEngine.Object.FindObjectsOfType<HumanBrain>()) UnityEngine.Object.Destroy(b.gameObject);
+			EngineHost.Step();
+		}
+
+		/// <summary>New Game through the start; the first map's enemy waits 60 m off, out of sight, until it comes within 10 m of the player.</summary>
+		static void NewGame()
+		{
+			var enemy = OnTheField();
+			enemy.Movement.ResetTransform(GameManager.Instance.GetPlayerBrain(false).transform.position + new Vector3(0, 0, 10), Quaternion.identity);
+			Assert.True(EngineHost.RunUntil(() => BattleManager.IsInWar, 120));
+			// the player's turn comes first: it waits on the action menu while the battle's time stands
+			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetPlayerBrain(false).IsWaitingBattleActionMenu, 600));
+		}
+
+		static EnemyBrain OnTheField()
+		{
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-battle-" + Guid.NewGuid().ToString("N")));
+			Start.Program.Play(new[] { "Decide", "Decide" });
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
+			Assert.Equal(EnemyAiController.State.NORMAL, enemy.GetAi().AiState);
+			Assert.False(BattleManager.IsInWar);
+			UnityEngine.Random.InitState(1); // the game seeds its draws from the clock: one seed from here on
+			return enemy;
+		}
+
+		[Fact]
+		public void TheFirstMapsEnemySeesThePlayerAndTheBattleStartsWithThePlayersTurn()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
+			Assert.NotNull(enemy);
+			Assert.Equal("EN_RAT_010", enemy.GetEntity().EnemyId);
+			var spawner = UnityEngine.Object.FindObjectOfType<MonsterSpawner>();
+			Assert.Same(spawner, enemy.Spawner);
+			Assert.Contains(enemy, spawner.Children);
+			var player = GameManager.Instance.GetPlayerBrain(false);
+			Assert.True(BattleManager.IsInWar);
+			Assert.Same(player.GetBattleBrain(), enemy.GetBattleBrain().GetTarget());
+			Assert.Same(enemy.GetBattleBrain(), player.GetBattleBrain().GetTarget());
+			Assert.Equal(EnemyAiController.State.BATTLE, enemy.GetAi().AiState);
+			// the player's turn came first: it holds the action menu and the battle's time stands
+			Assert.Same(player, CharacterBrainBase.ActionMenuHolder);
+			Assert.True(TimeManager.SystemTime.IsStopped);
+		}
+
+		/// <summary>The player's weapon hit as the bullet lands it: BattleCalculator's statement, applied to the enemy.</summary>
+		static DamageStatement Hit(HumanBrain player, EnemyBrain enemy)
+		{
+			var weapon = player.GetEntity().GetWeapon(0);
+			var info = new SelectionInfo { actionType = ActionType.ATTACK, data1 = weapon, actionCharacter = ReferenceHelper.Get(player.gameObject) };
+			info.decidedTargets.Add(ReferenceHelper.Get(enemy.gameObject));
+			player.GetBattleBrain().PrepareCalculate(weapon);
+			var statement = BattleCalculator.Calculate(player.GetBattleBrain(), enemy.GetBattleBrain(), info, weapon);
+			statement.Apply();
+			return statement;
+		}
+
+		[Fact]
+		public void HitsLowerTheEnemysHpByTheirDamageAndItsDefeatEndsTheBattleWithItsGold()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
+			var player = (HumanBrain)GameManager.Instance.GetPlayerBrain(false);
+			var spawner = UnityEngine.Object.FindObjectOfType<MonsterSpawner>();
+			int hits = 0;
+			while (!enemy.GetBattleBrain().IsDead)
+			{
+				int before = enemy.GetEntity().Hp;
+				var s = Hit(player, enemy);
+				Assert.Equal(s.isMiss ? before : Math.Max(0, before - s.damage), enemy.GetEntity().Hp);
+				Assert.True(++hits < 50);
+			}
+			// the enemy's gold (7 on Normal), through its item supplier
+			Assert.Equal(7, GameManager.Instance.Gold);
+			Assert.Equal(1, GameManager.Instance.GetDestroyCount("EN_RAT"));
+			Assert.False(BattleManager.IsInWar);
+			Assert.Equal(EnemyAiController.State.DEAD, enemy.GetAi().AiState);
+			Assert.DoesNotContain(enemy, spawner.Children);
+			// the spawner stays quiet for its deterring hours
+			Assert.False(spawner.CheckCustom());
+		}
+
+		[Fact]
+		public void WhileThePlayerChoosesTheEnemysWaitStands()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>().GetBattleBrain();
+			float wait = ((IBattleManagement)enemy).GetRemainingWaitTime();
+			EngineHost.Run(600);
+			Assert.Equal(wait, ((IBattleManagement)enemy).GetRemainingWaitTime());
+			Assert.False(enemy.IsInBattleActionSequence());
+			Assert.Equal(enemy.GetEntity().HpMax, enemy.Hp);
+		}
+
+		[Fact]
+		public void AHitBeforeTheEnemyEntersBattleIsASurpriseWorthAFifthMoreAndStartsTheBattle()
+		{
+			var enemy = OnTheField();
+			var player = (HumanBrain)GameManager.Instance.GetPlayerBrain(false);
+			var s = Hit(player, enemy);
+			Assert.False(s.isMiss);
+			Assert.Equal(enemy.GetEntity().HpMax - s.damage * 120 / 100, enemy.GetEntity().Hp);
+			Assert.Equal(EnemyAiController.State.BATTLE, enemy.GetAi().AiState);
+			Assert.True(BattleManager.IsInWar);
+			Assert.Same(player.GetBattleBrain(), enemy.GetBattleBrain().GetTarget());
+		}
+	}
+}
