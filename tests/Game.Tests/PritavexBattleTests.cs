@@ -1,19 +1,19 @@
 using System;
 using System.IO;
-using System.Linq;
 using Pritavex.Battle;
 using Pritavex.Character;
 using Pritavex.Core;
 using Pritavex.Map;
 using Pritavex.UI;
-using Pritavex.Item;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
 	// The first battle on the Pritavex field: the first map's spawner puts out its enemy, the enemy
-	// sees the player and the battle starts, and the player's turn asks the action menu.
+	// sees the player and the battle starts with the player's turn asking the action menu; a weapon
+	// hit (BattleCalculator's statement as a bullet lands it) lowers the enemy's HP, and its defeat
+	// ends the battle with its gold. Rules: time stands while the player chooses; a surprise hit.
 	[Collection("EngineHost")]
 	public class PritavexBattleTests : IDisposable
 	{
@@ -27,11 +27,15 @@ namespace Game.Tests
 		/// <summary>New Game through the start; the first map's enemy waits 60 m off, out of sight, until it comes within 10 m of the player.</summary>
 		static void NewGame()
 		{
-			var enemy = OnTheField();
-			enemy.Movement.ResetTransform(GameManager.Instance.GetPlayerBrain(false).transform.position + new Vector3(0, 0, 10), Quaternion.identity);
-			Assert.True(EngineHost.RunUntil(() => BattleManager.IsInWar, 120));
+			Approach(OnTheField());
 			// the player's turn comes first: it waits on the action menu while the battle's time stands
 			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetPlayerBrain(false).IsWaitingBattleActionMenu, 600));
+		}
+
+		static void Approach(EnemyBrain enemy)
+		{
+			enemy.Movement.ResetTransform(GameManager.Instance.GetPlayerBrain(false).transform.position + new Vector3(0, 0, 10), Quaternion.identity);
+			Assert.True(EngineHost.RunUntil(() => BattleManager.IsInWar, 120));
 		}
 
 		static EnemyBrain OnTheField()
@@ -48,7 +52,13 @@ namespace Game.Tests
 		[Fact]
 		public void TheFirstMapsEnemySeesThePlayerAndTheBattleStartsWithThePlayersTurn()
 		{
-			NewGame();
+			var errors = new System.Collections.Generic.List<string>();
+			Application.LogCallback seen = (text, trace, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+			Application.logMessageReceived += seen;
+			try { Approach(OnTheField()); }
+			finally { Application.logMessageReceived -= seen; }
+			Assert.True(errors.Count == 0, string.Join("\n", errors));
+			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetPlayerBrain(false).IsWaitingBattleActionMenu, 600));
 			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
 			Assert.NotNull(enemy);
 			Assert.Equal("EN_RAT_010", enemy.GetEntity().EnemyId);
