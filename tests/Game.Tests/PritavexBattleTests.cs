@@ -18,9 +18,11 @@ namespace Game.Tests
 	public class PritavexBattleTests : IDisposable
 	{
 		// The player's waiting turn pauses the process-wide system time; its brain's OnDestroy resumes it for the next test.
+		// The battle brains' OnDestroy also takes them off the process-wide lists of fighters (enemies, humans).
 		public void Dispose()
 		{
 			foreach (var b in UnityEngine.Object.FindObjectsOfType<HumanBrain>()) UnityEngine.Object.Destroy(b.gameObject);
+			foreach (var b in UnityEngine.Object.FindObjectsOfType<EnemyBrain>()) UnityEngine.Object.Destroy(b.gameObject);
 			EngineHost.Step();
 		}
 
@@ -38,8 +40,19 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => BattleManager.IsInWar, 120));
 		}
 
+		// EngineHost.Reset runs no OnDestroy, so fighters of other tests' worlds stay on the process-wide lists of fighters:
+		// take the gone ones off as their OnDestroy would have.
+		static void ForgetGoneFighters()
+		{
+			((System.Collections.Generic.List<BattleBrainBase>)BattleBrainBase.All).RemoveAll(b => b == null);
+			((System.Collections.Generic.List<EnemyBattleBrain>)BattleBrainBase.Enemies).RemoveAll(b => b == null);
+			((System.Collections.Generic.List<HumanBattleBrain>)BattleBrainBase.Humans).RemoveAll(b => b == null);
+			((System.Collections.Generic.List<VehicleBattleBrain>)BattleBrainBase.Vehicles).RemoveAll(b => b == null);
+		}
+
 		static EnemyBrain OnTheField()
 		{
+			ForgetGoneFighters();
 			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-battle-" + Guid.NewGuid().ToString("N")));
 			Start.Program.Play(new[] { "Decide", "Decide" });
 			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
@@ -135,6 +148,30 @@ namespace Game.Tests
 			Assert.Equal(EnemyAiController.State.BATTLE, enemy.GetAi().AiState);
 			Assert.True(BattleManager.IsInWar);
 			Assert.Same(player.GetBattleBrain(), enemy.GetBattleBrain().GetTarget());
+		}
+		/// <summary>Presses Decide on the open action menu once its input lock (0.3 s) and the list's slide have passed.</summary>
+		static void Decide()
+		{
+			EngineHost.Run(60);
+			EngineHost.QueueButtons(new[] { "Decide" });
+			EngineHost.Run(60);
+		}
+
+		// By buttons: Attack, the first weapon, the focused enemy. The shot (its effect fired by the attack state's script
+		// on the animator) lands BattleCalculator's damage; the enemy's turn bites back the same way; the player's turn returns.
+		[Fact]
+		public void AnAttackChosenOnTheActionMenuLandsAndTheEnemyAttacksBack()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
+			var player = (HumanBrain)GameManager.Instance.GetPlayerBrain(false);
+			Assert.True(ActionMenu.Instance.IsOpened);
+			int enemyHp = enemy.GetEntity().Hp, playerHp = player.GetEntity().Hp;
+			Decide(); Decide(); Decide();	// Attack -> weapon -> target
+			Assert.True(EngineHost.RunUntil(() => enemy.GetEntity().Hp < enemyHp, 600));
+			Assert.True(EngineHost.RunUntil(() => player.GetEntity().Hp < playerHp, 1200));
+			Assert.True(EngineHost.RunUntil(() => player.IsWaitingBattleActionMenu && ActionMenu.Instance.IsOpened, 1200));
+			Assert.True(BattleManager.IsInWar);
 		}
 	}
 }

@@ -1,4 +1,7 @@
 // Stand-in for UnityEngine's Animator and its state types (plain: no animation runs; parameters are kept, a started state counts as finished at once).
+// A controller is an asset (field "controller": its path) listing states {"trigger","clip","behaviours":[class names]}: when the code
+// sets a state's trigger, the animator enters it and runs its StateMachineBehaviours' OnStateEnter at once (the state's blank clip,
+// which carries no events, is the next clip meanwhile); the state then counts as finished, so no update or exit follows.
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +11,11 @@ namespace UnityEngine
 	public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
 	public enum HumanBodyBones { LeftToes = 19, RightToes = 20 }
 
-	public class RuntimeAnimatorController : Object { }
+	public class RuntimeAnimatorController : Object
+	{
+		[Serializable] public class State { public string trigger = "", clip = ""; public string[] behaviours = new string[0]; }
+		public State[] states = new State[0];
+	}
 
 	public class AnimationEvent
 	{
@@ -53,9 +60,12 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, object> values = new Dictionary<string, object>();
 		readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
+		readonly Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]> scripts = new Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]>();
 		string state;
+		AnimationClip next;
+		[SerializeField] RuntimeAnimatorController controller;
 
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		public RuntimeAnimatorController runtimeAnimatorController { get => controller; set => controller = value; }
 		public float speed { get; set; } = 1f;
 		public bool applyRootMotion { get; set; }
 		public bool logWarnings { get; set; } = true;
@@ -95,7 +105,19 @@ namespace UnityEngine
 			Set(name, dampTime > 0f ? cur + (value - cur) * Math.Min(1f, deltaTime / dampTime) : value);
 		}
 		public void SetInteger(string name, int value) => Set(name, value);
-		public void SetTrigger(string name) { values[name] = true; state = null; }
+		public void SetTrigger(string name)
+		{
+			values[name] = true; state = null;
+			foreach (var st in controller?.states ?? new RuntimeAnimatorController.State[0])
+			{
+				if (st.trigger != name) continue;
+				if (!scripts.TryGetValue(st, out var smbs))
+					scripts[st] = smbs = Array.ConvertAll(st.behaviours, b => (StateMachineBehaviour)ScriptableObject.CreateInstance(Assets.ResolveType(b)));
+				next = new AnimationClip { name = st.clip };
+				try { foreach (var smb in smbs) smb.OnStateEnter(this, new AnimatorStateInfo(null), 0); }
+				finally { next = null; }
+			}
+		}
 		public void ResetTrigger(string name) => values[name] = false;
 
 		public void Play(string stateName) => state = stateName;
@@ -113,7 +135,7 @@ namespace UnityEngine
 			return new[] { new AnimatorClipInfo(clip) };
 		}
 
-		public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+		public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) => next == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo(next) };
 
 		// No avatar: no bone transforms.
 		public Transform GetBoneTransform(HumanBodyBones humanBoneId) => null;
