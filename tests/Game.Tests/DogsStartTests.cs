@@ -18,11 +18,9 @@ namespace Game.Tests
 
         static List<string> Run(params string[] buttons)
         {
-            string root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Game.slnx"))) root = Path.GetDirectoryName(root);
             var scenes = new List<string>();
             UnityEngine.Events.UnityAction<Scene, LoadSceneMode> seen = (s, m) => scenes.Add(s.name);
-            Start.Program.Launch("dogs", root, Path.Combine(Path.GetTempPath(), "dogs-start-" + Guid.NewGuid().ToString("N")));
+            Start.Program.Launch("dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-start-" + Guid.NewGuid().ToString("N")));
             SceneManager.sceneLoaded += seen;
             try
             {

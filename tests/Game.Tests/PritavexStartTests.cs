@@ -17,11 +17,9 @@ namespace Game.Tests
 
 		static List<string> Run(Action atTitle, params string[] buttons)
 		{
-			string root = AppContext.BaseDirectory;
-			while (!File.Exists(Path.Combine(root, "Game.slnx"))) root = Path.GetDirectoryName(root);
 			var scenes = new List<string>();
 			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> seen = (s, m) => scenes.Add(s.name);
-			Start.Program.Launch("pritavex", root, Path.Combine(Path.GetTempPath(), "pritavex-start-" + Guid.NewGuid().ToString("N")));
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-start-" + Guid.NewGuid().ToString("N")));
 			SceneManager.sceneLoaded += seen;
 			try
 			{
