@@ -20,19 +20,12 @@ namespace Game.Tests
 		// leaves (quest done, shop open, a reward in gold) is put in through the game's own calls.
 		static void ToTheCamp(int gold)
 		{
-			bool done = false;
-			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> arrive = (s, m) =>
+			World.DogsToTheCamp("dogs-shop", () =>
 			{
-				if (s.name != "Camp" || done) return;
-				done = true;
 				FlagManager.SetFlag("SF_QUEST_000", 3);
 				FlagManager.SetFlag("SF_CAMP_OPEN_SHOP", 1);
 				GameManager.AddGold(gold);
-			};
-			Start.Program.Launch("dogs", World.Root, System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dogs-shop-" + System.Guid.NewGuid().ToString("N")));
-			SceneManager.sceneLoaded += arrive;
-			try { Start.Program.Play(new[] { Enter, Enter, Enter }); }
-			finally { SceneManager.sceneLoaded -= arrive; }
+			});
 			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
 			Assert.True(MenuManager.Instance.IsActiveMenuID(MenuManager.MenuID.CAMP_ROOT));
 		}

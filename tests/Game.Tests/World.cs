@@ -19,6 +19,22 @@ namespace Game.Tests
 			throw new DirectoryNotFoundException("Game.slnx");
 		}
 
+		/// <summary>The Dogs program from its start through New Game into the camp; as the camp loads, <paramref name="arrive"/> puts in the state earlier play leaves, through the game's own calls.</summary>
+		public static void DogsToTheCamp(string save, Action arrive)
+		{
+			bool done = false;
+			UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> camp = (s, m) =>
+			{
+				if (s.name != "Camp" || done) return;
+				done = true;
+				arrive();
+			};
+			Start.Program.Launch("dogs", Root, Path.Combine(Path.GetTempPath(), save + "-" + Guid.NewGuid().ToString("N")));
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += camp;
+			try { Start.Program.Play(new[] { "Decide KeyBoard", "Decide KeyBoard", "Decide KeyBoard" }); }
+			finally { UnityEngine.SceneManagement.SceneManager.sceneLoaded -= camp; }
+		}
+
 		/// <summary>A fresh world reading the Dogs data (test data folders under tests/Game.Tests/Data first), with the master tables loaded as AppInitializer does.</summary>
 		public static void Dogs(params string[] testData)
 		{

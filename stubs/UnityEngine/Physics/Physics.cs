@@ -36,16 +36,18 @@ namespace UnityEngine
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = G) => new Collider[0];
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction q = G) => 0;
 
-        // Each fixed step: enabled colliders with a shape on different objects, one of them a trigger, whose bounds meet get
-        // OnTriggerEnter (then OnTriggerStay each step, OnTriggerExit when they part) on both objects' behaviours.
+        // Each fixed step: enabled colliders with a shape on different objects, one of them a trigger and one of them on a
+        // rigidbody (as in Unity, two static colliders send nothing), whose bounds meet get OnTriggerEnter (then
+        // OnTriggerStay each step, OnTriggerExit when they part) on both objects' behaviours.
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         internal static void Triggers()
         {
             var all = Object.FindObjectsOfType<Collider>().Where(c => c.enabled && c.bounds.size != Vector3.zero).ToList();
+            var moving = all.Select(c => c.attachedRigidbody != null).ToList();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
-                    if ((all[i].isTrigger || all[j].isTrigger) && all[i].gameObject != all[j].gameObject && all[i].bounds.Intersects(all[j].bounds)) now.Add((all[i], all[j]));
+                    if ((all[i].isTrigger || all[j].isTrigger) && (moving[i] || moving[j]) && all[i].gameObject != all[j].gameObject && all[i].bounds.Intersects(all[j].bounds)) now.Add((all[i], all[j]));
             foreach (var p in now) { var m = touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter"; Send(p.Item1, m, p.Item2); Send(p.Item2, m, p.Item1); }
             foreach (var p in touching) if (!now.Contains(p) && p.Item1 && p.Item2) { Send(p.Item1, "OnTriggerExit", p.Item2); Send(p.Item2, "OnTriggerExit", p.Item1); }
             touching = now;
