@@ -159,5 +159,33 @@ namespace Game.Tests
 			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
 			Assert.True(FlagManager.GetIntegerFlag("SF_QUEST_030") < 3);
 		}
+
+		// The main menu's Equip lists the dog's slots; the cannon slot's candidates are the bag's
+		// cannons, the compare screen sets the focused one beside what is worn, and the choice is
+		// equipped.
+		[Fact]
+		public void ACannonFromTheBagIsEquippedWithTheCompareScreen()
+		{
+			ToTheCamp();
+			SetOffToQuest030();
+			var logs = new List<string>();
+			Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) logs.Add(m + st); };
+			var cannon = ItemLotUtils.CreateFixItem("FIX_CANNON_01");
+			Bag.SendToInventory(cannon);
+			var pc = GameManager.GetActivePc();
+			Assert.Equal("VWID_C_MAME_CANNON", pc.GetEquipment(Dogs.Character.CharacterEntity.EquipSlot.WEAPON_CENTER, true).ItemId);
+			Press("OpenMainMenu", Enter);	// Equip
+			Assert.True(MenuManager.Instance.IsActiveMenuID(MenuManager.MenuID.WEAPON_EQUIP), string.Join("\n", logs));
+			Press(Down, Enter);	// the centre slot (left, centre, right, body, collar): its candidates, the first focused
+			var compare = UnityEngine.Object.FindObjectOfType<PlayerEquipWeaponMenu>().GetComponentInChildren<ItemCompareMenu>();
+			Assert.True(compare.gameObject.activeInHierarchy, string.Join("\n", logs));
+			var shown = compare.GetComponentsInChildren<MenuText>().Select(t => t.text).ToList();
+			Assert.Contains("Main Cannon", shown);	// the candidate, its mod and damage
+			Assert.Contains("Damage +5", shown);
+			Assert.Contains("Pea Shooter", shown);	// what the slot holds after the first quest
+			Press(Enter);
+			Assert.Same(cannon, pc.GetEquipment(Dogs.Character.CharacterEntity.EquipSlot.WEAPON_CENTER, true));
+			Assert.Empty(logs);
+		}
 	}
 }
