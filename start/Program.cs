@@ -15,11 +15,12 @@ namespace Start
 		{
 			if (args.Length == 0 || (args[0] != "dogs" && args[0] != "pritavex"))
 			{
-				Console.Error.WriteLine("usage: dotnet run --project start -- dogs|pritavex [buttons...]");
+				Console.Error.WriteLine("usage: dotnet run --project start -- dogs|pritavex [buttons... | screen]");
 				return 2;
 			}
 			Launch(args[0], FindRoot(), Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "standin", args[0]));
 			Play(args.Skip(1));
+			PrintScreen();
 			Console.WriteLine($"[scene] active: {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}");
 			return 0;
 		}
@@ -36,16 +37,27 @@ namespace Start
 			if (game == "dogs") DogsScenes.Launch(); else PritavexScenes.Launch();
 		}
 
-		/// <summary>Runs until the game waits for input, then presses each button in turn, one a frame, with frames between for the menus to answer.</summary>
+		/// <summary>Runs until the game waits for input, then plays each argument in turn: a chord of buttons
+		/// (EngineHost.QueueButtons' syntax) held for its time, then frames for the menus to answer; the
+		/// argument "screen" prints the screen instead.</summary>
 		public static void Play(IEnumerable<string> buttons, int framesBetween = 30)
 		{
 			EngineHost.Run(60 * 20);
 			foreach (var b in buttons)
 			{
+				if (b == "screen") { PrintScreen(); continue; }
 				EngineHost.QueueButtons(new[] { b });
-				EngineHost.Run(framesBetween);
+				EngineHost.RunUntil(() => !EngineHost.InputBusy, 60 * 3600);
+				EngineHost.Run(framesBetween - 1);
 			}
 			EngineHost.Run(60 * 10);
+		}
+
+		/// <summary>The texts the screen shows, one a line after its object's name, in drawing order.</summary>
+		public static void PrintScreen()
+		{
+			Console.WriteLine("[screen]");
+			foreach (var line in EngineHost.ScreenText()) Console.WriteLine("  " + line);
 		}
 
 		static string FindRoot()

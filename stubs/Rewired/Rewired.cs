@@ -1,7 +1,7 @@
 // Stand-in for the Rewired input plug-in: players read the engine's device stand-in (UnityEngine.EngineHost).
-// Rule: an action is pressed (GetButtonDown, GetButton) in the frame the device presses a button of the
-// action's name, and released (GetButtonUp) in the next frame. An axis reads +1 in a frame that presses
-// "+Axis" or "Axis", -1 for "-Axis", else 0.
+// Rule: an action is held (GetButton) while the device holds a button of the action's name, pressed
+// (GetButtonDown) in its first frame and released (GetButtonUp) in the frame after its last. An axis reads
+// +1 while "+Axis" or "Axis" is held, -1 while "-Axis" is, else 0.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -27,13 +27,13 @@ namespace Rewired
 	{
 		public bool GetButtonDown(string actionName) { return EngineHost.ButtonDown(actionName); }
 
-		public bool GetButton(string actionName) { return EngineHost.ButtonDown(actionName); }
+		public bool GetButton(string actionName) { return EngineHost.ButtonHeld(actionName); }
 
 		public bool GetButtonUp(string actionName) { return EngineHost.ButtonUp(actionName); }
 
 		public float GetAxis(string actionName)
 		{
-			return EngineHost.ButtonDown(actionName) || EngineHost.ButtonDown("+" + actionName) ? 1f : EngineHost.ButtonDown("-" + actionName) ? -1f : 0f;
+			return EngineHost.ButtonHeld(actionName) || EngineHost.ButtonHeld("+" + actionName) ? 1f : EngineHost.ButtonHeld("-" + actionName) ? -1f : 0f;
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace UnityEngine
 		{
 			foreach (var g in live) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
 			live.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); destroys.Clear(); asyncOps.Clear();
-			buttons.Clear(); CurrentButton = PreviousButton = null;
+			chords.Clear(); held.Clear(); ups.Clear(); chordLast = 0;
 			building = null; assetMode = 0; quitting = false; phase = Idle;
 			Time.Reset();
 			Random.InitState(0);
@@ -47,8 +47,7 @@ namespace UnityEngine
 			Time._delta = Math.Min(1f / 60f, Time.maximumDeltaTime) * Time.timeScale;
 			Time._time += Time._delta;
 			Time._unscaled += 1f / 60f;
-			PreviousButton = CurrentButton;
-			CurrentButton = buttons.Count > 0 ? buttons.Dequeue() : null;
+			StepInput();
 			foreach (var op in asyncOps.ToArray()) { asyncOps.Remove(op); op.Finish(); }
 			phase = Fixed;
 			for (int n = 0; n < 8 && Time.fixedDeltaTime > 0f && Time._fixedTime + Time.fixedDeltaTime <= Time._time + 1e-6f; n++)
@@ -94,14 +93,36 @@ namespace UnityEngine
 		/// <summary>Registers the root behaviours that the start puts in when SceneManager loads the named scene.</summary>
 		public static void OnSceneLoad(string sceneName, Action<Scene> putRoots) { sceneRoots[sceneName] = putRoots; }
 
-		// Input device: one queued press a frame.
-		static readonly Queue<string> buttons = new Queue<string>();
-		public static void QueueButtons(IEnumerable<string> names) { foreach (var n in names) buttons.Enqueue(n); }
-		public static string CurrentButton { get; private set; }
-		internal static string PreviousButton { get; private set; }
-		public static bool ButtonDown(string name) => Same(CurrentButton, name);
-		internal static bool ButtonUp(string name) => Same(PreviousButton, name) && !Same(CurrentButton, name);
-		static bool Same(string a, string b) => a != null && string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+		// Input device. Each queued entry is a chord, started when the one before is released: names joined
+		// by '&' go down together; "name@s" holds that one for s seconds, else for one frame; "-" presses
+		// nothing (a wait). A name reads as held (GetButton/GetAxis) while down, as pressed (GetButtonDown)
+		// in its first frame and as released (GetButtonUp) in the frame after its last.
+		static readonly Queue<string> chords = new Queue<string>();
+		static readonly Dictionary<string, (int down, int last)> held = new Dictionary<string, (int, int)>(StringComparer.OrdinalIgnoreCase);
+		static readonly Dictionary<string, int> ups = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		static int chordLast;
+		public static void QueueButtons(IEnumerable<string> names) { foreach (var n in names) chords.Enqueue(n); }
+		/// <summary>A queued chord waits or one is still down.</summary>
+		public static bool InputBusy => chords.Count > 0 || chordLast > Time._frame;
+		public static bool ButtonHeld(string name) => held.ContainsKey(name);
+		public static bool ButtonDown(string name) => held.TryGetValue(name, out var h) && h.down == Time._frame;
+		public static bool ButtonUp(string name) => ups.TryGetValue(name, out var f) && f == Time._frame;
+		public static bool AnyButton(bool firstFrame) => held.Values.Any(h => !firstFrame || h.down == Time._frame);
+		static void StepInput()
+		{
+			int now = Time._frame;
+			foreach (var k in held.Where(h => h.Value.last < now).Select(h => h.Key).ToArray()) { held.Remove(k); ups[k] = now; }
+			if (chordLast >= now || chords.Count == 0) return;
+			chordLast = now;
+			foreach (var part in chords.Dequeue().Split('&'))
+			{
+				int at = part.LastIndexOf('@');
+				string name = at > 0 ? part.Substring(0, at) : part;
+				int frames = at > 0 ? Math.Max(1, (int)Math.Round(float.Parse(part.Substring(at + 1), System.Globalization.CultureInfo.InvariantCulture) * 60f)) : 1;
+				chordLast = Math.Max(chordLast, now + frames - 1);
+				if (name != "-" && name.Length > 0) held[name] = (now, now + frames - 1);
+			}
+		}
 
 		internal static void Quit() { if (quitting) return; quitting = true; foreach (var mb in behaviours.ToArray()) Call(mb, "OnApplicationQuit"); }
 

@@ -58,28 +58,28 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		public static bool GetKey(KeyCode key) => EngineHost.ButtonDown(key.ToString());
-		public static bool GetKey(string name) => EngineHost.ButtonDown(name);
+		public static bool GetKey(KeyCode key) => EngineHost.ButtonHeld(key.ToString());
+		public static bool GetKey(string name) => EngineHost.ButtonHeld(name);
 		public static bool GetKeyDown(KeyCode key) => EngineHost.ButtonDown(key.ToString());
 		public static bool GetKeyDown(string name) => EngineHost.ButtonDown(name);
 		public static bool GetKeyUp(KeyCode key) => EngineHost.ButtonUp(key.ToString());
 		public static bool GetKeyUp(string name) => EngineHost.ButtonUp(name);
-		public static bool GetButton(string buttonName) => EngineHost.ButtonDown(buttonName);
+		public static bool GetButton(string buttonName) => EngineHost.ButtonHeld(buttonName);
 		public static bool GetButtonDown(string buttonName) => EngineHost.ButtonDown(buttonName);
 		public static bool GetButtonUp(string buttonName) => EngineHost.ButtonUp(buttonName);
-		/// <summary>1 while the axis name (or "+name") is pressed, -1 while "-name" is, else 0.</summary>
-		public static float GetAxis(string axisName) => EngineHost.ButtonDown(axisName) || EngineHost.ButtonDown("+" + axisName) ? 1f : EngineHost.ButtonDown("-" + axisName) ? -1f : 0f;
+		/// <summary>1 while the axis name (or "+name") is held, -1 while "-name" is, else 0.</summary>
+		public static float GetAxis(string axisName) => EngineHost.ButtonHeld(axisName) || EngineHost.ButtonHeld("+" + axisName) ? 1f : EngineHost.ButtonHeld("-" + axisName) ? -1f : 0f;
 		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-		public static bool GetMouseButton(int button) => EngineHost.ButtonDown("Mouse" + button);
+		public static bool GetMouseButton(int button) => EngineHost.ButtonHeld("Mouse" + button);
 		public static bool GetMouseButtonDown(int button) => EngineHost.ButtonDown("Mouse" + button);
 		public static bool GetMouseButtonUp(int button) => EngineHost.ButtonUp("Mouse" + button);
-		public static bool anyKey => EngineHost.CurrentButton != null;
-		public static bool anyKeyDown => EngineHost.CurrentButton != null;
+		public static bool anyKey => EngineHost.AnyButton(false);
+		public static bool anyKeyDown => EngineHost.AnyButton(true);
 		public static Vector3 mousePosition => Vector3.zero;
 		public static Vector2 mouseScrollDelta => Vector2.zero;
 		public static string[] GetJoystickNames() => new string[0];
 	}
 
-	/// <summary>The keys the project names; Input reads EngineHost.ButtonDown of the member's name.</summary>
+	/// <summary>The keys the project names; Input reads the host device's button of the member's name.</summary>
 	public enum KeyCode { None, E, Escape, F7, L, LeftAlt, Q, R, RightAlt, Space, T }
 }
