@@ -67,9 +67,10 @@ namespace Game.Tests
 			Assert.Equal(40, (int)entity.Hp);
 			Assert.Same(enemy, dog.GetTarget());
 
-			// the shell lands on it: struck from behind, the cannon's 20-30 doubles, enough to kill
+			// the shell comes down on it and bursts on its body: struck from behind, the cannon's 20-30
+			// doubles, enough to kill
 			var shell = Fire(run, cannon);
-			Assert.True(((dynamic)(shell.transform.position - enemy.transform.position)).magnitude < 0.5f);
+			Assert.True(((dynamic)(shell.transform.position - enemy.transform.position)).magnitude < 1.5f);
 			Assert.Equal(0, (int)entity.Hp);
 			Assert.True(run.RunUntil(() => run.Find("Dogs.Character.EnemyBrain") == null, 60));
 			Assert.Null(dog.GetTarget());

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's physics queries (plain: no physics world, so every query hits nothing; triggers meet by bounds).
+// Stand-in for UnityEngine's physics queries (plain: no physics world; the sphere overlap and sweep that bullets use test
+// colliders' bounds, every other query hits nothing; triggers meet by bounds).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,12 +30,46 @@ namespace UnityEngine
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Inf, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = G) => new RaycastHit[0];
         public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = Inf, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = G) => new RaycastHit[0];
         public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = Inf, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = G) => 0;
-        public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = Inf, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = G) => 0;
         public static RaycastHit[] BoxCastAll(Vector3 center, Vector3 halfExtents, Vector3 direction, Quaternion orientation = default, float maxDistance = Inf, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = G) => new RaycastHit[0];
         public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layermask = DefaultRaycastLayers, QueryTriggerInteraction q = G) => false;
         public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = G) => false;
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = G) => new Collider[0];
-        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction q = G) => 0;
+        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction q = G)
+        {
+            int n = 0;
+            foreach (var c in Shapes(layerMask))
+                if (n < results.Length && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius) results[n++] = c;
+            return n;
+        }
+
+        // The sweep meets a collider where the ray enters its bounds grown by the radius; as in Unity, one the sphere
+        // already overlaps at the start is reported at distance 0 with a zero point and the normal against the sweep.
+        public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance = Inf, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = G)
+        {
+            int n = 0;
+            foreach (var c in Shapes(layerMask))
+            {
+                if (n >= results.Length) break;
+                var b = c.bounds;
+                if ((b.ClosestPoint(ray.origin) - ray.origin).sqrMagnitude <= radius * radius) { results[n++] = new RaycastHit { collider = c, distance = 0f, point = Vector3.zero, normal = -ray.direction }; continue; }
+                b.Expand(2f * radius);
+                float enter = 0f, exit = maxDistance;
+                for (int i = 0; i < 3 && enter <= exit; i++)
+                {
+                    float o = ray.origin[i], d = ray.direction[i], lo = b.min[i], hi = b.max[i];
+                    if (Math.Abs(d) < 1e-6f) { if (o < lo || o > hi) enter = float.MaxValue; continue; }
+                    float t1 = (lo - o) / d, t2 = (hi - o) / d;
+                    enter = Math.Max(enter, Math.Min(t1, t2));
+                    exit = Math.Min(exit, Math.Max(t1, t2));
+                }
+                if (enter <= exit) results[n++] = new RaycastHit { collider = c, distance = enter, point = c.bounds.ClosestPoint(ray.GetPoint(enter)), normal = -ray.direction };
+            }
+            return n;
+        }
+
+        // Enabled colliders with a shape on the mask's layers.
+        static IEnumerable<Collider> Shapes(int layerMask) =>
+            Object.FindObjectsOfType<Collider>().Where(c => c.enabled && c.bounds.size != Vector3.zero && (layerMask & (1 << c.gameObject.layer)) != 0);
 
         // Each fixed step: enabled colliders with a shape on different objects, one of them a trigger, whose bounds meet get
         // OnTriggerEnter (then OnTriggerStay each step, OnTriggerExit when they part) on both objects' behaviours.
