@@ -349,6 +349,8 @@ namespace Garvaren.UI
                 {
                     _menuCursor = gameObject.AddComponent<MenuCursorBase>();
                     _menuCursor.Initualize();
+                    _dummyCursorTargetUp.OnFocus.AddListener(t => UpLimit());
+                    _dummyCursorTargetDown.OnFocus.AddListener(t => DonwLimit());
                     _menuCursor.ForceMove(forcusMenuCursorTarget);
                 }
                 else
