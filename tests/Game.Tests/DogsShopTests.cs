@@ -17,8 +17,9 @@ namespace Game.Tests
 		const string Enter = "Decide KeyBoard", Back = "Cancel KeyBoard", Down = "Cursor Down", Left = "Cursor Left";
 
 		// The program from its start through New Game; as the camp loads, the state the first quest
-		// leaves (quest done, shop open, a reward in gold) is put in through the game's own calls.
-		static void ToTheCamp(int gold)
+		// leaves (quest done, shop open, a reward in gold, and the camp's other menus that are asked
+		// for opened) is put in through the game's own calls.
+		internal static void ToTheCamp(int gold, params string[] open)
 		{
 			bool done = false;
 			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> arrive = (s, m) =>
@@ -28,6 +29,7 @@ namespace Game.Tests
 				FlagManager.SetFlag("SF_QUEST_000", 3);
 				FlagManager.SetFlag("SF_CAMP_OPEN_SHOP", 1);
 				GameManager.AddGold(gold);
+				foreach (var flag in open) FlagManager.SetFlag(flag, 1);
 			};
 			Start.Program.Launch("dogs", World.Root, System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dogs-shop-" + System.Guid.NewGuid().ToString("N")));
 			SceneManager.sceneLoaded += arrive;
@@ -37,12 +39,12 @@ namespace Game.Tests
 			Assert.True(MenuManager.Instance.IsActiveMenuID(MenuManager.MenuID.CAMP_ROOT));
 		}
 
-		static void Press(params string[] buttons)
+		internal static void Press(params string[] buttons)
 		{
 			foreach (var b in buttons) { EngineHost.QueueButtons(new[] { b }); EngineHost.Run(30); }
 		}
 
-		static InventoryManager Bag => Singleton<InventoryManager>.Instance;
+		internal static InventoryManager Bag => Singleton<InventoryManager>.Instance;
 
 		// Camp menu: Quest, Shop, ...; shop: Buy, Sell, ...; buy: Weapons first, the Main Cannon (100 G) first.
 		static readonly string[] ToTheCannon = { Down, Enter, Enter, Enter, Enter };
