@@ -10,6 +10,7 @@ namespace Start
 		public static void Launch()
 		{
 			foreach (var s in new[] { "GameManager", "Title", "Empty", "OP_map", "OP_event", "OP_enemy", "OP_sound" }) EngineHost.OnSceneLoad(s, _ => Put(s));
+			foreach (var s in new[] { "IB_map", "IB_event", "IB_enemy", "IB_sound" }) EngineHost.OnSceneLoad(s, _ => Put(s));
 			Put("Launch");
 		}
 
