@@ -3,6 +3,7 @@ using System.IO;
 using Pritavex.Battle;
 using Pritavex.Character;
 using Pritavex.Core;
+using Pritavex.Item;
 using Pritavex.Map;
 using Pritavex.UI;
 using UnityEngine;
@@ -172,6 +173,26 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => player.GetEntity().Hp < playerHp, 1200));
 			Assert.True(EngineHost.RunUntil(() => player.IsWaitingBattleActionMenu && ActionMenu.Instance.IsOpened, 1200));
 			Assert.True(BattleManager.IsInWar);
+		}
+
+		// Attack by buttons until the rat falls: its gold, its exp (level 2 at 10) and one of its two lots in the bag.
+		[Fact]
+		public void AttacksByButtonsWinTheBattleWithGoldExpALevelAndLoot()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
+			var member = GameManager.Instance.GetPartyMenber(0);
+			for (int turns = 0; !enemy.GetBattleBrain().IsDead; turns++)
+			{
+				Assert.True(turns < 20);
+				Decide(); Decide(); Decide();
+				Assert.True(EngineHost.RunUntil(() => enemy.GetBattleBrain().IsDead || (GameManager.Instance.GetPlayerBrain(false).IsWaitingBattleActionMenu && ActionMenu.Instance.IsOpened), 2400));
+			}
+			Assert.True(EngineHost.RunUntil(() => !BattleManager.IsInWar, 600));
+			Assert.Equal(7, GameManager.Instance.Gold);
+			Assert.Equal(12, member.Exp);
+			Assert.Equal(2, member.Level);
+			Assert.Single(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>(), i => i.ItemId == "HOID_HEAL_010" || i.ItemId == "HOID_GRENADE_010");
 		}
 	}
 }
