@@ -150,12 +150,15 @@ namespace Game.Tests
 			Assert.True(BattleManager.IsInWar);
 			Assert.Same(player.GetBattleBrain(), enemy.GetBattleBrain().GetTarget());
 		}
-		/// <summary>Presses Decide on the open action menu once its input lock (0.3 s) and the list's slide have passed.</summary>
-		static void Decide()
+		/// <summary>Presses each button in turn on the open action menu once its input lock (0.3 s) and the list's slide have passed.</summary>
+		static void Press(params string[] buttons)
 		{
-			EngineHost.Run(60);
-			EngineHost.QueueButtons(new[] { "Decide" });
-			EngineHost.Run(60);
+			foreach (var b in buttons)
+			{
+				EngineHost.Run(60);
+				EngineHost.QueueButtons(new[] { b });
+				EngineHost.Run(60);
+			}
 		}
 
 		// By buttons: Attack, the first weapon, the focused enemy. The shot (its effect fired by the attack state's script
@@ -168,7 +171,7 @@ namespace Game.Tests
 			var player = (HumanBrain)GameManager.Instance.GetPlayerBrain(false);
 			Assert.True(ActionMenu.Instance.IsOpened);
 			int enemyHp = enemy.GetEntity().Hp, playerHp = player.GetEntity().Hp;
-			Decide(); Decide(); Decide();	// Attack -> weapon -> target
+			Press("Decide", "Decide", "Decide");	// Attack -> weapon -> target
 			Assert.True(EngineHost.RunUntil(() => enemy.GetEntity().Hp < enemyHp, 600));
 			Assert.True(EngineHost.RunUntil(() => player.GetEntity().Hp < playerHp, 1200));
 			Assert.True(EngineHost.RunUntil(() => player.IsWaitingBattleActionMenu && ActionMenu.Instance.IsOpened, 1200));
@@ -185,7 +188,7 @@ namespace Game.Tests
 			for (int turns = 0; !enemy.GetBattleBrain().IsDead; turns++)
 			{
 				Assert.True(turns < 20);
-				Decide(); Decide(); Decide();
+				Press("Decide", "Decide", "Decide");
 				Assert.True(EngineHost.RunUntil(() => enemy.GetBattleBrain().IsDead || (GameManager.Instance.GetPlayerBrain(false).IsWaitingBattleActionMenu && ActionMenu.Instance.IsOpened), 2400));
 			}
 			Assert.True(EngineHost.RunUntil(() => !BattleManager.IsInWar, 600));
@@ -193,6 +196,32 @@ namespace Game.Tests
 			Assert.Equal(12, member.Exp);
 			Assert.Equal(2, member.Level);
 			Assert.Single(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>(), i => i.ItemId == "HOID_HEAL_010" || i.ItemId == "HOID_GRENADE_010");
+		}
+
+		// Skill, its second entry (Smoke Bomb), the rat: the rat carries the skill's blinding buff and the skill has one use left.
+		[Fact]
+		public void ASkillChosenOnTheActionMenuBlindsTheEnemyAndSpendsAUse()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>().GetBattleBrain();
+			var skill = GameManager.Instance.GetPartyMenber(0).GetLearnedSkill("SMOKE_BOMB");
+			Press("Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Decide", "Decide");
+			Assert.True(EngineHost.RunUntil(() => enemy.FindBuff("BF_SMOKE_PG") != null, 600));
+			Assert.Equal(-20, enemy.FindBuff("BF_SMOKE_PG").Accuracy);
+			Assert.Equal(1, skill.GetRemainningCount());
+		}
+
+		// Item, the grenade in the bag, the rat: the grenade leaves the bag and its blast lowers the rat's HP.
+		[Fact]
+		public void AnItemChosenOnTheActionMenuLeavesTheBagAndHurtsTheEnemy()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>().GetEntity();
+			GameManager.Instance.AddItemIntoInventory(ItemHumanOtherEntity.Create("HOID_GRENADE_010"));
+			int hp = enemy.Hp;
+			Press("Cursor Down", "Decide", "Decide", "Decide");
+			Assert.True(EngineHost.RunUntil(() => enemy.Hp < hp, 600));
+			Assert.Empty(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>());
 		}
 	}
 }
