@@ -63,6 +63,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EachTabOpensInTurnAndTheMenuStillCloses()
+		{
+			OnTheField("OpenMainMenu", "MainTab Next");
+			Assert.Equal("TRAVEL", Text(Cursor, "TF"));
+			Press("MainTab Next");
+			Assert.Equal("Sub", Cursor.transform.parent.name);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<ItemMenu>());
+			Press("MainTab Next");
+			// the data tab opens on the records, and the wanted list holds MmWanted's rows
+			Assert.Equal("Achieve", Cursor.name);
+			Press("Cursor Down");
+			Press("Decide");
+			Assert.Equal(2, Cursor.transform.parent.Cast<Transform>().Count(t => t.name == "Row(Clone)"));
+			Press("MainTab Next");
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<StatusMenu>());
+			Press("OpenMainMenu");
+			Assert.False(MenuOpen);
+			Assert.False(MenuCursor.Instance.IsUserInputLocked);
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
 		public void CancelClosesOneLevelAtATime()
 		{
 			OnTheField("OpenMainMenu", "Decide");
