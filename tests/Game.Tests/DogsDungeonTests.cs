@@ -49,6 +49,8 @@ namespace Game.Tests
 			Assert.Same(run.Call("Dogs.Core.GameManager", "GetActivePc"), dog.GetComponent(run.T("Dogs.Character.DogBrain")).GetEntity());
 			Assert.Equal(tiles[0].transform.Find("PlayerSpawn").position, dog.transform.position);
 			Assert.NotEqual(tiles[2].transform.position, dog.transform.position);
+			// the opening quest's first floor leaves the dog with 30 HP
+			Assert.Equal(30, (int)dog.GetComponent(run.T("Dogs.Character.DogBrain")).GetEntity().Hp);
 
 			// the dungeon HUD is open on the player's status
 			Assert.True(run.Find("Garvaren.UI.PlayerStatusHudController").gameObject.activeInHierarchy);

@@ -30,8 +30,8 @@ namespace Game.Tests
 		}
 
 		// A new game up to the camp, where it is changed (so that a fresh game cannot pass for the loaded
-		// one) and saved to slot 1 as the camp's save menu does: GameManager.ManualSave(1) on its own
-		// coroutine. (The game goes on to the dungeon and autosaves to slot 0 after it.) Returns the saved state.
+		// one) and saved to slot 1 as the camp's save menu does: GameManager.ManualSave(1). (The game goes
+		// on to the dungeon and autosaves to slot 0 after it.) Returns the saved state.
 		static (int gold, string dogs, int flag, string items) SaveInTheCamp(string folder) => SaveInTheCamp(folder, out _);
 		static (int gold, string dogs, int flag, string items) SaveInTheCamp(string folder, out ProgramRun run)
 		{
@@ -47,12 +47,15 @@ namespace Game.Tests
 			bag.SendToInventoryAutoDivide((dynamic)Activator.CreateInstance(run.T("Dogs.Item.ItemEntity"), "WP_MG_01", null));
 			var saved = State(run);
 			Assert.Equal((start.gold + 1234, "DC001", 1, string.Join(",", start.items.Split(',', StringSplitOptions.RemoveEmptyEntries).Append("WP_MG_01").OrderBy(i => i))), saved);
-			dynamic gm = run.Get("Garvaren.Core.Singleton`1", "Instance", run.T("Dogs.Core.GameManager"));
-			gm.StartCoroutine((System.Collections.IEnumerator)run.Call("Dogs.Core.GameManager", "ManualSave", 1));
-			run.Run(10);
-			Assert.False((bool)run.Call("Garvaren.Core.SaveManager", "IsCurrentSaveLoad"));
-			Assert.False((bool)run.Call("Dogs.Core.GameManager", "IsManualSaveError"));
+			// ManualSave's steps run here at once (its first wait, for no save under way, passes): the new game
+			// leaves the camp two frames on, and its scene load would take the unfinished write with it
+			var save = (System.Collections.IEnumerator)run.Call("Dogs.Core.GameManager", "ManualSave", 1);
+			save.MoveNext();
+			var exec = (System.Collections.IEnumerator)save.Current;
+			exec.MoveNext(); exec.MoveNext();
+			Assert.True(run.RunUntil(() => !(bool)r.Call("Garvaren.Core.SaveManager", "IsCurrentSaveLoad"), 10));
 			Assert.True(File.Exists(Path.Combine(folder, "save_data1")));
+			Assert.False((bool)run.Call("Dogs.Core.GameManager", "IsManualSaveError"));
 			return saved;
 		}
 

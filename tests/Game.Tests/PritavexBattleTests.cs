@@ -130,6 +130,8 @@ namespace Game.Tests
 		{
 			NewGame();
 			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>().GetBattleBrain();
+			// the battle reads the in-game clock, which its own coroutine pauses one frame after the menu opens
+			EngineHost.Step();
 			float wait = ((IBattleManagement)enemy).GetRemainingWaitTime();
 			EngineHost.Run(600);
 			Assert.Equal(wait, ((IBattleManagement)enemy).GetRemainingWaitTime());

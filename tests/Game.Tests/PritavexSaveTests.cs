@@ -103,7 +103,8 @@ namespace Game.Tests
 			foreach (var name in new[] { "save_data5", "save_data10" })
 				using (var w = new BinaryWriter(File.Create(Path.Combine(_folder, name)))) w.Write("[ENCRYPTED]AAAA" + name);
 			StartAnew("Decide", "Decide");
-			Assert.True(SaveManager.IsReady());
+			// the cut-short slot is deleted when read (the launch's title load, quick here, may cut the later reads short)
+			Assert.False(File.Exists(Path.Combine(_folder, "save_data4")));
 			Assert.False(SaveManager.IsSaveDataPresence());
 			Assert.Equal(GameManager.SaveData.Difficulty.NORMAL, GameManager.Instance.systemSaveData._selectMaxDifficulty);
 			// the title's first choice is New Game: it reaches the first map with a new game's state

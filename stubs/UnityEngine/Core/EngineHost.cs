@@ -306,9 +306,10 @@ namespace UnityEngine
 				if (c.done) return;
 				if (!more) { c.stack.Pop(); continue; }
 				var y = top.Current;
-				if (y is IEnumerator ie) { c.stack.Push(ie); continue; }
+				if (y is IEnumerator ie && !(y is CustomYieldInstruction)) { c.stack.Push(ie); continue; }
 				c.wait = y; c.yieldFrame = Time._frame; c.yieldPhase = phase;
 				if (y is WaitForSeconds w) c.resumeAt = Time._time + w.seconds;
+				if (y is WaitForSecondsRealtime r) r.Begin();
 				return;
 			}
 			c.done = true;
@@ -327,6 +328,7 @@ namespace UnityEngine
 				case Coroutine co: return co.done;
 				case AsyncOperation op: return op.isDone;
 				case WaitForSeconds _: return Time._frame > c.yieldFrame && Time._time + 1e-5f >= c.resumeAt;
+				case CustomYieldInstruction cy: return Time._frame > c.yieldFrame && !cy.keepWaiting;
 				default: return Time._frame > c.yieldFrame;
 			}
 		}

@@ -56,6 +56,8 @@ namespace UnityEngine
 		float until = -1f;
 		readonly float waitTime;
 		public WaitForSecondsRealtime(float time) { waitTime = time; }
+		// The coroutine that yields it starts the clock.
+		internal void Begin() => until = Time.realtimeSinceStartup + waitTime;
 		public override bool keepWaiting
 		{
 			get
