@@ -165,7 +165,7 @@ namespace HutongGames.PlayMaker
 			var name = (string)jo["$class"];
 			var type = objectType;
 			if (name != null)
-				foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (var asm in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(FsmStateAction).Assembly).Assemblies)
 					if ((type = asm.GetType(name) ?? asm.GetType("HutongGames.PlayMaker.Actions." + name)) != null) break;
 			if (type == null) { Debug.LogError("Unknown FSM action class '" + name + "': the action is left out."); return null; }
 			var action = (FsmStateAction)Activator.CreateInstance(type);
