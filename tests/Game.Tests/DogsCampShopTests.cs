@@ -1,14 +1,17 @@
 using System.Linq;
 using System.Reflection;
 using Dogs.Core;
+using Dogs.Item;
 using Garvaren.Core;
 using Garvaren.UI;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
 	// The Dogs camp's other shops: the exchange trades an item for dog tags (counted in a flag) and
-	// refuses a trade the tags do not cover; the customize shop works on an item's mods for tickets.
+	// refuses a trade the tags do not cover; the customize shop re-rolls an item's mods for a ticket
+	// and gold (refused without the ticket) and ranks a mod up for a stone.
 	[Collection("EngineHost")]
 	public class DogsCampShopTests
 	{
@@ -39,6 +42,56 @@ namespace Game.Tests
 			Assert.False(MenuManager.Instance.IsDialogOpen());
 			Assert.Equal(2, FlagManager.GetIntegerFlag(Tags));
 			Assert.Single(DogsShopTests.Bag.GetInventoryItems(), i => i.ItemId == "WP_MG_01");
+		}
+
+		static int Held(string id) => DogsShopTests.Bag.GetStackInventoryCount(id);
+
+		// Moves a list's cursor down to a row and chooses it.
+		static void Choose(MenuListModule list, string row)
+		{
+			for (int i = 0; i < 10 && list.GetComponent<MenuCursorBase>().Current.name != "Factor:" + row; i++) DogsShopTests.Press(Down);
+			DogsShopTests.Press(Enter);
+		}
+
+		[Fact]
+		public void TheCustomizeShopRerollsModsForATicketAndGoldAndRanksAModUp()
+		{
+			DogsShopTests.ToTheCamp(100, "SF_CAMP_OPEN_CUSTOMIZE_SHOP", "SF_EXTEND_FLAG_006");
+			var cannon = new ItemEntity("WP_CANNON_01");
+			var gun = new ItemEntity("WP_MG_01");
+			gun.AddModEntity(new ModEntity("MOD_ATTACK_LV1"));
+			DogsShopTests.Bag.SendToInventory(cannon);
+			DogsShopTests.Bag.SendToInventory(gun);
+			DogsShopTests.Bag.SendToStackInventory(new ItemEntity("DOID_MODTICKET"));
+			DogsShopTests.Bag.SendToStackInventory(new ItemEntity("DOID_EXTEND_ITEM_024"));
+
+			// Customize (under Quests, Shop); re-roll the mods; the cannon: half its price (100 G) and a ticket
+			DogsShopTests.Press(Down, Down, Enter, Enter);
+			var shop = Object.FindObjectOfType<CustomizeShopMenu>();
+			var items = (MenuListModule)typeof(CustomizeShopMenu).GetField("_menuListModule", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shop);
+			Choose(items, (string)cannon.PublicName);
+			DogsShopTests.Press(Left, Enter);
+			Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.IsActiveMenuID(MenuManager.MenuID.ITEM_COMPARE), 60 * 5));
+			Assert.Single(cannon.GetModEntitys());
+			Assert.Equal(50, GameManager.Gold);
+			Assert.Equal(0, Held("DOID_MODTICKET"));
+
+			// again, with no ticket left: refused
+			DogsShopTests.Press("Cancel KeyBoard");
+			Choose(items, (string)cannon.PublicName);
+			Assert.Equal(UiUtils.GetTextSwapStrings(UiUtils.GetTextMessageMaster("CUSTOMIZE_SHOP_DIALOG_ITEM"), (string)MasterManager.Items.Find("DOID_MODTICKET").PublicName), Dialog());
+			DogsShopTests.Press(Enter, "Cancel KeyBoard");
+			Assert.Single(cannon.GetModEntitys());
+			Assert.Equal(50, GameManager.Gold);
+
+			// rank up (second): the machine gun's mod, its first slot, for a stone
+			DogsShopTests.Press(Down, Enter);
+			Choose(items, (string)gun.PublicName);
+			DogsShopTests.Press(Enter, Left, Enter);
+			Assert.True(EngineHost.RunUntil(() => MenuManager.Instance.IsActiveMenuID(MenuManager.MenuID.ITEM_COMPARE), 60 * 5));
+			Assert.Equal("MOD_ATTACK_LV2", Assert.Single(gun.GetModEntitys()).ModId);
+			Assert.Equal(0, Held("DOID_EXTEND_ITEM_024"));
+			Assert.Equal(50, GameManager.Gold);
 		}
 	}
 }
