@@ -1947,6 +1947,8 @@ namespace Garvaren.UI
 							MenuOpen(MenuID.OPTION);
 						}
 					}
+				} else if (Input.GetButtonUp("DebugMenu")) {
+					MenuOpen(MenuID.DEBUG_ROOT);
 				}
 			}
 
