@@ -129,6 +129,8 @@ namespace HutongGames.PlayMaker
 		[NonSerialized] public Fsm Fsm;
 		[NonSerialized] internal bool Entered;
 		public bool Finished { get; internal set; }
+		/// <summary>The GameObject of the PlayMakerFSM running this action.</summary>
+		public GameObject Owner { get { return Fsm.Owner.gameObject; } }
 
 		public virtual void Reset() { }
 		public virtual void OnEnter() { }

@@ -12,6 +12,7 @@ public class FsmTemplate : ScriptableObject
 public class PlayMakerFSM : MonoBehaviour
 {
 	[SerializeField] private Fsm fsm = new Fsm();
+	[SerializeField] private FsmTemplate fsmTemplate; // a view may name a template (EventScript/...) instead of its own Fsm
 
 	public Fsm Fsm { get { return fsm; } }
 	public FsmVariables FsmVariables { get { return fsm.Variables; } }
@@ -22,6 +23,7 @@ public class PlayMakerFSM : MonoBehaviour
 	public void SetFsmTemplate(FsmTemplate template)
 	{
 		fsm.Stop();
+		fsmTemplate = template;
 		fsm = template != null && template.fsm != null ? template.fsm.Copy() : new Fsm();
 		fsm.Owner = this;
 	}
@@ -32,7 +34,7 @@ public class PlayMakerFSM : MonoBehaviour
 
 	Fsm Own() { fsm.Owner = this; return fsm; }
 
-	void Awake() { if (fsm.Owner != this) fsm = fsm.Copy(); } // an instantiated copy of this component runs its own Fsm
+	void Awake() { if (fsmTemplate != null && fsm.Owner != this) SetFsmTemplate(fsmTemplate); else if (fsm.Owner != this) fsm = fsm.Copy(); } // an instantiated copy of this component runs its own Fsm
 
 	void Start() { Own().Start(); }
 
