@@ -1660,7 +1660,7 @@ namespace Pritavex.Core
             }
             else
             {
-                throw new InvalidProgramException();
+                throw new ArgumentException();
             }
         }
 
