@@ -55,6 +55,7 @@ namespace Game.Tests
 		{
 			ForgetGoneFighters();
 			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-battle-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess(); // the defeat's map jump saves
 			Start.Program.Play(new[] { "Decide", "Decide" });
 			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
 			Assert.Equal(EnemyAiController.State.NORMAL, enemy.GetAi().AiState);
@@ -178,6 +179,22 @@ namespace Game.Tests
 			Assert.True(BattleManager.IsInWar);
 		}
 
+		/// <summary>Attack by buttons (the first weapon, the focused enemy) turn after turn until the condition holds; nothing is pressed once it does.</summary>
+		static void AttackUntil(Func<bool> done)
+		{
+			for (int turns = 0; !done(); turns++)
+			{
+				Assert.True(turns < 20);
+				for (int i = 0; i < 3; i++)
+				{
+					if (EngineHost.RunUntil(done, 60)) return;
+					EngineHost.QueueButtons(new[] { "Decide" });
+					if (EngineHost.RunUntil(done, 60)) return;
+				}
+				Assert.True(EngineHost.RunUntil(() => done() || (GameManager.Instance.GetPlayerBrain(false).IsWaitingBattleActionMenu && ActionMenu.Instance.IsOpened), 2400));
+			}
+		}
+
 		// Attack by buttons until the rat falls: its gold, its exp (level 2 at 10) and one of its two lots in the bag.
 		[Fact]
 		public void AttacksByButtonsWinTheBattleWithGoldExpALevelAndLoot()
@@ -185,12 +202,7 @@ namespace Game.Tests
 			NewGame();
 			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
 			var member = GameManager.Instance.GetPartyMenber(0);
-			for (int turns = 0; !enemy.GetBattleBrain().IsDead; turns++)
-			{
-				Assert.True(turns < 20);
-				Press("Decide", "Decide", "Decide");
-				Assert.True(EngineHost.RunUntil(() => enemy.GetBattleBrain().IsDead || (GameManager.Instance.GetPlayerBrain(false).IsWaitingBattleActionMenu && ActionMenu.Instance.IsOpened), 2400));
-			}
+			AttackUntil(() => enemy.GetBattleBrain().IsDead);
 			Assert.True(EngineHost.RunUntil(() => !BattleManager.IsInWar, 600));
 			Assert.Equal(7, GameManager.Instance.Gold);
 			Assert.Equal(12, member.Exp);
@@ -222,6 +234,25 @@ namespace Game.Tests
 			Press("Cursor Down", "Decide", "Decide", "Decide");
 			Assert.True(EngineHost.RunUntil(() => enemy.Hp < hp, 600));
 			Assert.Empty(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>());
+		}
+
+		// The rat bites the last HP away: the game-over guide waits for Decide; then the party wakes healed at the outpost's
+		// point OP_0099, LOSE_TIME_BY_EXTERMINATED (8) hours later.
+		[Fact]
+		public void ALostBattleWaitsOnTheGameOverAndDecideWakesThePartyHealedAtTheOutpost()
+		{
+			NewGame();
+			var member = GameManager.Instance.GetPartyMenber(0);
+			member.Hp = 1;
+			AttackUntil(() => member.Hp == 0);
+			EngineHost.Run(600);
+			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("SF_Z_EVENT_0010_ZENMETSU"));
+			double time = GameManager.Instance.CurrentTime;
+			Press("Decide");
+			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetIntegerFlag("SF_Z_EVENT_0010_ZENMETSU") == 0, 1200));
+			Assert.Equal(member.HpMax, member.Hp);
+			Assert.Equal(new Vector3(0, 0, -5), member.LastPosition);
+			Assert.True(GameManager.Instance.CurrentTime - time >= 8 * 3600);
 		}
 	}
 }
