@@ -85,6 +85,38 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AWeaponFromTheInventoryIsEquippedAndRemoved()
+		{
+			OnTheField();
+			var taris = GameManager.Instance.GetPartyMenber(0);
+			GameManager.Instance.AddItemIntoInventory(Pritavex.Item.ItemHumanWeaponEntity.Create("HWID_RIFLE_010"));
+			// the status, the weapons, the main slot, then the inventory's first row
+			foreach (var b in new[] { "OpenMainMenu", "Decide", "Decide", "Decide", "Decide" }) Press(b);
+			Assert.Equal("HWID_RIFLE_010", taris.GetWeapon(0).ItemId);
+			Assert.Equal("Rifle</color>", Text(Cursor, "_publicName_focus"));
+			Press("Function1");
+			Assert.Null(taris.GetWeapon(0));
+			// the emptied slot shows bare hands
+			Assert.Equal("Bare hands</color>", Text(Cursor, "_publicName_focus"));
+		}
+
+		[Fact]
+		public void ASkillIsLearnedOnTheTreeForItsPoints()
+		{
+			OnTheField();
+			var taris = GameManager.Instance.GetPartyMenber(0);
+			taris.AddSkillPoint(2);
+			// the status's skill entry, the first tree, its first skill, then Yes on the dialog
+			foreach (var b in new[] { "OpenMainMenu", "Decide", "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "Decide", "Decide" }) Press(b);
+			Assert.Equal("No", Cursor.name);
+			Press("Cursor Left");
+			Press("Decide");
+			Assert.Equal("DRIVE_HANDLING", Assert.Single(taris.GetAllLearnedSkills()).SkillId);
+			Assert.Equal(1, taris.SkillPoint);
+			Assert.Equal("F0", Cursor.name);
+		}
+
+		[Fact]
 		public void CancelClosesOneLevelAtATime()
 		{
 			OnTheField("OpenMainMenu", "Decide");

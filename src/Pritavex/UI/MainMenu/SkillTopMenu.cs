@@ -102,7 +102,7 @@ namespace Pritavex.UI.MainMenu
         /// </summary>
         Coroutine _updateCoroutine;
 
-        public void Initialize(MenuCursorTarget currentCursor, StatusHumanMenu statusHumanMenu, IReadOnlyList<HumanEntity> humanEntities, int currentMenberIndex, MenuTitle menuTitle, bool intoFlag = true)
+        public void Initialize(MenuCursorTarget currentCursor, StatusHumanMenu statusHumanMenu, IReadOnlyList<HumanEntity> humanEntities, int currentMenberIndex, MenuTitle menuTitle, bool intoFlag = false)
         {
             this.gameObject.SetActive(true);
             _previousCursorTarget = currentCursor;
