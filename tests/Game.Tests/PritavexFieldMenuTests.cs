@@ -106,12 +106,13 @@ namespace Game.Tests
 			OnTheField();
 			var taris = GameManager.Instance.GetPartyMenber(0);
 			taris.AddSkillPoint(2);
+			Assert.DoesNotContain(taris.GetAllLearnedSkills(), s => s.SkillId == "DRIVE_HANDLING");
 			// the status's skill entry, the first tree, its first skill, then Yes on the dialog
 			foreach (var b in new[] { "OpenMainMenu", "Decide", "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "Decide", "Decide" }) Press(b);
 			Assert.Equal("No", Cursor.name);
 			Press("Cursor Left");
 			Press("Decide");
-			Assert.Equal("DRIVE_HANDLING", Assert.Single(taris.GetAllLearnedSkills()).SkillId);
+			Assert.Contains(taris.GetAllLearnedSkills(), s => s.SkillId == "DRIVE_HANDLING");
 			Assert.Equal(1, taris.SkillPoint);
 			Assert.Equal("F0", Cursor.name);
 		}
