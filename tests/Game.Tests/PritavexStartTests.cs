@@ -58,6 +58,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AHeldDirectionWalksThePlayerAtTheAnimationsSpeed()
+		{
+			// once the map is up, forward (the camera's way) for 2 s: the character's run goes 4 units a second at Forward 1 (root motion)
+			Run("Decide", "Decide", "-@3", "+Move Vertical@2");
+			var walked = UnityEngine.Object.FindObjectOfType<Pritavex.Character.HumanBrain>().transform.position - GameObject.Find("OP_0010/Human0").transform.position;
+			Assert.InRange(new Vector2(walked.x, walked.z).magnitude, 7.5f, 8.5f);
+		}
+
+		[Fact]
 		public void APlayerWhoReachedHardChoosesTheModeFirst()
 		{
 			var scenes = Run(() => GameManager.Instance.systemSaveData._selectMaxDifficulty = GameManager.SaveData.Difficulty.HARD,

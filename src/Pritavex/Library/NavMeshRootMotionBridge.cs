@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.AI;
 
 namespace Pritavex.Library
 {
@@ -9,10 +10,30 @@ namespace Pritavex.Library
 	public class NavMeshRootMotionBridge : MonoBehaviour
 	{
 		float _scale = 1f;
+		Animator _animator;
+		NavMeshAgent _agent;
+
+		void Awake()
+		{
+			_animator = GetComponent<Animator>();
+			_agent = GetComponentInParent<NavMeshAgent>();
+		}
 
 		public void SetScale(float scale)
 		{
 			_scale = scale;
+		}
+
+		/// <summary>
+		/// The motion moves the agent (the character's root); only its yaw turns the character,
+		/// and the model stays centred on the root.
+		/// </summary>
+		void OnAnimatorMove()
+		{
+			_agent.Move(_animator.deltaPosition * _scale);
+			_agent.velocity = Vector3.zero;
+			_animator.transform.localPosition = Vector3.zero;
+			_agent.transform.rotation = Quaternion.Euler(0, (_animator.deltaRotation * _agent.transform.rotation).eulerAngles.y, 0);
 		}
 	}
 }

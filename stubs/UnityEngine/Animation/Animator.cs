@@ -2,6 +2,10 @@
 // A controller is an asset (field "controller": its path) listing states {"trigger","clip","behaviours":[class names]}: when the code
 // sets a state's trigger, the animator enters it and runs its StateMachineBehaviours' OnStateEnter at once (the state's blank clip,
 // which carries no events, is the next clip meanwhile); the state then counts as finished, so no update or exit follows.
+// Root motion: the controller lists the locomotion's speed per driving parameter {"parameter","speed","turn"} (units a
+// second, or degrees a second for a turn, at the value 1). Each frame after Update an animator with applyRootMotion, or
+// with OnAnimatorMove on its object, takes the motion of its parameters' values; OnAnimatorMove then gets the call and
+// reads deltaPosition/deltaRotation, else the motion moves the animator's object.
 using System;
 using System.Collections.Generic;
 
@@ -14,7 +18,9 @@ namespace UnityEngine
 	public class RuntimeAnimatorController : Object
 	{
 		[Serializable] public class State { public string trigger = "", clip = ""; public string[] behaviours = new string[0]; }
+		[Serializable] public class Motion { public string parameter = ""; public float speed; public bool turn; }
 		public State[] states = new State[0];
+		public Motion[] rootMotion = new Motion[0];
 	}
 
 	public class AnimationEvent
@@ -65,16 +71,52 @@ namespace UnityEngine
 		AnimationClip next;
 		[SerializeField] RuntimeAnimatorController controller;
 
+		[SerializeField] bool m_ApplyRootMotion;
+		static readonly List<Animator> all = new List<Animator>();
+
+		public Animator() { all.Add(this); }
+
 		public RuntimeAnimatorController runtimeAnimatorController { get => controller; set => controller = value; }
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
+		public bool applyRootMotion { get => m_ApplyRootMotion; set => m_ApplyRootMotion = value; }
 		public bool logWarnings { get; set; } = true;
 		public bool keepAnimatorControllerStateOnDisable { get; set; }
 		public AnimatorUpdateMode updateMode { get; set; }
 		public AnimatorCullingMode cullingMode { get; set; }
-		// No root motion: the root stays where the transform is.
-		public Vector3 rootPosition => transform.position;
-		public Quaternion rootRotation => transform.rotation;
+		// The root where this frame's motion takes the object (the transform itself once it has been applied).
+		public Vector3 deltaPosition { get; private set; }
+		public Quaternion deltaRotation { get; private set; } = Quaternion.identity;
+		public Vector3 rootPosition => pending ? transform.position + deltaPosition : transform.position;
+		public Quaternion rootRotation => pending ? deltaRotation * transform.rotation : transform.rotation;
+		bool pending;
+
+		/// <summary>The animation pass of a frame (the engine calls it after Update): every live animator's root motion.</summary>
+		internal static void Animate()
+		{
+			all.RemoveAll(a => a.destroyed);
+			foreach (var a in all.ToArray())
+				if (!a.go.isAsset && a.isActiveAndEnabled) a.Move();
+		}
+
+		void Move()
+		{
+			bool handler = false;
+			foreach (var c in go.GetComponents<MonoBehaviour>()) handler |= EngineHost.Has(c, "OnAnimatorMove");
+			if (!applyRootMotion && !handler) return;
+			float dt = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
+			float forward = 0f, turn = 0f;
+			foreach (var m in controller?.rootMotion ?? new RuntimeAnimatorController.Motion[0])
+				if (m.turn) turn += Get<float>(m.parameter) * m.speed; else forward += Get<float>(m.parameter) * m.speed;
+			deltaPosition = transform.forward * (forward * dt);
+			deltaRotation = Quaternion.Euler(0f, turn * dt, 0f);
+			pending = true;
+			try
+			{
+				if (handler) { foreach (var c in go.GetComponents<MonoBehaviour>()) if (c.isActiveAndEnabled) EngineHost.Call(c, "OnAnimatorMove"); }
+				else { transform.position += deltaPosition; transform.rotation = deltaRotation * transform.rotation; }
+			}
+			finally { pending = false; }
+		}
 
 		public AnimatorControllerParameter[] parameters
 		{

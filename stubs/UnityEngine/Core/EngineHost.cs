@@ -40,7 +40,7 @@ namespace UnityEngine
 			SceneManager.ResetScenes();
 		}
 
-		/// <summary>One frame: input, pending loads, FixedUpdate, Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys.</summary>
+		/// <summary>One frame: input, pending loads, FixedUpdate, Start, Update, Invoke, coroutines, animators, LateUpdate, end of frame, destroys.</summary>
 		public static void Step()
 		{
 			Time._frame++;
@@ -76,6 +76,7 @@ namespace UnityEngine
 			foreach (var iv in invokes.ToArray())
 				if (iv.at <= Time._time + 1e-5f) { invokes.Remove(iv); if (!iv.mb.destroyed) Call(iv.mb, iv.name); }
 			RunRoutines(Update);
+			Animator.Animate();
 			Broadcast("LateUpdate");
 			phase = EndOfFrame;
 			RunRoutines(EndOfFrame);
@@ -259,6 +260,7 @@ namespace UnityEngine
 					if (x.Name == name && x.GetParameters().Length == 0 && !x.IsGenericMethodDefinition) { m = x; break; }
 			return methods[(type, name)] = m;
 		}
+		internal static bool Has(object target, string name) => FindMethod(target.GetType(), name) != null;
 		internal static object Call(object target, string name)
 		{
 			var m = FindMethod(target.GetType(), name);
