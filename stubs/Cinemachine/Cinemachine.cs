@@ -1,12 +1,17 @@
-// Stand-in for the Cinemachine camera plug-in: virtual cameras hold their settings; nothing moves or renders a camera.
+// Stand-in for the Cinemachine camera plug-in: virtual cameras hold their settings and run no pipeline of their own (the
+// project's scripts place them); the brain puts its camera at the live one's pose each LateUpdate; nothing renders.
 using System;
 using UnityEngine;
 
 namespace Cinemachine
 {
-	/// <summary>A virtual camera; the highest Priority would be live. Settings are kept, not applied.</summary>
+	/// <summary>A virtual camera; the active one of highest Priority is live (of equal ones, the one enabled or
+	/// given its priority last).</summary>
 	public class CinemachineVirtualCameraBase : MonoBehaviour
 	{
+		static int s_stamp;
+		int _priority = 10;
+		internal int stamp;
 		public enum BlendHint { None, CylindricalPosition }
 
 		[Serializable]
@@ -16,7 +21,17 @@ namespace Cinemachine
 			public bool m_InheritPosition;
 		}
 
-		public int Priority { get; set; } = 10;
+		public int Priority { get => _priority; set { _priority = value; stamp = ++s_stamp; } }
+
+		protected virtual void OnEnable() { stamp = ++s_stamp; }
+
+		/// <summary>Where the camera stands and looks: at its follow target when it has one (else its own place), turned
+		/// by its POV aim when it has one (else its own rotation).</summary>
+		internal virtual void Pose(out Vector3 position, out Quaternion rotation)
+		{
+			position = transform.position;
+			rotation = transform.rotation;
+		}
 	}
 
 	[Serializable]
@@ -31,6 +46,14 @@ namespace Cinemachine
 		public TransitionParams m_Transitions;
 
 		public Transform Follow { get; set; }
+
+		internal override void Pose(out Vector3 position, out Quaternion rotation)
+		{
+			base.Pose(out position, out rotation);
+			if (Follow != null) position = Follow.position;
+			var pov = GetComponentInChildren<CinemachinePOV>();
+			if (pov != null) rotation = Quaternion.Euler(pov.m_VerticalAxis.Value, pov.m_HorizontalAxis.Value, 0f);
+		}
 
 		/// <summary>The camera's pipeline stage of type T, on its GameObject or a child. View files carry no
 		/// hidden pipeline, so a missing stage is added to the camera's GameObject.</summary>
@@ -76,10 +99,21 @@ namespace Cinemachine
 		public CustomBlend[] m_CustomBlends = new CustomBlend[0];
 	}
 
-	/// <summary>Sits on the real camera and would drive it from the live virtual camera.</summary>
+	/// <summary>Sits on the real camera and puts it at the live virtual camera's pose each LateUpdate (blends cut at once).</summary>
 	public class CinemachineBrain : MonoBehaviour
 	{
 		public CinemachineBlenderSettings m_CustomBlends;
+
+		void LateUpdate()
+		{
+			CinemachineVirtualCameraBase live = null;
+			foreach (var vc in FindObjectsOfType<CinemachineVirtualCameraBase>())
+				if (vc.isActiveAndEnabled && (live == null || vc.Priority > live.Priority || vc.Priority == live.Priority && vc.stamp > live.stamp)) live = vc;
+			if (live == null) return;
+			live.Pose(out var position, out var rotation);
+			transform.position = position;
+			transform.rotation = rotation;
+		}
 	}
 
 	/// <summary>Sends a camera shake; nothing shakes here.</summary>

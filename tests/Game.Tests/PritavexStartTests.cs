@@ -62,8 +62,12 @@ namespace Game.Tests
 		{
 			// once the map is up, forward (the camera's way) for 2 s: the character's run goes 4 units a second at Forward 1 (root motion)
 			Run("Decide", "Decide", "-@3", "+Move Vertical@2");
-			var walked = UnityEngine.Object.FindObjectOfType<Pritavex.Character.HumanBrain>().transform.position - GameObject.Find("OP_0010/Human0").transform.position;
+			var player = UnityEngine.Object.FindObjectOfType<Pritavex.Character.HumanBrain>().transform.position;
+			var walked = player - GameObject.Find("OP_0010/Human0").transform.position;
 			Assert.InRange(new Vector2(walked.x, walked.z).magnitude, 7.5f, 8.5f);
+			// the main camera follows on the field's free camera, 8 units behind the player
+			var behind = player - Camera.main.transform.position;
+			Assert.InRange(new Vector2(behind.x, behind.z).magnitude, 7.5f, 8.1f);
 		}
 
 		[Fact]
