@@ -118,8 +118,9 @@ namespace UnityEngine
 			foreach (var part in chords.Dequeue().Split('&'))
 			{
 				int at = part.LastIndexOf('@');
-				string name = at > 0 ? part.Substring(0, at) : part;
-				int frames = at > 0 ? Math.Max(1, (int)Math.Round(float.Parse(part.Substring(at + 1), System.Globalization.CultureInfo.InvariantCulture) * 60f)) : 1;
+				if (at <= 0 || !float.TryParse(part.Substring(at + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds)) { at = part.Length; seconds = 0f; }
+				string name = part.Substring(0, at);
+				int frames = Math.Max(1, (int)Math.Round(seconds * 60f));
 				chordLast = Math.Max(chordLast, now + frames - 1);
 				if (name != "-" && name.Length > 0) held[name] = (now, now + frames - 1);
 			}
