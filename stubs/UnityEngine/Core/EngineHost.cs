@@ -40,7 +40,7 @@ namespace UnityEngine
 			SceneManager.ResetScenes();
 		}
 
-		/// <summary>One frame: input, pending loads, FixedUpdate, Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys.</summary>
+		/// <summary>One frame: input, pending loads, FixedUpdate, Start, Update, Invoke, coroutines, animators, LateUpdate, end of frame, destroys.</summary>
 		public static void Step()
 		{
 			Time._frame++;
@@ -76,6 +76,7 @@ namespace UnityEngine
 			foreach (var iv in invokes.ToArray())
 				if (iv.at <= Time._time + 1e-5f) { invokes.Remove(iv); if (!iv.mb.destroyed) Call(iv.mb, iv.name); }
 			RunRoutines(Update);
+			Animator.Animate();
 			Broadcast("LateUpdate");
 			phase = EndOfFrame;
 			RunRoutines(EndOfFrame);
@@ -117,8 +118,9 @@ namespace UnityEngine
 			foreach (var part in chords.Dequeue().Split('&'))
 			{
 				int at = part.LastIndexOf('@');
-				string name = at > 0 ? part.Substring(0, at) : part;
-				int frames = at > 0 ? Math.Max(1, (int)Math.Round(float.Parse(part.Substring(at + 1), System.Globalization.CultureInfo.InvariantCulture) * 60f)) : 1;
+				if (at <= 0 || !float.TryParse(part.Substring(at + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds)) { at = part.Length; seconds = 0f; }
+				string name = part.Substring(0, at);
+				int frames = Math.Max(1, (int)Math.Round(seconds * 60f));
 				chordLast = Math.Max(chordLast, now + frames - 1);
 				if (name != "-" && name.Length > 0) held[name] = (now, now + frames - 1);
 			}
@@ -259,6 +261,7 @@ namespace UnityEngine
 					if (x.Name == name && x.GetParameters().Length == 0 && !x.IsGenericMethodDefinition) { m = x; break; }
 			return methods[(type, name)] = m;
 		}
+		internal static bool Has(object target, string name) => FindMethod(target.GetType(), name) != null;
 		internal static object Call(object target, string name)
 		{
 			var m = FindMethod(target.GetType(), name);
