@@ -14,8 +14,8 @@ namespace Start
 			EngineHost.OnSceneLoad("Launch", s => Roots(s, typeof(Garvaren.UI.CompanyLogo), typeof(Dogs.Core.AppInitializer)));
 			EngineHost.OnSceneLoad("Menu", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/Menu")).name = s.name);
 			EngineHost.OnSceneLoad("Title", s => Roots(s, typeof(Dogs.UI.Title)));
-			EngineHost.OnSceneLoad("Camp", s => Roots(s, typeof(Dogs.UI.Town)));
-			EngineHost.OnSceneLoad("Result", s => Roots(s, typeof(Dogs.UI.Result)));
+			EngineHost.OnSceneLoad("Camp", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/Camp")).name = s.name);
+			EngineHost.OnSceneLoad("Result", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/Result")).name = s.name);
 			EngineHost.OnSceneLoad("dungeon", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/dungeon")).name = s.name);
 			SceneManager.LoadScene("Launch");
 		}

@@ -154,6 +154,14 @@ namespace HutongGames.PlayMaker
 	/// <summary>Reads an action from JSON naming its class in "$class"; Reset() gives the defaults first.</summary>
 	public class FsmActionConverter : JsonConverter
 	{
+		/// <summary>A type of the assemblies loaded beside this one (a test's own run of the game has its own).</summary>
+		public static Type FindType(string name)
+		{
+			foreach (var asm in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Fsm).Assembly).Assemblies)
+				if (asm.GetType(name) is Type t) return t;
+			return null;
+		}
+
 		public override bool CanWrite { get { return false; } }
 		public override bool CanConvert(Type objectType) { return typeof(FsmStateAction).IsAssignableFrom(objectType); }
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
@@ -163,10 +171,7 @@ namespace HutongGames.PlayMaker
 			if (reader.TokenType == JsonToken.Null) return null;
 			var jo = JObject.Load(reader);
 			var name = (string)jo["$class"];
-			var type = objectType;
-			if (name != null)
-				foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-					if ((type = asm.GetType(name) ?? asm.GetType("HutongGames.PlayMaker.Actions." + name)) != null) break;
+			var type = name == null ? objectType : FindType(name) ?? FindType("HutongGames.PlayMaker.Actions." + name);
 			if (type == null) { Debug.LogError("Unknown FSM action class '" + name + "': the action is left out."); return null; }
 			var action = (FsmStateAction)Activator.CreateInstance(type);
 			action.Reset();

@@ -37,6 +37,7 @@ namespace HutongGames.PlayMaker
 		public List<FsmVector3> vector3Variables = new List<FsmVector3>();
 		public List<FsmGameObject> gameObjectVariables = new List<FsmGameObject>();
 		public List<FsmObject> objectVariables = new List<FsmObject>();
+		public List<FsmBool> boolVariables = new List<FsmBool>();
 
 		public FsmObject GetFsmObject(string name) { return Get(objectVariables, name); }
 
@@ -53,6 +54,7 @@ namespace HutongGames.PlayMaker
 			if (type == typeof(FsmString)) return Get(stringVariables, name);
 			if (type == typeof(FsmVector3)) return Get(vector3Variables, name);
 			if (type == typeof(FsmGameObject)) return Get(gameObjectVariables, name);
+			if (type == typeof(FsmBool)) return Get(boolVariables, name);
 			return Get(objectVariables, name);
 		}
 
@@ -65,6 +67,7 @@ namespace HutongGames.PlayMaker
 				vector3Variables = vector3Variables.ConvertAll(v => (FsmVector3)v.Clone()),
 				gameObjectVariables = gameObjectVariables.ConvertAll(v => (FsmGameObject)v.Clone()),
 				objectVariables = objectVariables.ConvertAll(v => (FsmObject)v.Clone()),
+				boolVariables = boolVariables.ConvertAll(v => (FsmBool)v.Clone()),
 			};
 		}
 	}

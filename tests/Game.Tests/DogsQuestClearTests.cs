@@ -9,8 +9,9 @@ namespace Game.Tests
 {
 	// The Dogs game's quests to their end: in the first, the dog walks to the goal tile's stairs and
 	// goes down to the dungeon's last floor, where the opening's timed death ends it and the game goes
-	// back to the camp, which then stays; the next quest, taken in the camp, ends at its last floor's
-	// goal point in the result screen with its rewards, and the game goes back to the camp. The floors'
+	// back to the camp, which then stays and plays the opening's return script; the next quest, taken in
+	// the camp, ends at its last floor's goal point in the result screen with its rewards, and the game
+	// goes back to the camp, whose storage and dog house it opens. The floors'
 	// enemies are left out (tests/Game.Tests/Data/QuestNoEnemies): fighting is its own job.
 	[Collection("EngineHost")]
 	public class DogsQuestClearTests
@@ -89,6 +90,36 @@ namespace Game.Tests
 			Assert.False((bool)run.Call("DunGen.RuntimeDungeon", "IsDungeonStarted"));
 			Assert.Equal((3, 1), (run.Flag("SF_QUEST_000"), run.Flag("SF_QUEST_010")));
 			Assert.Equal(gold, run.Gold);
+
+			// the opening's return script holds the camp menu: two pages of talk, then the camp's tutorial
+			var menu = run.Find("Garvaren.UI.MenuManager");
+			Assert.True(menu.IsPlayingReturnScript());
+			See(run, "You wake up at the camp. The cave is behind you now.");
+			run.Press(Enter);
+			See(run, "From here you take quests, shop and rest.");
+			run.Press(Enter);
+			See(run, "Pick a quest on the quest board to set off.");
+			run.Press(Enter);
+			Assert.True(run.RunUntil(() => !menu.IsPlayingReturnScript(), 120));
+			Assert.Equal(new[] { "DUNGEON", "SAVE", "OPTION" }, CampEntries(run));
+		}
+
+		// The screen comes to show the text (a message types out its letters); a page takes presses
+		// a few frames after it shows.
+		static void See(ProgramRun run, string text)
+		{
+			Assert.True(run.RunUntil(() => Shown(run).Contains(text), 300), Shown(run));
+			run.Run(10);
+		}
+
+		static string Shown(ProgramRun run) => string.Join("\n", ((Array)run.Call("UnityEngine.Object", "FindObjectsOfType", run.T("Garvaren.UI.MenuText")))
+			.Cast<dynamic>().Where(t => t.gameObject.activeInHierarchy).Select(t => (string)t.text));
+
+		static string[] CampEntries(ProgramRun run)
+		{
+			var root = (object)run.Find("Garvaren.UI.CampMenuRoot");
+			var list = (System.Collections.IEnumerable)root.GetType().GetField("listCommand", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(root);
+			return list.Cast<object>().Select(c => c.ToString()).ToArray();
 		}
 
 		[Fact]
@@ -136,6 +167,14 @@ namespace Game.Tests
 			Assert.Equal("Camp", run.Scene);
 			Assert.False((bool)run.Call("DunGen.RuntimeDungeon", "IsDungeonStarted"));
 			Assert.True(run.Find("Garvaren.UI.InventoryManager").IsFindInventory("PR_BODY_01"));
+
+			// the quest's first clear opens the storage and the dog house: its return script says so,
+			// its tutorial follows, and the camp lists both
+			See(run, "The storage and the dog house are open now.");
+			run.Press(Enter);
+			See(run, "Keep items in the storage; dress your dogs in the dog house.");
+			run.Press(Enter);
+			Assert.Equal(new[] { "DUNGEON", "BREEDER", "STORAGE", "SAVE", "OPTION" }, CampEntries(run));
 		}
 	}
 }

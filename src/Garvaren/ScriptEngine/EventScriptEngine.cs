@@ -87,9 +87,8 @@ namespace Garvaren.ScriptEngine
 
 		private static void Callback(UnityAction<int> callback, int returnCode, GameObject scriptPlayer)
 		{
-			// Skips callbacks whose target is null or a destroyed Unity object, and skips when no
-			// runner object exists, as in the -1 path.
-			if (callback != null && !(scriptPlayer == null) && callback.Target != null && !(callback.Target is UnityEngine.Object && (UnityEngine.Object)callback.Target == (UnityEngine.Object)null))
+			// Skips callbacks whose target is null or a destroyed Unity object.
+			if (callback != null && callback.Target != null && !(callback.Target is UnityEngine.Object && (UnityEngine.Object)callback.Target == (UnityEngine.Object)null))
 			{
 				callback(returnCode);
 			}
