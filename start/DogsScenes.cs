@@ -17,6 +17,7 @@ namespace Start
 			EngineHost.OnSceneLoad("Camp", s => Roots(s, typeof(Dogs.UI.Town)));
 			EngineHost.OnSceneLoad("Result", s => Roots(s, typeof(Dogs.UI.Result)));
 			EngineHost.OnSceneLoad("dungeon", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/dungeon")).name = s.name);
+			EngineHost.OnSceneLoad("DogView", s => { foreach (Transform root in Resources.Load<GameObject>("Scenes/DogView").transform) UnityEngine.Object.Instantiate(root.gameObject).name = root.name; });
 			SceneManager.LoadScene("Launch");
 		}
 
