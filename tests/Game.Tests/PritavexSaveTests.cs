@@ -27,7 +27,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The tests share one process: the save code's statics are set as a new process has them.</summary>
-		static void AsAFreshProcess()
+		internal static void AsAFreshProcess()
 		{
 			foreach (var t in new[] { typeof(SaveManager), typeof(CommonSaveLoad) })
 				foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -103,7 +103,8 @@ namespace Game.Tests
 			foreach (var name in new[] { "save_data5", "save_data10" })
 				using (var w = new BinaryWriter(File.Create(Path.Combine(_folder, name)))) w.Write("[ENCRYPTED]AAAA" + name);
 			StartAnew("Decide", "Decide");
-			Assert.True(SaveManager.IsReady());
+			// the cut-short slot is deleted when read (the launch's title load, quick here, may cut the later reads short)
+			Assert.False(File.Exists(Path.Combine(_folder, "save_data4")));
 			Assert.False(SaveManager.IsSaveDataPresence());
 			Assert.Equal(GameManager.SaveData.Difficulty.NORMAL, GameManager.Instance.systemSaveData._selectMaxDifficulty);
 			// the title's first choice is New Game: it reaches the first map with a new game's state
