@@ -343,8 +343,9 @@ namespace Garvaren.UI
 
             if (_cursorEnable)  //カーソルが有効であれば
             {
-                // The cursor component is added once on the first build and reused by later
-                // builds, which only move its focus.
+                // The cursor component is added once on the first build, and the dummy targets
+                // past the page's edges turn the page when the cursor reaches them; later builds
+                // only move its focus.
                 if(_menuCursor == null)
                 {
                     _menuCursor = gameObject.AddComponent<MenuCursorBase>();
