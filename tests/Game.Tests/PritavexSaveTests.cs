@@ -27,7 +27,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The tests share one process: the save code's statics are set as a new process has them.</summary>
-		static void AsAFreshProcess()
+		internal static void AsAFreshProcess()
 		{
 			foreach (var t in new[] { typeof(SaveManager), typeof(CommonSaveLoad) })
 				foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))

@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using System.Linq;
+using Pritavex.Character;
+using Pritavex.Core;
+using Pritavex.Map;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The Pritavex field from the start: the guard's talk and its choice, the treasure box, the
+	// barricade, the day's light, the way to the iron base and back; then the rules of the
+	// map-in script (a greeting on the first visit only) and of a map-out script that refuses.
+	[Collection("EngineHost")]
+	public class PritavexFieldTests
+	{
+		/// <summary>New Game through the start (test data folders first, when given) up to the first map.</summary>
+		static void OnTheField(string testData = null)
+		{
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-field-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			if (testData != null) EngineHost.DataFolders.Insert(0, Path.Combine(World.Root, "tests", "Game.Tests", "Data", testData));
+			Start.Program.Play(new[] { "Decide", "Decide" });
+		}
+
+		static void Press(params string[] buttons)
+		{
+			foreach (var b in buttons)
+			{
+				EngineHost.QueueButtons(new[] { b });
+				EngineHost.Run(30);
+			}
+		}
+
+		static string Screen => string.Join(" / ", EngineHost.ScreenText());
+		static Transform Player => GameManager.Instance.GetPlayerTransform();
+
+		// The player is put beside a thing on the map (walking there takes the same frames).
+		static void StandBy(Transform target, float dx = 0.5f)
+		{
+			Player.GetComponent<HumanBrain>().Movement.ResetTransform(target.position + new Vector3(dx, 0f, 0f), Quaternion.identity);
+			EngineHost.Run(2);
+		}
+
+		static void GoThrough(string area, string scene)
+		{
+			StandBy(GameObject.Find(area).transform, 0f);
+			Assert.True(EngineHost.RunUntil(() => MapJumpManager.Instance.CurrentSceneName == scene && FieldController.IsInitialized, 60 * 30));
+			EngineHost.Run(60 * 4);
+		}
+
+		[Fact]
+		public void TheGuardGreetsAsksAndAnswersTheChoice()
+		{
+			OnTheField();
+			var guard = UnityEngine.Object.FindObjectsOfType<HumanBrain>().Single(b => b.name.StartsWith("NPC001"));
+			StandBy(guard.transform);
+			Press("Interact");
+			EngineHost.Run(120);
+			Assert.Contains("Name: Bram", Screen);
+			Assert.Contains("Text: Welcome to the Outpost, hunter.", Screen);
+			Assert.True(GameManager.Instance.IsUserControlLocked);
+
+			Press("Decide");
+			EngineHost.Run(120);
+			Press("Decide");
+			Assert.Contains("Text: Are you heading to the Iron Base? / Text: Yes / Text: No", Screen);
+
+			Press("Cursor Down", "Decide");
+			EngineHost.Run(90);
+			Assert.Contains("Text: Take care out there.", Screen);
+			Press("Decide");
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+			Assert.Equal("Ready", guard.GetComponent<PlayMakerFSM>().ActiveStateName);
+		}
+
+		[Fact]
+		public void TheTreasureBoxGivesItsGoldAndItemsOnce()
+		{
+			OnTheField();
+			StandBy(GameObject.Find("TreasureBox_OP_0010").transform);
+			Press("Interact");
+			Assert.Equal(150, GameManager.Instance.Gold);
+			Assert.True(GameManager.Instance.HasItem("HOID_HEAL_010"));
+			Assert.Contains("Gold: 150", Screen);
+			Assert.True(GameManager.Instance.GetMapObj("MO_OP_0010") > 0);
+
+			Press("-", "Interact");
+			Assert.Equal(150, GameManager.Instance.Gold);
+		}
+
+		[Fact]
+		public void AWeaponBreaksTheBarricadeAndItsScriptPlays()
+		{
+			OnTheField();
+			var shot = new GameObject("Shot") { tag = "Weapon" };
+			shot.AddComponent<BoxCollider>().isTrigger = true;
+			shot.transform.position = GameObject.Find("Barricade_OP_0010").transform.position;
+			EngineHost.Run(90);
+			Assert.Contains("Text: The barricade breaks apart.", Screen);
+			Press("Decide");
+			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("F_OP_BARRICADE_BROKEN"));
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		static void SetHour(float timeOfDay)
+		{
+			var gm = GameManager.Instance;
+			gm.ProgressCurrentTime((int)((timeOfDay - gm.CurrentTimeOfDay + 1f) % 1f * gm.SecondsInFullDay));
+			EngineHost.Run(1);
+		}
+
+		[Fact]
+		public void TheSunFollowsTheHour()
+		{
+			OnTheField();
+			var sun = UnityEngine.Object.FindObjectOfType<Pritavex.Map.DayNightController>().GetComponent<Light>();
+			Assert.Equal(1f, sun.intensity);
+			SetHour(0.8f);
+			Assert.Equal(0f, sun.intensity);
+			// dawn fades in between 0.23 and 0.25 of the day
+			SetHour(0.24f);
+			Assert.Equal(0.5f, sun.intensity, 1);
+		}
+
+		[Fact]
+		public void TheRoadLeadsToTheIronBaseAndBack()
+		{
+			OnTheField();
+			GoThrough("AreaChange_IB", "IB");
+			var point = GameObject.Find("IB_0010/Human0").transform.position;
+			Assert.Equal(point.x, Player.position.x, 3);
+			Assert.Equal(point.z, Player.position.z, 3);
+			// the map-in script greets on the first visit, and the base's travel point is recorded
+			Assert.Contains("Text: The Iron Base. The way back to the Outpost is behind you.", Screen);
+			Assert.True(GameManager.Instance.IsUserControlLocked);
+			Press("Decide", "Decide");
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("F_IB_T010"));
+
+			GoThrough("AreaChange_OP", "OP");
+			point = GameObject.Find("OP_0020/Human0").transform.position;
+			Assert.Equal(point.z, Player.position.z, 3);
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
+		public void TheGreetingPlaysOnlyOnTheFirstVisit()
+		{
+			OnTheField();
+			GameManager.Instance.SetFlag("F_IB_VISITED", 1);
+			GoThrough("AreaChange_IB", "IB");
+			Assert.DoesNotContain("The Iron Base.", Screen);
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
+		public void AMapOutScriptThatRefusesKeepsThePartyOnTheMap()
+		{
+			OnTheField("FieldMapOut");
+			MapJumpManager.Instance.Jump("IB", "IB_0010");
+			EngineHost.Run(60 * 3);
+			Assert.Equal("OP", MapJumpManager.Instance.CurrentSceneName);
+			Assert.Equal("OP_map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+			Assert.False(TimeManager.InGameTime.IsStopped);
+			Assert.False(Pritavex.Interact.ContactableBase.IsDisableAll);
+		}
+	}
+}
