@@ -10,8 +10,9 @@ using Xunit;
 namespace Game.Tests
 {
 	// The Pritavex field from the start: the guard's talk and its choice, the treasure box, the
-	// barricade, the day's light, the way to the iron base and back; then the rules of the
-	// map-in script (a greeting on the first visit only) and of a map-out script that refuses.
+	// barricade, the day's light, the road to the iron base and back, a travel point chosen on the
+	// menu's map; then the rules of the map-in script (a greeting on the first visit only) and of a
+	// map-out script that refuses.
 	[Collection("EngineHost")]
 	public class PritavexFieldTests
 	{
@@ -142,6 +143,22 @@ namespace Game.Tests
 			GoThrough("AreaChange_OP", "OP");
 			point = GameObject.Find("OP_0020/Human0").transform.position;
 			Assert.Equal(point.z, Player.position.z, 3);
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
+		public void ATravelPointReachedIsChosenOnTheMenusMap()
+		{
+			OnTheField();
+			GameManager.Instance.SetFlag("F_IB_T010", 1);
+			// the map's travel list (the iron base first), its row, yes on the dialog
+			Press("OpenMainMenu", "MainTab Next", "Decide", "Decide");
+			Assert.Contains("Iron Base", Screen);
+			Press("Cursor Left", "Decide");
+			Assert.True(EngineHost.RunUntil(() => MapJumpManager.Instance.CurrentSceneName == "IB" && FieldController.IsInitialized, 60 * 30));
+			EngineHost.Run(60 * 4);
+			Assert.Equal(GameObject.Find("IB_0010/Human0").transform.position.z, Player.position.z, 3);
+			Press("Decide", "Decide");
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 		}
 
