@@ -251,7 +251,7 @@ namespace Game.Tests
 			Press("Decide");
 			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetIntegerFlag("SF_Z_EVENT_0010_ZENMETSU") == 0, 1200));
 			Assert.Equal(member.HpMax, member.Hp);
-			Assert.Equal(new Vector3(0, 0, -5), member.LastPosition);
+			Assert.Equal(new Vector3(0, 0, 4), member.LastPosition);
 			Assert.True(GameManager.Instance.CurrentTime - time >= 8 * 3600);
 		}
 	}
