@@ -117,6 +117,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheDebugMenusItemPageGivesEveryProtector()
+		{
+			OnTheField();
+			MenuController.Instance.OpenClose();
+			Assert.Equal("Time", Cursor.name);
+			// the Item tab, its protectors, then the list's first row: every protector
+			foreach (var b in new[] { "Cursor Down", "Decide", "Cursor Down", "Decide", "Decide" }) Press(b);
+			Assert.Equal(1f, GameManager.Instance.GetItemCount("HPID_JACKET_010"));
+			Assert.True(TimeManager.SystemTime.IsStopped);
+			MenuController.Instance.OpenClose();
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
 		public void CancelClosesOneLevelAtATime()
 		{
 			OnTheField("OpenMainMenu", "Decide");
