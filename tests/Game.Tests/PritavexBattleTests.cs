@@ -3,6 +3,7 @@ using System.IO;
 using Pritavex.Battle;
 using Pritavex.Character;
 using Pritavex.Core;
+using Pritavex.Item;
 using Pritavex.Map;
 using Pritavex.UI;
 using UnityEngine;
@@ -54,6 +55,7 @@ namespace Game.Tests
 		{
 			ForgetGoneFighters();
 			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-battle-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess(); // the defeat's map jump saves
 			Start.Program.Play(new[] { "Decide", "Decide" });
 			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
 			Assert.Equal(EnemyAiController.State.NORMAL, enemy.GetAi().AiState);
@@ -130,6 +132,8 @@ namespace Game.Tests
 		{
 			NewGame();
 			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>().GetBattleBrain();
+			// the battle reads the in-game clock, which its own coroutine pauses one frame after the menu opens
+			EngineHost.Step();
 			float wait = ((IBattleManagement)enemy).GetRemainingWaitTime();
 			EngineHost.Run(600);
 			Assert.Equal(wait, ((IBattleManagement)enemy).GetRemainingWaitTime());
@@ -149,12 +153,15 @@ namespace Game.Tests
 			Assert.True(BattleManager.IsInWar);
 			Assert.Same(player.GetBattleBrain(), enemy.GetBattleBrain().GetTarget());
 		}
-		/// <summary>Presses Decide on the open action menu once its input lock (0.3 s) and the list's slide have passed.</summary>
-		static void Decide()
+		/// <summary>Presses each button in turn on the open action menu once its input lock (0.3 s) and the list's slide have passed.</summary>
+		static void Press(params string[] buttons)
 		{
-			EngineHost.Run(60);
-			EngineHost.QueueButtons(new[] { "Decide" });
-			EngineHost.Run(60);
+			foreach (var b in buttons)
+			{
+				EngineHost.Run(60);
+				EngineHost.QueueButtons(new[] { b });
+				EngineHost.Run(60);
+			}
 		}
 
 		// By buttons: Attack, the first weapon, the focused enemy. The shot (its effect fired by the attack state's script
@@ -167,11 +174,87 @@ namespace Game.Tests
 			var player = (HumanBrain)GameManager.Instance.GetPlayerBrain(false);
 			Assert.True(ActionMenu.Instance.IsOpened);
 			int enemyHp = enemy.GetEntity().Hp, playerHp = player.GetEntity().Hp;
-			Decide(); Decide(); Decide();	// Attack -> weapon -> target
+			Press("Decide", "Decide", "Decide");	// Attack -> weapon -> target
 			Assert.True(EngineHost.RunUntil(() => enemy.GetEntity().Hp < enemyHp, 600));
 			Assert.True(EngineHost.RunUntil(() => player.GetEntity().Hp < playerHp, 1200));
 			Assert.True(EngineHost.RunUntil(() => player.IsWaitingBattleActionMenu && ActionMenu.Instance.IsOpened, 1200));
 			Assert.True(BattleManager.IsInWar);
+		}
+
+		/// <summary>Attack by buttons (the first weapon, the focused enemy) turn after turn until the condition holds; nothing is pressed once it does.</summary>
+		static void AttackUntil(Func<bool> done)
+		{
+			for (int turns = 0; !done(); turns++)
+			{
+				Assert.True(turns < 20);
+				for (int i = 0; i < 3; i++)
+				{
+					if (EngineHost.RunUntil(done, 60)) return;
+					EngineHost.QueueButtons(new[] { "Decide" });
+					if (EngineHost.RunUntil(done, 60)) return;
+				}
+				Assert.True(EngineHost.RunUntil(() => done() || (GameManager.Instance.GetPlayerBrain(false).IsWaitingBattleActionMenu && ActionMenu.Instance.IsOpened), 2400));
+			}
+		}
+
+		// Attack by buttons until the rat falls: its gold, its exp (level 2 at 10) and one of its two lots in the bag.
+		[Fact]
+		public void AttacksByButtonsWinTheBattleWithGoldExpALevelAndLoot()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
+			var member = GameManager.Instance.GetPartyMenber(0);
+			AttackUntil(() => enemy.GetBattleBrain().IsDead);
+			Assert.True(EngineHost.RunUntil(() => !BattleManager.IsInWar, 600));
+			Assert.Equal(7, GameManager.Instance.Gold);
+			Assert.Equal(12, member.Exp);
+			Assert.Equal(2, member.Level);
+			Assert.Single(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>(), i => i.ItemId == "HOID_HEAL_010" || i.ItemId == "HOID_GRENADE_010");
+		}
+
+		// Skill, its second entry (Smoke Bomb), the rat: the rat carries the skill's blinding buff and the skill has one use left.
+		[Fact]
+		public void ASkillChosenOnTheActionMenuBlindsTheEnemyAndSpendsAUse()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>().GetBattleBrain();
+			var skill = GameManager.Instance.GetPartyMenber(0).GetLearnedSkill("SMOKE_BOMB");
+			Press("Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Decide", "Decide");
+			Assert.True(EngineHost.RunUntil(() => enemy.FindBuff("BF_SMOKE_PG") != null, 600));
+			Assert.Equal(-20, enemy.FindBuff("BF_SMOKE_PG").Accuracy);
+			Assert.Equal(1, skill.GetRemainningCount());
+		}
+
+		// Item, the grenade in the bag, the rat: the grenade leaves the bag and its blast lowers the rat's HP.
+		[Fact]
+		public void AnItemChosenOnTheActionMenuLeavesTheBagAndHurtsTheEnemy()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>().GetEntity();
+			GameManager.Instance.AddItemIntoInventory(ItemHumanOtherEntity.Create("HOID_GRENADE_010"));
+			int hp = enemy.Hp;
+			Press("Cursor Down", "Decide", "Decide", "Decide");
+			Assert.True(EngineHost.RunUntil(() => enemy.Hp < hp, 600));
+			Assert.Empty(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>());
+		}
+
+		// The rat bites the last HP away: the game-over guide waits for Decide; then the party wakes healed at the outpost's
+		// point OP_0099, LOSE_TIME_BY_EXTERMINATED (8) hours later.
+		[Fact]
+		public void ALostBattleWaitsOnTheGameOverAndDecideWakesThePartyHealedAtTheOutpost()
+		{
+			NewGame();
+			var member = GameManager.Instance.GetPartyMenber(0);
+			member.Hp = 1;
+			AttackUntil(() => member.Hp == 0);
+			EngineHost.Run(600);
+			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("SF_Z_EVENT_0010_ZENMETSU"));
+			double time = GameManager.Instance.CurrentTime;
+			Press("Decide");
+			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetIntegerFlag("SF_Z_EVENT_0010_ZENMETSU") == 0, 1200));
+			Assert.Equal(member.HpMax, member.Hp);
+			Assert.Equal(new Vector3(0, 0, 4), member.LastPosition);
+			Assert.True(GameManager.Instance.CurrentTime - time >= 8 * 3600);
 		}
 	}
 }
