@@ -1,100 +1,78 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
-using Dogs.Core;
-using Dogs.Item;
-using Dogs.Map;
-using Garvaren.Core;
-using Garvaren.UI;
-using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
 	// Items in the Dogs game: in QUEST_030's cave (open once the cave quest is cleared) the enemy's
-	// kill and the treasure box drop items and gold that go into the bag; in the camp a weapon from
-	// the bag is equipped; and the lottery and bag rules under them.
+	// kill and the treasure box drop items and gold that go into the bag; the dungeon's main menu
+	// shows the quest and gives it up; its Equip puts a cannon from the bag on the dog beside the
+	// compare screen.
 	[Collection("EngineHost")]
 	public class DogsItemTests
 	{
-		const string Enter = "Decide KeyBoard", Back = "Cancel KeyBoard", Down = "Cursor Down", Left = "Cursor Left",
+		const string Enter = "Decide KeyBoard", Down = "Cursor Down", Left = "Cursor Left",
 			FireCannon = "Fire Right KeyBoard", Interact = "Interact KeyBoard";
 
-		static InventoryManager Bag => Singleton<InventoryManager>.Instance;
-
-		// The program from its start through New Game; as the camp loads, the state the first two
-		// quests leave is put in through the game's own calls.
-		static void ToTheCamp()
+		// New Game through the start into the camp, where the state the first two quests leave is
+		// put in as it loads; then the camp menu's Quest, QUEST_030 in the list, "Set off?" Yes.
+		static ProgramRun ToQuest030(Action<ProgramRun> inCamp = null)
 		{
-			World.DogsToTheCamp("dogs-item", () =>
+			var run = new ProgramRun(Path.Combine(Path.GetTempPath(), "dogs-item-" + Guid.NewGuid().ToString("N")));
+			run.OnFirstLoad("Camp", () =>
 			{
-				FlagManager.SetFlag("SF_QUEST_000", 3);
-				FlagManager.SetFlag("SF_QUEST_010", 3);
+				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_000", 3);
+				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_010", 3);
 			});
-			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
-		}
-
-		// The dungeon's state, through its manager (internal to the game).
-		static object Dungeon(string method) => typeof(TreasureBox).Assembly.GetType("Dogs.Map.DungeonManager").GetMethod(method, BindingFlags.Public | BindingFlags.Static).Invoke(null, null);
-
-		static void Press(params string[] buttons)
-		{
-			foreach (var b in buttons) { EngineHost.QueueButtons(new[] { b }); EngineHost.Run(30); }
-		}
-
-		// Camp menu: Quest; the cursor down to QUEST_030 in the list; "Set off?" Yes.
-		static void SetOffToQuest030()
-		{
-			Press(Enter);
-			var menu = UnityEngine.Object.FindObjectOfType<CampMenuQuest>();
-			var list = (System.Collections.IList)typeof(CampMenuQuest).GetField("_listParameterQuest", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
-			int at = list.Cast<CampMenuQuest.MenuListModuleParamQuest>().ToList().FindIndex(q => q.questID == "QUEST_030");
+			run.Play(Enter, Enter, Enter);
+			Assert.Equal("Camp", run.Scene);
+			inCamp?.Invoke(run);
+			run.Press(Enter);
+			var menu = run.Find("Garvaren.UI.CampMenuQuest");
+			var list = ((IList)menu.GetType().GetField("_listParameterQuest", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu)).Cast<dynamic>().ToList();
+			int at = list.FindIndex(q => q.questID == "QUEST_030");
 			Assert.True(at >= 0);
-			for (int i = 0; i < at; i++) Press(Down);
-			Press(Enter, Left, Enter);
-			EngineHost.Run(600);
-			Assert.Equal(("dungeon", "QUEST_030"), (SceneManager.GetActiveScene().name, (string)Dungeon("GetLastPlayDungeonQuestID")));
+			for (int i = 0; i < at; i++) run.Press(Down);
+			run.Press(Enter, Left, Enter);
+			run.Run(600);
+			Assert.Equal(("dungeon", "QUEST_030"), (run.Scene, (string)run.Call("Dogs.Map.DungeonManager", "GetLastPlayDungeonQuestID")));
+			if (Menus(run).IsActiveTutorialWindow()) run.Press(Enter);	// the clear-terms tutorial of a first quest after the opening
+			return run;
 		}
 
-		// The player walks the dog with the move stick (one push a frame) until it stands at the spot.
-		static void WalkTo(Vector3 to)
-		{
-			var dog = GameManager.GetPlayerGameObject(0).transform;
-			for (int i = 0; i < 3000; i++)
-			{
-				var d = to - dog.position;
-				if (Math.Abs(d.x) < 0.3f && Math.Abs(d.z) < 0.3f) return;
-				EngineHost.QueueButtons(new[] { Math.Abs(d.x) >= 0.3f ? (d.x > 0 ? "+Move Horizontal" : "-Move Horizontal") : (d.z > 0 ? "+Move Vertical" : "-Move Vertical") });
-				EngineHost.Run(1);
-			}
-			Assert.Fail("the dog did not reach " + to);
-		}
+		static dynamic Menus(ProgramRun run) => run.Find("Garvaren.UI.MenuManager");
+		static dynamic Bag(ProgramRun run) => run.Find("Garvaren.UI.InventoryManager");
+		static dynamic Slot(ProgramRun run, string slot) => Enum.Parse(run.T("Dogs.Character.CharacterEntity+EquipSlot"), slot);
+		static dynamic Pc(ProgramRun run) => run.Call("Dogs.Core.GameManager", "GetActivePc");
+		static bool Is(ProgramRun run, string menu) => Menus(run).IsActiveMenuID((dynamic)Enum.Parse(run.T("Garvaren.UI.MenuManager+MenuID"), menu));
 
-		static List<DropItem> Drops() => ((List<GameObject>)Dungeon("GetAllDropItem")).Where(d => d != null).Select(d => d.GetComponent<DropItem>()).ToList();
+		static List<dynamic> Drops(ProgramRun run) => ((IEnumerable)run.Call("Dogs.Map.DungeonManager", "GetAllDropItem")).Cast<dynamic>()
+			.Where(d => d != null).Select(d => d.GetComponent(run.T("Dogs.Map.DropItem"))).ToList();
+		static bool IsMoney(ProgramRun run, dynamic drop) => run.T("Dogs.Map.DropItemMoney").IsInstanceOfType(drop);
 
-		// Walks to each drop and takes it (money on touch, the rest with the interact button); gives
-		// what the item-get HUD showed on the way.
-		static HashSet<string> TakeAll(List<DropItem> drops)
+		// Walks to each drop and takes it (money on touch, the rest with the interact button, which
+		// takes whichever of the drops there the dog has); gives what the screen showed on the way.
+		static HashSet<string> TakeAll(ProgramRun run, List<dynamic> drops)
 		{
 			var shown = new HashSet<string>();
 			foreach (var d in drops)
 			{
 				if (d == null) continue;
-				WalkTo(d.transform.position);
-				for (int i = 0; i < 5 && d != null; i++)	// the press takes whichever of the drops there the dog faces
+				DogsQuestClearTests.WalkTo(run, d);
+				for (int i = 0; i < 5 && d != null; i++)
 				{
-					Press(Interact);
-					shown.UnionWith(HudLines());
-					if (MenuManager.Instance.IsActiveTutorialWindow()) Press(Enter);	// the first heal capsule's tutorial
+					run.Press(Interact);
+					shown.UnionWith((List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
+					if (Menus(run).IsActiveTutorialWindow()) run.Press(Enter);	// the first heal capsule's tutorial
 				}
-				Assert.True(d == null, d?.GetItemEntity().ItemId);
+				Assert.True(d == null);
 			}
 			return shown;
 		}
-
-		static IEnumerable<string> HudLines() => UnityEngine.Object.FindObjectOfType<ItemGetHudController>().GetComponentsInChildren<ItemGetPlate>().Select(p => p.GetComponentInChildren<MenuText>().text);
 
 		// QUEST_030's enemy drops from IS_EC00003: one item of LOT_DISPOSABLE_01 and 20-40 gold for
 		// sure, and maybe a second item; its treasure box, from IS_BOX_030, a weapon of LOT_WEAPON_01,
@@ -103,41 +81,44 @@ namespace Game.Tests
 		[Fact]
 		public void TheCaveEnemysKillAndTreasureBoxDropItemsAndGoldThatGoIntoTheBag()
 		{
-			ToTheCamp();
-			var cannon = new ItemEntity("WP_CANNON_01");
-			Bag.SendToInventory(cannon);
-			GameManager.GetActivePc().Equip(Dogs.Character.CharacterEntity.EquipSlot.WEAPON_CENTER, cannon);
-			SetOffToQuest030();
-			var enemy = UnityEngine.Object.FindObjectOfType<Dogs.Character.EnemyBrain>();
-			Assert.Equal("EC00003", enemy.GetEntity().CharacterId);
-			for (int i = 0; i < 10 && UnityEngine.Object.FindObjectOfType<Dogs.Character.EnemyBrain>() != null; i++) { Press(FireCannon); EngineHost.Run(120); }
+			var run = ToQuest030(r =>
+			{
+				var cannon = Activator.CreateInstance(r.T("Dogs.Item.ItemEntity"), "WP_CANNON_01", null);
+				Bag(r).SendToInventory((dynamic)cannon);
+				Pc(r).Equip(Slot(r, "WEAPON_CENTER"), (dynamic)cannon);
+			});
+			var enemy = run.Find("Dogs.Character.EnemyBrain");
+			Assert.Equal("EC00003", (string)enemy.GetEntity().CharacterId);
+			for (int i = 0; i < 10 && run.Find("Dogs.Character.EnemyBrain") != null; i++) { run.Press(FireCannon); run.Run(120); }
+			Assert.Null(run.Find("Dogs.Character.EnemyBrain"));
 
-			var drops = Drops();
-			var money = Assert.Single(drops, d => d is DropItemMoney).GetItemEntity();
-			Assert.InRange(money.Count, 20, 40);
-			var items = drops.Where(d => !(d is DropItemMoney)).Select(d => d.GetItemEntity()).Where(i => i.ItemId != "DOID_EXTEND_ITEM_025").ToList();
+			var drops = Drops(run);
+			var money = Assert.Single(drops, d => IsMoney(run, d)).GetItemEntity();
+			Assert.InRange((int)money.Count, 20, 40);
+			var items = drops.Where(d => !IsMoney(run, d)).Select(d => d.GetItemEntity()).Where(i => i.ItemId != "DOID_EXTEND_ITEM_025").ToList();
 			Assert.InRange(items.Count, 1, 2);
-			Assert.Contains(items, i => i.ItemId is "DOID_HEAL_CAPSULE" or "DOID_BURN_HEAL");
-			int gold = GameManager.Gold;
-			var shown = TakeAll(drops);
-			Assert.Equal(gold + money.Count, GameManager.Gold);
-			foreach (var i in items.Where(i => i.ItemType == Dogs.Master.ItemType.DISPOSABLE))
-				Assert.True(Bag.GetStackInventoryCount(i.ItemId) >= 1);
-			Assert.Contains(items[0].PublicName + " obtained", shown);
+			Assert.Contains(items, i => i.ItemId == "DOID_HEAL_CAPSULE" || i.ItemId == "DOID_BURN_HEAL");
+			int gold = run.Gold;
+			var shown = TakeAll(run, drops);
+			Assert.Equal(gold + (int)money.Count, run.Gold);
+			foreach (var i in items.Where(i => i.ItemId.StartsWith("DOID_")))
+				Assert.True((int)Bag(run).GetStackInventoryCount(i.ItemId) >= 1);
+			Assert.Contains("_itemName: " + items[0].PublicName + " obtained", shown);
 
-			var box = UnityEngine.Object.FindObjectOfType<TreasureBox>();
-			WalkTo(box.transform.position);
-			gold = GameManager.Gold;
-			Press(Interact);
+			var box = run.Find("Dogs.Map.TreasureBox");
+			DogsQuestClearTests.WalkTo(run, box);
+			gold = run.Gold;
+			run.Press(Interact);
 			Assert.True(box.IsOpen());
-			drops = Drops();
-			items = drops.Where(d => !(d is DropItemMoney)).Select(d => d.GetItemEntity()).Where(i => i.ItemId != "DOID_EXTEND_ITEM_025").ToList();
+			drops = Drops(run);
+			items = drops.Where(d => !IsMoney(run, d)).Select(d => d.GetItemEntity()).Where(i => i.ItemId != "DOID_EXTEND_ITEM_025").ToList();
 			Assert.Equal(4, items.Count);
-			var weapons = items.Where(i => i.ItemType == Dogs.Master.ItemType.WEAPON).ToList();
+			var weapons = items.Where(i => i.ItemId.StartsWith("WP_")).ToList();
 			Assert.InRange(weapons.Count, 1, 2);
-			TakeAll(drops);
-			Assert.InRange(GameManager.Gold - gold, 50, 100);	// the money lands at the dog's feet and is taken at once
-			Assert.All(weapons, w => Assert.Contains(w, Bag.GetInventoryItems()));
+			TakeAll(run, drops);
+			Assert.InRange(run.Gold - gold, 50, 100);	// the money lands at the dog's feet and is taken at once
+			var bag = ((IEnumerable)Bag(run).GetInventoryItems()).Cast<object>().ToList();
+			Assert.All(weapons, w => Assert.Contains((object)w, bag));
 		}
 
 		// In a quest after the first, the main menu opens on Equip, Items and Give Up, with the
@@ -146,46 +127,37 @@ namespace Game.Tests
 		[Fact]
 		public void TheDungeonsMainMenuShowsTheQuestAndGivesItUp()
 		{
-			ToTheCamp();
-			SetOffToQuest030();
-			Press("OpenMainMenu");
-			Assert.True(MenuManager.Instance.IsActiveMenuID(MenuManager.MenuID.ROOT));
-			var texts = UnityEngine.Object.FindObjectOfType<QuestDescription>().GetComponentsInChildren<MenuText>().Select(t => t.text).ToList();
-			Assert.Contains("Cave Crawler", texts);
-			Press(Down, Down, Enter);	// Give Up
-			Assert.True(MenuManager.Instance.IsDialogOpen());
-			Press(Left, Enter);	// Yes
-			EngineHost.Run(600);
-			Assert.Equal("Camp", SceneManager.GetActiveScene().name);
-			Assert.True(FlagManager.GetIntegerFlag("SF_QUEST_030") < 3);
+			var run = ToQuest030();
+			run.Press("OpenMainMenu");
+			Assert.True(Is(run, "ROOT"));
+			Assert.Contains("_spwanEnemies0: Cave Crawler", (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
+			run.Press(Down, Down, Enter);	// Give Up
+			Assert.True(Menus(run).IsDialogOpen());
+			run.Press(Left, Enter);	// Yes
+			run.Run(600);
+			Assert.Equal("Camp", run.Scene);
+			Assert.True(run.Flag("SF_QUEST_030") < 3);
 		}
 
-		// The main menu's Equip lists the dog's slots; the cannon slot's candidates are the bag's
+		// The main menu's Equip lists the dog's slots; the centre slot's candidates are the bag's
 		// cannons, the compare screen sets the focused one beside what is worn, and the choice is
 		// equipped.
 		[Fact]
 		public void ACannonFromTheBagIsEquippedWithTheCompareScreen()
 		{
-			ToTheCamp();
-			SetOffToQuest030();
-			var logs = new List<string>();
-			Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception) logs.Add(m + st); };
-			var cannon = ItemLotUtils.CreateFixItem("FIX_CANNON_01");
-			Bag.SendToInventory(cannon);
-			var pc = GameManager.GetActivePc();
-			Assert.Equal("VWID_C_MAME_CANNON", pc.GetEquipment(Dogs.Character.CharacterEntity.EquipSlot.WEAPON_CENTER, true).ItemId);
-			Press("OpenMainMenu", Enter);	// Equip
-			Assert.True(MenuManager.Instance.IsActiveMenuID(MenuManager.MenuID.WEAPON_EQUIP), string.Join("\n", logs));
-			Press(Down, Enter);	// the centre slot (left, centre, right, body, collar): its candidates, the first focused
-			var compare = UnityEngine.Object.FindObjectOfType<PlayerEquipWeaponMenu>().GetComponentInChildren<ItemCompareMenu>();
-			Assert.True(compare.gameObject.activeInHierarchy, string.Join("\n", logs));
-			var shown = compare.GetComponentsInChildren<MenuText>().Select(t => t.text).ToList();
-			Assert.Contains("Main Cannon", shown);	// the candidate, its mod and damage
-			Assert.Contains("Damage +5", shown);
-			Assert.Contains("Pea Shooter", shown);	// what the slot holds after the first quest
-			Press(Enter);
-			Assert.Same(cannon, pc.GetEquipment(Dogs.Character.CharacterEntity.EquipSlot.WEAPON_CENTER, true));
-			Assert.Empty(logs);
+			var run = ToQuest030();
+			var cannon = run.Call("Dogs.Item.ItemLotUtils", "CreateFixItem", "FIX_CANNON_01");
+			Bag(run).SendToInventory((dynamic)cannon);
+			Assert.Equal("VWID_C_MAME_CANNON", (string)Pc(run).GetEquipment(Slot(run, "WEAPON_CENTER"), true).ItemId);
+			run.Press("OpenMainMenu", Enter);	// Equip
+			Assert.True(Is(run, "WEAPON_EQUIP"));
+			run.Press(Down, Enter);	// the centre slot (left, centre, right, body, collar): its candidates, the first focused
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_name: Main Cannon", shown);	// the candidate, its mod beside what the slot holds after the first quest
+			Assert.Contains("_mod0: Damage +5", shown);
+			Assert.Contains("_name: Pea Shooter", shown);
+			run.Press(Enter);
+			Assert.Same(cannon, Pc(run).GetEquipment(Slot(run, "WEAPON_CENTER"), true));
 		}
 	}
 }

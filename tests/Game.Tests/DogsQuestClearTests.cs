@@ -43,7 +43,7 @@ namespace Game.Tests
 		}
 
 		// The player walks the dog with the move stick (one push a frame) until it stands at the target.
-		static void WalkTo(ProgramRun run, dynamic target)
+		internal static void WalkTo(ProgramRun run, dynamic target)
 		{
 			var dog = (dynamic)run.Call("Dogs.Core.GameManager", "GetPlayerGameObject", 0);
 			for (int i = 0; i < 6000; i++)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.Loader;
 
@@ -37,6 +38,16 @@ namespace Game.Tests
 			var t = T(type);
 			if (generic.Length > 0) t = t.MakeGenericType(generic);
 			return t.GetProperty(member, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
+		}
+
+		/// <summary>Runs <paramref name="act"/> once, as the named scene first loads (to put in the state earlier play leaves).</summary>
+		public void OnFirstLoad(string scene, Action act)
+		{
+			bool done = false;
+			Action<dynamic> loaded = s => { if (done || s.name != scene) return; done = true; act(); };
+			var ev = T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
+			var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(loaded), Expression.Convert(ps[0], typeof(object))), ps).Compile());
 		}
 
 		public dynamic Find(string type) => Call("UnityEngine.Object", "FindObjectOfType", T(type));
