@@ -20,13 +20,14 @@ namespace Game.Tests
 
 		// New Game through the start into the camp, where the state the first two quests leave is
 		// put in as it loads; then the camp menu's Quest, QUEST_030 in the list, "Set off?" Yes.
-		static ProgramRun ToQuest030(Action<ProgramRun> inCamp = null)
+		static ProgramRun ToQuest030(Action<ProgramRun> inCamp = null, params string[] open)
 		{
 			var run = new ProgramRun(Path.Combine(Path.GetTempPath(), "dogs-item-" + Guid.NewGuid().ToString("N")));
 			run.OnFirstLoad("Camp", () =>
 			{
 				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_000", 3);
 				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_010", 3);
+				foreach (var flag in open) run.Call("Garvaren.Core.FlagManager", "SetFlag", flag, 1);
 			});
 			run.Play(Enter, Enter, Enter);
 			Assert.Equal("Camp", run.Scene);
@@ -158,6 +159,28 @@ namespace Game.Tests
 			Assert.Contains("_name: Pea Shooter", shown);
 			run.Press(Enter);
 			Assert.Same(cannon, Pc(run).GetEquipment(Slot(run, "WEAPON_CENTER"), true));
+		}
+
+		// Two heal capsules in the bag: in the camp's dog house, Equip's first item slot takes them;
+		// in the dungeon, with the dog hurt, the slot's button uses one: 30 HP back, one left.
+		[Fact]
+		public void AHealCapsuleSetInTheCampHealsTheDogInTheDungeon()
+		{
+			var run = ToQuest030(r =>
+			{
+				for (int i = 0; i < 2; i++) Bag(r).SendToInventoryAutoDivide((dynamic)Activator.CreateInstance(r.T("Dogs.Item.ItemEntity"), "DOID_HEAL_CAPSULE", null));
+				r.Press(Down, Enter, Enter);	// the Dog House (under Quests), Equip
+				Assert.True(Is(r, "WEAPON_EQUIP"));
+				r.Press(Down, Down, Down, Down, Down, Enter, Enter);	// the first item slot (after the weapons, body and collar), the capsule
+				Assert.Equal("DOID_HEAL_CAPSULE", (string)Pc(r).GetEquipDisposableItemId((dynamic)Enum.Parse(r.T("Dogs.Character.CharacterEntity+DisposableItemSlot"), "UP")));
+				r.Press("Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up");	// back to the camp menu's Quest
+				Assert.True(Is(r, "CAMP_ROOT"));
+			}, "SF_CAMP_OPEN_DOGHOUSE");
+			var pc = Pc(run);
+			pc.Hp = (int)pc.GetMaxHp() - 50;
+			run.Press("DisposableItemUse00");
+			Assert.Equal((int)pc.GetMaxHp() - 20, (int)pc.Hp);
+			Assert.Equal(1, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
 		}
 	}
 }
