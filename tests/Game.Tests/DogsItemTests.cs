@@ -182,5 +182,25 @@ namespace Game.Tests
 			Assert.Equal((int)pc.GetMaxHp() - 20, (int)pc.Hp);
 			Assert.Equal(1, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
 		}
+
+		// The main menu's Items lists the bag, the focused item described beside; an item's Use,
+		// once confirmed, takes effect on the dog: a heal capsule gives 30 HP back.
+		[Fact]
+		public void TheItemMenuUsesAHealCapsule()
+		{
+			var run = ToQuest030(r => Bag(r).SendToInventoryAutoDivide((dynamic)Activator.CreateInstance(r.T("Dogs.Item.ItemEntity"), "DOID_HEAL_CAPSULE", null)));
+			var pc = Pc(run);
+			pc.Hp = (int)pc.GetMaxHp() - 50;
+			run.Press("OpenMainMenu", Down, Enter);	// Items
+			Assert.True(Is(run, "ITEM"));
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_textSelected: Heal Capsule×1", shown);
+			Assert.Contains("_description: Restores 30 HP.", shown);
+			run.Press(Enter, Enter);	// the capsule: Use, Set, Throw Away; Use
+			Assert.True(Menus(run).IsDialogOpen());
+			run.Press(Left, Enter);	// Yes
+			Assert.Equal((int)pc.GetMaxHp() - 20, (int)pc.Hp);
+			Assert.Equal(0, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
+		}
 	}
 }
