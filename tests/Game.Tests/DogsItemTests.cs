@@ -18,9 +18,9 @@ namespace Game.Tests
 		const string Enter = "Decide KeyBoard", Down = "Cursor Down", Left = "Cursor Left",
 			FireCannon = "Fire Right KeyBoard", Interact = "Interact KeyBoard";
 
-		// New Game through the start into the camp, where the state the first two quests leave is
-		// put in as it loads; then the camp menu's Quest, QUEST_030 in the list, "Set off?" Yes.
-		static ProgramRun ToQuest030(Action<ProgramRun> inCamp = null, params string[] open)
+		// New Game through the start into the camp, where the state the first two quests leave (and
+		// the camp's commands asked for) is put in as it loads.
+		static ProgramRun ToTheCamp(params string[] open)
 		{
 			var run = new ProgramRun(Path.Combine(Path.GetTempPath(), "dogs-item-" + Guid.NewGuid().ToString("N")));
 			run.OnFirstLoad("Camp", () =>
@@ -31,6 +31,13 @@ namespace Game.Tests
 			});
 			run.Play(Enter, Enter, Enter);
 			Assert.Equal("Camp", run.Scene);
+			return run;
+		}
+
+		// From the camp, the camp menu's Quest, QUEST_030 in the list, "Set off?" Yes.
+		static ProgramRun ToQuest030(Action<ProgramRun> inCamp = null, params string[] open)
+		{
+			var run = ToTheCamp(open);
 			inCamp?.Invoke(run);
 			run.Press(Enter);
 			var menu = run.Find("Garvaren.UI.CampMenuQuest");
@@ -201,6 +208,27 @@ namespace Game.Tests
 			run.Press(Left, Enter);	// Yes
 			Assert.Equal((int)pc.GetMaxHp() - 20, (int)pc.Hp);
 			Assert.Equal(0, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
+		}
+
+		// Once QUEST_030 has opened it, the camp's Storage stores a cannon from the bag and gives it
+		// back.
+		[Fact]
+		public void TheCampsStorageKeepsACannonAndGivesItBack()
+		{
+			var run = ToTheCamp("SF_CAMP_OPEN_STORAGE");
+			var cannon = Activator.CreateInstance(run.T("Dogs.Item.ItemEntity"), "WP_CANNON_01", null);
+			Bag(run).SendToInventory((dynamic)cannon);
+			run.Press(Down, Enter);	// Storage (under Quests)
+			Assert.True(Is(run, "ITEM_STORAGE"));
+			run.Press(Enter);	// Store: the bag's items, the first focused and described
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_textSelected: Main Cannon", shown);
+			Assert.Contains("_name: Main Cannon", shown);
+			run.Press(Enter);	// the cannon goes in
+			Assert.Equal((0, 1), ((int)Bag(run).GetInventoryItemCount(), (int)Bag(run).GetStorageItemCount()));
+			run.Press("Cancel KeyBoard", Down, Enter, Enter);	// back, Take Out, the cannon
+			Assert.Equal((1, 0), ((int)Bag(run).GetInventoryItemCount(), (int)Bag(run).GetStorageItemCount()));
+			Assert.Contains(cannon, ((IEnumerable)Bag(run).GetInventoryItems()).Cast<object>());
 		}
 	}
 }
