@@ -230,5 +230,32 @@ namespace Game.Tests
 			Assert.Equal((1, 0), ((int)Bag(run).GetInventoryItemCount(), (int)Bag(run).GetStorageItemCount()));
 			Assert.Contains(cannon, ((IEnumerable)Bag(run).GetInventoryItems()).Cast<object>());
 		}
+
+		// With the bag full, QUEST_030's reward (a machine gun) cannot go in: the result opens the
+		// item management screen, where an item thrown away makes room for it.
+		[Fact]
+		public void AFullBagAtTheRewardOpensTheItemManagementScreen()
+		{
+			var run = ToQuest030(r =>
+			{
+				while (!(bool)Bag(r).IsInventoryMax()) Bag(r).SendToInventory((dynamic)Activator.CreateInstance(r.T("Dogs.Item.ItemEntity"), "PR_BODY_01", null));
+			});
+			int held = (int)Bag(run).GetInventoryItemCount();
+			DogsQuestClearTests.WalkTo(run, run.Find("Dogs.Map.GoalPoint"));
+			run.Press(Interact, Left, Enter);	// "Complete the quest?" Yes
+			run.Run(300);
+			Assert.Equal("Result", run.Scene);
+			run.Press(Enter, Enter);	// the rewards, handed over
+			Assert.True(Is(run, "INVENTORY_MANAGEMENT"));
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_textSelected: Cloth Vest", shown);	// the bag's items, the first focused beside the new one
+			Assert.Contains("_name: Machine Gun", shown);
+			run.Press(Enter, Left, Enter);	// the first vest, "Throw it away for the machine gun?" Yes
+			Assert.False(Is(run, "INVENTORY_MANAGEMENT"));
+			var bag = ((IEnumerable)Bag(run).GetInventoryItems()).Cast<dynamic>().Select(i => (string)i.ItemId).ToList();
+			Assert.Equal(held, bag.Count);
+			Assert.Equal(held - 1, bag.Count(i => i == "PR_BODY_01"));
+			Assert.Contains("WP_MG_01", bag);
+		}
 	}
 }
