@@ -257,5 +257,71 @@ namespace Game.Tests
 			Assert.Equal(held - 1, bag.Count(i => i == "PR_BODY_01"));
 			Assert.Contains("WP_MG_01", bag);
 		}
+
+		// A supplier's entries of rate 0 come every time ("[2]" twice, "GOLD-a-b" as a and b and
+		// all between); its count rates pick how many of the rest are drawn, each once at most.
+		// An unknown supplier gives nothing.
+		[Fact]
+		public void ASuppliersSureEntriesAlwaysComeAndItsCountRatesDrawTheRest()
+		{
+			World.Dogs();
+			var counts = new HashSet<int>();
+			for (int seed = 0; seed < 40; seed++)
+			{
+				UnityEngine.Random.InitState(seed);
+				global::Dogs.Core.ItemSupplier.Supply("IS_BOX_030", out int gold, out string[] ids);	// counts [0, 100]: one more
+				Assert.InRange(gold, 50, 100);
+				Assert.Equal(4, ids.Length);
+				Assert.True(ids.Count(i => i == "LOT_WEAPON_01") >= 1 && ids.Count(i => i == "LOT_DISPOSABLE_01") >= 2);
+				global::Dogs.Core.ItemSupplier.Supply("IS_EC00003", out gold, out ids);	// counts [50, 50]: none or one more
+				Assert.InRange(gold, 20, 40);
+				Assert.Contains("LOT_DISPOSABLE_01", ids);
+				counts.Add(ids.Length);
+			}
+			Assert.Equal(new[] { 1, 2 }, counts.OrderBy(c => c));
+			global::Dogs.Core.ItemSupplier.Supply("IS_NONE", out int none, out string[] nothing);
+			Assert.Equal((0, 0), (none, nothing.Length));
+		}
+
+		// A lottery draws its base item from its base lottery's rows by rate, and a mod for each of
+		// its mod lotteries up to the item's rarity, the empty outcome included unless it is
+		// barred; a fixed lottery gives its item with its own mods.
+		[Fact]
+		public void ALotteryDrawsItsBaseItemAndModsFromItsRows()
+		{
+			World.Dogs();
+			var items = new HashSet<string>();
+			var mods = new HashSet<string>();
+			for (int seed = 0; seed < 60; seed++)
+			{
+				UnityEngine.Random.InitState(seed);
+				var item = global::Dogs.Item.ItemLotUtils.CreateLotItem("LOT_WEAPON_01");
+				items.Add(item.ItemId);
+				Assert.InRange(item.GetModEntitys().Count, 0, 1);
+				mods.Add(item.GetModEntitys().Count == 0 ? "" : item.GetModEntitys()[0].ModId);
+				Assert.NotEqual("", global::Dogs.Item.ItemLotUtils.LotMod("ML_WEAPON_01", int.MinValue, false));
+			}
+			Assert.Equal(new[] { "WP_CANNON_01", "WP_MG_01" }, items.OrderBy(i => i));
+			Assert.Equal(new[] { "", "MOD_ADD_DAMAGE_01", "MOD_QUICK_RELOAD_01" }, mods.OrderBy(m => m));
+			var fix = global::Dogs.Item.ItemLotUtils.CreateFixItem("FIX_MG_01");
+			Assert.Equal(("WP_MG_01", "MOD_QUICK_RELOAD_01"), (fix.ItemId, Assert.Single(fix.GetModEntitys()).ModId));
+		}
+
+		// A slot holds one item or one kind of stacked item: a full bag refuses another item but
+		// still takes more of a kind it holds.
+		[Fact]
+		public void AFullBagTakesMoreOfAKindItHoldsButNoNewItem()
+		{
+			World.Dogs();
+			var bag = new Garvaren.UI.InventoryBox();
+			bag.Initialize(3);
+			bag.SendToStackInventory(new global::Dogs.Item.ItemEntity("DOID_HEAL_CAPSULE"));
+			Assert.True(bag.SendToInventory(new global::Dogs.Item.ItemEntity("PR_BODY_01")));
+			Assert.True(bag.SendToInventory(new global::Dogs.Item.ItemEntity("PR_BODY_01")));
+			Assert.True(bag.IsInventoryMax());
+			Assert.False(bag.SendToInventory(new global::Dogs.Item.ItemEntity("WP_MG_01")));
+			bag.SendToStackInventory(new global::Dogs.Item.ItemEntity("DOID_HEAL_CAPSULE"));
+			Assert.Equal((3, 2), (bag.GetInventoryItemCount(), bag.GetStackInventoryCount("DOID_HEAL_CAPSULE")));
+		}
 	}
 }
