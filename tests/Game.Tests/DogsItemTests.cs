@@ -323,5 +323,25 @@ namespace Game.Tests
 			bag.SendToStackInventory(new global::Dogs.Item.ItemEntity("DOID_HEAL_CAPSULE"));
 			Assert.Equal((3, 2), (bag.GetInventoryItemCount(), bag.GetStackInventoryCount("DOID_HEAL_CAPSULE")));
 		}
+
+		// The item lot screen (the debug menu's lottery check) lists the lotteries; deciding one
+		// draws an item from it into the bag and describes it.
+		[Fact]
+		public void TheItemLotScreenDrawsALotteryIntoTheBag()
+		{
+			var run = ToQuest030();
+			Menus(run).MenuOpen((dynamic)Enum.Parse(run.T("Garvaren.UI.MenuManager+MenuID"), "ITEM_LOT"), (dynamic)Enum.Parse(run.T("Garvaren.UI.MenuManager+MenuOpenType"), "NORMAL"));
+			run.Run(30);
+			Assert.True(Is(run, "ITEM_LOT"));	// opened as nothing else is, as its debug command opens it
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_textNormal: LOT_DISPOSABLE_01", shown);
+			Assert.Contains("_textNormal: LOT_WEAPON_01", shown);
+			var lots = ((IEnumerable)((dynamic)run.Get("Dogs.Core.MasterManager", "ItemLotteries")).List).Cast<dynamic>().Select(l => (string)l.Id).ToList();
+			for (int i = 0; i < lots.IndexOf("LOT_DISPOSABLE_01"); i++) run.Press(Down);
+			run.Press(Enter);
+			var drawn = Assert.Single(((IEnumerable)Bag(run).GetInventoryItems()).Cast<dynamic>());
+			Assert.Contains((string)drawn.ItemId, new[] { "DOID_HEAL_CAPSULE", "DOID_BURN_HEAL" });
+			Assert.Contains("_name: " + drawn.PublicName, (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
+		}
 	}
 }
