@@ -16,6 +16,8 @@ namespace Start
 			EngineHost.OnSceneLoad("Title", s => Roots(s, typeof(Dogs.UI.Title)));
 			EngineHost.OnSceneLoad("Camp", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/Camp")).name = s.name);
 			EngineHost.OnSceneLoad("Result", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/Result")).name = s.name);
+			EngineHost.OnSceneLoad("ThankYouForPlaying", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/ThankYouForPlaying")).name = s.name);
+			EngineHost.OnSceneLoad("Ending", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/Ending")).name = s.name);
 			EngineHost.OnSceneLoad("dungeon", s => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/dungeon")).name = s.name);
 			SceneManager.LoadScene("Launch");
 		}
