@@ -31,7 +31,7 @@ namespace Game.Tests
 		[Fact]
 		public void NewGameReachesTheFirstQuestsDungeonWithTheDogAtItsStart()
 		{
-			var run = NewGame();
+			var run = NewGame("QuestNoEnemies");	// the floor's enemy would reach the idle dog and bite (fighting is its own job)
 			Assert.Equal("dungeon", ((dynamic)run.Call("UnityEngine.SceneManagement.SceneManager", "GetActiveScene")).name);
 			Assert.True((bool)run.Call("DunGen.RuntimeDungeon", "IsDungeonStarted"));
 			Assert.False((bool)run.T("Dogs.Core.GameManager").GetProperty("IsUserControlLocked").GetValue(null));
