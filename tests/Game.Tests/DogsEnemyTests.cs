@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Combat in QUEST_020, the quest after the second: its first floor (DG_020) holds two enemies
+	// drawn from EC00001 (a shell thrower) and EC00002 (a poison spitter) at the room tile's
+	// spawners, 20 ahead of the dog; each runs its EnemyAI template, sees the dog within 12 and
+	// attacks it on its act interval. Kills give experience, and enough of it levels the dog up.
+	[Collection("EngineHost")]
+	public class DogsEnemyTests
+	{
+		const string Enter = "Decide KeyBoard", Left = "Cursor Left";
+
+		// New Game through the start to the camp, with the state the first two quests leave put in as
+		// the camp loads; the dog carries the shop's cannon (or the pea shooter the camp leaves it) and
+		// sets off on QUEST_020, the top of the quest list.
+		static (ProgramRun run, dynamic dog) ToQuest020(bool cannon)
+		{
+			var run = new ProgramRun();
+			run.Call("Start.Program", "Launch", "dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-enemy-" + Guid.NewGuid().ToString("N")));
+			var ev = run.T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
+			var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+			Action<dynamic> arrive = scene =>
+			{
+				if (scene.name != "Camp" || run.Flag("SF_QUEST_000") != 0) return;
+				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_000", 3);
+				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_010", 3);
+			};
+			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(arrive), Expression.Convert(ps[0], typeof(object))), ps).Compile());
+			run.Call("Start.Program", "Play", new[] { Enter, Enter, Enter }, 30);
+			var pc = (dynamic)run.Call("Dogs.Core.GameManager", "GetActivePc");
+			if (cannon)
+			{
+				dynamic item = Activator.CreateInstance(run.T("Dogs.Item.ItemEntity"), "WP_CANNON_01", null);
+				run.Find("Garvaren.UI.InventoryManager").SendToInventory(item);
+				pc.Equip((dynamic)Enum.ToObject(run.T("Dogs.Character.CharacterEntity+EquipSlot"), 0), item);
+			}
+			run.Press(Enter, Enter, Left, Enter);	// Quest, QUEST_020, "Set off?" Yes
+			run.Run(600);
+			run.Press(Enter);	// the clear-terms tutorial that opens on arrival
+			Assert.Equal(("dungeon", "QUEST_020"), (run.Scene, (string)run.Call("Dogs.Map.DungeonManager", "GetLastPlayDungeonQuestID")));
+			return (run, ((dynamic)run.Call("Dogs.Core.GameManager", "GetPlayerGameObject", 0)).GetComponent(run.T("Dogs.Character.DogBrain")));
+		}
+
+		static List<dynamic> Enemies(ProgramRun run) =>
+			((Array)run.Call("UnityEngine.Object", "FindObjectsOfType", run.T("Dogs.Character.EnemyBrain"))).Cast<dynamic>().ToList();
+
+		// Runs a second at a time, closing the tutorial that the first hit opens.
+		static bool RunUntil(ProgramRun run, Func<bool> cond, int seconds)
+		{
+			for (int i = 0; i < seconds; i++)
+			{
+				if (cond()) return true;
+				run.Run(60);
+				if ((bool)run.Find("Garvaren.UI.MenuManager").IsActiveTutorialWindow()) run.Press(Enter);
+			}
+			return cond();
+		}
+
+		[Fact]
+		public void EnemiesWearTheDogDownToGameOverAndItsChoiceGoesBackToTheCamp()
+		{
+			var (run, dog) = ToQuest020(cannon: false);
+			Assert.Equal(2, Enemies(run).Count);
+			Assert.All(Enemies(run), e => Assert.Contains((string)e.GetEntity().CharacterId, new[] { "EC00001", "EC00002" }));
+
+			// the dog walks up to 10 from them, into their sight, and stands there
+			for (int i = 0; i < 3000 && (float)dog.transform.position.z < 10f; i++)
+			{
+				run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { "+Move Vertical" });
+				run.Run(1);
+			}
+			int hp = (int)dog.GetEntity().Hp;
+			Assert.True(RunUntil(run, () => (int)dog.GetEntity().Hp < hp, 5));
+			Assert.All(Enemies(run), e => Assert.StartsWith("Battle", (string)e.GetComponent(run.T("UnityEngine.Object").Assembly.GetType("PlayMakerFSM")).ActiveStateName));
+
+			// their attacks bring it to 0: the game over screen offers the way back to the camp
+			Assert.True(RunUntil(run, () => (bool)dog.GetEntity().IsDead(), 60));
+			Assert.True(RunUntil(run, () => run.Find("Garvaren.UI.GameOverMenu") != null, 5));
+			var guide = run.T("Garvaren.UI.GameOverMenu").GetField("_buttonGuideText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run.Find("Garvaren.UI.GameOverMenu"));
+			Assert.Equal("Back to the camp", (string)((dynamic)guide).text);
+			run.Run(120);
+			run.Press(Enter);
+			run.Run(300);
+			Assert.Equal("Camp", run.Scene);
+			Assert.False((bool)run.Call("DunGen.RuntimeDungeon", "IsDungeonStarted"));
+		}
+
+		[Fact]
+		public void KillsGiveTheEnemysExperienceAndEnoughOfItLevelsTheDogUp()
+		{
+			var (run, dog) = ToQuest020(cannon: true);
+			var entity = dog.GetEntity();
+			Assert.Equal((0, 1), ((int)entity.Exp, (int)entity.Level));
+			var exp = Enemies(run).Sum(e => (int)((dynamic)run.Call("Dogs.Core.MasterManager", "get_Enemies")).Find((string)e.GetEntity().CharacterId).Exp);
+
+			// the cannon's shells kill both from the start tile; each kill adds its enemy's experience,
+			// and 100 reaches level 2 (MmLevel): the level-up HUD shows and the dog's HP is full again
+			var tutorial = run.Find("Garvaren.UI.MenuManager");
+			Assert.True(run.RunUntil(() =>
+			{
+				run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { (bool)tutorial.IsActiveTutorialWindow() ? Enter : "Fire Right KeyBoard" });
+				return (int)entity.Level == 2;
+			}, 3600));
+			Assert.Equal((int)entity.GetMaxHp(), (int)entity.Hp);
+			run.Run(2);
+			Assert.True((bool)((dynamic)run.T("Garvaren.UI.LevelUpHudController").GetField("_levelUpImage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run.Find("Garvaren.UI.LevelUpHudController"))).activeSelf);
+			Assert.True(run.RunUntil(() => Enemies(run).Count == 0, 120));
+			Assert.Equal(exp, (int)entity.Exp);
+		}
+	}
+}
