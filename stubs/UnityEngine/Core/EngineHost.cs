@@ -32,7 +32,7 @@ namespace UnityEngine
 		{
 			foreach (var g in live) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
 			live.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); destroys.Clear(); asyncOps.Clear();
-			buttons.Clear(); CurrentButton = PreviousButton = null;
+			chords.Clear(); held.Clear(); ups.Clear(); chordLast = 0;
 			building = null; assetMode = 0; quitting = false; phase = Idle;
 			Time.Reset();
 			Random.InitState(0);
@@ -40,15 +40,14 @@ namespace UnityEngine
 			SceneManager.ResetScenes();
 		}
 
-		/// <summary>One frame: input, pending loads, FixedUpdate, Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys.</summary>
+		/// <summary>One frame: input, pending loads, FixedUpdate, Start, Update, Invoke, coroutines, animators, LateUpdate, end of frame, destroys.</summary>
 		public static void Step()
 		{
 			Time._frame++;
 			Time._delta = Math.Min(1f / 60f, Time.maximumDeltaTime) * Time.timeScale;
 			Time._time += Time._delta;
 			Time._unscaled += 1f / 60f;
-			PreviousButton = CurrentButton;
-			CurrentButton = buttons.Count > 0 ? buttons.Dequeue() : null;
+			StepInput();
 			foreach (var op in asyncOps.ToArray()) { asyncOps.Remove(op); op.Finish(); }
 			phase = Fixed;
 			for (int n = 0; n < 8 && Time.fixedDeltaTime > 0f && Time._fixedTime + Time.fixedDeltaTime <= Time._time + 1e-6f; n++)
@@ -77,6 +76,7 @@ namespace UnityEngine
 			foreach (var iv in invokes.ToArray())
 				if (iv.at <= Time._time + 1e-5f) { invokes.Remove(iv); if (!iv.mb.destroyed) Call(iv.mb, iv.name); }
 			RunRoutines(Update);
+			Animator.Animate();
 			Broadcast("LateUpdate");
 			phase = EndOfFrame;
 			RunRoutines(EndOfFrame);
@@ -94,14 +94,37 @@ namespace UnityEngine
 		/// <summary>Registers the root behaviours that the start puts in when SceneManager loads the named scene.</summary>
 		public static void OnSceneLoad(string sceneName, Action<Scene> putRoots) { sceneRoots[sceneName] = putRoots; }
 
-		// Input device: one queued press a frame.
-		static readonly Queue<string> buttons = new Queue<string>();
-		public static void QueueButtons(IEnumerable<string> names) { foreach (var n in names) buttons.Enqueue(n); }
-		public static string CurrentButton { get; private set; }
-		internal static string PreviousButton { get; private set; }
-		public static bool ButtonDown(string name) => Same(CurrentButton, name);
-		internal static bool ButtonUp(string name) => Same(PreviousButton, name) && !Same(CurrentButton, name);
-		static bool Same(string a, string b) => a != null && string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+		// Input device. Each queued entry is a chord, started when the one before is released: names joined
+		// by '&' go down together; "name@s" holds that one for s seconds, else for one frame; "-" presses
+		// nothing (a wait). A name reads as held (GetButton/GetAxis) while down, as pressed (GetButtonDown)
+		// in its first frame and as released (GetButtonUp) in the frame after its last.
+		static readonly Queue<string> chords = new Queue<string>();
+		static readonly Dictionary<string, (int down, int last)> held = new Dictionary<string, (int, int)>(StringComparer.OrdinalIgnoreCase);
+		static readonly Dictionary<string, int> ups = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		static int chordLast;
+		public static void QueueButtons(IEnumerable<string> names) { foreach (var n in names) chords.Enqueue(n); }
+		/// <summary>A queued chord waits or one is still down.</summary>
+		public static bool InputBusy => chords.Count > 0 || chordLast > Time._frame;
+		public static bool ButtonHeld(string name) => held.ContainsKey(name);
+		public static bool ButtonDown(string name) => held.TryGetValue(name, out var h) && h.down == Time._frame;
+		public static bool ButtonUp(string name) => ups.TryGetValue(name, out var f) && f == Time._frame;
+		public static bool AnyButton(bool firstFrame) => held.Values.Any(h => !firstFrame || h.down == Time._frame);
+		static void StepInput()
+		{
+			int now = Time._frame;
+			foreach (var k in held.Where(h => h.Value.last < now).Select(h => h.Key).ToArray()) { held.Remove(k); ups[k] = now; }
+			if (chordLast >= now || chords.Count == 0) return;
+			chordLast = now;
+			foreach (var part in chords.Dequeue().Split('&'))
+			{
+				int at = part.LastIndexOf('@');
+				if (at <= 0 || !float.TryParse(part.Substring(at + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds)) { at = part.Length; seconds = 0f; }
+				string name = part.Substring(0, at);
+				int frames = Math.Max(1, (int)Math.Round(seconds * 60f));
+				chordLast = Math.Max(chordLast, now + frames - 1);
+				if (name != "-" && name.Length > 0) held[name] = (now, now + frames - 1);
+			}
+		}
 
 		internal static void Quit() { if (quitting) return; quitting = true; foreach (var mb in behaviours.ToArray()) Call(mb, "OnApplicationQuit"); }
 
@@ -238,6 +261,7 @@ namespace UnityEngine
 					if (x.Name == name && x.GetParameters().Length == 0 && !x.IsGenericMethodDefinition) { m = x; break; }
 			return methods[(type, name)] = m;
 		}
+		internal static bool Has(object target, string name) => FindMethod(target.GetType(), name) != null;
 		internal static object Call(object target, string name)
 		{
 			var m = FindMethod(target.GetType(), name);
@@ -285,9 +309,10 @@ namespace UnityEngine
 				if (c.done) return;
 				if (!more) { c.stack.Pop(); continue; }
 				var y = top.Current;
-				if (y is IEnumerator ie) { c.stack.Push(ie); continue; }
+				if (y is IEnumerator ie && !(y is CustomYieldInstruction)) { c.stack.Push(ie); continue; }
 				c.wait = y; c.yieldFrame = Time._frame; c.yieldPhase = phase;
 				if (y is WaitForSeconds w) c.resumeAt = Time._time + w.seconds;
+				if (y is WaitForSecondsRealtime r) r.Begin();
 				return;
 			}
 			c.done = true;
@@ -306,6 +331,7 @@ namespace UnityEngine
 				case Coroutine co: return co.done;
 				case AsyncOperation op: return op.isDone;
 				case WaitForSeconds _: return Time._frame > c.yieldFrame && Time._time + 1e-5f >= c.resumeAt;
+				case CustomYieldInstruction cy: return Time._frame > c.yieldFrame && !cy.keepWaiting;
 				default: return Time._frame > c.yieldFrame;
 			}
 		}
