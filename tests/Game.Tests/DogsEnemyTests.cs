@@ -19,7 +19,7 @@ namespace Game.Tests
 
 		// New Game through the start to the camp, with the state the first two quests leave put in as
 		// the camp loads; the dog carries the shop's cannon (or the pea shooter the camp leaves it) and
-		// sets off on QUEST_020, the top of the quest list.
+		// sets off on QUEST_020 from the quest list.
 		static (ProgramRun run, dynamic dog) ToQuest020(bool cannon)
 		{
 			var run = new ProgramRun();
@@ -41,7 +41,11 @@ namespace Game.Tests
 				run.Find("Garvaren.UI.InventoryManager").SendToInventory(item);
 				pc.Equip((dynamic)Enum.ToObject(run.T("Dogs.Character.CharacterEntity+EquipSlot"), 0), item);
 			}
-			run.Press(Enter, Enter, Left, Enter);	// Quest, QUEST_020, "Set off?" Yes
+			run.Press(Enter);	// Quest; the cursor down to QUEST_020 in the list; "Set off?" Yes
+			var menu = run.Find("Garvaren.UI.CampMenuQuest");
+			var list = ((System.Collections.IList)run.T("Garvaren.UI.CampMenuQuest").GetField("_listParameterQuest", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu)).Cast<dynamic>().ToList();
+			for (int i = list.FindIndex(q => (string)q.questID == "QUEST_020"); i > 0; i--) run.Press("Cursor Down");
+			run.Press(Enter, Left, Enter);
 			run.Run(600);
 			run.Press(Enter);	// the clear-terms tutorial that opens on arrival
 			Assert.Equal(("dungeon", "QUEST_020"), (run.Scene, (string)run.Call("Dogs.Map.DungeonManager", "GetLastPlayDungeonQuestID")));
