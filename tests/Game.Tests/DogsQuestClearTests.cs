@@ -20,7 +20,7 @@ namespace Game.Tests
 
 		// New Game through the start into the first quest's first floor; or, with the state the
 		// opening leaves put in as the camp loads (first quest done, the next one open), into the camp.
-		static ProgramRun NewGame(bool openingDone = false)
+		internal static ProgramRun NewGame(bool openingDone = false)
 		{
 			var run = new ProgramRun();
 			run.Call("Start.Program", "Launch", "dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-clear-" + Guid.NewGuid().ToString("N")));
