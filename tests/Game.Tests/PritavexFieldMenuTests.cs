@@ -106,14 +106,55 @@ namespace Game.Tests
 			OnTheField();
 			var taris = GameManager.Instance.GetPartyMenber(0);
 			taris.AddSkillPoint(2);
+			Assert.DoesNotContain(taris.GetAllLearnedSkills(), s => s.SkillId == "DRIVE_HANDLING");
 			// the status's skill entry, the first tree, its first skill, then Yes on the dialog
 			foreach (var b in new[] { "OpenMainMenu", "Decide", "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "Decide", "Decide" }) Press(b);
 			Assert.Equal("No", Cursor.name);
 			Press("Cursor Left");
 			Press("Decide");
-			Assert.Equal("DRIVE_HANDLING", Assert.Single(taris.GetAllLearnedSkills()).SkillId);
+			Assert.Contains(taris.GetAllLearnedSkills(), s => s.SkillId == "DRIVE_HANDLING");
 			Assert.Equal(1, taris.SkillPoint);
 			Assert.Equal("F0", Cursor.name);
+		}
+
+		[Fact]
+		public void TheDebugMenusItemPageGivesEveryProtector()
+		{
+			OnTheField();
+			MenuController.Instance.OpenClose();
+			Assert.Equal("Time", Cursor.name);
+			// the Item tab, its protectors, then the list's first row: every protector
+			foreach (var b in new[] { "Cursor Down", "Decide", "Cursor Down", "Decide", "Decide" }) Press(b);
+			Assert.Equal(1f, GameManager.Instance.GetItemCount("HPID_JACKET_010"));
+			Assert.True(TimeManager.SystemTime.IsStopped);
+			MenuController.Instance.OpenClose();
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
+		public void TheShopRefusesARifleForTooLittleGoldAndSellsItForEnough()
+		{
+			OnTheField();
+			var gm = GameManager.Instance;
+			gm.AddGold(100);
+			MenuRoot.Open(root => ShopCategorySelectMenu.Open(root, false, null));
+			EngineHost.Run(10);
+			// people's goods, then the weapons' tab: the rifle of DEFAULT_SHOP_ID at 300
+			foreach (var b in new[] { "Cursor Down", "Decide", "Cursor Right", "Decide" }) Press(b);
+			Assert.Equal("Not enough gold.", Text(Cursor.transform.parent, "CautionRoot/Msg"));
+			Press("Decide");
+			Assert.Equal("Row(Clone)", Cursor.name);
+			Assert.False(gm.HasItem("HWID_RIFLE_010"));
+
+			gm.AddGold(900);
+			// one rifle in the quantity dialog, then Yes on the price's dialog
+			foreach (var b in new[] { "Decide", "Decide", "Cursor Left", "Decide" }) Press(b);
+			Assert.Equal(700, gm.Gold);
+			Assert.Equal(1f, gm.GetItemCount("HWID_RIFLE_010"));
+			// no to equipping it now, then out of the shop and its chooser: the field has its control back
+			foreach (var b in new[] { "Cancel", "Cancel", "Cancel" }) Press(b);
+			Assert.False(gm.IsUserControlLocked);
+			Assert.False(TimeManager.SystemTime.IsStopped);
 		}
 
 		[Fact]
