@@ -182,8 +182,8 @@ namespace Pritavex.Library
 		}
 
 		/// <summary>
-		/// Instantiates the vehicle's chassis on the given layer, gives it the entity, then builds its
-		/// mount models and weapons (on the same layer) before handing the brain over.
+		/// Instantiates the vehicle's chassis on the given layer, gives it the entity, sets its behaviour up
+		/// for the field, then builds its mount models and weapons (on the same layer) before handing the brain over.
 		/// </summary>
 		public static void InstantiateVehicleAsset(VehicleEntity entity, UnityAction<VehicleBrain> completed, int layer)
 		{
@@ -194,6 +194,7 @@ namespace Pritavex.Library
 				var brain = obj.GetComponent<VehicleBrain>();
 				brain.SetEntity(entity);
 				var behavior = obj.GetComponent<VehicleBehavior>();
+				behavior.Initialize(false);
 				behavior.RefreshMountModels(() => behavior.ReplaceAllWeaponBehavior(entity, () => completed?.Invoke(brain), layer));
 			});
 		}
