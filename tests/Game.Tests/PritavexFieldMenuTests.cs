@@ -121,13 +121,14 @@ namespace Game.Tests
 		public void TheDebugMenusItemPageGivesEveryProtector()
 		{
 			OnTheField();
-			MenuController.Instance.OpenClose();
+			var jackets = GameManager.Instance.HasItem("HPID_JACKET_010") ? GameManager.Instance.GetItemCount("HPID_JACKET_010") : 0;
+			Press("OnDebug&DebugMenu");
 			Assert.Equal("Time", Cursor.name);
 			// the Item tab, its protectors, then the list's first row: every protector
 			foreach (var b in new[] { "Cursor Down", "Decide", "Cursor Down", "Decide", "Decide" }) Press(b);
-			Assert.Equal(1f, GameManager.Instance.GetItemCount("HPID_JACKET_010"));
+			Assert.Equal(jackets + 1, GameManager.Instance.GetItemCount("HPID_JACKET_010"));
 			Assert.True(TimeManager.SystemTime.IsStopped);
-			MenuController.Instance.OpenClose();
+			Press("OnDebug&DebugMenu");
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 		}
 
