@@ -165,7 +165,10 @@ namespace HutongGames.PlayMaker
 			if (reader.TokenType == JsonToken.Null) return null;
 			var jo = JObject.Load(reader);
 			var name = (string)jo["$class"];
-			var type = name == null ? objectType : FindType(name) ?? FindType("HutongGames.PlayMaker.Actions." + name);
+			var type = objectType;
+			if (name != null)
+				foreach (var asm in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(FsmStateAction).Assembly).Assemblies)
+					if ((type = asm.GetType(name) ?? asm.GetType("HutongGames.PlayMaker.Actions." + name)) != null) break;
 			if (type == null) { Debug.LogError("Unknown FSM action class '" + name + "': the action is left out."); return null; }
 			var action = (FsmStateAction)Activator.CreateInstance(type);
 			action.Reset();
