@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
 using Xunit;
 
 namespace Game.Tests
@@ -26,17 +25,12 @@ namespace Game.Tests
 			run.Call("Start.Program", "Launch", "dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-clear-" + Guid.NewGuid().ToString("N")));
 			((List<string>)run.T("UnityEngine.EngineHost").GetProperty("DataFolders").GetValue(null)).Insert(0, Path.Combine(World.Root, "tests", "Game.Tests", "Data", "QuestNoEnemies"));
 			if (openingDone)
-			{
-				var ev = run.T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
-				var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-				Action<dynamic> arrive = scene =>
+				run.OnSceneLoaded(scene =>
 				{
-					if (scene.name != "Camp" || run.Flag("SF_QUEST_000") != 0) return;
+					if (scene != "Camp" || run.Flag("SF_QUEST_000") != 0) return;
 					run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_000", 3);
 					run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_010", 1);
-				};
-				ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(arrive), Expression.Convert(ps[0], typeof(object))), ps).Compile());
-			}
+				});
 			run.Call("Start.Program", "Play", new[] { Enter, Enter, Enter }, 30);
 			Assert.Equal(openingDone ? "Camp" : "dungeon", run.Scene);
 			return run;

@@ -39,6 +39,29 @@ namespace Game.Tests
 			return t.GetProperty(member, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
 		}
 
+		/// <summary>Calls back with the scene's name each time one loads in this run.</summary>
+		public void OnSceneLoaded(Action<string> loaded)
+		{
+			var ev = T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
+			var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => System.Linq.Expressions.Expression.Parameter(p.ParameterType)).ToArray();
+			Action<dynamic> call = scene => loaded((string)scene.name);
+			ev.AddEventHandler(null, System.Linq.Expressions.Expression.Lambda(ev.EventHandlerType, System.Linq.Expressions.Expression.Invoke(System.Linq.Expressions.Expression.Constant(call), System.Linq.Expressions.Expression.Convert(ps[0], typeof(object))), ps).Compile());
+		}
+
+		/// <summary>Each argument as the start plays it (held buttons, chords, waits), without the start's wait before.</summary>
+		public void Act(params string[] args)
+		{
+			foreach (var a in args)
+			{
+				Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { a });
+				RunUntil(() => !(bool)T("UnityEngine.EngineHost").GetProperty("InputBusy").GetValue(null), 60 * 3600);
+				Run(29);
+			}
+		}
+
+		/// <summary>The screen print's lines now.</summary>
+		public string[] Screen => ((IEnumerable<string>)Call("UnityEngine.EngineHost", "ScreenText")).ToArray();
+
 		public dynamic Find(string type) => Call("UnityEngine.Object", "FindObjectOfType", T(type));
 		public void Run(int frames) => Call("UnityEngine.EngineHost", "Run", frames);
 		public bool RunUntil(Func<bool> cond, int frames) => (bool)Call("UnityEngine.EngineHost", "RunUntil", cond, frames);
