@@ -44,11 +44,31 @@ namespace Game.Tests
 		public void OnFirstLoad(string scene, Action act)
 		{
 			bool done = false;
-			Action<dynamic> loaded = s => { if (done || s.name != scene) return; done = true; act(); };
+			OnSceneLoaded(name => { if (done || name != scene) return; done = true; act(); });
+		}
+
+		/// <summary>Calls back with the scene's name each time one loads in this run.</summary>
+		public void OnSceneLoaded(Action<string> loaded)
+		{
 			var ev = T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
 			var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(loaded), Expression.Convert(ps[0], typeof(object))), ps).Compile());
+			Action<dynamic> call = scene => loaded((string)scene.name);
+			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(call), Expression.Convert(ps[0], typeof(object))), ps).Compile());
 		}
+
+		/// <summary>Each argument as the start plays it (held buttons, chords, waits), without the start's wait before.</summary>
+		public void Act(params string[] args)
+		{
+			foreach (var a in args)
+			{
+				Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { a });
+				RunUntil(() => !(bool)T("UnityEngine.EngineHost").GetProperty("InputBusy").GetValue(null), 60 * 3600);
+				Run(29);
+			}
+		}
+
+		/// <summary>The screen print's lines now.</summary>
+		public string[] Screen => ((IEnumerable<string>)Call("UnityEngine.EngineHost", "ScreenText")).ToArray();
 
 		public dynamic Find(string type) => Call("UnityEngine.Object", "FindObjectOfType", T(type));
 		public void Run(int frames) => Call("UnityEngine.EngineHost", "Run", frames);
