@@ -118,5 +118,44 @@ namespace Game.Tests
 			Assert.True(run.RunUntil(() => Enemies(run).Count == 0, 120));
 			Assert.Equal(exp, (int)entity.Exp);
 		}
+
+		[Fact]
+		public void TheBossFloorShowsTheBossesHpBarAndItsKillIsTheWantedKill()
+		{
+			var (run, dog) = ToQuest020(cannon: true);
+			Assert.Equal(new[] { false }, ((List<bool>)run.Call("Dogs.Map.DungeonManager", "GetChallengeQuestClear")).ToArray());
+
+			// the dog walks past the first floor's enemies to the goal tile's stairs and goes down
+			var stairs = run.Find("Dogs.Map.Stairs");
+			var tutorial = run.Find("Garvaren.UI.MenuManager");
+			for (int i = 0; i < 6000 && Math.Abs((float)(stairs.transform.position - dog.transform.position).z) >= 0.3; i++)
+			{
+				run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { (bool)tutorial.IsActiveTutorialWindow() ? Enter : "+Move Vertical" });
+				run.Run(1);
+			}
+			run.Press("Interact KeyBoard", Left, Enter);
+			run.Run(120);
+			Assert.Equal(1, run.Floor);
+			dog = ((dynamic)run.Call("Dogs.Core.GameManager", "GetPlayerGameObject", 0)).GetComponent(run.T("Dogs.Character.DogBrain"));
+
+			// the floor's one enemy is its boss, EC00010 at the boss spawner, and the wanted target;
+			// locked on, its HP bar is the boss bar with its name
+			dynamic boss = Assert.Single(Enemies(run));
+			Assert.Equal(("EC00010", true, true), ((string)boss.GetEntity().CharacterId, (bool)boss.IsBoss(), (bool)boss.IsWanted()));
+			Assert.True(run.RunUntil(() => dog.GetTarget() == boss, 60));
+			run.Run(2);
+			var bar = run.Find("Garvaren.UI.BossEnemyHpHud");
+			Assert.True((bool)bar.gameObject.activeInHierarchy);
+			Assert.Equal("Cave King", (string)((dynamic)run.T("Garvaren.UI.BossEnemyHpHud").GetField("_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bar)).text);
+
+			// the cannon brings it down: the kill counts as the quest's wanted kill
+			Assert.True(run.RunUntil(() =>
+			{
+				run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { (bool)tutorial.IsActiveTutorialWindow() ? Enter : "Fire Right KeyBoard" });
+				return Enemies(run).Count == 0;
+			}, 3600));
+			Assert.True((bool)run.Call("Dogs.Map.DungeonManager", "IsKilledBoss"));
+			Assert.Equal(new[] { true }, ((List<bool>)run.Call("Dogs.Map.DungeonManager", "GetChallengeQuestClear")).ToArray());
+		}
 	}
 }
