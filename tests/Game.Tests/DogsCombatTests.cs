@@ -135,5 +135,35 @@ namespace Game.Tests
 			Fire(run, cannon, (Action)(() => enemy.transform.position = run.Vector(1.5f, 20f)));
 			Assert.True((int)entity.Hp < 40);
 		}
+
+		// Each weapon kind the code branches on, equipped in the camp's way on the first floor: its
+		// fire type sends its bullet kind (or, for an immediate one, none) at the enemy ahead and hurts
+		// it. The collar acts on its own button once the rush gauge is full.
+		[Theory]
+		[InlineData("WP_CANNON_02", 0, FireCannon)]	// cannon, RADIAL_SHOOTING: three shells
+		[InlineData("WP_MG_02", 0, FireCannon)]	// machine gun, RANDOM_SHOOTING: straight bullets
+		[InlineData("WP_SE_01", 0, FireCannon)]	// SE, a guided missile
+		[InlineData("WP_SE_02", 0, FireCannon)]	// SE, a laser (a collider beam)
+		[InlineData("WP_SE_03", 0, FireCannon)]	// SE, IMMEDIATE_TARGET: no bullet
+		[InlineData("CL_COLLAR_01", 4, "Collar Action")]	// the collar's bomb and its collider wave
+		public void EachWeaponKindFiresAndHurtsTheEnemyAhead(string itemId, int slot, string button)
+		{
+			var (run, dog, enemy, cannon) = NewGame();
+			var entity = dog.GetEntity();
+			dynamic item = Activator.CreateInstance(run.T("Dogs.Item.ItemEntity"), itemId, null);
+			run.Find("Garvaren.UI.InventoryManager").SendToInventory(item);
+			entity.Equip((dynamic)Enum.ToObject(run.T("Dogs.Character.CharacterEntity+EquipSlot"), slot), item);
+			if (slot == 4) entity.RushPower = 10f;	// the collar's gauge (its reload time) filled by earlier hits
+			else
+			{
+				var mount = dog.transform.Find("vest/mount_center").GetComponent(run.T("Dogs.Character.DogMount"));
+				Assert.True(run.RunUntil(() => mount.IsReady() && mount.GetWeapon().name.StartsWith(itemId + ":"), 120));
+			}
+			Assert.True(run.RunUntil(() =>
+			{
+				run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { button });
+				return (int)enemy.GetEntity().Hp < 40;
+			}, 600));
+		}
 	}
 }
