@@ -18,9 +18,9 @@ namespace Game.Tests
 		const string Enter = "Decide KeyBoard", Down = "Cursor Down", Left = "Cursor Left",
 			FireCannon = "Fire Right KeyBoard", Interact = "Interact KeyBoard";
 
-		// New Game through the start into the camp, where the state the first two quests leave is
-		// put in as it loads; then the camp menu's Quest, QUEST_030 in the list, "Set off?" Yes.
-		static ProgramRun ToQuest030(Action<ProgramRun> inCamp = null, params string[] open)
+		// New Game through the start into the camp, where the state the first two quests leave (and
+		// the camp's commands asked for) is put in as it loads.
+		static ProgramRun ToTheCamp(params string[] open)
 		{
 			var run = new ProgramRun(Path.Combine(Path.GetTempPath(), "dogs-item-" + Guid.NewGuid().ToString("N")));
 			run.OnFirstLoad("Camp", () =>
@@ -31,6 +31,13 @@ namespace Game.Tests
 			});
 			run.Play(Enter, Enter, Enter);
 			Assert.Equal("Camp", run.Scene);
+			return run;
+		}
+
+		// From the camp, the camp menu's Quest, QUEST_030 in the list, "Set off?" Yes.
+		static ProgramRun ToQuest030(Action<ProgramRun> inCamp = null, params string[] open)
+		{
+			var run = ToTheCamp(open);
 			inCamp?.Invoke(run);
 			run.Press(Enter);
 			var menu = run.Find("Garvaren.UI.CampMenuQuest");
@@ -201,6 +208,120 @@ namespace Game.Tests
 			run.Press(Left, Enter);	// Yes
 			Assert.Equal((int)pc.GetMaxHp() - 20, (int)pc.Hp);
 			Assert.Equal(0, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
+		}
+
+		// Once QUEST_030 has opened it, the camp's Storage stores a cannon from the bag and gives it
+		// back.
+		[Fact]
+		public void TheCampsStorageKeepsACannonAndGivesItBack()
+		{
+			var run = ToTheCamp("SF_CAMP_OPEN_STORAGE");
+			var cannon = Activator.CreateInstance(run.T("Dogs.Item.ItemEntity"), "WP_CANNON_01", null);
+			Bag(run).SendToInventory((dynamic)cannon);
+			run.Press(Down, Enter);	// Storage (under Quests)
+			Assert.True(Is(run, "ITEM_STORAGE"));
+			run.Press(Enter);	// Store: the bag's items, the first focused and described
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_textSelected: Main Cannon", shown);
+			Assert.Contains("_name: Main Cannon", shown);
+			run.Press(Enter);	// the cannon goes in
+			Assert.Equal((0, 1), ((int)Bag(run).GetInventoryItemCount(), (int)Bag(run).GetStorageItemCount()));
+			run.Press("Cancel KeyBoard", Down, Enter, Enter);	// back, Take Out, the cannon
+			Assert.Equal((1, 0), ((int)Bag(run).GetInventoryItemCount(), (int)Bag(run).GetStorageItemCount()));
+			Assert.Contains(cannon, ((IEnumerable)Bag(run).GetInventoryItems()).Cast<object>());
+		}
+
+		// With the bag full, QUEST_030's reward (a machine gun) cannot go in: the result opens the
+		// item management screen, where an item thrown away makes room for it.
+		[Fact]
+		public void AFullBagAtTheRewardOpensTheItemManagementScreen()
+		{
+			var run = ToQuest030(r =>
+			{
+				while (!(bool)Bag(r).IsInventoryMax()) Bag(r).SendToInventory((dynamic)Activator.CreateInstance(r.T("Dogs.Item.ItemEntity"), "PR_BODY_01", null));
+			});
+			int held = (int)Bag(run).GetInventoryItemCount();
+			DogsQuestClearTests.WalkTo(run, run.Find("Dogs.Map.GoalPoint"));
+			run.Press(Interact, Left, Enter);	// "Complete the quest?" Yes
+			run.Run(300);
+			Assert.Equal("Result", run.Scene);
+			run.Press(Enter, Enter);	// the rewards, handed over
+			Assert.True(Is(run, "INVENTORY_MANAGEMENT"));
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_textSelected: Cloth Vest", shown);	// the bag's items, the first focused beside the new one
+			Assert.Contains("_name: Machine Gun", shown);
+			run.Press(Enter, Left, Enter);	// the first vest, "Throw it away for the machine gun?" Yes
+			Assert.False(Is(run, "INVENTORY_MANAGEMENT"));
+			var bag = ((IEnumerable)Bag(run).GetInventoryItems()).Cast<dynamic>().Select(i => (string)i.ItemId).ToList();
+			Assert.Equal(held, bag.Count);
+			Assert.Equal(held - 1, bag.Count(i => i == "PR_BODY_01"));
+			Assert.Contains("WP_MG_01", bag);
+		}
+
+		// A supplier's entries of rate 0 come every time ("[2]" twice, "GOLD-a-b" as a and b and
+		// all between); its count rates pick how many of the rest are drawn, each once at most.
+		// An unknown supplier gives nothing.
+		[Fact]
+		public void ASuppliersSureEntriesAlwaysComeAndItsCountRatesDrawTheRest()
+		{
+			World.Dogs();
+			var counts = new HashSet<int>();
+			for (int seed = 0; seed < 40; seed++)
+			{
+				UnityEngine.Random.InitState(seed);
+				global::Dogs.Core.ItemSupplier.Supply("IS_BOX_030", out int gold, out string[] ids);	// counts [0, 100]: one more
+				Assert.InRange(gold, 50, 100);
+				Assert.Equal(4, ids.Length);
+				Assert.True(ids.Count(i => i == "LOT_WEAPON_01") >= 1 && ids.Count(i => i == "LOT_DISPOSABLE_01") >= 2);
+				global::Dogs.Core.ItemSupplier.Supply("IS_EC00003", out gold, out ids);	// counts [50, 50]: none or one more
+				Assert.InRange(gold, 20, 40);
+				Assert.Contains("LOT_DISPOSABLE_01", ids);
+				counts.Add(ids.Length);
+			}
+			Assert.Equal(new[] { 1, 2 }, counts.OrderBy(c => c));
+			global::Dogs.Core.ItemSupplier.Supply("IS_NONE", out int none, out string[] nothing);
+			Assert.Equal((0, 0), (none, nothing.Length));
+		}
+
+		// A lottery draws its base item from its base lottery's rows by rate, and a mod for each of
+		// its mod lotteries up to the item's rarity, the empty outcome included unless it is
+		// barred; a fixed lottery gives its item with its own mods.
+		[Fact]
+		public void ALotteryDrawsItsBaseItemAndModsFromItsRows()
+		{
+			World.Dogs();
+			var items = new HashSet<string>();
+			var mods = new HashSet<string>();
+			for (int seed = 0; seed < 60; seed++)
+			{
+				UnityEngine.Random.InitState(seed);
+				var item = global::Dogs.Item.ItemLotUtils.CreateLotItem("LOT_WEAPON_01");
+				items.Add(item.ItemId);
+				Assert.InRange(item.GetModEntitys().Count, 0, 1);
+				mods.Add(item.GetModEntitys().Count == 0 ? "" : item.GetModEntitys()[0].ModId);
+				Assert.NotEqual("", global::Dogs.Item.ItemLotUtils.LotMod("ML_WEAPON_01", int.MinValue, false));
+			}
+			Assert.Equal(new[] { "WP_CANNON_01", "WP_MG_01" }, items.OrderBy(i => i));
+			Assert.Equal(new[] { "", "MOD_ADD_DAMAGE_01", "MOD_QUICK_RELOAD_01" }, mods.OrderBy(m => m));
+			var fix = global::Dogs.Item.ItemLotUtils.CreateFixItem("FIX_MG_01");
+			Assert.Equal(("WP_MG_01", "MOD_QUICK_RELOAD_01"), (fix.ItemId, Assert.Single(fix.GetModEntitys()).ModId));
+		}
+
+		// A slot holds one item or one kind of stacked item: a full bag refuses another item but
+		// still takes more of a kind it holds.
+		[Fact]
+		public void AFullBagTakesMoreOfAKindItHoldsButNoNewItem()
+		{
+			World.Dogs();
+			var bag = new Garvaren.UI.InventoryBox();
+			bag.Initialize(3);
+			bag.SendToStackInventory(new global::Dogs.Item.ItemEntity("DOID_HEAL_CAPSULE"));
+			Assert.True(bag.SendToInventory(new global::Dogs.Item.ItemEntity("PR_BODY_01")));
+			Assert.True(bag.SendToInventory(new global::Dogs.Item.ItemEntity("PR_BODY_01")));
+			Assert.True(bag.IsInventoryMax());
+			Assert.False(bag.SendToInventory(new global::Dogs.Item.ItemEntity("WP_MG_01")));
+			bag.SendToStackInventory(new global::Dogs.Item.ItemEntity("DOID_HEAL_CAPSULE"));
+			Assert.Equal((3, 2), (bag.GetInventoryItemCount(), bag.GetStackInventoryCount("DOID_HEAL_CAPSULE")));
 		}
 	}
 }
