@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Pritavex.Battle;
 using Pritavex.Character;
 using Pritavex.Core;
@@ -238,7 +239,7 @@ namespace Game.Tests
 			Assert.Empty(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>());
 		}
 
-		// The rat bites the last HP away: the game-over guide waits for Decide; then the party wakes healed at the outpost's
+		// The rat bites the last HP away: the game-over guide waits for Decide, then the evac message; the party wakes healed at the outpost's
 		// point OP_0099, LOSE_TIME_BY_EXTERMINATED (8) hours later.
 		[Fact]
 		public void ALostBattleWaitsOnTheGameOverAndDecideWakesThePartyHealedAtTheOutpost()
@@ -251,6 +252,9 @@ namespace Game.Tests
 			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("SF_Z_EVENT_0010_ZENMETSU"));
 			double time = GameManager.Instance.CurrentTime;
 			Press("Decide");
+			// on the black screen the evac message waits for its page to be turned
+			Assert.True(EngineHost.RunUntil(() => EngineHost.ScreenText().Any(l => l.StartsWith("Text: Your party was wiped out")), 600));
+			Press("Decide", "Decide");
 			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetIntegerFlag("SF_Z_EVENT_0010_ZENMETSU") == 0, 1200));
 			Assert.Equal(member.HpMax, member.Hp);
 			Assert.Equal(new Vector3(0, 0, 4), member.LastPosition);

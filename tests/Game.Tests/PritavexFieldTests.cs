@@ -25,28 +25,24 @@ namespace Game.Tests
 			Start.Program.Play(new[] { "Decide", "Decide" });
 		}
 
+		// Each button in turn (a held one until it is released), then half a second, as the start plays them.
 		static void Press(params string[] buttons)
 		{
 			foreach (var b in buttons)
 			{
 				EngineHost.QueueButtons(new[] { b });
-				EngineHost.Run(30);
+				EngineHost.RunUntil(() => !EngineHost.InputBusy, 60 * 60);
+				EngineHost.Run(29);
 			}
 		}
 
 		static string Screen => string.Join(" / ", EngineHost.ScreenText());
 		static Transform Player => GameManager.Instance.GetPlayerTransform();
 
-		// The player is put beside a thing on the map (walking there takes the same frames).
-		static void StandBy(Transform target, float dx = 0.5f)
+		// A walk (a held direction) that ends in another map, once its map-in has begun.
+		static void WalkTo(string scene, string walk)
 		{
-			Player.GetComponent<HumanBrain>().Movement.ResetTransform(target.position + new Vector3(dx, 0f, 0f), Quaternion.identity);
-			EngineHost.Run(2);
-		}
-
-		static void GoThrough(string area, string scene)
-		{
-			StandBy(GameObject.Find(area).transform, 0f);
+			Press(walk);
 			Assert.True(EngineHost.RunUntil(() => MapJumpManager.Instance.CurrentSceneName == scene && FieldController.IsInitialized, 60 * 30));
 			EngineHost.Run(60 * 4);
 		}
@@ -55,9 +51,8 @@ namespace Game.Tests
 		public void TheGuardGreetsAsksAndAnswersTheChoice()
 		{
 			OnTheField();
-			var guard = UnityEngine.Object.FindObjectsOfType<HumanBrain>().Single(b => b.name.StartsWith("NPC001"));
-			StandBy(guard.transform);
-			Press("Interact");
+			// the guard stands a second's walk ahead
+			Press("-@3", "+Move Vertical@1", "Interact");
 			EngineHost.Run(120);
 			Assert.Contains("Name: Bram", Screen);
 			Assert.Contains("Text: Welcome to the Outpost, hunter.", Screen);
@@ -73,6 +68,7 @@ namespace Game.Tests
 			Assert.Contains("Text: Take care out there.", Screen);
 			Press("Decide");
 			Assert.False(GameManager.Instance.IsUserControlLocked);
+			var guard = UnityEngine.Object.FindObjectsOfType<HumanBrain>().Single(b => b.name.StartsWith("NPC001"));
 			Assert.Equal("Ready", guard.GetComponent<PlayMakerFSM>().ActiveStateName);
 		}
 
@@ -80,8 +76,8 @@ namespace Game.Tests
 		public void TheTreasureBoxGivesItsGoldAndItemsOnce()
 		{
 			OnTheField();
-			StandBy(GameObject.Find("TreasureBox_OP_0010").transform);
-			Press("Interact");
+			// the box stands a second's walk to the right
+			Press("-@3", "+Move Horizontal@1", "Interact");
 			Assert.Equal(150, GameManager.Instance.Gold);
 			Assert.True(GameManager.Instance.HasItem("HOID_HEAL_010"));
 			Assert.Contains("Gold: 150", Screen);
@@ -97,6 +93,7 @@ namespace Game.Tests
 			OnTheField();
 			var shot = new GameObject("Shot") { tag = "Weapon" };
 			shot.AddComponent<BoxCollider>().isTrigger = true;
+			shot.AddComponent<Rigidbody>();
 			shot.transform.position = GameObject.Find("Barricade_OP_0010").transform.position;
 			EngineHost.Run(90);
 			Assert.Contains("Text: The barricade breaks apart.", Screen);
@@ -129,7 +126,8 @@ namespace Game.Tests
 		public void TheRoadLeadsToTheIronBaseAndBack()
 		{
 			OnTheField();
-			GoThrough("AreaChange_IB", "IB");
+			// the road behind the start
+			WalkTo("IB", "-Move Vertical@5.5");
 			var point = GameObject.Find("IB_0010/Human0").transform.position;
 			Assert.Equal(point.x, Player.position.x, 3);
 			Assert.Equal(point.z, Player.position.z, 3);
@@ -140,7 +138,7 @@ namespace Game.Tests
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("F_IB_T010"));
 
-			GoThrough("AreaChange_OP", "OP");
+			WalkTo("OP", "-Move Vertical@2");
 			point = GameObject.Find("OP_0020/Human0").transform.position;
 			Assert.Equal(point.z, Player.position.z, 3);
 			Assert.False(GameManager.Instance.IsUserControlLocked);
@@ -167,7 +165,7 @@ namespace Game.Tests
 		{
 			OnTheField();
 			GameManager.Instance.SetFlag("F_IB_VISITED", 1);
-			GoThrough("AreaChange_IB", "IB");
+			WalkTo("IB", "-Move Vertical@5.5");
 			Assert.DoesNotContain("The Iron Base.", Screen);
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 		}
