@@ -238,7 +238,7 @@ namespace Game.Tests
 			Assert.Empty(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>());
 		}
 
-		// The rat bites the last HP away: the game-over guide waits for Decide; then the party wakes healed at the outpost's
+		// The rat bites the last HP away: the game-over guide waits for Decide, the evacuation message for another; then the party wakes healed at the outpost's
 		// point OP_0099, LOSE_TIME_BY_EXTERMINATED (8) hours later.
 		[Fact]
 		public void ALostBattleWaitsOnTheGameOverAndDecideWakesThePartyHealedAtTheOutpost()
@@ -250,6 +250,8 @@ namespace Game.Tests
 			EngineHost.Run(600);
 			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("SF_Z_EVENT_0010_ZENMETSU"));
 			double time = GameManager.Instance.CurrentTime;
+			Press("Decide");	// the game-over screen; the evacuation message opens once the 3 s fade is over
+			EngineHost.Run(240);
 			Press("Decide");
 			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetIntegerFlag("SF_Z_EVENT_0010_ZENMETSU") == 0, 1200));
 			Assert.Equal(member.HpMax, member.Hp);
