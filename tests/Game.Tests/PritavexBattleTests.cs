@@ -258,5 +258,26 @@ namespace Game.Tests
 			Assert.Equal(new Vector3(0, 0, 4), member.LastPosition);
 			Assert.True(GameManager.Instance.CurrentTime - time >= 8 * 3600);
 		}
+
+		// Attack chosen (the menu closes), then Runaway and walking away: no more turns are asked, the rat loses sight of the
+		// player and the battle ends with the rat alive.
+		[Fact]
+		public void RunawayAndWalkingAwayEndTheBattle()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
+			Press("Decide", "Decide");
+			EngineHost.Run(60);
+			EngineHost.QueueButtons(new[] { "Decide" });
+			Assert.True(EngineHost.RunUntil(() => !ActionMenu.Instance.IsOpened, 600));
+			EngineHost.QueueButtons(new[] { "Runaway" });
+			EngineHost.Run(2);
+			Assert.True(BattleManager.Runaway);
+			EngineHost.QueueButtons(new[] { "-Move Vertical@16" });
+			Assert.True(EngineHost.RunUntil(() => !BattleManager.IsInWar, 60 * 20));
+			Assert.False(enemy.GetBattleBrain().IsDead);
+			Assert.Equal(EnemyAiController.State.NORMAL, enemy.GetAi().AiState);
+			Assert.True((GameManager.Instance.GetPlayerBrain(false).transform.position - enemy.transform.position).magnitude > 30);
+		}
 	}
 }
