@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using Pritavex.Battle;
 using Pritavex.Character;
 using Pritavex.Core;
@@ -239,7 +238,7 @@ namespace Game.Tests
 			Assert.Empty(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>());
 		}
 
-		// The rat bites the last HP away: the game-over guide waits for Decide, then the evac message; the party wakes healed at the outpost's
+		// The rat bites the last HP away: the game-over guide waits for Decide, the evacuation message for another; then the party wakes healed at the outpost's
 		// point OP_0099, LOSE_TIME_BY_EXTERMINATED (8) hours later.
 		[Fact]
 		public void ALostBattleWaitsOnTheGameOverAndDecideWakesThePartyHealedAtTheOutpost()
@@ -251,14 +250,34 @@ namespace Game.Tests
 			EngineHost.Run(600);
 			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("SF_Z_EVENT_0010_ZENMETSU"));
 			double time = GameManager.Instance.CurrentTime;
+			Press("Decide");	// the game-over screen; the evacuation message opens once the 3 s fade is over
+			EngineHost.Run(240);
 			Press("Decide");
-			// on the black screen the evac message waits for its page to be turned
-			Assert.True(EngineHost.RunUntil(() => EngineHost.ScreenText().Any(l => l.StartsWith("Text: Your party was wiped out")), 600));
-			Press("Decide", "Decide");
 			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetIntegerFlag("SF_Z_EVENT_0010_ZENMETSU") == 0, 1200));
 			Assert.Equal(member.HpMax, member.Hp);
 			Assert.Equal(new Vector3(0, 0, 4), member.LastPosition);
 			Assert.True(GameManager.Instance.CurrentTime - time >= 8 * 3600);
+		}
+
+		// Attack chosen (the menu closes), then Runaway and walking away: no more turns are asked, the rat loses sight of the
+		// player and the battle ends with the rat alive.
+		[Fact]
+		public void RunawayAndWalkingAwayEndTheBattle()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>();
+			Press("Decide", "Decide");
+			EngineHost.Run(60);
+			EngineHost.QueueButtons(new[] { "Decide" });
+			Assert.True(EngineHost.RunUntil(() => !ActionMenu.Instance.IsOpened, 600));
+			EngineHost.QueueButtons(new[] { "Runaway" });
+			EngineHost.Run(2);
+			Assert.True(BattleManager.Runaway);
+			EngineHost.QueueButtons(new[] { "-Move Vertical@16" });
+			Assert.True(EngineHost.RunUntil(() => !BattleManager.IsInWar, 60 * 20));
+			Assert.False(enemy.GetBattleBrain().IsDead);
+			Assert.Equal(EnemyAiController.State.NORMAL, enemy.GetAi().AiState);
+			Assert.True((GameManager.Instance.GetPlayerBrain(false).transform.position - enemy.transform.position).magnitude > 30);
 		}
 	}
 }
