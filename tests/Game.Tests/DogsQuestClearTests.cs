@@ -20,7 +20,7 @@ namespace Game.Tests
 
 		// New Game through the start into the first quest's first floor; or, with the state the
 		// opening leaves put in as the camp loads (first quest done, the next one open), into the camp.
-		static ProgramRun NewGame(bool openingDone = false)
+		internal static ProgramRun NewGame(bool openingDone = false)
 		{
 			var run = new ProgramRun();
 			run.Call("Start.Program", "Launch", "dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-clear-" + Guid.NewGuid().ToString("N")));
@@ -43,7 +43,7 @@ namespace Game.Tests
 		}
 
 		// The player walks the dog with the move stick (one push a frame) until it stands at the target.
-		static void WalkTo(ProgramRun run, dynamic target)
+		internal static void WalkTo(ProgramRun run, dynamic target)
 		{
 			var dog = (dynamic)run.Call("Dogs.Core.GameManager", "GetPlayerGameObject", 0);
 			for (int i = 0; i < 6000; i++)
@@ -102,6 +102,7 @@ namespace Game.Tests
 			run.Press(Enter);
 			Assert.True(run.RunUntil(() => !menu.IsPlayingReturnScript(), 120));
 			Assert.Equal(new[] { "DUNGEON", "SAVE", "OPTION" }, CampEntries(run));
+			See(run, "Save Menu Save");	// the script lifts the game over's black backdrop, and the menu shows
 		}
 
 		// The screen comes to show the text (a message types out its letters); a page takes presses
