@@ -210,8 +210,7 @@ namespace Game.Tests
 			Assert.Equal(0, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
 		}
 
-		// Once QUEST_030 has opened it, the camp's Storage stores a cannon from the bag and gives it
-		// back.
+		// The camp's Storage stores a cannon from the bag and gives it back.
 		[Fact]
 		public void TheCampsStorageKeepsACannonAndGivesItBack()
 		{
