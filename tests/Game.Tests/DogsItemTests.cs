@@ -324,7 +324,7 @@ namespace Game.Tests
 		}
 
 		// The item lot screen (the debug menu's lottery check) lists the lotteries; deciding one
-		// draws an item from it into the bag and describes it.
+		// draws an item from it into the bag and describes it; Function2 shows a lottery's odds.
 		[Fact]
 		public void TheItemLotScreenDrawsALotteryIntoTheBag()
 		{
@@ -341,6 +341,12 @@ namespace Game.Tests
 			var drawn = Assert.Single(((IEnumerable)Bag(run).GetInventoryItems()).Cast<dynamic>());
 			Assert.Contains((string)drawn.ItemId, new[] { "DOID_HEAL_CAPSULE", "DOID_BURN_HEAL" });
 			Assert.Contains("_name: " + drawn.PublicName, (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
+			run.Press(Enter, Down, "Function2");	// the description put away; LOT_WEAPON_01's odds
+			Assert.True(Is(run, "LOTTERY_DESCRIPTION"));
+			shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_baseItmeLotTexts: Main Cannon(50.00%) / Machine Gun(50.00%) /", shown);	// a line each
+			Assert.Contains("_modLotTexts0: はずれ (60.00%) / Damage +5 (25.00%) / Quick Reload (15.00%) /", shown);
+			Assert.Contains("_modLotTitles0: ML_WEAPON_01", shown);
 		}
 	}
 }
