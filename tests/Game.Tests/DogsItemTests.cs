@@ -183,9 +183,13 @@ namespace Game.Tests
 				r.Press("Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up");	// back to the camp menu's Quest
 				Assert.True(Is(r, "CAMP_ROOT"));
 			}, "SF_CAMP_OPEN_DOGHOUSE");
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_itemName: Heal Capsule", shown);	// the item HUD's upper plate
+			Assert.Contains("_itemCount: 2", shown);
 			var pc = Pc(run);
 			pc.Hp = (int)pc.GetMaxHp() - 50;
 			run.Press("DisposableItemUse00");
+			Assert.Contains("_itemCount: 1", (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
 			Assert.Equal((int)pc.GetMaxHp() - 20, (int)pc.Hp);
 			Assert.Equal(1, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
 		}
