@@ -19,15 +19,14 @@ namespace Game.Tests
 
 		// New Game through the start into the first quest's first floor; or, with the state the
 		// opening leaves put in as the camp loads (first quest done, the next one open), into the camp.
-		static ProgramRun NewGame(bool openingDone = false)
+		internal static ProgramRun NewGame(bool openingDone = false)
 		{
 			var run = new ProgramRun();
 			run.Call("Start.Program", "Launch", "dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-clear-" + Guid.NewGuid().ToString("N")));
 			((List<string>)run.T("UnityEngine.EngineHost").GetProperty("DataFolders").GetValue(null)).Insert(0, Path.Combine(World.Root, "tests", "Game.Tests", "Data", "QuestNoEnemies"));
 			if (openingDone)
-				run.OnSceneLoaded(scene =>
+				run.OnFirstLoad("Camp", () =>
 				{
-					if (scene != "Camp" || run.Flag("SF_QUEST_000") != 0) return;
 					run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_000", 3);
 					run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_010", 1);
 				});
@@ -37,7 +36,7 @@ namespace Game.Tests
 		}
 
 		// The player walks the dog with the move stick (one push a frame) until it stands at the target.
-		static void WalkTo(ProgramRun run, dynamic target)
+		internal static void WalkTo(ProgramRun run, dynamic target)
 		{
 			var dog = (dynamic)run.Call("Dogs.Core.GameManager", "GetPlayerGameObject", 0);
 			for (int i = 0; i < 6000; i++)

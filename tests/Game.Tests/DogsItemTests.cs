@@ -1,0 +1,206 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Items in the Dogs game: in QUEST_030's cave (open once the cave quest is cleared) the enemy's
+	// kill and the treasure box drop items and gold that go into the bag; the dungeon's main menu
+	// shows the quest and gives it up; its Equip puts a cannon from the bag on the dog beside the
+	// compare screen.
+	[Collection("EngineHost")]
+	public class DogsItemTests
+	{
+		const string Enter = "Decide KeyBoard", Down = "Cursor Down", Left = "Cursor Left",
+			FireCannon = "Fire Right KeyBoard", Interact = "Interact KeyBoard";
+
+		// New Game through the start into the camp, where the state the first two quests leave is
+		// put in as it loads; then the camp menu's Quest, QUEST_030 in the list, "Set off?" Yes.
+		static ProgramRun ToQuest030(Action<ProgramRun> inCamp = null, params string[] open)
+		{
+			var run = new ProgramRun(Path.Combine(Path.GetTempPath(), "dogs-item-" + Guid.NewGuid().ToString("N")));
+			run.OnFirstLoad("Camp", () =>
+			{
+				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_000", 3);
+				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_010", 3);
+				foreach (var flag in open) run.Call("Garvaren.Core.FlagManager", "SetFlag", flag, 1);
+			});
+			run.Play(Enter, Enter, Enter);
+			Assert.Equal("Camp", run.Scene);
+			inCamp?.Invoke(run);
+			run.Press(Enter);
+			var menu = run.Find("Garvaren.UI.CampMenuQuest");
+			var list = ((IList)menu.GetType().GetField("_listParameterQuest", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu)).Cast<dynamic>().ToList();
+			int at = list.FindIndex(q => q.questID == "QUEST_030");
+			Assert.True(at >= 0);
+			for (int i = 0; i < at; i++) run.Press(Down);
+			run.Press(Enter, Left, Enter);
+			run.Run(600);
+			Assert.Equal(("dungeon", "QUEST_030"), (run.Scene, (string)run.Call("Dogs.Map.DungeonManager", "GetLastPlayDungeonQuestID")));
+			if (Menus(run).IsActiveTutorialWindow()) run.Press(Enter);	// the clear-terms tutorial of a first quest after the opening
+			return run;
+		}
+
+		static dynamic Menus(ProgramRun run) => run.Find("Garvaren.UI.MenuManager");
+		static dynamic Bag(ProgramRun run) => run.Find("Garvaren.UI.InventoryManager");
+		static dynamic Slot(ProgramRun run, string slot) => Enum.Parse(run.T("Dogs.Character.CharacterEntity+EquipSlot"), slot);
+		static dynamic Pc(ProgramRun run) => run.Call("Dogs.Core.GameManager", "GetActivePc");
+		static bool Is(ProgramRun run, string menu) => Menus(run).IsActiveMenuID((dynamic)Enum.Parse(run.T("Garvaren.UI.MenuManager+MenuID"), menu));
+
+		static List<dynamic> Drops(ProgramRun run) => ((IEnumerable)run.Call("Dogs.Map.DungeonManager", "GetAllDropItem")).Cast<dynamic>()
+			.Where(d => d != null).Select(d => d.GetComponent(run.T("Dogs.Map.DropItem"))).ToList();
+		static bool IsMoney(ProgramRun run, dynamic drop) => run.T("Dogs.Map.DropItemMoney").IsInstanceOfType(drop);
+
+		// Walks to each drop and takes it (money on touch, the rest with the interact button, which
+		// takes whichever of the drops there the dog has); gives what the screen showed on the way.
+		static HashSet<string> TakeAll(ProgramRun run, List<dynamic> drops)
+		{
+			var shown = new HashSet<string>();
+			foreach (var d in drops)
+			{
+				if (d == null) continue;
+				DogsQuestClearTests.WalkTo(run, d);
+				for (int i = 0; i < 5 && d != null; i++)
+				{
+					run.Press(Interact);
+					shown.UnionWith((List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
+					if (Menus(run).IsActiveTutorialWindow()) run.Press(Enter);	// the first heal capsule's tutorial
+				}
+				Assert.True(d == null);
+			}
+			return shown;
+		}
+
+		// QUEST_030's enemy drops from IS_EC00003: one item of LOT_DISPOSABLE_01 and 20-40 gold for
+		// sure, and maybe a second item; its treasure box, from IS_BOX_030, a weapon of LOT_WEAPON_01,
+		// two disposables and 50-100 gold for sure, and one more of either. Taken, the items are in
+		// the bag, the gold in the purse, and the item-get HUD names each.
+		[Fact]
+		public void TheCaveEnemysKillAndTreasureBoxDropItemsAndGoldThatGoIntoTheBag()
+		{
+			var run = ToQuest030(r =>
+			{
+				var cannon = Activator.CreateInstance(r.T("Dogs.Item.ItemEntity"), "WP_CANNON_01", null);
+				Bag(r).SendToInventory((dynamic)cannon);
+				Pc(r).Equip(Slot(r, "WEAPON_CENTER"), (dynamic)cannon);
+			});
+			var enemy = run.Find("Dogs.Character.EnemyBrain");
+			Assert.Equal("EC00003", (string)enemy.GetEntity().CharacterId);
+			for (int i = 0; i < 10 && run.Find("Dogs.Character.EnemyBrain") != null; i++) { run.Press(FireCannon); run.Run(120); }
+			Assert.Null(run.Find("Dogs.Character.EnemyBrain"));
+
+			var drops = Drops(run);
+			var money = Assert.Single(drops, d => IsMoney(run, d)).GetItemEntity();
+			Assert.InRange((int)money.Count, 20, 40);
+			var items = drops.Where(d => !IsMoney(run, d)).Select(d => d.GetItemEntity()).Where(i => i.ItemId != "DOID_EXTEND_ITEM_025").ToList();
+			Assert.InRange(items.Count, 1, 2);
+			Assert.Contains(items, i => i.ItemId == "DOID_HEAL_CAPSULE" || i.ItemId == "DOID_BURN_HEAL");
+			int gold = run.Gold;
+			var shown = TakeAll(run, drops);
+			Assert.Equal(gold + (int)money.Count, run.Gold);
+			foreach (var i in items.Where(i => i.ItemId.StartsWith("DOID_")))
+				Assert.True((int)Bag(run).GetStackInventoryCount(i.ItemId) >= 1);
+			Assert.Contains("_itemName: " + items[0].PublicName + " obtained", shown);
+
+			var box = run.Find("Dogs.Map.TreasureBox");
+			DogsQuestClearTests.WalkTo(run, box);
+			gold = run.Gold;
+			run.Press(Interact);
+			Assert.True(box.IsOpen());
+			drops = Drops(run);
+			items = drops.Where(d => !IsMoney(run, d)).Select(d => d.GetItemEntity()).Where(i => i.ItemId != "DOID_EXTEND_ITEM_025").ToList();
+			Assert.Equal(4, items.Count);
+			var weapons = items.Where(i => i.ItemId.StartsWith("WP_")).ToList();
+			Assert.InRange(weapons.Count, 1, 2);
+			TakeAll(run, drops);
+			Assert.InRange(run.Gold - gold, 50, 100);	// the money lands at the dog's feet and is taken at once
+			var bag = ((IEnumerable)Bag(run).GetInventoryItems()).Cast<object>().ToList();
+			Assert.All(weapons, w => Assert.Contains((object)w, bag));
+		}
+
+		// In a quest after the first, the main menu opens on Equip, Items and Give Up, with the
+		// quest's description beside; giving up (Yes) takes the dog back to the camp, the quest not
+		// cleared.
+		[Fact]
+		public void TheDungeonsMainMenuShowsTheQuestAndGivesItUp()
+		{
+			var run = ToQuest030();
+			run.Press("OpenMainMenu");
+			Assert.True(Is(run, "ROOT"));
+			Assert.Contains("_spwanEnemies0: Cave Crawler", (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
+			run.Press(Down, Down, Enter);	// Give Up
+			Assert.True(Menus(run).IsDialogOpen());
+			run.Press(Left, Enter);	// Yes
+			run.Run(600);
+			Assert.Equal("Camp", run.Scene);
+			Assert.True(run.Flag("SF_QUEST_030") < 3);
+		}
+
+		// The main menu's Equip lists the dog's slots; the centre slot's candidates are the bag's
+		// cannons, the compare screen sets the focused one beside what is worn, and the choice is
+		// equipped.
+		[Fact]
+		public void ACannonFromTheBagIsEquippedWithTheCompareScreen()
+		{
+			var run = ToQuest030();
+			var cannon = run.Call("Dogs.Item.ItemLotUtils", "CreateFixItem", "FIX_CANNON_01");
+			Bag(run).SendToInventory((dynamic)cannon);
+			Assert.Equal("VWID_C_MAME_CANNON", (string)Pc(run).GetEquipment(Slot(run, "WEAPON_CENTER"), true).ItemId);
+			run.Press("OpenMainMenu", Enter);	// Equip
+			Assert.True(Is(run, "WEAPON_EQUIP"));
+			run.Press(Down, Enter);	// the centre slot (left, centre, right, body, collar): its candidates, the first focused
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_name: Main Cannon", shown);	// the candidate, its mod beside what the slot holds after the first quest
+			Assert.Contains("_mod0: Damage +5", shown);
+			Assert.Contains("_name: Pea Shooter", shown);
+			run.Press(Enter);
+			Assert.Same(cannon, Pc(run).GetEquipment(Slot(run, "WEAPON_CENTER"), true));
+		}
+
+		// Two heal capsules in the bag: in the camp's dog house, Equip's first item slot takes them;
+		// in the dungeon, with the dog hurt, the slot's button uses one: 30 HP back, one left.
+		[Fact]
+		public void AHealCapsuleSetInTheCampHealsTheDogInTheDungeon()
+		{
+			var run = ToQuest030(r =>
+			{
+				for (int i = 0; i < 2; i++) Bag(r).SendToInventoryAutoDivide((dynamic)Activator.CreateInstance(r.T("Dogs.Item.ItemEntity"), "DOID_HEAL_CAPSULE", null));
+				r.Press(Down, Enter, Enter);	// the Dog House (under Quests), Equip
+				Assert.True(Is(r, "WEAPON_EQUIP"));
+				r.Press(Down, Down, Down, Down, Down, Enter, Enter);	// the first item slot (after the weapons, body and collar), the capsule
+				Assert.Equal("DOID_HEAL_CAPSULE", (string)Pc(r).GetEquipDisposableItemId((dynamic)Enum.Parse(r.T("Dogs.Character.CharacterEntity+DisposableItemSlot"), "UP")));
+				r.Press("Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up");	// back to the camp menu's Quest
+				Assert.True(Is(r, "CAMP_ROOT"));
+			}, "SF_CAMP_OPEN_DOGHOUSE");
+			var pc = Pc(run);
+			pc.Hp = (int)pc.GetMaxHp() - 50;
+			run.Press("DisposableItemUse00");
+			Assert.Equal((int)pc.GetMaxHp() - 20, (int)pc.Hp);
+			Assert.Equal(1, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
+		}
+
+		// The main menu's Items lists the bag, the focused item described beside; an item's Use,
+		// once confirmed, takes effect on the dog: a heal capsule gives 30 HP back.
+		[Fact]
+		public void TheItemMenuUsesAHealCapsule()
+		{
+			var run = ToQuest030(r => Bag(r).SendToInventoryAutoDivide((dynamic)Activator.CreateInstance(r.T("Dogs.Item.ItemEntity"), "DOID_HEAL_CAPSULE", null)));
+			var pc = Pc(run);
+			pc.Hp = (int)pc.GetMaxHp() - 50;
+			run.Press("OpenMainMenu", Down, Enter);	// Items
+			Assert.True(Is(run, "ITEM"));
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_textSelected: Heal Capsule×1", shown);
+			Assert.Contains("_description: Restores 30 HP.", shown);
+			run.Press(Enter, Enter);	// the capsule: Use, Set, Throw Away; Use
+			Assert.True(Menus(run).IsDialogOpen());
+			run.Press(Left, Enter);	// Yes
+			Assert.Equal((int)pc.GetMaxHp() - 20, (int)pc.Hp);
+			Assert.Equal(0, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
+		}
+	}
+}
