@@ -40,20 +40,20 @@ namespace Game.Tests
 			return t.GetProperty(member, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
 		}
 
-		/// <summary>Calls back with the scene's name each time one loads in this run.</summary>
-		public void OnSceneLoaded(Action<string> loaded)
-		{
-			Action<dynamic> call = scene => loaded((string)scene.name);
-			var ev = T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
-			var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(call), Expression.Convert(ps[0], typeof(object))), ps).Compile());
-		}
-
 		/// <summary>Runs <paramref name="act"/> once, as the named scene first loads (to put in the state earlier play leaves).</summary>
 		public void OnFirstLoad(string scene, Action act)
 		{
 			bool done = false;
-			OnSceneLoaded(s => { if (done || s != scene) return; done = true; act(); });
+			OnSceneLoaded(name => { if (done || name != scene) return; done = true; act(); });
+		}
+
+		/// <summary>Calls back with the scene's name each time one loads in this run.</summary>
+		public void OnSceneLoaded(Action<string> loaded)
+		{
+			var ev = T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
+			var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+			Action<dynamic> call = scene => loaded((string)scene.name);
+			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(call), Expression.Convert(ps[0], typeof(object))), ps).Compile());
 		}
 
 		/// <summary>Each argument as the start plays it (held buttons, chords, waits), without the start's wait before.</summary>
