@@ -71,7 +71,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			storeGameObject.Value = Fsm.Owner.gameObject;
+			storeGameObject.Value = Owner;
 			Finish();
 		}
 	}
@@ -86,7 +86,9 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			var type = FsmActionConverter.FindType(className.Value);
+			Type type = null;
+			foreach (var asm in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Fsm).Assembly).Assemblies)
+				if ((type = asm.GetType(className.Value)) != null) break;
 			var args = Array.ConvertAll(parameters, p => p.GetValue(Fsm));
 			var method = Array.Find(type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy),
 				m => m.Name == methodName.Value && m.GetParameters().Length == args.Length);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
 using Xunit;
 
 namespace Game.Tests
@@ -20,30 +19,25 @@ namespace Game.Tests
 
 		// New Game through the start into the first quest's first floor; or, with the state the
 		// opening leaves put in as the camp loads (first quest done, the next one open), into the camp.
-		static ProgramRun NewGame(bool openingDone = false)
+		internal static ProgramRun NewGame(bool openingDone = false)
 		{
 			var run = new ProgramRun();
 			run.Call("Start.Program", "Launch", "dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-clear-" + Guid.NewGuid().ToString("N")));
 			((List<string>)run.T("UnityEngine.EngineHost").GetProperty("DataFolders").GetValue(null)).Insert(0, Path.Combine(World.Root, "tests", "Game.Tests", "Data", "QuestNoEnemies"));
 			if (openingDone)
-			{
-				var ev = run.T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
-				var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-				Action<dynamic> arrive = scene =>
+				run.OnSceneLoaded(scene =>
 				{
-					if (scene.name != "Camp" || run.Flag("SF_QUEST_000") != 0) return;
+					if (scene != "Camp" || run.Flag("SF_QUEST_000") != 0) return;
 					run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_000", 3);
 					run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_010", 1);
-				};
-				ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(arrive), Expression.Convert(ps[0], typeof(object))), ps).Compile());
-			}
+				});
 			run.Call("Start.Program", "Play", new[] { Enter, Enter, Enter }, 30);
 			Assert.Equal(openingDone ? "Camp" : "dungeon", run.Scene);
 			return run;
 		}
 
 		// The player walks the dog with the move stick (one push a frame) until it stands at the target.
-		static void WalkTo(ProgramRun run, dynamic target)
+		internal static void WalkTo(ProgramRun run, dynamic target)
 		{
 			var dog = (dynamic)run.Call("Dogs.Core.GameManager", "GetPlayerGameObject", 0);
 			for (int i = 0; i < 6000; i++)
@@ -102,6 +96,7 @@ namespace Game.Tests
 			run.Press(Enter);
 			Assert.True(run.RunUntil(() => !menu.IsPlayingReturnScript(), 120));
 			Assert.Equal(new[] { "DUNGEON", "SAVE", "OPTION" }, CampEntries(run));
+			See(run, "Save Menu Save");	// the script lifts the game over's black backdrop, and the menu shows
 		}
 
 		// The screen comes to show the text (a message types out its letters); a page takes presses
