@@ -67,6 +67,18 @@ namespace Game.Tests
 			return cond();
 		}
 
+		// The player pushes the stick ahead until the dog stands level with the target, closing the
+		// tutorial that the first hit opens.
+		static void WalkAheadTo(ProgramRun run, dynamic dog, dynamic target)
+		{
+			var menus = run.Find("Garvaren.UI.MenuManager");
+			for (int i = 0; i < 6000 && Math.Abs((float)(target.transform.position - dog.transform.position).z) >= 0.3; i++)
+			{
+				run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { (bool)menus.IsActiveTutorialWindow() ? Enter : "+Move Vertical" });
+				run.Run(1);
+			}
+		}
+
 		[Fact]
 		public void EnemiesWearTheDogDownToGameOverAndItsChoiceGoesBackToTheCamp()
 		{
@@ -120,19 +132,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheBossFloorShowsTheBossesHpBarAndItsKillIsTheWantedKill()
+		public void TheBossFloorShowsTheBossesHpBarAndItsKillIsTheWantedKillWhosePrizeTheResultPays()
 		{
 			var (run, dog) = ToQuest020(cannon: true);
 			Assert.Equal(new[] { false }, ((List<bool>)run.Call("Dogs.Map.DungeonManager", "GetChallengeQuestClear")).ToArray());
 
 			// the dog walks past the first floor's enemies to the goal tile's stairs and goes down
 			var stairs = run.Find("Dogs.Map.Stairs");
-			var tutorial = run.Find("Garvaren.UI.MenuManager");
-			for (int i = 0; i < 6000 && Math.Abs((float)(stairs.transform.position - dog.transform.position).z) >= 0.3; i++)
-			{
-				run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { (bool)tutorial.IsActiveTutorialWindow() ? Enter : "+Move Vertical" });
-				run.Run(1);
-			}
+			WalkAheadTo(run, dog, stairs);
 			run.Press("Interact KeyBoard", Left, Enter);
 			run.Run(120);
 			Assert.Equal(1, run.Floor);
@@ -149,6 +156,7 @@ namespace Game.Tests
 			Assert.Equal("Cave King", (string)((dynamic)run.T("Garvaren.UI.BossEnemyHpHud").GetField("_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bar)).text);
 
 			// the cannon brings it down: the kill counts as the quest's wanted kill
+			var tutorial = run.Find("Garvaren.UI.MenuManager");
 			Assert.True(run.RunUntil(() =>
 			{
 				run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { (bool)tutorial.IsActiveTutorialWindow() ? Enter : "Fire Right KeyBoard" });
@@ -156,6 +164,21 @@ namespace Game.Tests
 			}, 3600));
 			Assert.True((bool)run.Call("Dogs.Map.DungeonManager", "IsKilledBoss"));
 			Assert.Equal(new[] { true }, ((List<bool>)run.Call("Dogs.Map.DungeonManager", "GetChallengeQuestClear")).ToArray());
+
+			// at the goal point, the quest's result shows the wanted poster and pays its prize
+			var goal = run.Find("Dogs.Map.GoalPoint");
+			WalkAheadTo(run, dog, goal);
+			run.Press("Interact KeyBoard", Left, Enter);	// "Complete the quest?" Yes
+			run.Run(300);
+			Assert.Equal("Result", run.Scene);
+			int gold = run.Gold;
+			run.Press(Enter);
+			run.Run(60);
+			var poster = run.Find("Garvaren.UI.WantedReward");
+			Assert.Equal("Cave King", (string)((dynamic)run.T("Garvaren.UI.WantedReward").GetField("_text_name", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(poster)).text);
+			run.Press(Enter);
+			run.Run(60);
+			Assert.Equal(gold + 500, run.Gold);	// MmWanted's prize for EC00010
 		}
 	}
 }
