@@ -183,9 +183,13 @@ namespace Game.Tests
 				r.Press("Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up");	// back to the camp menu's Quest
 				Assert.True(Is(r, "CAMP_ROOT"));
 			}, "SF_CAMP_OPEN_DOGHOUSE");
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_itemName: Heal Capsule", shown);	// the item HUD's upper plate
+			Assert.Contains("_itemCount: 2", shown);
 			var pc = Pc(run);
 			pc.Hp = (int)pc.GetMaxHp() - 50;
 			run.Press("DisposableItemUse00");
+			Assert.Contains("_itemCount: 1", (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
 			Assert.Equal((int)pc.GetMaxHp() - 20, (int)pc.Hp);
 			Assert.Equal(1, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
 		}
@@ -210,8 +214,7 @@ namespace Game.Tests
 			Assert.Equal(0, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
 		}
 
-		// Once QUEST_030 has opened it, the camp's Storage stores a cannon from the bag and gives it
-		// back.
+		// The camp's Storage stores a cannon from the bag and gives it back.
 		[Fact]
 		public void TheCampsStorageKeepsACannonAndGivesItBack()
 		{
@@ -322,6 +325,32 @@ namespace Game.Tests
 			Assert.False(bag.SendToInventory(new global::Dogs.Item.ItemEntity("WP_MG_01")));
 			bag.SendToStackInventory(new global::Dogs.Item.ItemEntity("DOID_HEAL_CAPSULE"));
 			Assert.Equal((3, 2), (bag.GetInventoryItemCount(), bag.GetStackInventoryCount("DOID_HEAL_CAPSULE")));
+		}
+
+		// The item lot screen (the debug menu's lottery check) lists the lotteries; deciding one
+		// draws an item from it into the bag and describes it; Function2 shows a lottery's odds.
+		[Fact]
+		public void TheItemLotScreenDrawsALotteryIntoTheBag()
+		{
+			var run = ToQuest030();
+			Menus(run).MenuOpen((dynamic)Enum.Parse(run.T("Garvaren.UI.MenuManager+MenuID"), "ITEM_LOT"), (dynamic)Enum.Parse(run.T("Garvaren.UI.MenuManager+MenuOpenType"), "NORMAL"));
+			run.Run(30);
+			Assert.True(Is(run, "ITEM_LOT"));	// opened as nothing else is, as its debug command opens it
+			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_textNormal: LOT_DISPOSABLE_01", shown);
+			Assert.Contains("_textNormal: LOT_WEAPON_01", shown);
+			var lots = ((IEnumerable)((dynamic)run.Get("Dogs.Core.MasterManager", "ItemLotteries")).List).Cast<dynamic>().Select(l => (string)l.Id).ToList();
+			for (int i = 0; i < lots.IndexOf("LOT_DISPOSABLE_01"); i++) run.Press(Down);
+			run.Press(Enter);
+			var drawn = Assert.Single(((IEnumerable)Bag(run).GetInventoryItems()).Cast<dynamic>());
+			Assert.Contains((string)drawn.ItemId, new[] { "DOID_HEAL_CAPSULE", "DOID_BURN_HEAL" });
+			Assert.Contains("_name: " + drawn.PublicName, (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
+			run.Press(Enter, Down, "Function2");	// the description put away; LOT_WEAPON_01's odds
+			Assert.True(Is(run, "LOTTERY_DESCRIPTION"));
+			shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
+			Assert.Contains("_baseItmeLotTexts: Main Cannon(50.00%) / Machine Gun(50.00%) /", shown);	// a line each
+			Assert.Contains("_modLotTexts0: はずれ (60.00%) / Damage +5 (25.00%) / Quick Reload (15.00%) /", shown);
+			Assert.Contains("_modLotTitles0: ML_WEAPON_01", shown);
 		}
 	}
 }
