@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Pritavex.Battle;
 using Pritavex.Character;
 using Pritavex.Core;
@@ -278,6 +279,63 @@ namespace Game.Tests
 			Assert.False(enemy.GetBattleBrain().IsDead);
 			Assert.Equal(EnemyAiController.State.NORMAL, enemy.GetAi().AiState);
 			Assert.True((GameManager.Instance.GetPlayerBrain(false).transform.position - enemy.transform.position).magnitude > 30);
+		}
+
+		// BattleCalculator: the defender's buffs scale the damage taken after resistance, Guard's BF_GUARD_PG by half
+		// (rounded down), and a calculation with its buffs off ignores them.
+		[Fact]
+		public void GuardHalvesTheDamageTakenUnlessBuffsAreOff()
+		{
+			var enemy = OnTheField().GetBattleBrain();
+			var player = GameManager.Instance.GetPlayerBrain(false).GetBattleBrain();
+			int plain = BattleCalculator.DamageToAttributeResistance(player, enemy, Pritavex.Master.AttackAttribute.PHYSICAL, 41, 0, false, false);
+			player.AddBuff(BuffEntity.Create("BF_GUARD_PG", 2));
+			Assert.Equal(plain / 2, BattleCalculator.DamageToAttributeResistance(player, enemy, Pritavex.Master.AttackAttribute.PHYSICAL, 41, 0, false, false));
+			Assert.Equal(plain, BattleCalculator.DamageToAttributeResistance(player, enemy, Pritavex.Master.AttackAttribute.PHYSICAL, 41, 0, true, false));
+		}
+
+		// BattleCalculator: a Medkit (KAIFUKU) heals its Params' range, 40 to 50, as negative damage; on a fallen member it misses.
+		[Fact]
+		public void AMedkitHealsWithinItsRangeAndMissesTheFallen()
+		{
+			OnTheField();
+			var player = GameManager.Instance.GetPlayerBrain(false).GetBattleBrain();
+			var medkit = ItemHumanOtherEntity.Create("HOID_HEAL_010");
+			var info = new SelectionInfo { actionType = ActionType.ITEM, data1 = medkit };
+			for (int i = 0; i < 20; i++)
+			{
+				var s = BattleCalculator.Calculate(player, player, info, medkit);
+				Assert.False(s.isMiss);
+				Assert.InRange(s.damage, -50, -40);
+			}
+			GameManager.Instance.GetPartyMenber(0).Hp = 0;
+			Assert.True(BattleCalculator.Calculate(player, player, info, medkit).isMiss);
+		}
+
+		// The supplier's lots: the rat's count rates [0,1] always give one lot, either of its two; the dog's [0,3,1] one or two,
+		// each lot drawn at most once; an unknown supplier gives nothing.
+		[Fact]
+		public void TheSuppliersLotsDrawTheirCountAndEachLotOnce()
+		{
+			OnTheField();
+			var rat = new System.Collections.Generic.HashSet<string>();
+			var dogCounts = new System.Collections.Generic.HashSet<int>();
+			for (int i = 0; i < 100; i++)
+			{
+				ItemSupplier.Supply("IS_RAT_010", out int gold, out var items, true);
+				Assert.Equal(0, gold);
+				rat.Add(Assert.Single(items).ItemId);
+				ItemSupplier.Supply("IS_DOG_010", out gold, out items, true);
+				Assert.InRange(items.Length, 1, 2);
+				Assert.Equal(items.Length, items.Select(x => x.ItemId).Distinct().Count());
+				dogCounts.Add(items.Length);
+			}
+			Assert.Equal(new[] { "HOID_GRENADE_010", "HOID_HEAL_010" }, rat.OrderBy(x => x));
+			Assert.Equal(2, dogCounts.Count);
+			ItemSupplier.Supply("IS_NONE", out int none, out var nothing, true);
+			Assert.Equal(0, none);
+			Assert.Empty(nothing);
+			Assert.Empty(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>());
 		}
 	}
 }
