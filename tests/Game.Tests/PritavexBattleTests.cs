@@ -337,5 +337,26 @@ namespace Game.Tests
 			Assert.Empty(nothing);
 			Assert.Empty(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>());
 		}
+
+		// The buggy, owned as the debug menu makes one and tied to the first member, parked by the player: Ride (the fifth
+		// command) boards it, Attack then lists its weapons, and its cannon hits the rat.
+		[Fact]
+		public void RideBoardsTheMembersVehicleAndItsCannonHits()
+		{
+			var enemy = OnTheField();
+			var member = GameManager.Instance.GetPartyMenber(0);
+			var buggy = VehicleEntity.Create("CHASSIS_BUGGY_010", "CHASSIS_BUGGY_010", true);
+			buggy.LastPosition = new Vector3(5, 0, 0);
+			member.ChangeVehicleAssociation(buggy.EntityId);
+			bool spawned = false;
+			GameManager.Instance.InstantiateVehicle(buggy, b => spawned = true);
+			Assert.True(EngineHost.RunUntil(() => spawned, 300));
+			Approach(enemy);
+			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetPlayerBrain(false).IsWaitingBattleActionMenu, 600));
+			int hp = enemy.GetEntity().Hp;
+			Press("Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "Decide", "Decide", "Decide");	// Ride, Attack, the cannon, the rat
+			Assert.True(EngineHost.RunUntil(() => member.IsRiding, 600));
+			Assert.True(EngineHost.RunUntil(() => enemy.GetEntity().Hp < hp, 1200));
+		}
 	}
 }

@@ -32,6 +32,8 @@ namespace UnityEngine
 		int _owner;
 
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+		// A material asset read from data (its JSON names the class): no shader, its name from the file.
+		Material() : this((Shader)null) { }
 		// A copy of the source's shader and properties (a blank material when the source is missing art).
 		public Material(Material source)
 		{
