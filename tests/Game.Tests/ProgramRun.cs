@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.Loader;
 
@@ -38,6 +39,36 @@ namespace Game.Tests
 			if (generic.Length > 0) t = t.MakeGenericType(generic);
 			return t.GetProperty(member, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
 		}
+
+		/// <summary>Runs <paramref name="act"/> once, as the named scene first loads (to put in the state earlier play leaves).</summary>
+		public void OnFirstLoad(string scene, Action act)
+		{
+			bool done = false;
+			OnSceneLoaded(name => { if (done || name != scene) return; done = true; act(); });
+		}
+
+		/// <summary>Calls back with the scene's name each time one loads in this run.</summary>
+		public void OnSceneLoaded(Action<string> loaded)
+		{
+			var ev = T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
+			var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+			Action<dynamic> call = scene => loaded((string)scene.name);
+			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(call), Expression.Convert(ps[0], typeof(object))), ps).Compile());
+		}
+
+		/// <summary>Each argument as the start plays it (held buttons, chords, waits), without the start's wait before.</summary>
+		public void Act(params string[] args)
+		{
+			foreach (var a in args)
+			{
+				Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { a });
+				RunUntil(() => !(bool)T("UnityEngine.EngineHost").GetProperty("InputBusy").GetValue(null), 60 * 3600);
+				Run(29);
+			}
+		}
+
+		/// <summary>The screen print's lines now.</summary>
+		public string[] Screen => ((IEnumerable<string>)Call("UnityEngine.EngineHost", "ScreenText")).ToArray();
 
 		public dynamic Find(string type) => Call("UnityEngine.Object", "FindObjectOfType", T(type));
 		public void Run(int frames) => Call("UnityEngine.EngineHost", "Run", frames);
