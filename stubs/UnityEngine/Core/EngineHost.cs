@@ -3,7 +3,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Diagnostics;
 using System.Reflection;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -26,23 +28,45 @@ namespace UnityEngine
 		internal static bool quitting;
 		const int Fixed = 0, Start = 1, Update = 2, EndOfFrame = 4, Idle = -1;
 		static int phase = Idle;
+		static UnitySynchronizationContext context = new UnitySynchronizationContext();
+		static readonly Stopwatch pace = new Stopwatch();
+		static int paced;
 
-		/// <summary>Fresh world: objects, coroutines, scenes (and sceneLoaded listeners), input, clock and random seed start anew; data folders and OnSceneLoad callbacks stay.</summary>
+		/// <summary>Fresh world: objects, coroutines, scenes (and sceneLoaded listeners), input, clock, random seed and the main thread's context (work posted to the old one is dropped) start anew; data folders and OnSceneLoad callbacks stay.</summary>
 		public static void Reset()
 		{
 			foreach (var g in live) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
 			live.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); destroys.Clear(); asyncOps.Clear();
 			chords.Clear(); held.Clear(); ups.Clear(); chordLast = 0;
 			building = null; assetMode = 0; quitting = false; phase = Idle;
+			context = new UnitySynchronizationContext(); pace.Reset();
 			Time.Reset();
 			Random.InitState(0);
 			Assets.Clear();
 			SceneManager.ResetScenes();
 		}
 
-		/// <summary>One frame: input, pending loads, FixedUpdate, Start, Update, Invoke, coroutines, animators, LateUpdate, end of frame, destroys.</summary>
+		/// <summary>One frame on the main thread's synchronization context (the caller's is put back after): input, pending loads,
+		/// FixedUpdate, Start, Update, Invoke, coroutines, posted await continuations, animators, LateUpdate, end of frame, destroys.</summary>
 		public static void Step()
 		{
+			var outer = SynchronizationContext.Current;
+			context.thread = Thread.CurrentThread;
+			SynchronizationContext.SetSynchronizationContext(context);
+			try { Frame(); }
+			finally { SynchronizationContext.SetSynchronizationContext(outer); }
+		}
+
+		static void Frame()
+		{
+			// While an async method awaits (a Task.Delay's timer runs in real time), frames keep Unity's pace of 60 a second.
+			if (!context.Awaiting) pace.Reset();
+			else
+			{
+				if (!pace.IsRunning) { pace.Start(); paced = 0; }
+				int ms = ++paced * 1000 / 60 - (int)pace.ElapsedMilliseconds;
+				if (ms > 0) Thread.Sleep(ms);
+			}
 			Time._frame++;
 			Time._delta = Math.Min(1f / 60f, Time.maximumDeltaTime) * Time.timeScale;
 			Time._time += Time._delta;
@@ -76,6 +100,7 @@ namespace UnityEngine
 			foreach (var iv in invokes.ToArray())
 				if (iv.at <= Time._time + 1e-5f) { invokes.Remove(iv); if (!iv.mb.destroyed) Call(iv.mb, iv.name); }
 			RunRoutines(Update);
+			context.Execute();
 			Animator.Animate();
 			Broadcast("LateUpdate");
 			phase = EndOfFrame;
@@ -295,7 +320,7 @@ namespace UnityEngine
 
 		internal static void StopRoutines(MonoBehaviour mb, Predicate<Coroutine> which)
 		{
-			foreach (var c in routines) if (ReferenceEquals(c.owner, mb) && !c.done && which(c)) { c.done = true; c.stack.Clear(); }
+			foreach (var c in routines) if (ReferenceEquals(c.owner, mb) && !c.done && which(c)) { c.done = c.stopped = true; c.stack.Clear(); }
 		}
 
 		static void Advance(Coroutine c)
@@ -310,12 +335,16 @@ namespace UnityEngine
 				if (!more) { c.stack.Pop(); continue; }
 				var y = top.Current;
 				if (y is IEnumerator ie && !(y is CustomYieldInstruction)) { c.stack.Push(ie); continue; }
+				if (y is Coroutine co && co.done && !co.stopped) continue;
 				c.wait = y; c.yieldFrame = Time._frame; c.yieldPhase = phase;
 				if (y is WaitForSeconds w) c.resumeAt = Time._time + w.seconds;
 				if (y is WaitForSecondsRealtime r) r.Begin();
 				return;
 			}
+			// As in Unity, a coroutine waiting on this one goes on at once, in the same pass.
 			c.done = true;
+			foreach (var w in routines.ToArray())
+				if (!w.done && ReferenceEquals(w.wait, c) && !w.owner.destroyed && w.owner.go.activeInHierarchy) { w.wait = null; Advance(w); }
 		}
 
 		static bool Ready(Coroutine c, int ph)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners (no persistent calls).
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners and the view's persistent calls.
 using System;
 using System.Collections.Generic;
 
@@ -20,8 +20,9 @@ namespace UnityEngine.Events
 		public void RemoveAllListeners() => calls.Clear();
 		[SerializeField] internal PersistentCallGroup m_PersistentCalls = new PersistentCallGroup();
 		public int GetPersistentEventCount() => m_PersistentCalls.m_Calls.Count;
-		/// <summary>The calls set in the view: a target object ("./path" in the view), its component class and a method (m_Mode 1: no argument,
-		/// 2: m_Arguments' object (its GameObject or the component of m_ObjectArgumentAssemblyTypeName on it), 3: its int, else the event's).</summary>
+		/// <summary>The calls set in the view: a target object ("./path" in the view), its component class and a method, called as Unity's
+		/// m_Mode says: 1 with no argument; 2 with m_Arguments' object (its GameObject or the component of m_ObjectArgumentAssemblyTypeName
+		/// on it), 3 its int, 4 its float, 5 its string, 6 its bool; 0 with the event's own arguments.</summary>
 		internal void InvokePersistent(object[] eventArgs)
 		{
 			foreach (var pc in m_PersistentCalls.m_Calls)
@@ -30,22 +31,31 @@ namespace UnityEngine.Events
 				if (go == null || string.IsNullOrEmpty(pc.m_MethodName)) continue;
 				var ac = pc.m_Arguments;
 				var o = ac.m_ObjectArgument as Component;
-				var ty = o != null && !string.IsNullOrEmpty(ac.m_ObjectArgumentAssemblyTypeName) ? Assets.ResolveType(ac.m_ObjectArgumentAssemblyTypeName) : null;
-				var args = pc.m_Mode == 3 ? new object[] { ac.m_IntArgument } : pc.m_Mode != 2 ? eventArgs
-					: new object[] { ty == null ? ac.m_ObjectArgument : ty == typeof(GameObject) ? o.gameObject : o.GetComponent(ty) };
+				var ty = !string.IsNullOrEmpty(ac.m_ObjectArgumentAssemblyTypeName) ? Assets.ResolveType(ac.m_ObjectArgumentAssemblyTypeName) : null;
+				var args = pc.m_Mode switch
+				{
+					1 => new object[0],
+					2 => new object[] { o == null || ty == null ? ac.m_ObjectArgument : ty == typeof(GameObject) ? o.gameObject : o.GetComponent(ty) },
+					3 => new object[] { ac.m_IntArgument },
+					4 => new object[] { ac.m_FloatArgument },
+					5 => new object[] { ac.m_StringArgument },
+					6 => new object[] { ac.m_BoolArgument },
+					_ => eventArgs
+				};
+				var types = pc.m_Mode == 2 ? new[] { ty ?? args[0]?.GetType() ?? typeof(Object) } : Array.ConvertAll(args, a => a?.GetType() ?? typeof(object));
 				foreach (var c in go.GetComponents<Component>())
 				{
 					if (!string.IsNullOrEmpty(pc.m_TargetAssemblyTypeName) && c.GetType().FullName != pc.m_TargetAssemblyTypeName) continue;
-					var m = c.GetType().GetMethod(pc.m_MethodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, pc.m_Mode == 1 ? Type.EmptyTypes : Array.ConvertAll(args, a => a?.GetType() ?? typeof(object)), null);
+					var m = c.GetType().GetMethod(pc.m_MethodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, types, null);
 					if (m == null) continue;
-					try { m.Invoke(c, System.Reflection.BindingFlags.DoNotWrapExceptions, null, pc.m_Mode == 1 ? null : args, null); } catch (Exception e) { Debug.LogException(e); }
+					try { m.Invoke(c, System.Reflection.BindingFlags.DoNotWrapExceptions, null, args, null); } catch (Exception e) { Debug.LogException(e); }
 					break;
 				}
 			}
 		}
 	}
 	[Serializable] public class PersistentCall { public Object m_Target; public string m_TargetAssemblyTypeName; public string m_MethodName; public int m_Mode; public ArgumentCache m_Arguments = new ArgumentCache(); }
-	[Serializable] public class ArgumentCache { public Object m_ObjectArgument; public string m_ObjectArgumentAssemblyTypeName; public int m_IntArgument; }
+	[Serializable] public class ArgumentCache { public Object m_ObjectArgument; public string m_ObjectArgumentAssemblyTypeName; public int m_IntArgument; public float m_FloatArgument; public string m_StringArgument; public bool m_BoolArgument; }
 	[Serializable] public class PersistentCallGroup { public List<PersistentCall> m_Calls = new List<PersistentCall>(); }
 
 	[Serializable]

@@ -33,7 +33,7 @@ namespace UnityEngine
 		internal object wait;
 		internal int yieldFrame, yieldPhase;
 		internal float resumeAt;
-		internal bool done;
+		internal bool done, stopped;
 	}
 
 	public sealed class WaitForSeconds : YieldInstruction
