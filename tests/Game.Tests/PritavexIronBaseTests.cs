@@ -22,6 +22,17 @@ namespace Game.Tests
 			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2" }.Concat(buttons));
 		}
 
+		// Each button in turn (a held one until it is released), then half a second, as the start plays them.
+		static void Press(params string[] buttons)
+		{
+			foreach (var b in buttons)
+			{
+				EngineHost.QueueButtons(new[] { b });
+				EngineHost.RunUntil(() => !EngineHost.InputBusy, 60 * 60);
+				EngineHost.Run(29);
+			}
+		}
+
 		static string Screen => string.Join(" / ", EngineHost.ScreenText());
 
 		[Fact]
@@ -31,24 +42,44 @@ namespace Game.Tests
 			AtTheIronBase("-Move Horizontal@1", "Interact");
 			Assert.Contains("T: Shop / T: Garage / T: Go out", Screen);
 			Assert.True(GameManager.Instance.IsUserControlLocked);
-			Start.Program.Play(new[] { "Cancel" });
+			Press("Cancel");
 			Assert.Null(UnityEngine.Object.FindObjectOfType<IronBaseMenuTop>());
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 
 			// the bar a second's walk ahead of the arrival: the house beer ordered
 			AtTheIronBase("+Move Vertical@1", "Interact");
 			Assert.Contains("T: Beer", Screen);
-			Start.Program.Play(new[] { "Decide" });
+			Press("Decide");
 			Assert.Null(UnityEngine.Object.FindObjectOfType<BarMenu>());
 			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("SF_ORDERED_ALCOHOL_FIRST_TIME"));
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 
 			// the jukebox to the bar's left: its first record played
-			Start.Program.Play(new[] { "-Move Horizontal@1", "Interact", "Decide" });
+			Press("-Move Horizontal@1", "Interact", "Decide");
 			Assert.Contains("T: Outpost blues", Screen);
 			Assert.True(UnityEngine.Object.FindObjectsOfType<JukeBoxMenuElement>().Single(e => e.ItemId == "REC_010").IsPlay);
-			Start.Program.Play(new[] { "Cancel" });
+			Press("Cancel");
 			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
+		public void AHeavierCannonReplacesTheBuggysOnItsStatusPage()
+		{
+			AtTheIronBase();
+			var gm = GameManager.Instance;
+			var taris = gm.GetPartyMenber(0);
+			var buggy = Pritavex.Character.VehicleEntity.Create("VE_BUGGY_010", "CHASSIS_BUGGY_010", true);
+			taris.ChangeVehicleAssociation(buggy.EntityId);
+			gm.AddItemIntoInventory(Pritavex.Item.ItemVehicleWeaponEntity.Create("VWID_CANNON_020", 0, 4));
+			// the status's vehicle, its weapons, the first (cannon) mount, then the inventory's first row
+			Press("OpenMainMenu", "Cursor Right", "Decide", "Decide", "Decide");
+			Assert.Contains("_publicName_focus: Heavy Cannon / _textName: CANNON / _textNumber: 2 / _publicName_defocus: Light Cannon", Screen);
+			Press("Decide");
+			Assert.Equal("VWID_CANNON_020", buggy.GetWeapon(0).ItemId);
+			Assert.Equal("VWID_MG_010", buggy.GetWeapon(1).ItemId);
+			Assert.Contains("_publicName_focus: Heavy Cannon / _textName: MACHINEGUN", Screen);
+			Press("OpenMainMenu");
+			Assert.False(gm.IsUserControlLocked);
 		}
 	}
 }
