@@ -81,5 +81,29 @@ namespace Game.Tests
 			Press("OpenMainMenu");
 			Assert.False(gm.IsUserControlLocked);
 		}
+	
+		[Fact]
+		public void TheGarageHandsOverTheBuggyAndGoingOutGivesItADriver()
+		{
+			// the garage a second's walk to the right: its mechanic's message, then the counter to the far left
+			AtTheIronBase("+Move Horizontal@1", "Interact", "Decide", "Decide");
+			var gm = GameManager.Instance;
+			var taris = gm.GetPartyMenber(0);
+			var buggy = gm.GetAllVehicleEntities(false).Single();
+			Assert.Equal("CHASSIS_BUGGY_010", buggy.ChassisId);
+			Assert.Null(taris.GetLastVehicle());
+			Assert.False(gm.IsUserControlLocked);
+			// Go out, then Taris's vehicle slot and the buggy in its list
+			Press("-Move Horizontal@2", "Interact", "Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Right", "Decide");
+			Assert.Contains("_publicName_focus: Buggy", Screen);
+			Press("Decide");
+			Assert.Same(buggy, taris.GetLastVehicle());
+			Assert.Contains("_vehicleName: Buggy", Screen);
+			Press("Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+			// the garage gives it once
+			Press("+Move Horizontal@2", "Interact", "Decide", "Decide");
+			Assert.Single(gm.GetAllVehicleEntities(false));
+		}
 	}
 }
