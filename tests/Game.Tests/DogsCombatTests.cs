@@ -21,6 +21,8 @@ namespace Game.Tests
 		{
 			var run = new ProgramRun();
 			run.Call("Start.Program", "Launch", "dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-combat-" + Guid.NewGuid().ToString("N")));
+			// New Game seeds the draws from the clock: one seed from the dungeon's load on
+			run.OnFirstLoad("dungeon", () => run.Call("UnityEngine.Random", "InitState", 1));
 			run.Call("Start.Program", "Play", new[] { Enter, Enter, Enter }, 30);
 			var dog = ((dynamic)run.Call("Dogs.Core.GameManager", "GetPlayerGameObject", 0)).GetComponent(run.T("Dogs.Character.DogBrain"));
 			var cannon = dog.GetEntity().GetEquipment((dynamic)Enum.ToObject(run.T("Dogs.Character.CharacterEntity+EquipSlot"), 0), true);
