@@ -16,17 +16,8 @@ namespace Game.Tests
 	// hit (BattleCalculator's statement as a bullet lands it) lowers the enemy's HP, and its defeat
 	// ends the battle with its gold. Rules: time stands while the player chooses; a surprise hit.
 	[Collection("EngineHost")]
-	public class PritavexBattleTests : IDisposable
+	public class PritavexBattleTests
 	{
-		// The player's waiting turn pauses the process-wide system time; its brain's OnDestroy resumes it for the next test.
-		// The battle brains' OnDestroy also takes them off the process-wide lists of fighters (enemies, humans).
-		public void Dispose()
-		{
-			foreach (var b in UnityEngine.Object.FindObjectsOfType<HumanBrain>()) UnityEngine.Object.Destroy(b.gameObject);
-			foreach (var b in UnityEngine.Object.FindObjectsOfType<EnemyBrain>()) UnityEngine.Object.Destroy(b.gameObject);
-			EngineHost.Step();
-		}
-
 		/// <summary>New Game through the start; the first map's enemy waits 60 m off, out of sight, until it comes within 10 m of the player.</summary>
 		static void NewGame()
 		{
@@ -41,19 +32,8 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => BattleManager.IsInWar, 120));
 		}
 
-		// EngineHost.Reset runs no OnDestroy, so fighters of other tests' worlds stay on the process-wide lists of fighters:
-		// take the gone ones off as their OnDestroy would have.
-		static void ForgetGoneFighters()
-		{
-			((System.Collections.Generic.List<BattleBrainBase>)BattleBrainBase.All).RemoveAll(b => b == null);
-			((System.Collections.Generic.List<EnemyBattleBrain>)BattleBrainBase.Enemies).RemoveAll(b => b == null);
-			((System.Collections.Generic.List<HumanBattleBrain>)BattleBrainBase.Humans).RemoveAll(b => b == null);
-			((System.Collections.Generic.List<VehicleBattleBrain>)BattleBrainBase.Vehicles).RemoveAll(b => b == null);
-		}
-
 		static EnemyBrain OnTheField()
 		{
-			ForgetGoneFighters();
 			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-battle-" + Guid.NewGuid().ToString("N")));
 			PritavexSaveTests.AsAFreshProcess(); // the defeat's map jump saves
 			Start.Program.Play(new[] { "Decide", "Decide" });

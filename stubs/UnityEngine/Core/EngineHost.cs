@@ -32,9 +32,13 @@ namespace UnityEngine
 		static readonly Stopwatch pace = new Stopwatch();
 		static int paced;
 
-		/// <summary>Fresh world: objects, coroutines, scenes (and sceneLoaded listeners), input, clock, random seed and the main thread's context (work posted to the old one is dropped) start anew; data folders and OnSceneLoad callbacks stay.</summary>
+		/// <summary>Fresh world: objects (the old ones' behaviours get OnDisable and OnDestroy), coroutines, scenes (and sceneLoaded listeners), input, clock, random seed and the main thread's context (work posted to the old one is dropped) start anew; data folders and OnSceneLoad callbacks stay.</summary>
 		public static void Reset()
 		{
+			// The old world ends as Unity's play does: its behaviours get OnDisable, then OnDestroy.
+			var roots = live.Where(g => !g.destroyed && g.transform.par is null).ToArray();
+			foreach (var g in roots) Tree(g, false);
+			foreach (var g in roots) Tree(g, true);
 			foreach (var g in live) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
 			live.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); destroys.Clear(); asyncOps.Clear();
 			chords.Clear(); held.Clear(); ups.Clear(); chordLast = 0;
