@@ -105,5 +105,27 @@ namespace Game.Tests
 			Press("+Move Horizontal@2", "Interact", "Decide", "Decide");
 			Assert.Single(gm.GetAllVehicleEntities(false));
 		}
+	
+		[Fact]
+		public void TheGarageTurnsTheBuggysCannonMountIntoAMachineGunMountForItsPrice()
+		{
+			AtTheIronBase("+Move Horizontal@1", "Interact", "Decide", "Decide");
+			var gm = GameManager.Instance;
+			var buggy = gm.GetAllVehicleEntities(false).Single();
+			// the counter's Garage, Vehicle custom, the buggy, its first mount, then a machine-gun mount for 300 gold
+			Press("-Move Horizontal@2", "Interact", "Cursor Down", "Decide", "Decide", "Decide", "Decide", "Decide");
+			Assert.Contains("Not enough gold.", Screen);
+			Press("Decide");
+			Assert.Equal(Pritavex.Master.MmItemVehicleWeapon.VehicleWeaponType.CANNON, buggy.Mounts[0].Type);
+
+			gm.AddGold(1000);
+			Press("Decide", "Decide", "Cursor Left", "Decide");
+			Assert.Equal(Pritavex.Master.MmItemVehicleWeapon.VehicleWeaponType.MACHINE_GUN, buggy.Mounts[0].Type);
+			// the cannon comes off into the inventory
+			Assert.Null(buggy.GetWeapon(0));
+			Assert.Equal(700, gm.Gold);
+			Press("Cancel", "Cancel", "Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+		}
 	}
 }
