@@ -127,5 +127,20 @@ namespace Game.Tests
 			Press("Cancel", "Cancel", "Cancel", "Cancel");
 			Assert.False(gm.IsUserControlLocked);
 		}
+	
+		[Fact]
+		public void TheBuggyIsRepaintedOnItsStatusPage()
+		{
+			AtTheIronBase();
+			var buggy = Pritavex.Character.VehicleEntity.Create("VE_BUGGY_010", "CHASSIS_BUGGY_010", true);
+			GameManager.Instance.GetPartyMenber(0).ChangeVehicleAssociation(buggy.EntityId);
+			// the status's vehicle, Paint, the chassis (after its two weapons), the second colour, then Yes
+			Press("OpenMainMenu", "Cursor Right", "Decide", "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide", "Cursor Right", "Decide");
+			Assert.Equal("No", MenuCursor.Instance.Current.name);
+			Press("Cursor Left", "Decide");
+			Assert.Equal(1, buggy.ColorIndex);
+			Press("Cancel", "Cancel", "Cancel", "OpenMainMenu");
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
 	}
 }
