@@ -25,9 +25,8 @@ namespace Game.Tests
 			run.Call("Start.Program", "Launch", "dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-clear-" + Guid.NewGuid().ToString("N")));
 			((List<string>)run.T("UnityEngine.EngineHost").GetProperty("DataFolders").GetValue(null)).Insert(0, Path.Combine(World.Root, "tests", "Game.Tests", "Data", "QuestNoEnemies"));
 			if (openingDone)
-				run.OnSceneLoaded(scene =>
+				run.OnFirstLoad("Camp", () =>
 				{
-					if (scene != "Camp" || run.Flag("SF_QUEST_000") != 0) return;
 					run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_000", 3);
 					run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_010", 1);
 				});
