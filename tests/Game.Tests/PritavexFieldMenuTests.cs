@@ -23,6 +23,7 @@ namespace Game.Tests
 		static void OnTheField(params string[] buttons)
 		{
 			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-menu-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
 			Start.Program.Play(new[] { "Decide", "Decide" });
 			foreach (var b in buttons) Press(b);
 		}
@@ -130,32 +131,6 @@ namespace Game.Tests
 			Assert.True(TimeManager.SystemTime.IsStopped);
 			Press("OnDebug&DebugMenu");
 			Assert.False(GameManager.Instance.IsUserControlLocked);
-		}
-
-		[Fact]
-		public void TheShopRefusesARifleForTooLittleGoldAndSellsItForEnough()
-		{
-			OnTheField();
-			var gm = GameManager.Instance;
-			gm.AddGold(100);
-			MenuRoot.Open(root => ShopCategorySelectMenu.Open(root, false, null));
-			EngineHost.Run(10);
-			// people's goods, then the weapons' tab: the rifle of DEFAULT_SHOP_ID at 300
-			foreach (var b in new[] { "Cursor Down", "Decide", "Cursor Right", "Decide" }) Press(b);
-			Assert.Equal("Not enough gold.", Text(Cursor.transform.parent, "CautionRoot/Msg"));
-			Press("Decide");
-			Assert.Equal("Row(Clone)", Cursor.name);
-			Assert.False(gm.HasItem("HWID_RIFLE_010"));
-
-			gm.AddGold(900);
-			// one rifle in the quantity dialog, then Yes on the price's dialog
-			foreach (var b in new[] { "Decide", "Decide", "Cursor Left", "Decide" }) Press(b);
-			Assert.Equal(700, gm.Gold);
-			Assert.Equal(1f, gm.GetItemCount("HWID_RIFLE_010"));
-			// no to equipping it now, then out of the shop and its chooser: the field has its control back
-			foreach (var b in new[] { "Cancel", "Cancel", "Cancel" }) Press(b);
-			Assert.False(gm.IsUserControlLocked);
-			Assert.False(TimeManager.SystemTime.IsStopped);
 		}
 
 		[Fact]

@@ -142,5 +142,29 @@ namespace Game.Tests
 			Press("Cancel", "Cancel", "Cancel", "OpenMainMenu");
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 		}
+	
+		[Fact]
+		public void TheCountersShopRefusesARifleForTooLittleGoldSellsItForEnoughAndBuysItBack()
+		{
+			// the counter's Shop, Buy, people's goods, the weapons' tab: the rifle of DEFAULT_SHOP_ID at 300
+			AtTheIronBase("-Move Horizontal@1", "Interact", "Decide", "Decide", "Cursor Down", "Decide", "Cursor Right", "Decide");
+			var gm = GameManager.Instance;
+			Assert.Contains("Msg: Not enough gold.", Screen);
+			Press("Decide");
+			Assert.False(gm.HasItem("HWID_RIFLE_010"));
+
+			gm.AddGold(1000);
+			// one rifle in the quantity dialog, then Yes on the price's dialog
+			Press("Decide", "Decide", "Cursor Left", "Decide");
+			Assert.Equal(700, gm.Gold);
+			Assert.Equal(1f, gm.GetItemCount("HWID_RIFLE_010"));
+			// no to equipping it now, back to Buy, then Sell: the rifle after the handgun, one, Yes
+			Press("Cancel", "Cancel", "Cancel", "Cursor Down", "Decide", "Cursor Down", "Decide", "Cursor Right", "Cursor Down", "Decide", "Decide", "Cursor Left", "Decide");
+			Assert.False(gm.HasItem("HWID_RIFLE_010"));
+			Assert.True(gm.Gold > 700);
+			Press("Cancel", "Cancel", "Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+			Assert.False(TimeManager.SystemTime.IsStopped);
+		}
 	}
 }
