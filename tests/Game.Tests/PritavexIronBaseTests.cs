@@ -105,5 +105,66 @@ namespace Game.Tests
 			Press("+Move Horizontal@2", "Interact", "Decide", "Decide");
 			Assert.Single(gm.GetAllVehicleEntities(false));
 		}
+	
+		[Fact]
+		public void TheGarageTurnsTheBuggysCannonMountIntoAMachineGunMountForItsPrice()
+		{
+			AtTheIronBase("+Move Horizontal@1", "Interact", "Decide", "Decide");
+			var gm = GameManager.Instance;
+			var buggy = gm.GetAllVehicleEntities(false).Single();
+			// the counter's Garage, Vehicle custom, the buggy, its first mount, then a machine-gun mount for 300 gold
+			Press("-Move Horizontal@2", "Interact", "Cursor Down", "Decide", "Decide", "Decide", "Decide", "Decide");
+			Assert.Contains("Not enough gold.", Screen);
+			Press("Decide");
+			Assert.Equal(Pritavex.Master.MmItemVehicleWeapon.VehicleWeaponType.CANNON, buggy.Mounts[0].Type);
+
+			gm.AddGold(1000);
+			Press("Decide", "Decide", "Cursor Left", "Decide");
+			Assert.Equal(Pritavex.Master.MmItemVehicleWeapon.VehicleWeaponType.MACHINE_GUN, buggy.Mounts[0].Type);
+			// the cannon comes off into the inventory
+			Assert.Null(buggy.GetWeapon(0));
+			Assert.Equal(700, gm.Gold);
+			Press("Cancel", "Cancel", "Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+		}
+	
+		[Fact]
+		public void TheBuggyIsRepaintedOnItsStatusPage()
+		{
+			AtTheIronBase();
+			var buggy = Pritavex.Character.VehicleEntity.Create("VE_BUGGY_010", "CHASSIS_BUGGY_010", true);
+			GameManager.Instance.GetPartyMenber(0).ChangeVehicleAssociation(buggy.EntityId);
+			// the status's vehicle, Paint, the chassis (after its two weapons), the second colour, then Yes
+			Press("OpenMainMenu", "Cursor Right", "Decide", "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide", "Cursor Right", "Decide");
+			Assert.Equal("No", MenuCursor.Instance.Current.name);
+			Press("Cursor Left", "Decide");
+			Assert.Equal(1, buggy.ColorIndex);
+			Press("Cancel", "Cancel", "Cancel", "OpenMainMenu");
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+	
+		[Fact]
+		public void TheCountersShopRefusesARifleForTooLittleGoldSellsItForEnoughAndBuysItBack()
+		{
+			// the counter's Shop, Buy, people's goods, the weapons' tab: the rifle of DEFAULT_SHOP_ID at 300
+			AtTheIronBase("-Move Horizontal@1", "Interact", "Decide", "Decide", "Cursor Down", "Decide", "Cursor Right", "Decide");
+			var gm = GameManager.Instance;
+			Assert.Contains("Msg: Not enough gold.", Screen);
+			Press("Decide");
+			Assert.False(gm.HasItem("HWID_RIFLE_010"));
+
+			gm.AddGold(1000);
+			// one rifle in the quantity dialog, then Yes on the price's dialog
+			Press("Decide", "Decide", "Cursor Left", "Decide");
+			Assert.Equal(700, gm.Gold);
+			Assert.Equal(1f, gm.GetItemCount("HWID_RIFLE_010"));
+			// no to equipping it now, back to Buy, then Sell: the rifle after the handgun, one, Yes
+			Press("Cancel", "Cancel", "Cancel", "Cursor Down", "Decide", "Cursor Down", "Decide", "Cursor Right", "Cursor Down", "Decide", "Decide", "Cursor Left", "Decide");
+			Assert.False(gm.HasItem("HWID_RIFLE_010"));
+			Assert.True(gm.Gold > 700);
+			Press("Cancel", "Cancel", "Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+			Assert.False(TimeManager.SystemTime.IsStopped);
+		}
 	}
 }
