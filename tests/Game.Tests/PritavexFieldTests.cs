@@ -88,14 +88,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AWeaponBreaksTheBarricadeAndItsScriptPlays()
+		public void ThePlayersHandgunBreaksTheBarricadeAndItsScriptPlays()
 		{
 			OnTheField();
-			var shot = new GameObject("Shot") { tag = "Weapon" };
-			shot.AddComponent<BoxCollider>().isTrigger = true;
-			shot.AddComponent<Rigidbody>();
-			shot.transform.position = GameObject.Find("Barricade_OP_0010").transform.position;
-			EngineHost.Run(90);
+			// the rat's battle puts the handgun in the player's hand: walk up to it, attack, and Auto repeats until it falls
+			Press("-@2", "+Move Vertical@12", "-@4", "Decide", "-@2", "Decide", "-@2", "Decide", "-@1.5", "OpenMainMenu");
+			Assert.True(EngineHost.RunUntil(() => !Pritavex.Battle.BattleManager.IsInWar, 60 * 120));
+			var bar = GameObject.Find("Barricade_OP_0010").transform.position;
+			System.Console.WriteLine($"DBG player={Player.position} weapon={GameObject.Find("HWID_HANDGUN_010")?.transform.position} bar={bar}");
+			Press("-@2", "-Move Vertical@12");
+			System.Console.WriteLine($"DBG player={Player.position} weapon={GameObject.Find("HWID_HANDGUN_010")?.transform.position} bar={bar}");
+			Press("-Move Horizontal@0.75", "-@1");
+			System.Console.WriteLine($"DBG player={Player.position} weapon={GameObject.Find("HWID_HANDGUN_010")?.transform.position} bar={bar} screen={Screen}");
 			Assert.Contains("Text: The barricade breaks apart.", Screen);
 			Press("Decide");
 			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("F_OP_BARRICADE_BROKEN"));
@@ -141,6 +145,24 @@ namespace Game.Tests
 			WalkTo("OP", "-Move Vertical@2");
 			point = GameObject.Find("OP_0020/Human0").transform.position;
 			Assert.Equal(point.z, Player.position.z, 3);
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
+		public void TheIronBasesDoorOpensAsThePlayerWalksIntoIt()
+		{
+			OnTheField();
+			WalkTo("IB", "-Move Vertical@5.5");
+			Press("Decide", "Decide");
+			// the door stands back and left of the base's point
+			Press("-Move Horizontal@0.75", "-Move Vertical@0.75");
+			EngineHost.Run(60);
+			Assert.Contains("Text: The door creaks open.", Screen);
+			// its script's result opens it: the leaf goes, and the way is free
+			Press("Decide");
+			var door = GameObject.Find("Door_IB_0010");
+			Assert.False(door.transform.Find("Leaf").gameObject.activeSelf);
+			Assert.False(door.GetComponent<Collider>().enabled);
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 		}
 

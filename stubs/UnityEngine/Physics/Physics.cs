@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's physics queries (plain: no physics world; the sphere overlap and sweep that bullets use test
-// colliders' bounds, every other query hits nothing; triggers meet by bounds).
+// colliders' bounds, every other query hits nothing; triggers and collisions meet by bounds).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -86,13 +86,30 @@ namespace UnityEngine
             foreach (var p in now) { var m = touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter"; Send(p.Item1, m, p.Item2); Send(p.Item2, m, p.Item1); }
             foreach (var p in touching) if (!now.Contains(p) && p.Item1 && p.Item2) { Send(p.Item1, "OnTriggerExit", p.Item2); Send(p.Item2, "OnTriggerExit", p.Item1); }
             touching = now;
+            Collisions(all);
         }
-        static void Send(Collider to, string name, Collider other)
+
+        // Each fixed step as well: two non-trigger colliders on different objects, one of them on a non-kinematic
+        // rigidbody, whose bounds meet get OnCollisionEnter (then OnCollisionStay, OnCollisionExit when they part),
+        // each with a Collision naming the other collider. Nothing is pushed apart.
+        static HashSet<(Collider, Collider)> colliding = new HashSet<(Collider, Collider)>();
+        static void Collisions(List<Collider> all)
+        {
+            var dynamic = all.Select(c => c.attachedRigidbody != null && !c.attachedRigidbody.isKinematic).ToList();
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < all.Count; i++)
+                for (int j = i + 1; j < all.Count; j++)
+                    if (!all[i].isTrigger && !all[j].isTrigger && (dynamic[i] || dynamic[j]) && all[i].gameObject != all[j].gameObject && all[i].bounds.Intersects(all[j].bounds)) now.Add((all[i], all[j]));
+            foreach (var p in now) { var m = colliding.Contains(p) ? "OnCollisionStay" : "OnCollisionEnter"; Send(p.Item1, m, new Collision { collider = p.Item2 }); Send(p.Item2, m, new Collision { collider = p.Item1 }); }
+            foreach (var p in colliding) if (!now.Contains(p) && p.Item1 && p.Item2) { Send(p.Item1, "OnCollisionExit", new Collision { collider = p.Item2 }); Send(p.Item2, "OnCollisionExit", new Collision { collider = p.Item1 }); }
+            colliding = now;
+        }
+        static void Send(Collider to, string name, object other)
         {
             foreach (var mb in to.GetComponents<MonoBehaviour>())
                 for (var t = mb.GetType(); t != null && mb.isActiveAndEnabled; t = t.BaseType)
                 {
-                    var m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { typeof(Collider) }, null);
+                    var m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { other.GetType() }, null);
                     if (m == null) continue;
                     try { m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, new object[] { other }, null); } catch (Exception e) { Debug.LogException(e); }
                     break;
@@ -118,7 +135,7 @@ namespace UnityEngine
         public Collider otherCollider { get; set; }
     }
 
-    // What OnCollisionEnter/Stay/Exit receive; nothing raises them without a physics world.
+    // What OnCollisionEnter/Stay/Exit receive (Triggers' collision pass sends them).
     public class Collision
     {
         public Collider collider { get; set; }
