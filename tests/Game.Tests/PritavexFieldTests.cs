@@ -94,12 +94,8 @@ namespace Game.Tests
 			// the rat's battle puts the handgun in the player's hand: walk up to it, attack, and Auto repeats until it falls
 			Press("-@2", "+Move Vertical@12", "-@4", "Decide", "-@2", "Decide", "-@2", "Decide", "-@1.5", "OpenMainMenu");
 			Assert.True(EngineHost.RunUntil(() => !Pritavex.Battle.BattleManager.IsInWar, 60 * 120));
-			var bar = GameObject.Find("Barricade_OP_0010").transform.position;
-			System.Console.WriteLine($"DBG player={Player.position} weapon={GameObject.Find("HWID_HANDGUN_010")?.transform.position} bar={bar}");
-			Press("-@2", "-Move Vertical@12");
-			System.Console.WriteLine($"DBG player={Player.position} weapon={GameObject.Find("HWID_HANDGUN_010")?.transform.position} bar={bar}");
-			Press("-Move Horizontal@0.75", "-@1");
-			System.Console.WriteLine($"DBG player={Player.position} weapon={GameObject.Find("HWID_HANDGUN_010")?.transform.position} bar={bar} screen={Screen}");
+			// the barricade stands a second's walk left of the battle's spot: the handgun in hand meets it
+			Press("-@2", "Camera Recenter", "-@2", "-Move Horizontal@1", "-@1");
 			Assert.Contains("Text: The barricade breaks apart.", Screen);
 			Press("Decide");
 			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("F_OP_BARRICADE_BROKEN"));
