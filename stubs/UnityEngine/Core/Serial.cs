@@ -152,7 +152,8 @@ namespace UnityEngine
 				var ne = (UnityEventBase)New(t);
 				foreach (var pc in ev.m_PersistentCalls.m_Calls)
 					ne.m_PersistentCalls.m_Calls.Add(new PersistentCall { m_Target = (Object)Remap(pc.m_Target, map), m_TargetAssemblyTypeName = pc.m_TargetAssemblyTypeName, m_MethodName = pc.m_MethodName, m_Mode = pc.m_Mode,
-						m_Arguments = new ArgumentCache { m_ObjectArgument = (Object)Remap(pc.m_Arguments.m_ObjectArgument, map), m_ObjectArgumentAssemblyTypeName = pc.m_Arguments.m_ObjectArgumentAssemblyTypeName, m_IntArgument = pc.m_Arguments.m_IntArgument } });
+						m_Arguments = new ArgumentCache { m_ObjectArgument = (Object)Remap(pc.m_Arguments.m_ObjectArgument, map), m_ObjectArgumentAssemblyTypeName = pc.m_Arguments.m_ObjectArgumentAssemblyTypeName, m_IntArgument = pc.m_Arguments.m_IntArgument,
+							m_FloatArgument = pc.m_Arguments.m_FloatArgument, m_StringArgument = pc.m_Arguments.m_StringArgument, m_BoolArgument = pc.m_Arguments.m_BoolArgument } });
 				return ne;
 			}
 			if (t.Assembly == stubs)
