@@ -1,0 +1,170 @@
+using System;
+using System.IO;
+using System.Linq;
+using Pritavex.Core;
+using Pritavex.UI;
+using Pritavex.UI.MainMenu;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The iron base's menus from the start: its field objects' scripts open the top menu, the bar and
+	// the jukebox, and closing each hands the field back.
+	[Collection("EngineHost")]
+	public class PritavexIronBaseTests
+	{
+		/// <summary>New Game through the start, the road to the iron base and its greeting, then the given buttons.</summary>
+		static void AtTheIronBase(params string[] buttons)
+		{
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-ib-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2" }.Concat(buttons));
+		}
+
+		// Each button in turn (a held one until it is released), then half a second, as the start plays them.
+		static void Press(params string[] buttons)
+		{
+			foreach (var b in buttons)
+			{
+				EngineHost.QueueButtons(new[] { b });
+				EngineHost.RunUntil(() => !EngineHost.InputBusy, 60 * 60);
+				EngineHost.Run(29);
+			}
+		}
+
+		static string Screen => string.Join(" / ", EngineHost.ScreenText());
+
+		[Fact]
+		public void TheCounterTheBarAndTheJukeBoxOpenFromTheirPlaces()
+		{
+			// the counter a second's walk to the left
+			AtTheIronBase("-Move Horizontal@1", "Interact");
+			Assert.Contains("T: Shop / T: Garage / T: Go out", Screen);
+			Assert.True(GameManager.Instance.IsUserControlLocked);
+			Press("Cancel");
+			Assert.Null(UnityEngine.Object.FindObjectOfType<IronBaseMenuTop>());
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+
+			// the bar a second's walk ahead of the arrival: the house beer ordered
+			AtTheIronBase("+Move Vertical@1", "Interact");
+			Assert.Contains("T: Beer", Screen);
+			Press("Decide");
+			Assert.Null(UnityEngine.Object.FindObjectOfType<BarMenu>());
+			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("SF_ORDERED_ALCOHOL_FIRST_TIME"));
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+
+			// the jukebox to the bar's left: its first record played
+			Press("-Move Horizontal@1", "Interact", "Decide");
+			Assert.Contains("T: Outpost blues", Screen);
+			Assert.True(UnityEngine.Object.FindObjectsOfType<JukeBoxMenuElement>().Single(e => e.ItemId == "REC_010").IsPlay);
+			Press("Cancel");
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
+		public void AHeavierCannonReplacesTheBuggysOnItsStatusPage()
+		{
+			AtTheIronBase();
+			var gm = GameManager.Instance;
+			var taris = gm.GetPartyMenber(0);
+			var buggy = Pritavex.Character.VehicleEntity.Create("VE_BUGGY_010", "CHASSIS_BUGGY_010", true);
+			taris.ChangeVehicleAssociation(buggy.EntityId);
+			gm.AddItemIntoInventory(Pritavex.Item.ItemVehicleWeaponEntity.Create("VWID_CANNON_020", 0, 4));
+			// the status's vehicle, its weapons, the first (cannon) mount, then the inventory's first row
+			Press("OpenMainMenu", "Cursor Right", "Decide", "Decide", "Decide");
+			Assert.Contains("_publicName_focus: Heavy Cannon / _textName: CANNON / _textNumber: 2 / _publicName_defocus: Light Cannon", Screen);
+			Press("Decide");
+			Assert.Equal("VWID_CANNON_020", buggy.GetWeapon(0).ItemId);
+			Assert.Equal("VWID_MG_010", buggy.GetWeapon(1).ItemId);
+			Assert.Contains("_publicName_focus: Heavy Cannon / _textName: MACHINEGUN", Screen);
+			Press("OpenMainMenu");
+			Assert.False(gm.IsUserControlLocked);
+		}
+	
+		[Fact]
+		public void TheGarageHandsOverTheBuggyAndGoingOutGivesItADriver()
+		{
+			// the garage a second's walk to the right: its mechanic's message, then the counter to the far left
+			AtTheIronBase("+Move Horizontal@1", "Interact", "Decide", "Decide");
+			var gm = GameManager.Instance;
+			var taris = gm.GetPartyMenber(0);
+			var buggy = gm.GetAllVehicleEntities(false).Single();
+			Assert.Equal("CHASSIS_BUGGY_010", buggy.ChassisId);
+			Assert.Null(taris.GetLastVehicle());
+			Assert.False(gm.IsUserControlLocked);
+			// Go out, then Taris's vehicle slot and the buggy in its list
+			Press("-Move Horizontal@2", "Interact", "Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Right", "Decide");
+			Assert.Contains("_publicName_focus: Buggy", Screen);
+			Press("Decide");
+			Assert.Same(buggy, taris.GetLastVehicle());
+			Assert.Contains("_vehicleName: Buggy", Screen);
+			Press("Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+			// the garage gives it once
+			Press("+Move Horizontal@2", "Interact", "Decide", "Decide");
+			Assert.Single(gm.GetAllVehicleEntities(false));
+		}
+	
+		[Fact]
+		public void TheGarageTurnsTheBuggysCannonMountIntoAMachineGunMountForItsPrice()
+		{
+			AtTheIronBase("+Move Horizontal@1", "Interact", "Decide", "Decide");
+			var gm = GameManager.Instance;
+			var buggy = gm.GetAllVehicleEntities(false).Single();
+			// the counter's Garage, Vehicle custom, the buggy, its first mount, then a machine-gun mount for 300 gold
+			Press("-Move Horizontal@2", "Interact", "Cursor Down", "Decide", "Decide", "Decide", "Decide", "Decide");
+			Assert.Contains("Not enough gold.", Screen);
+			Press("Decide");
+			Assert.Equal(Pritavex.Master.MmItemVehicleWeapon.VehicleWeaponType.CANNON, buggy.Mounts[0].Type);
+
+			gm.AddGold(1000);
+			Press("Decide", "Decide", "Cursor Left", "Decide");
+			Assert.Equal(Pritavex.Master.MmItemVehicleWeapon.VehicleWeaponType.MACHINE_GUN, buggy.Mounts[0].Type);
+			// the cannon comes off into the inventory
+			Assert.Null(buggy.GetWeapon(0));
+			Assert.Equal(700, gm.Gold);
+			Press("Cancel", "Cancel", "Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+		}
+	
+		[Fact]
+		public void TheBuggyIsRepaintedOnItsStatusPage()
+		{
+			AtTheIronBase();
+			var buggy = Pritavex.Character.VehicleEntity.Create("VE_BUGGY_010", "CHASSIS_BUGGY_010", true);
+			GameManager.Instance.GetPartyMenber(0).ChangeVehicleAssociation(buggy.EntityId);
+			// the status's vehicle, Paint, the chassis (after its two weapons), the second colour, then Yes
+			Press("OpenMainMenu", "Cursor Right", "Decide", "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide", "Cursor Right", "Decide");
+			Assert.Equal("No", MenuCursor.Instance.Current.name);
+			Press("Cursor Left", "Decide");
+			Assert.Equal(1, buggy.ColorIndex);
+			Press("Cancel", "Cancel", "Cancel", "OpenMainMenu");
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+	
+		[Fact]
+		public void TheCountersShopRefusesARifleForTooLittleGoldSellsItForEnoughAndBuysItBack()
+		{
+			// the counter's Shop, Buy, people's goods, the weapons' tab: the rifle of DEFAULT_SHOP_ID at 300
+			AtTheIronBase("-Move Horizontal@1", "Interact", "Decide", "Decide", "Cursor Down", "Decide", "Cursor Right", "Decide");
+			var gm = GameManager.Instance;
+			Assert.Contains("Msg: Not enough gold.", Screen);
+			Press("Decide");
+			Assert.False(gm.HasItem("HWID_RIFLE_010"));
+
+			gm.AddGold(1000);
+			// one rifle in the quantity dialog, then Yes on the price's dialog
+			Press("Decide", "Decide", "Cursor Left", "Decide");
+			Assert.Equal(700, gm.Gold);
+			Assert.Equal(1f, gm.GetItemCount("HWID_RIFLE_010"));
+			// no to equipping it now, back to Buy, then Sell: the rifle after the handgun, one, Yes
+			Press("Cancel", "Cancel", "Cancel", "Cursor Down", "Decide", "Cursor Down", "Decide", "Cursor Right", "Cursor Down", "Decide", "Decide", "Cursor Left", "Decide");
+			Assert.False(gm.HasItem("HWID_RIFLE_010"));
+			Assert.True(gm.Gold > 700);
+			Press("Cancel", "Cancel", "Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+			Assert.False(TimeManager.SystemTime.IsStopped);
+		}
+	}
+}
