@@ -26,7 +26,7 @@ namespace Game.Tests
 		}
 
 		// Each button in turn (a held one until it is released), then half a second, as the start plays them.
-		static void Press(params string[] buttons)
+		internal static void Press(params string[] buttons)
 		{
 			foreach (var b in buttons)
 			{
@@ -36,7 +36,7 @@ namespace Game.Tests
 			}
 		}
 
-		static string Screen => string.Join(" / ", EngineHost.ScreenText());
+		internal static string Screen => string.Join(" / ", EngineHost.ScreenText());
 		static Transform Player => GameManager.Instance.GetPlayerTransform();
 
 		// A walk (a held direction) that ends in another map, once its map-in has begun.

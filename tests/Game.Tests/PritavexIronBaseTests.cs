@@ -22,18 +22,8 @@ namespace Game.Tests
 			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2" }.Concat(buttons));
 		}
 
-		// Each button in turn (a held one until it is released), then half a second, as the start plays them.
-		static void Press(params string[] buttons)
-		{
-			foreach (var b in buttons)
-			{
-				EngineHost.QueueButtons(new[] { b });
-				EngineHost.RunUntil(() => !EngineHost.InputBusy, 60 * 60);
-				EngineHost.Run(29);
-			}
-		}
-
-		static string Screen => string.Join(" / ", EngineHost.ScreenText());
+		static void Press(params string[] buttons) => PritavexFieldTests.Press(buttons);
+		static string Screen => PritavexFieldTests.Screen;
 
 		[Fact]
 		public void TheCounterTheBarAndTheJukeBoxOpenFromTheirPlaces()
