@@ -162,13 +162,13 @@ namespace Game.Tests
 			Assert.False((bool)run.Call("DunGen.RuntimeDungeon", "IsDungeonStarted"));
 			Assert.True(run.Find("Garvaren.UI.InventoryManager").IsFindInventory("PR_BODY_01"));
 
-			// the quest's first clear opens the storage and the dog house: its return script says so,
-			// its tutorial follows, and the camp lists both
+			// the quest's first clear opens the storage, the dog house and the two shops: its return
+			// script says so, its tutorial follows, and the camp lists them
 			See(run, "The storage and the dog house are open now.");
 			run.Press(Enter);
 			See(run, "Keep items in the storage; dress your dogs in the dog house.");
 			run.Press(Enter);
-			Assert.Equal(new[] { "DUNGEON", "BREEDER", "STORAGE", "SAVE", "OPTION" }, CampEntries(run));
+			Assert.Equal(new[] { "DUNGEON", "BREEDER", "SHOP", "CUSTOM", "STORAGE", "SAVE", "OPTION" }, CampEntries(run));
 		}
 	}
 }
