@@ -43,14 +43,18 @@ namespace Start
 		public static void Play(IEnumerable<string> buttons, int framesBetween = 30)
 		{
 			EngineHost.Run(60 * 20);
-			foreach (var b in buttons)
-			{
-				if (b == "screen") { PrintScreen(); continue; }
-				EngineHost.QueueButtons(new[] { b });
-				EngineHost.RunUntil(() => !EngineHost.InputBusy, 60 * 3600);
-				EngineHost.Run(framesBetween - 1);
-			}
+			foreach (var b in buttons) Act(b, framesBetween);
 			EngineHost.Run(60 * 10);
+		}
+
+		/// <summary>One argument as Play plays it, without Play's wait before: its chord held for its time, then frames
+		/// for the menus to answer; "screen" prints the screen instead.</summary>
+		public static void Act(string button, int framesBetween = 30)
+		{
+			if (button == "screen") { PrintScreen(); return; }
+			EngineHost.QueueButtons(new[] { button });
+			EngineHost.RunUntil(() => !EngineHost.InputBusy, 60 * 3600);
+			EngineHost.Run(framesBetween - 1);
 		}
 
 		/// <summary>The texts the screen shows, one a line after its object's name, in drawing order.</summary>

@@ -28,12 +28,7 @@ namespace Game.Tests
 		// Each button in turn (a held one until it is released), then half a second, as the start plays them.
 		internal static void Press(params string[] buttons)
 		{
-			foreach (var b in buttons)
-			{
-				EngineHost.QueueButtons(new[] { b });
-				EngineHost.RunUntil(() => !EngineHost.InputBusy, 60 * 60);
-				EngineHost.Run(29);
-			}
+			foreach (var b in buttons) Start.Program.Act(b);
 		}
 
 		internal static string Screen => string.Join(" / ", EngineHost.ScreenText());

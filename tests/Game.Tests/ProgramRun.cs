@@ -59,12 +59,7 @@ namespace Game.Tests
 		/// <summary>Each argument as the start plays it (held buttons, chords, waits), without the start's wait before.</summary>
 		public void Act(params string[] args)
 		{
-			foreach (var a in args)
-			{
-				Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { a });
-				RunUntil(() => !(bool)T("UnityEngine.EngineHost").GetProperty("InputBusy").GetValue(null), 60 * 3600);
-				Run(29);
-			}
+			foreach (var a in args) Call("Start.Program", "Act", a, 30);
 		}
 
 		/// <summary>The screen print's lines now.</summary>
