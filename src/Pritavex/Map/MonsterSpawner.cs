@@ -185,13 +185,14 @@ namespace Pritavex.Map
 			AssetUtils.InstantiateEnemyAsset(entity, this, _important, delegate (EnemyBrain newBrain)
 			{
 				brain = newBrain;
+				// The brain is awake from here on: its first Update already reads its spawner.
+				brain.SetSpawner(this);
 			});
 
 			// The asset load completes through the callback, possibly on a later frame, so nothing
 			// below may touch brain until it is set.
 			yield return new WaitWhile(() => brain == null);
 
-			brain.SetSpawner(this);
 			brain.gameObject.GetComponent<EnemyAiInput>().SetMoveType(MonsterMoveType);
 			brain.gameObject.name = entity.EntityId;
 			brain.originalScale = brain.transform.localScale;
