@@ -14,7 +14,7 @@ namespace Game.Tests
 	[Collection("EngineHost")]
 	public class DogsCombatTests
 	{
-		const string Enter = "Decide KeyBoard", FireCannon = "Fire Right KeyBoard";
+		const string Enter = "Decide KeyBoard", FireCannon = "Fire Right KeyBoard", Back = "Cancel KeyBoard", Down = "Cursor Down", Up = "Cursor Up", Left = "Cursor Left";
 
 		// New Game through the start, into the first floor with the dog at the start tile (z 0, facing +z).
 		static (ProgramRun run, dynamic dog, dynamic enemy, dynamic cannon) NewGame()
@@ -138,34 +138,65 @@ namespace Game.Tests
 			Assert.True((int)entity.Hp < 40);
 		}
 
-		// Each weapon kind the code branches on, equipped in the camp's way on the first floor: its
-		// fire type sends its bullet kind (or, for an immediate one, none) at the enemy ahead and hurts
-		// it. The collar acts on its own button once the rush gauge is full.
+		// Each weapon kind the code branches on, as a player gets it: after the first two quests, the
+		// camp's shop sells it (its tab, then its row; 30 G each), the dog house puts it on (the centre
+		// mount, or the collar beside the triple cannon), and on QUEST_020's first floor its button
+		// fires it: its fire type sends its bullet kind (or, for an immediate one, none) at the enemies
+		// ahead and hurts one. The collar acts on its own button once the cannon's hits fill its gauge.
 		[Theory]
-		[InlineData("WP_CANNON_02", 0, FireCannon)]	// cannon, RADIAL_SHOOTING: three shells
-		[InlineData("WP_MG_02", 0, FireCannon)]	// machine gun, RANDOM_SHOOTING: straight bullets
-		[InlineData("WP_SE_01", 0, FireCannon)]	// SE, a guided missile
-		[InlineData("WP_SE_02", 0, FireCannon)]	// SE, a laser (a collider beam)
-		[InlineData("WP_SE_03", 0, FireCannon)]	// SE, IMMEDIATE_TARGET: no bullet
-		[InlineData("CL_COLLAR_01", 4, "Collar Action")]	// the collar's bomb and its collider wave
-		public void EachWeaponKindFiresAndHurtsTheEnemyAhead(string itemId, int slot, string button)
+		[InlineData(0, 2, "WP_CANNON_02")]	// cannon, RADIAL_SHOOTING: three shells
+		[InlineData(0, 3, "WP_MG_02")]	// machine gun, RANDOM_SHOOTING: straight bullets
+		[InlineData(0, 4, "WP_SE_01")]	// SE, a guided missile
+		[InlineData(0, 5, "WP_SE_02")]	// SE, a laser (a collider beam)
+		[InlineData(0, 6, "WP_SE_03")]	// SE, IMMEDIATE_TARGET: no bullet
+		[InlineData(2, 0, "CL_COLLAR_01")]	// the collar's bomb and its collider wave
+		public void EachWeaponKindIsBoughtPutOnAndFiredAtTheEnemiesByButtons(int tab, int row, string itemId)
 		{
-			var (run, dog, enemy, cannon) = NewGame();
-			var entity = dog.GetEntity();
-			dynamic item = Activator.CreateInstance(run.T("Dogs.Item.ItemEntity"), itemId, null);
-			run.Find("Garvaren.UI.InventoryManager").SendToInventory(item);
-			entity.Equip((dynamic)Enum.ToObject(run.T("Dogs.Character.CharacterEntity+EquipSlot"), slot), item);
-			if (slot == 4) entity.RushPower = 10f;	// the collar's gauge (its reload time) filled by earlier hits
-			else
+			var run = new ProgramRun(Path.Combine(Path.GetTempPath(), "dogs-weapons-" + Guid.NewGuid().ToString("N")));
+			run.OnFirstLoad("Camp", () =>
 			{
-				var mount = dog.transform.Find("vest/mount_center").GetComponent(run.T("Dogs.Character.DogMount"));
-				Assert.True(run.RunUntil(() => mount.IsReady() && mount.GetWeapon().name.StartsWith(itemId + ":"), 120));
+				foreach (var quest in new[] { "SF_QUEST_000", "SF_QUEST_010" }) run.Call("Garvaren.Core.FlagManager", "SetFlag", quest, 3);
+				foreach (var menu in new[] { "STORAGE", "DOGHOUSE", "SHOP", "CUSTOMIZE_SHOP" }) run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_CAMP_OPEN_" + menu, 1);
+				run.Call("Dogs.Core.GameManager", "AddGold", 200);
+			});
+			run.Play(Enter, Enter, Enter);
+			bool collar = tab == 2;
+			var buy = new List<string> { Down, Down, Enter, Enter };	// Shop, Buy
+			if (collar) buy.AddRange(new[] { Enter, Down, Down, Enter, Left, Enter, Back });	// the triple cannon first
+			buy.AddRange(Enumerable.Repeat(Down, tab).Append(Enter).Concat(Enumerable.Repeat(Down, row)).Concat(new[] { Enter, Left, Enter, Back, Back, Back }));
+			run.Press(buy.ToArray());
+			Assert.Contains(itemId, ((System.Collections.IEnumerable)run.Find("Garvaren.UI.InventoryManager").GetInventoryItems()).Cast<dynamic>().Select(i => (string)i.ItemId));
+			// the dog house's equipment: the centre mount, the bag's last weapon; the collar, its one
+			run.Press(Up, Enter, Enter, Down, Enter, Up, Enter);
+			if (collar) run.Press(Down, Down, Down, Enter, Enter);
+			run.Press(Back, Back, Up, Enter, Down, Down, Enter, Left, Enter);	// QUEST_020 (third), Yes
+			run.Run(600);
+			run.Press(Enter);	// the clear-terms tutorial that opens on arrival
+			Assert.Equal("dungeon", run.Scene);
+			var entity = ((dynamic)run.Call("Dogs.Core.GameManager", "GetActivePc"));
+			Assert.Equal(itemId, (string)entity.GetEquipment((dynamic)Enum.ToObject(run.T("Dogs.Character.CharacterEntity+EquipSlot"), collar ? 4 : 0)).ItemId);
+
+			var menus = run.Find("Garvaren.UI.MenuManager");
+			if (collar)
+			{
+				// one press of the triple cannon: its shells' hits fill the gauge, whose tutorial shows
+				run.Press(FireCannon);
+				Assert.True(run.RunUntil(() => (bool)menus.IsActiveTutorialWindow(), 300));
+				while ((bool)menus.IsActiveTutorialWindow()) run.Press(Enter);	// the first hit's, then the full gauge's
+				var before = Enemies(run).ToDictionary(e => e, e => (int)e.GetEntity().Hp);
+				run.Press("Collar Action");
+				Assert.All(before, e => Assert.True((int)e.Key.GetEntity().Hp <= Math.Max(0, e.Value - 30)));
+				return;
 			}
+			run.Act("+Move Horizontal@0.6", "+Move Vertical@1");	// the stick right, then ahead: one enemy straight ahead, within every weapon's range
 			Assert.True(run.RunUntil(() =>
 			{
-				run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { button });
-				return (int)enemy.GetEntity().Hp < 40;
+				run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { (bool)menus.IsActiveTutorialWindow() ? Enter : FireCannon });
+				return Enemies(run).Count < 2 || Enemies(run).Any(e => (int)e.GetEntity().Hp < (int)e.GetEntity().GetMaxHp());
 			}, 600));
 		}
+
+		static List<dynamic> Enemies(ProgramRun run) =>
+			((Array)run.Call("UnityEngine.Object", "FindObjectsOfType", run.T("Dogs.Character.EnemyBrain"))).Cast<dynamic>().Where(e => !(bool)e.GetEntity().IsDead()).ToList();
 	}
 }
