@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using Xunit;
 
@@ -136,6 +137,25 @@ namespace Game.Tests
 			enemy.transform.position = run.Vector(0f, 20f);
 			Fire(run, cannon, (Action)(() => enemy.transform.position = run.Vector(1.5f, 20f)));
 			Assert.True((int)entity.Hp < 40);
+		}
+
+		// Poison that takes the dog's last HP kills it, and its death's clean-up (poison healed) runs
+		// while the poison is still being counted: the count goes on over a copy, so no fault stops it.
+		[Fact]
+		public void PoisonThatTakesTheDogsLastHpKillsItWithoutAFault()
+		{
+			var (run, dog, enemy, cannon) = NewGame();
+			var faults = new List<string>();
+			var ev = run.T("UnityEngine.Application").GetEvent("logMessageReceived");
+			Action<string, string, object> seen = (m, st, type) => { if (type.ToString() == "Exception") faults.Add(m); };
+			var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(seen), ps[0], ps[1], Expression.Convert(ps[2], typeof(object))), ps).Compile());
+			var entity = dog.GetEntity();
+			entity.Hp = 2;
+			entity.AddBuff("BF_DOT_POISON_EC", false);	// 2-3 a second
+			Assert.True(run.RunUntil(() => (bool)entity.IsDead(), 120));
+			run.Run(2);
+			Assert.Empty(faults);
 		}
 
 		// Each weapon kind the code branches on, as a player gets it: after the first two quests, the

@@ -270,7 +270,7 @@ public class CharacterBrain : MonoBehaviour, IBulletReceiver
 		}
 
 		bool isDamageProced = false;
-		foreach (var buff in GetEntity().Buffs)
+		foreach (var buff in new List<BuffEntity>(GetEntity().Buffs))
 		{
 			if ((MmBuff.ProcessType.DOT_FIRE == buff.MmBuff.ProcessType) ||
 				(MmBuff.ProcessType.DOT_COLD == buff.MmBuff.ProcessType) ||
