@@ -18,8 +18,8 @@ namespace Game.Tests
 		const string Enter = "Decide KeyBoard", Left = "Cursor Left";
 
 		// New Game through the start to the camp, with the state the first two quests leave put in as
-		// the camp loads; the dog carries the shop's cannon (or the pea shooter the camp leaves it) and
-		// sets off on QUEST_020 from the quest list.
+		// the camp loads; the dog house puts QUEST_010's cannon on (or the dog keeps the pea shooter the
+		// camp leaves it) and the dog sets off on QUEST_020 from the quest list.
 		static (ProgramRun run, dynamic dog) ToQuest020(bool cannon)
 		{
 			var run = new ProgramRun();
@@ -31,16 +31,12 @@ namespace Game.Tests
 				if (scene.name != "Camp" || run.Flag("SF_QUEST_000") != 0) return;
 				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_000", 3);
 				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_010", 3);
+				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_CAMP_OPEN_DOGHOUSE", 1);
+				if (cannon) run.Find("Garvaren.UI.InventoryManager").SendToInventory((dynamic)Activator.CreateInstance(run.T("Dogs.Item.ItemEntity"), "WP_CANNON_01", null));	// QUEST_010's reward
 			};
 			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(arrive), Expression.Convert(ps[0], typeof(object))), ps).Compile());
 			run.Call("Start.Program", "Play", new[] { Enter, Enter, Enter }, 30);
-			var pc = (dynamic)run.Call("Dogs.Core.GameManager", "GetActivePc");
-			if (cannon)
-			{
-				dynamic item = Activator.CreateInstance(run.T("Dogs.Item.ItemEntity"), "WP_CANNON_01", null);
-				run.Find("Garvaren.UI.InventoryManager").SendToInventory(item);
-				pc.Equip((dynamic)Enum.ToObject(run.T("Dogs.Character.CharacterEntity+EquipSlot"), 0), item);
-			}
+			if (cannon) run.Press("Cursor Down", Enter, Enter, "Cursor Down", Enter, Enter, "Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up");	// the dog house: the cannon on the centre mount
 			run.Press(Enter);	// Quest; the cursor down to QUEST_020 in the list; "Set off?" Yes
 			var menu = run.Find("Garvaren.UI.CampMenuQuest");
 			var list = ((System.Collections.IList)run.T("Garvaren.UI.CampMenuQuest").GetField("_listParameterQuest", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu)).Cast<dynamic>().ToList();
