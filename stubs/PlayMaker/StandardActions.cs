@@ -98,12 +98,13 @@ namespace HutongGames.PlayMaker.Actions
 		}
 	}
 
-	/// <summary>Calls a public method of a behaviour held in an FSM variable.</summary>
+	/// <summary>Calls a public method (or property getter) of an object held in an FSM variable; storeResult keeps what it returns.</summary>
 	public class CallMethod : FsmStateAction
 	{
 		public FsmObject behaviour;
 		public FsmString methodName;
 		public FsmVar[] parameters = new FsmVar[0];
+		public FsmVar storeResult;
 
 		public override void OnEnter()
 		{
@@ -111,7 +112,8 @@ namespace HutongGames.PlayMaker.Actions
 			var args = Array.ConvertAll(parameters, p => p.GetValue(Fsm));
 			var method = Array.Find(target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance),
 				m => m.Name == methodName.Value && m.GetParameters().Length == args.Length);
-			method.Invoke(target, args);
+			var result = method.Invoke(target, args);
+			if (storeResult != null) storeResult.SetValue(Fsm, result);
 			Finish();
 		}
 	}

@@ -10,8 +10,8 @@ using Xunit;
 namespace Game.Tests
 {
 	// The Pritavex field from the start: the guard's talk and its choice, the treasure box, the
-	// barricade, the day's light, the road to the iron base and back, a travel point chosen on the
-	// menu's map; then the rules of the map-in script (a greeting on the first visit only) and of a
+	// barricade, the day's light, the road to the iron base and back, its door and terminal, a travel
+	// point chosen on the menu's map; then the rules of the map-in script (a greeting on the first visit only) and of a
 	// map-out script that refuses.
 	[Collection("EngineHost")]
 	public class PritavexFieldTests
@@ -63,6 +63,9 @@ namespace Game.Tests
 			Assert.Contains("Text: Take care out there.", Screen);
 			Press("Decide");
 			Assert.False(GameManager.Instance.IsUserControlLocked);
+			// the closed window leaves the screen
+			Assert.DoesNotContain("Bram", Screen);
+			Assert.DoesNotContain("Take care", Screen);
 			var guard = UnityEngine.Object.FindObjectsOfType<HumanBrain>().Single(b => b.name.StartsWith("NPC001"));
 			Assert.Equal("Ready", guard.GetComponent<PlayMakerFSM>().ActiveStateName);
 		}
@@ -149,11 +152,34 @@ namespace Game.Tests
 			Press("-Move Horizontal@0.75", "-Move Vertical@0.75");
 			EngineHost.Run(60);
 			Assert.Contains("Text: The door creaks open.", Screen);
+			// the closed door's leaf (z -2.6) stops the walk a radius before it
+			var door = GameObject.Find("Door_IB_0010");
+			Assert.Equal(-2.1f, Player.position.z, 2);
 			// its script's result opens it: the leaf goes, and the way is free
 			Press("Decide");
-			var door = GameObject.Find("Door_IB_0010");
 			Assert.False(door.transform.Find("Leaf").gameObject.activeSelf);
 			Assert.False(door.GetComponent<Collider>().enabled);
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+			Press("-Move Vertical@0.5");
+			Assert.True(Player.position.z < -3.5f);
+		}
+
+		[Fact]
+		public void TheIronBasesTerminalOffersItsChoiceByButtonsAndShowsItsOrders()
+		{
+			OnTheField();
+			WalkTo("IB", "-Move Vertical@5.5");
+			Press("Decide", "Decide");
+			// the terminal stands back and right: its buttons' choice, Decide reads the orders (the system script)
+			Press("+Move Horizontal@0.75", "-Move Vertical@0.75", "Interact");
+			Assert.Contains("Read: Decide: Read the orders / Leave: Cancel: Step away", Screen);
+			Press("Decide");
+			EngineHost.Run(120);
+			Assert.DoesNotContain("Read the orders", Screen);
+			Assert.Contains("Text: Iron Base terminal. No new orders.", Screen);
+			Assert.True(GameManager.Instance.IsUserControlLocked);
+			Press("Decide");
+			Assert.DoesNotContain("No new orders", Screen);
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 		}
 

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.AI navigation (plain: no navmesh is built, every point counts as on it and paths run straight).
+// Stand-in for UnityEngine.AI navigation (plain: no navmesh is built, every point counts as on it and paths run straight,
+// except where a carving obstacle cuts a hole: an agent's Move stops at its edge).
 using System.Collections.Generic;
 
 namespace UnityEngine.AI
@@ -143,8 +144,31 @@ namespace UnityEngine.AI
         public void Stop(bool stopUpdates = false) { isStopped = true; }
         public void Resume() { isStopped = false; }
         public bool Warp(Vector3 newPosition) { transform.position = newPosition; m_Next = newPosition; hasPath = false; return true; }
-        public void Move(Vector3 offset) { transform.position += offset; m_Next = transform.position; }
+        // Constrained by the navmesh: a carving obstacle is a hole in it, so the move stops at the hole's edge (the
+        // obstacle's box grown by the agent's radius) and slides along it.
+        public void Move(Vector3 offset)
+        {
+            Vector3 from = transform.position, to = from + offset;
+            foreach (var o in Object.FindObjectsOfType<NavMeshObstacle>())
+            {
+                if (!o.carving || !o.isActiveAndEnabled || o.GetComponentInParent<NavMeshAgent>() == this) continue;
+                Vector3 c = o.transform.TransformPoint(o.center), e = Vector3.Scale(o.size, o.transform.lossyScale) * 0.5f;
+                float x0 = c.x - e.x - radius, x1 = c.x + e.x + radius, z0 = c.z - e.z - radius, z1 = c.z + e.z + radius;
+                if (to.x <= x0 || to.x >= x1 || to.z <= z0 || to.z >= z1) continue;
+                if (from.x <= x0) to.x = x0; else if (from.x >= x1) to.x = x1; else if (from.z <= z0) to.z = z0; else if (from.z >= z1) to.z = z1;
+            }
+            transform.position = to; m_Next = to;
+        }
     }
 
-    public class NavMeshObstacle : Behaviour { }
+    // A box obstacle (its centre and size on its transform); a carving one cuts its box out of the navmesh.
+    public class NavMeshObstacle : Behaviour
+    {
+        [SerializeField] Vector3 m_Center; // a view may set them
+        [SerializeField] Vector3 m_Size = Vector3.one;
+        [SerializeField] bool m_Carve;
+        public Vector3 center { get => m_Center; set => m_Center = value; }
+        public Vector3 size { get => m_Size; set => m_Size = value; }
+        public bool carving { get => m_Carve; set => m_Carve = value; }
+    }
 }

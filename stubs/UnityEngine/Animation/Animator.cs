@@ -2,6 +2,8 @@
 // A controller is an asset (field "controller": its path) listing states {"trigger","clip","behaviours":[class names]}: when the code
 // sets a state's trigger, the animator enters it and runs its StateMachineBehaviours' OnStateEnter at once (the state's blank clip,
 // which carries no events, is the next clip meanwhile); the state then counts as finished, so no update or exit follows.
+// A state may instead be entered when an integer parameter takes its value {"parameter","value","clip","shows":[{"path",
+// "active"}]}: the animator is in it at once (its name is the clip's) and the clip sets the named children active or not.
 // Root motion: the controller lists the locomotion's speed per driving parameter {"parameter","speed","turn"} (units a
 // second, or degrees a second for a turn, at the value 1). Each frame after Update an animator with applyRootMotion, or
 // with OnAnimatorMove on its object, takes the motion of its parameters' values; OnAnimatorMove then gets the call and
@@ -17,7 +19,8 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object
 	{
-		[Serializable] public class State { public string trigger = "", clip = ""; public string[] behaviours = new string[0]; }
+		[Serializable] public class State { public string trigger = "", clip = ""; public string[] behaviours = new string[0]; public string parameter = ""; public int value; public Shown[] shows = new Shown[0]; }
+		[Serializable] public class Shown { public string path = ""; public bool active; }
 		[Serializable] public class Motion { public string parameter = ""; public float speed; public bool turn; }
 		public State[] states = new State[0];
 		public Motion[] rootMotion = new Motion[0];
@@ -128,10 +131,20 @@ namespace UnityEngine
 			}
 		}
 
-		// A changed parameter moves the graph on to a state the stand-in does not know.
+		// A changed parameter moves the graph on to a state the stand-in does not know, or to the state that the
+		// controller enters on this integer value: its clip shows or hides the objects it names.
 		void Set(string name, object value)
 		{
-			if (!values.TryGetValue(name, out var old) || !Equals(old, value)) state = null;
+			if (!values.TryGetValue(name, out var old) || !Equals(old, value))
+			{
+				state = null;
+				foreach (var st in controller?.states ?? new RuntimeAnimatorController.State[0])
+				{
+					if (st.parameter != name || !(value is int i) || i != st.value) continue;
+					state = st.clip;
+					foreach (var o in st.shows) transform.Find(o.path)?.gameObject.SetActive(o.active);
+				}
+			}
 			values[name] = value;
 		}
 
