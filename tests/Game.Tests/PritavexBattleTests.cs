@@ -318,6 +318,27 @@ namespace Game.Tests
 			Assert.Empty(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>());
 		}
 
+		// By buttons: the iron base's garage hands over the buggy and Go out gives it to Taris; after the road out to
+		// the outpost and back, the base's garage spot (PartyMembersVehicleSpawner) holds it parked, kinematic and in the garage.
+		[Fact]
+		public void TheBuggyGivenToTarisStandsParkedInTheIronBasesGarageOnTheNextVisit()
+		{
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-battle-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2", "+Move Horizontal@1", "Interact", "Decide", "Decide",
+				"-Move Horizontal@2", "Interact", "Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Right", "Decide", "Decide", "Cancel", "Cancel" });
+			var taris = GameManager.Instance.GetPartyMenber(0);
+			Assert.NotNull(taris.GetLastVehicle());
+			Assert.Null(UnityEngine.Object.FindObjectOfType<VehicleBrain>());
+			PritavexFieldTests.Press("+Move Horizontal@1", "-Move Vertical@2", "-@4", "-Move Vertical@2", "-@4");
+			Assert.Equal("IB", MapJumpManager.Instance.CurrentSceneName);
+			var parked = Assert.Single(UnityEngine.Object.FindObjectsOfType<VehicleBrain>());
+			Assert.Same(taris.GetLastVehicle(), parked.GetEntity());
+			Assert.Equal(new Vector3(8, 0, 0), parked.transform.position);
+			Assert.True(parked.GetComponent<Rigidbody>().isKinematic);
+			Assert.Equal("", parked.GetEntity().LastSceneName);
+		}
+
 		// The buggy, owned as the debug menu makes one and tied to the first member, parked by the player: Ride (the fifth
 		// command) boards it, Attack then lists its weapons, and its cannon hits the rat.
 		[Fact]
