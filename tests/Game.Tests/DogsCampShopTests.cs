@@ -25,23 +25,40 @@ namespace Game.Tests
 			return ((MenuText)typeof(MenuDialog).GetField("_textMessage", own).GetValue(dialog)).text;
 		}
 
+		// The dog tag that QUEST_030's treasure box drops (DOGTAG_DROP: 100 %) is taken by holding the
+		// interact button away from the other drops; back at the camp the exchange trades it for the
+		// collar (one tag), then refuses. A run of its own: the way into the dungeon saves the game.
 		[Fact]
-		public void TheExchangeTradesTagsForAnItemAndRefusesWhenTheyAreShort()
+		public void TheExchangeTradesATagFromTheCaveForACollarAndRefusesWhenTheyAreShort()
 		{
-			DogsShopTests.ToTheCamp(0);
-			FlagManager.SetFlag(Tags, 5);
-			// Shop (under Quests); Exchange (under Buy, Sell); its first offer, the machine gun for 3 tags; Yes
-			DogsShopTests.Press(Down, Enter, Down, Down, Enter, Enter, Left, Enter);
-			Assert.Equal(2, FlagManager.GetIntegerFlag(Tags));
-			Assert.Single(DogsShopTests.Bag.GetInventoryItems(), i => i.ItemId == "WP_MG_01");
+			var run = new ProgramRun(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dogs-exchange-" + System.Guid.NewGuid().ToString("N")));
+			run.OnFirstLoad("Camp", () =>
+			{
+				foreach (var quest in new[] { "SF_QUEST_000", "SF_QUEST_010" }) run.Call("Garvaren.Core.FlagManager", "SetFlag", quest, 3);
+				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_CAMP_OPEN_SHOP", 1);
+			});
+			run.Play(Enter, Enter, Enter);
+			// Quests; Treasure Hunt (second); "Set off?" Yes; its clear-terms tutorial; to the box, open it
+			run.Act(Enter, Down, Enter, Left, Enter, "-@10", Enter, "+Move Horizontal@0.8", "+Move Vertical@3.2", "Interact KeyBoard");
+			Assert.True(run.Find("Dogs.Map.TreasureBox").IsOpen());
+			run.Act("-@1", "-Move Vertical@1.5", "Interact KeyBoard@1");
+			Assert.Equal(1, run.Flag(Tags));
 
-			// again: two tags do not cover it
-			DogsShopTests.Press(Enter);
-			Assert.Equal(UiUtils.GetTextMessageMaster("SHOP_MENU_EXCHANGE_DIALOG_ITEM_SHORTAGE"), Dialog());
-			DogsShopTests.Press(Enter);
-			Assert.False(MenuManager.Instance.IsDialogOpen());
-			Assert.Equal(2, FlagManager.GetIntegerFlag(Tags));
-			Assert.Single(DogsShopTests.Bag.GetInventoryItems(), i => i.ItemId == "WP_MG_01");
+			// the main menu's Give Up, Yes; at the camp: Shop (under Quests), Exchange, the collar (third), Yes
+			run.Act("OpenMainMenu", "-@1", Down, Down, Enter, Left, Enter, "-@8");
+			Assert.Equal("Camp", run.Scene);
+			run.Act(Down, Enter, Down, Down, Enter, Down, Down, Enter, Left, Enter);
+			Assert.Equal(0, run.Flag(Tags));
+			dynamic bag = run.Find("Garvaren.UI.InventoryManager");
+			System.Func<int> collars = () => ((System.Collections.IEnumerable)bag.GetInventoryItems()).Cast<dynamic>().Count(i => i.ItemId == "CL_COLLAR_01");
+			Assert.Equal(1, collars());
+
+			// again: no tag left
+			run.Act(Enter);
+			Assert.Equal((string)run.Call("Garvaren.UI.UiUtils", "GetTextMessageMaster", "SHOP_MENU_EXCHANGE_DIALOG_ITEM_SHORTAGE"), DogsQuestBoardTests.Dialog(run));
+			run.Act(Enter);
+			Assert.False((bool)run.Find("Garvaren.UI.MenuManager").IsDialogOpen());
+			Assert.Equal(1, collars());
 		}
 
 		static int Held(string id) => DogsShopTests.Bag.GetStackInventoryCount(id);

@@ -34,7 +34,7 @@ namespace Game.Tests
 			run.Press(Enter);
 		}
 
-		static string Dialog(ProgramRun run) => (string)((dynamic)Field(Field(run.Get("Garvaren.UI.MenuManager", "Instance"), "_activeDialog"), "_textMessage")).text;
+		internal static string Dialog(ProgramRun run) => (string)((dynamic)Field(Field(run.Get("Garvaren.UI.MenuManager", "Instance"), "_activeDialog"), "_textMessage")).text;
 
 		[Fact]
 		public void TheBoardHoldsBackRefusesWithItsMessagesAndStartsAnother()
