@@ -18,7 +18,7 @@ namespace Game.Tests
 		static object Field(object o, string name) => o.GetType().GetField(name, Own).GetValue(o);
 
 		// The quests the board lists, top to bottom.
-		static string[] Listed(ProgramRun run) =>
+		internal static string[] Listed(ProgramRun run) =>
 			((System.Collections.IEnumerable)Field(run.Find("Garvaren.UI.CampMenuQuest"), "_listParameterQuest")).Cast<dynamic>().Select(q => (string)q.questID).ToArray();
 
 		static string Message(ProgramRun run, string id) => (string)run.Call("Garvaren.UI.UiUtils", "GetTextMessageMaster", id);

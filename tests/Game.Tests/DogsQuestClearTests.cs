@@ -10,8 +10,9 @@ namespace Game.Tests
 	// goes down to the dungeon's last floor, where the opening's timed death ends it and the game goes
 	// back to the camp, which then stays and plays the opening's return script; the next quest, taken in
 	// the camp, ends at its last floor's goal point in the result screen with its rewards, and the game
-	// goes back to the camp, whose storage and dog house it opens. The floors'
-	// enemies are left out (tests/Game.Tests/Data/QuestNoEnemies): fighting is its own job.
+	// goes back to the camp, whose storage and dog house it opens, and whose quest board then lists the
+	// quest that waited for it. The floors' enemies are left out (tests/Game.Tests/Data/QuestNoEnemies):
+	// fighting is its own job.
 	[Collection("EngineHost")]
 	public class DogsQuestClearTests
 	{
@@ -169,6 +170,11 @@ namespace Game.Tests
 			See(run, "Keep items in the storage; dress your dogs in the dog house.");
 			run.Press(Enter);
 			Assert.Equal(new[] { "DUNGEON", "BREEDER", "SHOP", "CUSTOM", "STORAGE", "SAVE", "OPTION" }, CampEntries(run));
+
+			// the quest board now lists the quest that waited for this clear; the DLC's stays hidden
+			run.Press(Enter);
+			Assert.Contains("QUEST_040", DogsQuestBoardTests.Listed(run));
+			Assert.DoesNotContain("QUEST_050", DogsQuestBoardTests.Listed(run));
 		}
 	}
 }
