@@ -96,7 +96,7 @@ namespace Game.Tests
 			run.Press(Enter);
 			Assert.True(run.RunUntil(() => !menu.IsPlayingReturnScript(), 120));
 			Assert.Equal(new[] { "DUNGEON", "SAVE", "OPTION" }, CampEntries(run));
-			See(run, "Save Menu Save");	// the script lifts the game over's black backdrop, and the menu shows
+			See(run, "Choose a quest and set off.");	// the script lifts the game over's black backdrop, and the menu shows
 		}
 
 		// The screen comes to show the text (a message types out its letters); a page takes presses
