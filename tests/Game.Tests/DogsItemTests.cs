@@ -168,30 +168,32 @@ namespace Game.Tests
 			Assert.Same(cannon, Pc(run).GetEquipment(Slot(run, "WEAPON_CENTER"), true));
 		}
 
-		// Two heal capsules in the bag: in the camp's dog house, Equip's first item slot takes them;
-		// in the dungeon, with the dog hurt, the slot's button uses one: 30 HP back, one left.
+		// A heal capsule bought in the camp's shop: in the dog house, Equip's first item slot takes
+		// it; in the dungeon, with the dog hurt, the slot's button uses it: 30 HP back, none left.
 		[Fact]
 		public void AHealCapsuleSetInTheCampHealsTheDogInTheDungeon()
 		{
 			var run = ToQuest030(r =>
 			{
-				for (int i = 0; i < 2; i++) Bag(r).SendToInventoryAutoDivide((dynamic)Activator.CreateInstance(r.T("Dogs.Item.ItemEntity"), "DOID_HEAL_CAPSULE", null));
-				r.Press(Down, Enter, Enter);	// the Dog House (under Quests), Equip
+				r.Call("Dogs.Core.GameManager", "AddGold", 200);	// QUEST_010's reward
+				r.Press(Down, Down, Enter, Enter, Down, Down, Down, Enter, Down, Enter, Enter);	// the Shop, Buy, the disposables, the capsule (after the mod ticket): one, bought
+				Assert.Equal((150, 1), (r.Gold, (int)Bag(r).GetStackInventoryCount("DOID_HEAL_CAPSULE")));
+				r.Press("Cancel KeyBoard", "Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up", Enter, Enter);	// back to the camp menu, the Dog House, Equip
 				Assert.True(Is(r, "WEAPON_EQUIP"));
 				r.Press(Down, Down, Down, Down, Down, Enter, Enter);	// the first item slot (after the weapons, body and collar), the capsule
 				Assert.Equal("DOID_HEAL_CAPSULE", (string)Pc(r).GetEquipDisposableItemId((dynamic)Enum.Parse(r.T("Dogs.Character.CharacterEntity+DisposableItemSlot"), "UP")));
 				r.Press("Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up");	// back to the camp menu's Quest
 				Assert.True(Is(r, "CAMP_ROOT"));
-			}, "SF_CAMP_OPEN_DOGHOUSE");
+			}, "SF_CAMP_OPEN_DOGHOUSE", "SF_CAMP_OPEN_SHOP");
 			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
 			Assert.Contains("_itemName: Heal Capsule", shown);	// the item HUD's upper plate
-			Assert.Contains("_itemCount: 2", shown);
+			Assert.Contains("_itemCount: 1", shown);
 			var pc = Pc(run);
 			pc.Hp = (int)pc.GetMaxHp() - 50;
 			run.Press("DisposableItemUse00");
-			Assert.Contains("_itemCount: 1", (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
+			Assert.Contains("_itemCount: 0", (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
 			Assert.Equal((int)pc.GetMaxHp() - 20, (int)pc.Hp);
-			Assert.Equal(1, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
+			Assert.Equal(0, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
 		}
 
 		// The main menu's Items lists the bag, the focused item described beside; an item's Use,
@@ -327,15 +329,15 @@ namespace Game.Tests
 			Assert.Equal((3, 2), (bag.GetInventoryItemCount(), bag.GetStackInventoryCount("DOID_HEAL_CAPSULE")));
 		}
 
-		// The item lot screen (the debug menu's lottery check) lists the lotteries; deciding one
-		// draws an item from it into the bag and describes it; Function2 shows a lottery's odds.
+		// The item lot screen (the debug menu's last row, Item lottery) lists the lotteries;
+		// deciding one draws an item from it into the bag and describes it; Function2 shows a
+		// lottery's odds, which cancel closes.
 		[Fact]
 		public void TheItemLotScreenDrawsALotteryIntoTheBag()
 		{
 			var run = ToQuest030();
-			Menus(run).MenuOpen((dynamic)Enum.Parse(run.T("Garvaren.UI.MenuManager+MenuID"), "ITEM_LOT"), (dynamic)Enum.Parse(run.T("Garvaren.UI.MenuManager+MenuOpenType"), "NORMAL"));
-			run.Run(30);
-			Assert.True(Is(run, "ITEM_LOT"));	// opened as nothing else is, as its debug command opens it
+			run.Press("DebugMenu", Down, Down, Down, Down, Down, Down, Down, Enter);
+			Assert.True(Is(run, "ITEM_LOT"));
 			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
 			Assert.Contains("_textNormal: LOT_DISPOSABLE_01", shown);
 			Assert.Contains("_textNormal: LOT_WEAPON_01", shown);
@@ -351,6 +353,8 @@ namespace Game.Tests
 			Assert.Contains("_baseItmeLotTexts: Main Cannon(50.00%) / Machine Gun(50.00%) /", shown);	// a line each
 			Assert.Contains("_modLotTexts0: はずれ (60.00%) / Damage +5 (25.00%) / Quick Reload (15.00%) /", shown);
 			Assert.Contains("_modLotTitles0: ML_WEAPON_01", shown);
+			run.Press("Cancel KeyBoard");
+			Assert.True(Is(run, "ITEM_LOT"));
 		}
 	}
 }
