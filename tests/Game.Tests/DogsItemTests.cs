@@ -147,6 +147,25 @@ namespace Game.Tests
 			Assert.True(run.Flag("SF_QUEST_030") < 3);
 		}
 
+		// Before the cave quest is cleared, once the machine gun tutorial has been read (the camp's
+		// Options, Tutorials lists it from the start), the cave's main menu first shows its own
+		// tutorial, which then stays read.
+		[Fact]
+		public void TheMainMenusTutorialShowsInTheCaveQuestOnceTheMachineGunsIsRead()
+		{
+			var run = DogsQuestClearTests.NewGame(openingDone: true);
+			run.Press(Down, Down, Enter, Down, Down, Down, Down, Down, Enter, Enter);	// Options, Tutorials, Machine Guns
+			Assert.Contains("_journalTitle: Machine Guns", run.Screen);
+			run.Press(Enter, "Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up", "Cursor Up", Enter, Enter, Left, Enter);	// closed; Quests, the cave, Yes
+			run.Run(600);
+			Assert.Equal(("dungeon", 1), (run.Scene, run.Flag("F_TUTORIAL_MACHINEGUN_A_EQUIP_OPENED")));
+			run.Press(Enter, "OpenMainMenu");	// the clear terms' tutorial closed
+			Assert.Contains("_journalTitle: The Main Menu", run.Screen);
+			run.Press(Enter);
+			Assert.Equal((true, 1), ((bool)Is(run, "ROOT"), run.Flag("F_TUTORIAL_MAINMENU_OPENED")));
+			Assert.False((bool)Menus(run).IsActiveTutorialWindow());
+		}
+
 		// The main menu's Equip lists the dog's slots; the centre slot's candidates are the bag's
 		// cannons, the compare screen sets the focused one beside what is worn, and the choice is
 		// equipped.
