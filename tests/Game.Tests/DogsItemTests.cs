@@ -187,32 +187,52 @@ namespace Game.Tests
 			Assert.Same(cannon, Pc(run).GetEquipment(Slot(run, "WEAPON_CENTER"), true));
 		}
 
-		// A heal capsule bought in the camp's shop: in the dog house, Equip's first item slot takes
-		// it; in the dungeon, with the dog hurt, the slot's button uses it: 30 HP back, none left.
+		// Treasure Hunt's challenge is to open its box: met, the result hands over its reward of two
+		// heal capsules with the quest's machine gun; not met, the machine gun alone.
+		[Fact]
+		public void TreasureHuntsBoxOpenedEarnsTwoHealCapsulesAtTheResult()
+		{
+			foreach (bool open in new[] { true, false })
+			{
+				var run = ToQuest030();
+				if (open)
+				{
+					DogsQuestClearTests.WalkTo(run, run.Find("Dogs.Map.TreasureBox"));
+					run.Press(Interact);
+				}
+				DogsQuestClearTests.WalkTo(run, run.Find("Dogs.Map.GoalPoint"));
+				run.Press(Interact, Left, Enter);	// "Complete the quest?" Yes
+				run.Run(300);
+				Assert.Contains("_challangeText1: Open 1 treasure box：" + (open ? "Success" : "Failed"), run.Screen);
+				run.Press(Enter, Enter);	// the rewards, handed over
+				Assert.Equal((open ? 2 : 0, 1), ((int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"), ((IEnumerable)Bag(run).GetInventoryItems()).Cast<dynamic>().Count(i => (string)i.ItemId == "WP_MG_01")));
+			}
+		}
+
+		// Two heal capsules in the bag: in the camp's dog house, Equip's first item slot takes them;
+		// in the dungeon, with the dog hurt, the slot's button uses one: 30 HP back, one left.
 		[Fact]
 		public void AHealCapsuleSetInTheCampHealsTheDogInTheDungeon()
 		{
 			var run = ToQuest030(r =>
 			{
-				r.Call("Dogs.Core.GameManager", "AddGold", 200);	// QUEST_010's reward
-				r.Press(Down, Down, Enter, Enter, Down, Down, Down, Enter, Down, Enter, Enter);	// the Shop, Buy, the disposables, the capsule (after the mod ticket): one, bought
-				Assert.Equal((150, 1), (r.Gold, (int)Bag(r).GetStackInventoryCount("DOID_HEAL_CAPSULE")));
-				r.Press("Cancel KeyBoard", "Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up", Enter, Enter);	// back to the camp menu, the Dog House, Equip
+				for (int i = 0; i < 2; i++) Bag(r).SendToInventoryAutoDivide((dynamic)Activator.CreateInstance(r.T("Dogs.Item.ItemEntity"), "DOID_HEAL_CAPSULE", null));
+				r.Press(Down, Enter, Enter);	// the Dog House (under Quests), Equip
 				Assert.True(Is(r, "WEAPON_EQUIP"));
 				r.Press(Down, Down, Down, Down, Down, Enter, Enter);	// the first item slot (after the weapons, body and collar), the capsule
 				Assert.Equal("DOID_HEAL_CAPSULE", (string)Pc(r).GetEquipDisposableItemId((dynamic)Enum.Parse(r.T("Dogs.Character.CharacterEntity+DisposableItemSlot"), "UP")));
 				r.Press("Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up");	// back to the camp menu's Quest
 				Assert.True(Is(r, "CAMP_ROOT"));
-			}, "SF_CAMP_OPEN_DOGHOUSE", "SF_CAMP_OPEN_SHOP");
+			}, "SF_CAMP_OPEN_DOGHOUSE");
 			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
 			Assert.Contains("_itemName: Heal Capsule", shown);	// the item HUD's upper plate
-			Assert.Contains("_itemCount: 1", shown);
+			Assert.Contains("_itemCount: 2", shown);
 			var pc = Pc(run);
 			pc.Hp = (int)pc.GetMaxHp() - 50;
 			run.Press("DisposableItemUse00");
-			Assert.Contains("_itemCount: 0", (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
+			Assert.Contains("_itemCount: 1", (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
 			Assert.Equal((int)pc.GetMaxHp() - 20, (int)pc.Hp);
-			Assert.Equal(0, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
+			Assert.Equal(1, (int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"));
 		}
 
 		// The main menu's Items lists the bag, the focused item described beside; an item's Use,
