@@ -147,6 +147,25 @@ namespace Game.Tests
 			Assert.True(run.Flag("SF_QUEST_030") < 3);
 		}
 
+		// Before the cave quest is cleared, once the machine gun tutorial has been read (the camp's
+		// Options, Tutorials lists it from the start), the cave's main menu first shows its own
+		// tutorial, which then stays read.
+		[Fact]
+		public void TheMainMenusTutorialShowsInTheCaveQuestOnceTheMachineGunsIsRead()
+		{
+			var run = DogsQuestClearTests.NewGame(openingDone: true);
+			run.Press(Down, Down, Enter, Down, Down, Down, Down, Down, Enter, Enter);	// Options, Tutorials, Machine Guns
+			Assert.Contains("_journalTitle: Machine Guns", run.Screen);
+			run.Press(Enter, "Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up", "Cursor Up", Enter, Enter, Left, Enter);	// closed; Quests, the cave, Yes
+			run.Run(600);
+			Assert.Equal(("dungeon", 1), (run.Scene, run.Flag("F_TUTORIAL_MACHINEGUN_A_EQUIP_OPENED")));
+			run.Press(Enter, "OpenMainMenu");	// the clear terms' tutorial closed
+			Assert.Contains("_journalTitle: The Main Menu", run.Screen);
+			run.Press(Enter);
+			Assert.Equal((true, 1), ((bool)Is(run, "ROOT"), run.Flag("F_TUTORIAL_MAINMENU_OPENED")));
+			Assert.False((bool)Menus(run).IsActiveTutorialWindow());
+		}
+
 		// The main menu's Equip lists the dog's slots; the centre slot's candidates are the bag's
 		// cannons, the compare screen sets the focused one beside what is worn, and the choice is
 		// equipped.
@@ -166,6 +185,28 @@ namespace Game.Tests
 			Assert.Contains("_name: Pea Shooter", shown);
 			run.Press(Enter);
 			Assert.Same(cannon, Pc(run).GetEquipment(Slot(run, "WEAPON_CENTER"), true));
+		}
+
+		// Treasure Hunt's challenge is to open its box: met, the result hands over its reward of two
+		// heal capsules with the quest's machine gun; not met, the machine gun alone.
+		[Fact]
+		public void TreasureHuntsBoxOpenedEarnsTwoHealCapsulesAtTheResult()
+		{
+			foreach (bool open in new[] { true, false })
+			{
+				var run = ToQuest030();
+				if (open)
+				{
+					DogsQuestClearTests.WalkTo(run, run.Find("Dogs.Map.TreasureBox"));
+					run.Press(Interact);
+				}
+				DogsQuestClearTests.WalkTo(run, run.Find("Dogs.Map.GoalPoint"));
+				run.Press(Interact, Left, Enter);	// "Complete the quest?" Yes
+				run.Run(300);
+				Assert.Contains("_challangeText1: Open 1 treasure box：" + (open ? "Success" : "Failed"), run.Screen);
+				run.Press(Enter, Enter);	// the rewards, handed over
+				Assert.Equal((open ? 2 : 0, 1), ((int)Bag(run).GetStackInventoryCount("DOID_HEAL_CAPSULE"), ((IEnumerable)Bag(run).GetInventoryItems()).Cast<dynamic>().Count(i => (string)i.ItemId == "WP_MG_01")));
+			}
 		}
 
 		// Two heal capsules in the bag: in the camp's dog house, Equip's first item slot takes them;
@@ -327,15 +368,15 @@ namespace Game.Tests
 			Assert.Equal((3, 2), (bag.GetInventoryItemCount(), bag.GetStackInventoryCount("DOID_HEAL_CAPSULE")));
 		}
 
-		// The item lot screen (the debug menu's lottery check) lists the lotteries; deciding one
-		// draws an item from it into the bag and describes it; Function2 shows a lottery's odds.
+		// The item lot screen (the debug menu's last row, Item lottery) lists the lotteries;
+		// deciding one draws an item from it into the bag and describes it; Function2 shows a
+		// lottery's odds, which cancel closes.
 		[Fact]
 		public void TheItemLotScreenDrawsALotteryIntoTheBag()
 		{
 			var run = ToQuest030();
-			Menus(run).MenuOpen((dynamic)Enum.Parse(run.T("Garvaren.UI.MenuManager+MenuID"), "ITEM_LOT"), (dynamic)Enum.Parse(run.T("Garvaren.UI.MenuManager+MenuOpenType"), "NORMAL"));
-			run.Run(30);
-			Assert.True(Is(run, "ITEM_LOT"));	// opened as nothing else is, as its debug command opens it
+			run.Press("DebugMenu", Down, Down, Down, Down, Down, Down, Down, Enter);
+			Assert.True(Is(run, "ITEM_LOT"));
 			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
 			Assert.Contains("_textNormal: LOT_DISPOSABLE_01", shown);
 			Assert.Contains("_textNormal: LOT_WEAPON_01", shown);
@@ -351,6 +392,8 @@ namespace Game.Tests
 			Assert.Contains("_baseItmeLotTexts: Main Cannon(50.00%) / Machine Gun(50.00%) /", shown);	// a line each
 			Assert.Contains("_modLotTexts0: はずれ (60.00%) / Damage +5 (25.00%) / Quick Reload (15.00%) /", shown);
 			Assert.Contains("_modLotTitles0: ML_WEAPON_01", shown);
+			run.Press("Cancel KeyBoard");
+			Assert.True(Is(run, "ITEM_LOT"));
 		}
 	}
 }
