@@ -134,6 +134,39 @@ namespace Game.Tests
 		}
 	
 		[Fact]
+		public void TheGarageMakesALightCannonFromTheCratesScrapPlatesThenReinforcesIt()
+		{
+			// the outpost's box (150 gold), the road to the iron base, then its crate behind the garage: three Scrap Plates
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-ib-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "+Move Horizontal@1", "Interact", "-@1", "-Move Horizontal@1", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2",
+				"-Move Vertical@1", "+Move Horizontal@1", "Interact", "-@1" });
+			var gm = GameManager.Instance;
+			Assert.Equal(3f, gm.GetItemCount("HOID_MAT_PLATE_010"));
+			// the counter's Garage, Weapon create: the Light Cannon's recipe (two plates, 60 gold), then Yes
+			Press("+Move Vertical@1", "-Move Horizontal@2", "Interact", "Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide", "Decide");
+			Assert.Contains("Msg: Light Cannon: make one?", Screen);
+			Press("Cursor Left", "Decide");
+			Assert.Contains("ResultName: Light Cannon", Screen);
+			var cannon = gm.GetInventoryItems("VWID_CANNON_010").Cast<Pritavex.Item.ItemVehicleWeaponEntity>().Single();
+			Assert.Equal(1f, gm.GetItemCount("HOID_MAT_PLATE_010"));
+			Assert.Equal(90, gm.Gold);
+			// one plate is too few for another
+			Press("Decide", "-@3", "Decide");
+			Assert.Contains("Msg: Not enough materials.", Screen);
+			Press("Decide");
+			Assert.Single(gm.GetInventoryItems("VWID_CANNON_010"));
+
+			// back to the garage's menu, Weapon custom: the new cannon, Reinforce (under the heavy cannon's upgrade), Yes
+			Press("Cancel", "Cursor Up", "Decide", "Decide", "Cursor Down", "Decide", "Cursor Left", "Decide");
+			Assert.Equal(1, cannon.ReinforceStep);
+			Assert.Contains("ResultDefence: 12", Screen);
+			Assert.Equal(40, gm.Gold);
+			Press("Decide", "-@3", "Cancel", "Cancel", "Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+		}
+
+		[Fact]
 		public void TheCountersShopRefusesARifleForTooLittleGoldSellsItForEnoughAndBuysItBack()
 		{
 			// the counter's Shop, Buy, people's goods, the weapons' tab: the rifle of DEFAULT_SHOP_ID at 300
