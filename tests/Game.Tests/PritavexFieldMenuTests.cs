@@ -166,5 +166,21 @@ namespace Game.Tests
 			Press("OpenMainMenu");
 			Assert.True(MenuOpen);
 		}
+
+		[Fact]
+		public void TheNameEntryPopUpConfirmsItsNameWithTheRenameDialog()
+		{
+			// nothing in the code opens InputName; the test opens it on the field as a caller would
+			OnTheField("-");
+			InputName.Open("ui_N00_00_0010", "MSG_CHOICE_YES", 8);
+			Press("-");
+			Assert.False(InputName.IsEnd());
+			Press("Decide");
+			Assert.Contains("Msg: Rename it to this? / Sub: Yes", string.Join(" / ", EngineHost.ScreenText()));
+			Press("Cursor Left");
+			Press("Decide");
+			Assert.True(InputName.IsEnd());
+			Assert.Equal("Yes", InputName.GetInputName());
+		}
 	}
 }
