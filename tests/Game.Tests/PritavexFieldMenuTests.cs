@@ -86,6 +86,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheMapListsTheQuestsThatTheOutpostsMapInReleases()
+		{
+			// the map's quest category, its main quest, then the side quests' tab and its checkpoint
+			OnTheField("OpenMainMenu", "MainTab Next", "Cursor Down", "Decide");
+			Assert.Equal("Wheels</color>", Text(Cursor, "_publicName_focus"));
+			Press("Cursor Right");
+			Assert.Equal("The Barricade</color>", Text(Cursor, "_publicName_focus"));
+			Press("Decide");
+			Assert.Contains("S: Break it / D: Break the barricade with a weapon.", string.Join(" / ", EngineHost.ScreenText()));
+		}
+
+		[Fact]
 		public void AWeaponFromTheInventoryIsEquippedAndRemoved()
 		{
 			OnTheField();
