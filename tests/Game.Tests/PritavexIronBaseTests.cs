@@ -167,6 +167,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheBuggysLightCannonBecomesAHeavyCannonOnItsMountByTheUpgradeRecipe()
+		{
+			// the box's gold, the garage's buggy, the crate's plates, then the counter's Garage, Weapon custom, the buggy's cannon
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-ib-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "+Move Horizontal@1", "Interact", "-@1", "-Move Horizontal@1", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2",
+				"+Move Horizontal@1", "Interact", "Decide", "Decide", "-Move Vertical@1", "Interact", "-@1" });
+			var gm = GameManager.Instance;
+			var buggy = gm.GetAllVehicleEntities(false).Single();
+			Press("+Move Vertical@1", "-Move Horizontal@2", "Interact", "Cursor Down", "Decide", "Cursor Down", "Decide", "Decide");
+			Assert.Contains("_publicName_focus: Heavy Cannon (upgrade)", Screen);
+			// the upgrade costs the recipe's two plates and 100 gold; the light cannon itself is the part
+			Press("Decide", "Cursor Left", "Decide");
+			Assert.Contains("ResultName: Heavy Cannon", Screen);
+			Assert.Equal("VWID_CANNON_020", buggy.GetWeapon(0).ItemId);
+			Assert.False(gm.HasItem("VWID_CANNON_010"));
+			Assert.Equal(1f, gm.GetItemCount("HOID_MAT_PLATE_010"));
+			Assert.Equal(50, gm.Gold);
+		}
+
+		[Fact]
 		public void TheCountersShopRefusesARifleForTooLittleGoldSellsItForEnoughAndBuysItBack()
 		{
 			// the counter's Shop, Buy, people's goods, the weapons' tab: the rifle of DEFAULT_SHOP_ID at 300
