@@ -98,6 +98,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheLibrarysMonsterPageGoesRoundItsTabsToTheWanted()
+		{
+			// the data tab, its library, the monster category, then round its tabs to the wanted
+			OnTheField("OpenMainMenu", "MainTab Prev", "Cursor Down", "Cursor Down", "Decide", "Decide", "Cursor Left");
+			Assert.Equal(2, Cursor.transform.parent.Cast<Transform>().Count(t => t.name == "Row(Clone)"));
+			Assert.Contains("T: Library - Monsters - Wanted", string.Join(" / ", EngineHost.ScreenText()));
+		}
+
+		[Fact]
 		public void AWeaponFromTheInventoryIsEquippedAndRemoved()
 		{
 			OnTheField();
