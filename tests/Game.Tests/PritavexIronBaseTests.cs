@@ -136,15 +136,15 @@ namespace Game.Tests
 		[Fact]
 		public void TheGarageMakesALightCannonFromTheCratesScrapPlatesThenReinforcesIt()
 		{
-			// the outpost's box (150 gold), the road to the iron base, then its crate behind the garage: three Scrap Plates
+			// the outpost's box (150 gold), the road to the iron base, then its crate past the garage: three Scrap Plates
 			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-ib-" + Guid.NewGuid().ToString("N")));
 			PritavexSaveTests.AsAFreshProcess();
 			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "+Move Horizontal@1", "Interact", "-@1", "-Move Horizontal@1", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2",
-				"-Move Vertical@1", "+Move Horizontal@1", "Interact", "-@1" });
+				"+Move Horizontal@2", "Interact", "-@1" });
 			var gm = GameManager.Instance;
 			Assert.Equal(3f, gm.GetItemCount("HOID_MAT_PLATE_010"));
 			// the counter's Garage, Weapon create: the Light Cannon's recipe (two plates, 60 gold), then Yes
-			Press("+Move Vertical@1", "-Move Horizontal@2", "Interact", "Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide", "Decide");
+			Press("-Move Horizontal@3", "Interact", "Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide", "Decide");
 			Assert.Contains("Msg: Light Cannon: make one?", Screen);
 			Press("Cursor Left", "Decide");
 			Assert.Contains("ResultName: Light Cannon", Screen);
@@ -173,10 +173,10 @@ namespace Game.Tests
 			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-ib-" + Guid.NewGuid().ToString("N")));
 			PritavexSaveTests.AsAFreshProcess();
 			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "+Move Horizontal@1", "Interact", "-@1", "-Move Horizontal@1", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2",
-				"+Move Horizontal@1", "Interact", "Decide", "Decide", "-Move Vertical@1", "Interact", "-@1" });
+				"+Move Horizontal@1", "Interact", "Decide", "Decide", "+Move Horizontal@1", "Interact", "-@1" });
 			var gm = GameManager.Instance;
 			var buggy = gm.GetAllVehicleEntities(false).Single();
-			Press("+Move Vertical@1", "-Move Horizontal@2", "Interact", "Cursor Down", "Decide", "Cursor Down", "Decide", "Decide");
+			Press("-Move Horizontal@3", "Interact", "Cursor Down", "Decide", "Cursor Down", "Decide", "Decide");
 			Assert.Contains("_publicName_focus: Heavy Cannon (upgrade)", Screen);
 			// the upgrade costs the recipe's two plates and 100 gold; the light cannon itself is the part
 			Press("Decide", "Cursor Left", "Decide");
@@ -185,6 +185,8 @@ namespace Game.Tests
 			Assert.False(gm.HasItem("VWID_CANNON_010"));
 			Assert.Equal(1f, gm.GetItemCount("HOID_MAT_PLATE_010"));
 			Assert.Equal(50, gm.Gold);
+			Press("Decide", "-@3", "Cancel", "Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
 		}
 
 		[Fact]
