@@ -167,6 +167,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WeaponCreateListsNoRecipeUntilItsMaterialIsKnown()
+		{
+			// the counter's Garage, Weapon create, before any Scrap Plate was found
+			AtTheIronBase("-Move Horizontal@1", "Interact", "Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide");
+			Assert.Contains("_publicName_focus: No weapon to make", Screen);
+			Assert.DoesNotContain("Light Cannon", Screen);
+			Press("Cancel", "Cancel", "Cancel");
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
 		public void TheBuggysLightCannonBecomesAHeavyCannonOnItsMountByTheUpgradeRecipe()
 		{
 			// the box's gold, the garage's buggy, the crate's plates, then the counter's Garage, Weapon custom, the buggy's cannon
