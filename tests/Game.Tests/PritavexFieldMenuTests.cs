@@ -86,6 +86,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheMapListsTheQuestsThatTheOutpostsMapInReleases()
+		{
+			// the map's quest category, its main quest, then the side quests' tab and its checkpoint
+			OnTheField("OpenMainMenu", "MainTab Next", "Cursor Down", "Decide");
+			Assert.Equal("Wheels</color>", Text(Cursor, "_publicName_focus"));
+			Press("Cursor Right");
+			Assert.Equal("The Barricade</color>", Text(Cursor, "_publicName_focus"));
+			Press("Decide");
+			Assert.Contains("S: Break it / D: Break the barricade with a weapon.", string.Join(" / ", EngineHost.ScreenText()));
+		}
+
+		[Fact]
+		public void TheLibrarysMonsterPageGoesRoundItsTabsToTheWanted()
+		{
+			// the data tab, its library, the monster category, then round its tabs to the wanted
+			OnTheField("OpenMainMenu", "MainTab Prev", "Cursor Down", "Cursor Down", "Decide", "Decide", "Cursor Left");
+			Assert.Equal(2, Cursor.transform.parent.Cast<Transform>().Count(t => t.name == "Row(Clone)"));
+			Assert.Contains("T: Library - Monsters - Wanted", string.Join(" / ", EngineHost.ScreenText()));
+		}
+
+		[Fact]
 		public void AWeaponFromTheInventoryIsEquippedAndRemoved()
 		{
 			OnTheField();
@@ -165,6 +186,22 @@ namespace Game.Tests
 			EventScriptEngine.Instance.ExitExclusive(owner);
 			Press("OpenMainMenu");
 			Assert.True(MenuOpen);
+		}
+
+		[Fact]
+		public void TheNameEntryPopUpConfirmsItsNameWithTheRenameDialog()
+		{
+			// nothing in the code opens InputName; the test opens it on the field as a caller would
+			OnTheField("-");
+			InputName.Open("ui_N00_00_0010", "MSG_CHOICE_YES", 8);
+			Press("-");
+			Assert.False(InputName.IsEnd());
+			Press("Decide");
+			Assert.Contains("Msg: Rename it to this? / Sub: Yes", string.Join(" / ", EngineHost.ScreenText()));
+			Press("Cursor Left");
+			Press("Decide");
+			Assert.True(InputName.IsEnd());
+			Assert.Equal("Yes", InputName.GetInputName());
 		}
 	}
 }
