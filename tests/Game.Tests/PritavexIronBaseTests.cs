@@ -134,6 +134,73 @@ namespace Game.Tests
 		}
 	
 		[Fact]
+		public void TheGarageMakesALightCannonFromTheCratesScrapPlatesThenReinforcesIt()
+		{
+			// the outpost's box (150 gold), the road to the iron base, then its crate past the garage: three Scrap Plates
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-ib-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "+Move Horizontal@1", "Interact", "-@1", "-Move Horizontal@1", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2",
+				"+Move Horizontal@2", "Interact", "-@1" });
+			var gm = GameManager.Instance;
+			Assert.Equal(3f, gm.GetItemCount("HOID_MAT_PLATE_010"));
+			// the counter's Garage, Weapon create: the Light Cannon's recipe (two plates, 60 gold), then Yes
+			Press("-Move Horizontal@3", "Interact", "Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide", "Decide");
+			Assert.Contains("Msg: Light Cannon: make one?", Screen);
+			Press("Cursor Left", "Decide");
+			Assert.Contains("ResultName: Light Cannon", Screen);
+			var cannon = gm.GetInventoryItems("VWID_CANNON_010").Cast<Pritavex.Item.ItemVehicleWeaponEntity>().Single();
+			Assert.Equal(1f, gm.GetItemCount("HOID_MAT_PLATE_010"));
+			Assert.Equal(90, gm.Gold);
+			// one plate is too few for another
+			Press("Decide", "-@3", "Decide");
+			Assert.Contains("Msg: Not enough materials.", Screen);
+			Press("Decide");
+			Assert.Single(gm.GetInventoryItems("VWID_CANNON_010"));
+
+			// back to the garage's menu, Weapon custom: the new cannon, Reinforce (under the heavy cannon's upgrade), Yes
+			Press("Cancel", "Cursor Up", "Decide", "Decide", "Cursor Down", "Decide", "Cursor Left", "Decide");
+			Assert.Equal(1, cannon.ReinforceStep);
+			Assert.Contains("ResultDefence: 12", Screen);
+			Assert.Equal(40, gm.Gold);
+			Press("Decide", "-@3", "Cancel", "Cancel", "Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+		}
+
+		[Fact]
+		public void WeaponCreateListsNoRecipeUntilItsMaterialIsKnown()
+		{
+			// the counter's Garage, Weapon create, before any Scrap Plate was found
+			AtTheIronBase("-Move Horizontal@1", "Interact", "Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide");
+			Assert.Contains("_publicName_focus: No weapon to make", Screen);
+			Assert.DoesNotContain("Light Cannon", Screen);
+			Press("Cancel", "Cancel", "Cancel");
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
+		public void TheBuggysLightCannonBecomesAHeavyCannonOnItsMountByTheUpgradeRecipe()
+		{
+			// the box's gold, the garage's buggy, the crate's plates, then the counter's Garage, Weapon custom, the buggy's cannon
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-ib-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "+Move Horizontal@1", "Interact", "-@1", "-Move Horizontal@1", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2",
+				"+Move Horizontal@1", "Interact", "Decide", "Decide", "+Move Horizontal@1", "Interact", "-@1" });
+			var gm = GameManager.Instance;
+			var buggy = gm.GetAllVehicleEntities(false).Single();
+			Press("-Move Horizontal@3", "Interact", "Cursor Down", "Decide", "Cursor Down", "Decide", "Decide");
+			Assert.Contains("_publicName_focus: Heavy Cannon (upgrade)", Screen);
+			// the upgrade costs the recipe's two plates and 100 gold; the light cannon itself is the part
+			Press("Decide", "Cursor Left", "Decide");
+			Assert.Contains("ResultName: Heavy Cannon", Screen);
+			Assert.Equal("VWID_CANNON_020", buggy.GetWeapon(0).ItemId);
+			Assert.False(gm.HasItem("VWID_CANNON_010"));
+			Assert.Equal(1f, gm.GetItemCount("HOID_MAT_PLATE_010"));
+			Assert.Equal(50, gm.Gold);
+			Press("Decide", "-@3", "Cancel", "Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+		}
+
+		[Fact]
 		public void TheCountersShopRefusesARifleForTooLittleGoldSellsItForEnoughAndBuysItBack()
 		{
 			// the counter's Shop, Buy, people's goods, the weapons' tab: the rifle of DEFAULT_SHOP_ID at 300
