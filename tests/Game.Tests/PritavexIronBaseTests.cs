@@ -156,5 +156,36 @@ namespace Game.Tests
 			Assert.False(gm.IsUserControlLocked);
 			Assert.False(TimeManager.SystemTime.IsStopped);
 		}
+	
+		[Fact]
+		public void GoingOutWithTheBuggyPutsThePartyOnItAtTheOutpostWhereTheRideMenuGetsOffAndOn()
+		{
+			// the garage's buggy, the counter's Go out, Taris's vehicle slot and the buggy
+			AtTheIronBase("+Move Horizontal@1", "Interact", "Decide", "Decide", "-Move Horizontal@2", "Interact", "Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Right", "Decide", "Decide");
+			var gm = GameManager.Instance;
+			var taris = gm.GetPartyMenber(0);
+			// the departure, its time pop-up and the travel point list
+			Press("Cursor Up", "Decide");
+			Assert.Contains("T: Now / T: In the morning / T: At night", Screen);
+			Press("Decide");
+			Assert.Contains("_publicName_focus: Outpost", Screen);
+			Press("Decide", "-@10");
+			Assert.Equal("OP", MapJumpManager.Instance.CurrentSceneName);
+			Assert.True(taris.IsRiding);
+			Assert.False(gm.IsUserControlLocked);
+			// the ride menu on the field: Get off all (its first focus while all ride), then Done
+			Press("RideMenu");
+			Assert.Contains("T: Board all / T: Get off all / T: Done", Screen);
+			Press("Decide", "Decide", "-@3");
+			Assert.False(taris.IsRiding);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<BoardingMenu>());
+			// on foot the player walks, then the same menu boards again: Board all, then Done
+			var before = gm.GetPlayerTransform().position;
+			Press("+Move Vertical@1");
+			Assert.True(Vector3.Distance(before, gm.GetPlayerTransform().position) > 2f);
+			Press("RideMenu", "Decide", "Decide", "-@3");
+			Assert.True(taris.IsRiding);
+			Assert.False(gm.IsUserControlLocked);
+		}
 	}
 }

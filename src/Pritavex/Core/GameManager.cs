@@ -2343,6 +2343,8 @@ namespace Pritavex.Core
                 Rigidbody rigidbody = brain.GetComponent<Rigidbody>();
                 rigidbody.velocity = Vector3.zero;
                 rigidbody.angularVelocity = Vector3.zero;
+                // Its AI input starts here, on the field, once it holds its entity and place.
+                brain.GetComponent<VehicleAiInput>().Initialize();
                 completed?.Invoke(brain);
 
             }, LayerMask.NameToLayer("Characters"));

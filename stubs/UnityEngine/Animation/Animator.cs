@@ -2,6 +2,9 @@
 // A controller is an asset (field "controller": its path) listing states {"trigger","clip","behaviours":[class names]}: when the code
 // sets a state's trigger, the animator enters it and runs its StateMachineBehaviours' OnStateEnter at once (the state's blank clip,
 // which carries no events, is the next clip meanwhile); the state then counts as finished, so no update or exit follows.
+// A state may list its clip's animation events {"events":[function names]}: when that state is played (by its trigger, or
+// by its clip's name through Play/CrossFade), its clip has run to its end by the next animation pass, which calls each
+// function on the animator's object, as Unity's animation events do.
 // Root motion: the controller lists the locomotion's speed per driving parameter {"parameter","speed","turn"} (units a
 // second, or degrees a second for a turn, at the value 1). Each frame after Update an animator with applyRootMotion, or
 // with OnAnimatorMove on its object, takes the motion of its parameters' values; OnAnimatorMove then gets the call and
@@ -17,7 +20,7 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object
 	{
-		[Serializable] public class State { public string trigger = "", clip = ""; public string[] behaviours = new string[0]; }
+		[Serializable] public class State { public string trigger = "", clip = ""; public string[] behaviours = new string[0], events = new string[0]; }
 		[Serializable] public class Motion { public string parameter = ""; public float speed; public bool turn; }
 		public State[] states = new State[0];
 		public Motion[] rootMotion = new Motion[0];
@@ -69,6 +72,7 @@ namespace UnityEngine
 		readonly Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]> scripts = new Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]>();
 		string state;
 		AnimationClip next;
+		readonly List<string> events = new List<string>();
 		[SerializeField] RuntimeAnimatorController controller;
 
 		[SerializeField] bool m_ApplyRootMotion;
@@ -95,7 +99,23 @@ namespace UnityEngine
 		{
 			all.RemoveAll(a => a.destroyed);
 			foreach (var a in all.ToArray())
-				if (!a.go.isAsset && a.isActiveAndEnabled) a.Move();
+				if (!a.go.isAsset && a.isActiveAndEnabled) { a.SendEvents(); a.Move(); }
+		}
+
+		// The played states' clips have ended: their animation events call the functions on this object.
+		void SendEvents()
+		{
+			var due = events.ToArray();
+			events.Clear();
+			foreach (var fn in due)
+				foreach (var c in go.GetComponents<MonoBehaviour>())
+					if (c.isActiveAndEnabled && EngineHost.Has(c, fn)) EngineHost.Call(c, fn);
+		}
+
+		void Played(Func<RuntimeAnimatorController.State, bool> match)
+		{
+			foreach (var st in controller?.states ?? new RuntimeAnimatorController.State[0])
+				if (match(st)) events.AddRange(st.events);
 		}
 
 		void Move()
@@ -153,6 +173,7 @@ namespace UnityEngine
 			foreach (var st in controller?.states ?? new RuntimeAnimatorController.State[0])
 			{
 				if (st.trigger != name) continue;
+				events.AddRange(st.events);
 				if (!scripts.TryGetValue(st, out var smbs))
 					scripts[st] = smbs = Array.ConvertAll(st.behaviours, b => (StateMachineBehaviour)ScriptableObject.CreateInstance(Assets.ResolveType(b)));
 				next = new AnimationClip { name = st.clip };
@@ -162,8 +183,8 @@ namespace UnityEngine
 		}
 		public void ResetTrigger(string name) => values[name] = false;
 
-		public void Play(string stateName) => state = stateName;
-		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) => state = stateName;
+		public void Play(string stateName) { state = stateName; Played(st => st.clip == stateName); }
+		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) { state = stateName; Played(st => st.clip == stateName); }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(state);
 		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => default;
