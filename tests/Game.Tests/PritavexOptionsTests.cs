@@ -44,5 +44,22 @@ namespace Game.Tests
 			run.Press("OpenSystemMenu", "Cursor Up", "Decide", "Cursor Up", "Decide");
 			Assert.True(run.RunUntil(() => run.Scene == "Title", 60 * 10));
 		}
+
+		[Fact]
+		public void TheDebugMenusGraphicTabTurnsTheVolumesBloomOff()
+		{
+			var run = Launch(Path.Combine(Path.GetTempPath(), "pritavex-graphic-" + Guid.NewGuid().ToString("N")));
+			run.Play("Decide", "Decide", "-@3", "OnDebug&DebugMenu");
+			// the Graphic tab, fifteenth under Time: its effects list on the post-processing volume's profile
+			for (int i = 0; i < 14; i++) run.Act("Cursor Down");
+			run.Act("Decide");
+			Assert.Contains("Text: Bloom", run.Screen);
+			Assert.Contains("Text: Enabled: true", run.Screen);
+			// Bloom (third), into its list, then its Enabled entry
+			run.Act("Cursor Down", "Cursor Down", "Decide", "Decide");
+			Assert.Contains("Text: Enabled: false", run.Screen);
+			dynamic volume = run.Find("UnityEngine.Rendering.PostProcessing.PostProcessVolume");
+			Assert.False((bool)volume.profile.settings[2].enabled.value);
+		}
 	}
 }
