@@ -103,7 +103,9 @@ namespace Game.Tests
 			foreach (var name in new[] { "save_data5", "save_data10" })
 				using (var w = new BinaryWriter(File.Create(Path.Combine(_folder, name)))) w.Write("[ENCRYPTED]AAAA" + name);
 			StartAnew("Decide", "Decide");
-			// the cut-short slot is deleted when read (the launch's title load, quick here, may cut the later reads short)
+			// the cut-short slot is deleted when read. IsReady is not asserted: the company logo's animations end at once
+			// here, so the title's Single load destroys the reader object (made in the launch scene) while slot 4's error
+			// is pending and SaveManager waits on for good; in Unity the logo outlasts the reads by seconds.
 			Assert.False(File.Exists(Path.Combine(_folder, "save_data4")));
 			Assert.False(SaveManager.IsSaveDataPresence());
 			Assert.Equal(GameManager.SaveData.Difficulty.NORMAL, GameManager.Instance.systemSaveData._selectMaxDifficulty);
