@@ -173,17 +173,19 @@ namespace Game.Tests
 			Assert.Equal("OP", MapJumpManager.Instance.CurrentSceneName);
 			Assert.True(taris.IsRiding);
 			Assert.False(gm.IsUserControlLocked);
-			// the ride menu on the field: Get off all (its first focus while all ride), then Done
-			Press("RideMenu");
-			Assert.Contains("T: Board all / T: Get off all / T: Done", Screen);
-			Press("Decide", "Decide", "-@3");
+			// the ride menu on the field, Taris's row (left of its buttons) and his ride window: Get off
+			Press("RideMenu", "Cursor Left", "Decide");
+			Assert.Contains("_publicName_focus: Get off", Screen);
+			Press("Decide", "Cancel", "Cancel", "-@3");
 			Assert.False(taris.IsRiding);
 			Assert.Null(UnityEngine.Object.FindObjectOfType<BoardingMenu>());
-			// on foot the player walks, then the same menu boards again: Board all, then Done
+			// on foot the player walks; the same window then offers to board, and Board all boards
 			var before = gm.GetPlayerTransform().position;
 			Press("+Move Vertical@1");
 			Assert.True(Vector3.Distance(before, gm.GetPlayerTransform().position) > 2f);
-			Press("RideMenu", "Decide", "Decide", "-@3");
+			Press("RideMenu", "Cursor Left", "Decide");
+			Assert.Contains("_publicName_focus: Board", Screen);
+			Press("Cancel", "Cancel", "Decide", "Cancel", "-@3");
 			Assert.True(taris.IsRiding);
 			Assert.False(gm.IsUserControlLocked);
 		}
