@@ -4,8 +4,9 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The Pritavex options and the system menu: an option set at the title is kept in the system slot and
-	// applied on the next start of the program; the system menu's quit returns to the title.
+	// The Pritavex options and the system menu: an option set at the title or in the system menu is kept in
+	// the system slot and applied on the next start of the program; the system menu's quit returns to the
+	// title; the debug menu's Graphic tab changes the post-processing volume.
 	[Collection("EngineHost")]
 	public class PritavexOptionsTests
 	{
@@ -32,6 +33,22 @@ namespace Game.Tests
 			dynamic filter = second.Find("Pritavex.Core.BrightnessController").transform.Find("Filter").gameObject;
 			Assert.True(filter.activeSelf);
 			Assert.Equal(1f / 1.25f, (float)filter.GetComponent(second.T("UnityEngine.UI.Image")).material.GetFloat("_GammaInv"), 4);
+		}
+
+		[Fact]
+		public void TheBgmVolumeLoweredInTheSystemMenuIsReadOnTheNextStart()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "pritavex-volume-" + Guid.NewGuid().ToString("N"));
+			var first = Launch(folder);
+			// on the map: the system menu's Option, its Audio page, down to BGM, one step lower, then back out (saving the system slot)
+			first.Play("Decide", "Decide", "-@3", "OpenSystemMenu", "Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide");
+			Assert.Contains("T: Bgm", first.Screen);
+			first.Act("Cursor Down", "Cursor Left", "Cancel", "Cancel", "-@2");
+			Assert.Equal(80f, (float)((dynamic)first.Get("Pritavex.Core.GameManager", "Instance")).BgmVolume);
+
+			var second = Launch(folder);
+			second.Play();
+			Assert.Equal(80f, (float)((dynamic)second.Get("Pritavex.Core.GameManager", "Instance")).BgmVolume);
 		}
 
 		[Fact]
