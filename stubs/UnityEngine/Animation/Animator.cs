@@ -2,6 +2,9 @@
 // A controller is an asset (field "controller": its path) listing states {"trigger","clip","behaviours":[class names]}: when the code
 // sets a state's trigger, the animator enters it and runs its StateMachineBehaviours' OnStateEnter at once (the state's blank clip,
 // which carries no events, is the next clip meanwhile); the state then counts as finished, so no update or exit follows.
+// A state may list its clip's animation events {"events":[function names]}: when that state is played (by its trigger, or
+// by its clip's name through Play/CrossFade), its clip has run to its end by the next animation pass, which calls each
+// function on the animator's object, as Unity's animation events do.
 // A state may instead be entered when an integer parameter takes its value {"parameter","value","clip","shows":[{"path",
 // "active"}]}: the animator is in it at once (its name is the clip's) and the clip sets the named children active or not.
 // Root motion: the controller lists the locomotion's speed per driving parameter {"parameter","speed","turn"} (units a
@@ -19,7 +22,7 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object
 	{
-		[Serializable] public class State { public string trigger = "", clip = ""; public string[] behaviours = new string[0]; public string parameter = ""; public int value; public Shown[] shows = new Shown[0]; }
+		[Serializable] public class State { public string trigger = "", clip = ""; public string[] behaviours = new string[0], events = new string[0]; public string parameter = ""; public int value; public Shown[] shows = new Shown[0]; }
 		[Serializable] public class Shown { public string path = ""; public bool active; }
 		[Serializable] public class Motion { public string parameter = ""; public float speed; public bool turn; }
 		public State[] states = new State[0];
@@ -72,6 +75,7 @@ namespace UnityEngine
 		readonly Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]> scripts = new Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]>();
 		string state;
 		AnimationClip next;
+		readonly List<string> events = new List<string>();
 		[SerializeField] RuntimeAnimatorController controller;
 
 		[SerializeField] bool m_ApplyRootMotion;
@@ -98,7 +102,23 @@ namespace UnityEngine
 		{
 			all.RemoveAll(a => a.destroyed);
 			foreach (var a in all.ToArray())
-				if (!a.go.isAsset && a.isActiveAndEnabled) a.Move();
+				if (!a.go.isAsset && a.isActiveAndEnabled) { a.SendEvents(); a.Move(); }
+		}
+
+		// The played states' clips have ended: their animation events call the functions on this object.
+		void SendEvents()
+		{
+			var due = events.ToArray();
+			events.Clear();
+			foreach (var fn in due)
+				foreach (var c in go.GetComponents<MonoBehaviour>())
+					if (c.isActiveAndEnabled && EngineHost.Has(c, fn)) EngineHost.Call(c, fn);
+		}
+
+		void Played(Func<RuntimeAnimatorController.State, bool> match)
+		{
+			foreach (var st in controller?.states ?? new RuntimeAnimatorController.State[0])
+				if (match(st)) events.AddRange(st.events);
 		}
 
 		void Move()
@@ -166,6 +186,7 @@ namespace UnityEngine
 			foreach (var st in controller?.states ?? new RuntimeAnimatorController.State[0])
 			{
 				if (st.trigger != name) continue;
+				events.AddRange(st.events);
 				if (!scripts.TryGetValue(st, out var smbs))
 					scripts[st] = smbs = Array.ConvertAll(st.behaviours, b => (StateMachineBehaviour)ScriptableObject.CreateInstance(Assets.ResolveType(b)));
 				next = new AnimationClip { name = st.clip };
@@ -175,8 +196,8 @@ namespace UnityEngine
 		}
 		public void ResetTrigger(string name) => values[name] = false;
 
-		public void Play(string stateName) => state = stateName;
-		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) => state = stateName;
+		public void Play(string stateName) { state = stateName; Played(st => st.clip == stateName); }
+		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) { state = stateName; Played(st => st.clip == stateName); }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(state);
 		public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => default;
