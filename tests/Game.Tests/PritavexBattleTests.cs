@@ -339,6 +339,32 @@ namespace Game.Tests
 			Assert.Equal("", parked.GetEntity().LastSceneName);
 		}
 
+		// By buttons after the garage and Go out: the departure puts the party on the buggy at the outpost; off it, a walk
+		// left meets the rat that waits there once the buggy is handed over. Ride (the fifth command) boards the buggy and
+		// its cannon hits; Auto then repeats the cannon through VehicleBattleAi until the rat falls, with its rewards.
+		[Fact]
+		public void RideInBattleBoardsTheBuggyWhoseCannonWinsOnAuto()
+		{
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-battle-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2", "+Move Horizontal@1", "Interact", "Decide", "Decide",
+				"-Move Horizontal@2", "Interact", "Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Right", "Decide", "Decide", "Cursor Up", "Decide", "Decide", "Decide", "-@10",
+				"RideMenu", "Decide", "Decide", "-@3", "-Move Horizontal@2" });
+			var taris = GameManager.Instance.GetPartyMenber(0);
+			Assert.False(taris.IsRiding);
+			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetPlayerBrain(false).IsWaitingBattleActionMenu, 600));
+			var rat = UnityEngine.Object.FindObjectsOfType<EnemyBrain>().Single(e => e.Spawner.name == "MonsterSpawner_OP_030");
+			int hp = rat.GetEntity().Hp;
+			Press("Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "Decide", "Decide", "Decide");	// Ride, Attack, the cannon, the rat
+			Assert.True(EngineHost.RunUntil(() => taris.IsRiding && rat.GetEntity().Hp < hp, 1200));
+			Press("OpenMainMenu");
+			Assert.True(GameManager.Instance.IsAutoAttacking());
+			Assert.True(EngineHost.RunUntil(() => !BattleManager.IsInWar, 3600));
+			Assert.True(rat.GetBattleBrain().IsDead);
+			Assert.Equal(2, taris.Level);
+			Assert.Equal(7, GameManager.Instance.Gold);
+		}
+
 		// The buggy, owned as the debug menu makes one and tied to the first member, parked by the player: Ride (the fifth
 		// command) boards it, Attack then lists its weapons, and its cannon hits the rat.
 		[Fact]
