@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Pritavex.Core;
@@ -15,12 +16,19 @@ namespace Game.Tests
 	public class PritavexIronBaseTests
 	{
 		/// <summary>New Game through the start, the road to the iron base and its greeting, then the given buttons.</summary>
-		static void AtTheIronBase(params string[] buttons)
+		static void AtTheIronBase(params string[] buttons) =>
+			Play(new[] { "Decide", "Decide", "-@3", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2" }.Concat(buttons));
+
+		static void Play(IEnumerable<string> buttons)
 		{
 			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-ib-" + Guid.NewGuid().ToString("N")));
 			PritavexSaveTests.AsAFreshProcess();
-			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2" }.Concat(buttons));
+			Start.Program.Play(buttons);
 		}
+
+		// the outpost's box (150 gold) on the way
+		static void WithTheBoxsGoldAtTheIronBase(params string[] buttons) =>
+			Play(new[] { "Decide", "Decide", "-@3", "+Move Horizontal@1", "Interact", "-@1", "-Move Horizontal@1", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2" }.Concat(buttons));
 
 		static void Press(params string[] buttons) => PritavexFieldTests.Press(buttons);
 		static string Screen => PritavexFieldTests.Screen;
@@ -137,10 +145,7 @@ namespace Game.Tests
 		public void TheGarageMakesALightCannonFromTheCratesScrapPlatesThenReinforcesIt()
 		{
 			// the outpost's box (150 gold), the road to the iron base, then its crate past the garage: three Scrap Plates
-			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-ib-" + Guid.NewGuid().ToString("N")));
-			PritavexSaveTests.AsAFreshProcess();
-			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "+Move Horizontal@1", "Interact", "-@1", "-Move Horizontal@1", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2",
-				"+Move Horizontal@2", "Interact", "-@1" });
+			WithTheBoxsGoldAtTheIronBase("+Move Horizontal@2", "Interact", "-@1");
 			var gm = GameManager.Instance;
 			Assert.Equal(3f, gm.GetItemCount("HOID_MAT_PLATE_010"));
 			// the counter's Garage, Weapon create: the Light Cannon's recipe (two plates, 60 gold), then Yes
@@ -181,10 +186,7 @@ namespace Game.Tests
 		public void TheBuggysLightCannonBecomesAHeavyCannonOnItsMountByTheUpgradeRecipe()
 		{
 			// the box's gold, the garage's buggy, the crate's plates, then the counter's Garage, Weapon custom, the buggy's cannon
-			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-ib-" + Guid.NewGuid().ToString("N")));
-			PritavexSaveTests.AsAFreshProcess();
-			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "+Move Horizontal@1", "Interact", "-@1", "-Move Horizontal@1", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2",
-				"+Move Horizontal@1", "Interact", "Decide", "Decide", "+Move Horizontal@1", "Interact", "-@1" });
+			WithTheBoxsGoldAtTheIronBase("+Move Horizontal@1", "Interact", "Decide", "Decide", "+Move Horizontal@1", "Interact", "-@1");
 			var gm = GameManager.Instance;
 			var buggy = gm.GetAllVehicleEntities(false).Single();
 			Press("-Move Horizontal@3", "Interact", "Cursor Down", "Decide", "Cursor Down", "Decide", "Decide");
