@@ -1,5 +1,5 @@
 // Stand-in for the Cinemachine camera plug-in: virtual cameras hold their settings and run no pipeline of their own (the
-// project's scripts place them); the brain puts its camera at the live one's pose each LateUpdate; nothing renders.
+// project's scripts place them); the brain puts its camera at the live one's pose each LateUpdate (a POV aim turned by its input axes); nothing renders.
 using System;
 using UnityEngine;
 
@@ -10,7 +10,7 @@ namespace Cinemachine
 	public class CinemachineVirtualCameraBase : MonoBehaviour
 	{
 		static int s_stamp;
-		int _priority = 10;
+		[SerializeField] int m_Priority = 10;
 		internal int stamp;
 		public enum BlendHint { None, CylindricalPosition }
 
@@ -21,7 +21,7 @@ namespace Cinemachine
 			public bool m_InheritPosition;
 		}
 
-		public int Priority { get => _priority; set { _priority = value; stamp = ++s_stamp; } }
+		public int Priority { get => m_Priority; set { m_Priority = value; stamp = ++s_stamp; } }
 
 		protected virtual void OnEnable() { stamp = ++s_stamp; }
 
@@ -55,6 +55,13 @@ namespace Cinemachine
 			if (pov != null) rotation = Quaternion.Euler(pov.m_VerticalAxis.Value, pov.m_HorizontalAxis.Value, 0f);
 		}
 
+		/// <summary>Turns its POV aim, when it has one, by the aim's input axes.</summary>
+		internal void UpdateInput(float deltaTime)
+		{
+			var pov = GetComponentInChildren<CinemachinePOV>();
+			if (pov != null) { pov.m_HorizontalAxis.Update(deltaTime); pov.m_VerticalAxis.Update(deltaTime); }
+		}
+
 		/// <summary>The camera's pipeline stage of type T, on its GameObject or a child. View files carry no
 		/// hidden pipeline, so a missing stage is added to the camera's GameObject.</summary>
 		public T GetCinemachineComponent<T>() where T : CinemachineComponentBase, new()
@@ -73,6 +80,14 @@ namespace Cinemachine
 		public float Value;
 		public float m_MaxSpeed;
 		public bool m_InvertInput;
+		public string m_InputAxisName;
+
+		/// <summary>Turns the value by its input axis at its top speed (degrees a second), as the live camera updates.</summary>
+		public void Update(float deltaTime)
+		{
+			if (string.IsNullOrEmpty(m_InputAxisName)) return;
+			Value += Input.GetAxis(m_InputAxisName) * (m_InvertInput ? -1f : 1f) * m_MaxSpeed * deltaTime;
+		}
 	}
 
 	public class CinemachinePOV : CinemachineComponentBase
@@ -103,6 +118,7 @@ namespace Cinemachine
 	public class CinemachineBrain : MonoBehaviour
 	{
 		public CinemachineBlenderSettings m_CustomBlends;
+		public bool m_IgnoreTimeScale;
 
 		void LateUpdate()
 		{
@@ -110,6 +126,7 @@ namespace Cinemachine
 			foreach (var vc in FindObjectsOfType<CinemachineVirtualCameraBase>())
 				if (vc.isActiveAndEnabled && (live == null || vc.Priority > live.Priority || vc.Priority == live.Priority && vc.stamp > live.stamp)) live = vc;
 			if (live == null) return;
+			(live as CinemachineVirtualCamera)?.UpdateInput(m_IgnoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime);
 			live.Pose(out var position, out var rotation);
 			transform.position = position;
 			transform.rotation = rotation;

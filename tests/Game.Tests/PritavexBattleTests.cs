@@ -385,5 +385,25 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => member.IsRiding, 600));
 			Assert.True(EngineHost.RunUntil(() => enemy.GetEntity().Hp < hp, 1200));
 		}
+
+		// By buttons after the departure, the party riding the buggy at the outpost: on the field, ActionMenu, Attack and the
+		// cannon open the aiming view (AimView); the aim turned left finds the rat that waits there, and Decide fires at it.
+		[Fact]
+		public void AimOnTheFieldFiresTheBuggysCannonAtTheRat()
+		{
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-battle-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2", "+Move Horizontal@1", "Interact", "Decide", "Decide",
+				"-Move Horizontal@2", "Interact", "Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Right", "Decide", "Decide", "Cursor Up", "Decide", "Decide", "Decide", "-@10" });
+			Assert.True(GameManager.Instance.GetPartyMenber(0).IsRiding);
+			var rat = UnityEngine.Object.FindObjectsOfType<EnemyBrain>().Single(e => e.Spawner.name == "MonsterSpawner_OP_030");
+			int hp = rat.GetEntity().Hp;
+			foreach (var b in new[] { "ActionMenu", "-@1", "Decide", "-@1", "Decide", "-@3", "+Aim Horizontal@0.25", "-@1" }) Start.Program.Act(b);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<AimView>());
+			Assert.False(BattleManager.IsInWar);
+			Start.Program.Act("Decide");
+			Assert.True(EngineHost.RunUntil(() => rat.GetEntity().Hp < hp, 600));
+			Assert.Null(UnityEngine.Object.FindObjectOfType<AimView>());
+		}
 	}
 }
