@@ -405,5 +405,26 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => rat.GetEntity().Hp < hp, 600));
 			Assert.Null(UnityEngine.Object.FindObjectOfType<AimView>());
 		}
+
+		// By buttons with the box's gold: the iron base's shop sells a Repair Kit; riding at the outpost, ActionMenu, Item and
+		// the kit open the vehicle target menu, and the buggy chosen gets its 100 SP back (BattleCalculator's KURUMA_KAIFUKU).
+		[Fact]
+		public void ARepairKitBoughtAtTheBaseRepairsTheBuggy()
+		{
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-battle-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "+Move Horizontal@1", "Interact", "-@1", "-Move Horizontal@1", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2",
+				"-Move Horizontal@1", "Interact", "Decide", "Decide", "Cursor Down", "Decide", "Decide", "Decide", "Cursor Left", "Decide", "Cancel", "Cancel", "Cancel", "Cancel", "Cancel", "-@2",
+				"+Move Horizontal@2", "Interact", "Decide", "Decide", "-@1", "-Move Horizontal@2", "Interact", "Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Right", "Decide", "Decide",
+				"Cursor Up", "Decide", "Decide", "Decide", "-@10" });
+			Assert.Equal(120, GameManager.Instance.Gold);
+			var buggy = GameManager.Instance.GetPartyMenber(0).GetLastVehicle();
+			buggy.Sp = buggy.SpMax - 150;
+			foreach (var b in new[] { "ActionMenu", "-@1", "Cursor Down", "-@1", "Decide", "-@1", "Cursor Down", "-@1", "Decide", "-@1" }) Start.Program.Act(b);
+			Assert.Contains("_publicName_focus: Buggy", EngineHost.ScreenText());
+			Start.Program.Act("Decide");
+			Assert.True(EngineHost.RunUntil(() => buggy.Sp == buggy.SpMax - 50, 600));
+			Assert.False(GameManager.Instance.HasItem("HOID_REPAIR_010"));
+		}
 	}
 }
