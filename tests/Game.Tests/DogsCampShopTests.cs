@@ -31,13 +31,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheExchangeTradesATagFromTheCaveForACollarAndRefusesWhenTheyAreShort()
 		{
-			var run = new ProgramRun(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dogs-exchange-" + System.Guid.NewGuid().ToString("N")));
-			run.OnFirstLoad("Camp", () =>
-			{
-				foreach (var quest in new[] { "SF_QUEST_000", "SF_QUEST_010" }) run.Call("Garvaren.Core.FlagManager", "SetFlag", quest, 3);
-				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_CAMP_OPEN_SHOP", 1);
-			});
-			run.Play(Enter, Enter, Enter);
+			var run = DogsItemTests.ToTheCamp("SF_CAMP_OPEN_SHOP");
 			// Quests; Treasure Hunt (second); "Set off?" Yes; its clear-terms tutorial; to the box, open it
 			run.Act(Enter, Down, Enter, Left, Enter, "-@10", Enter, "+Move Horizontal@0.8", "+Move Vertical@3.2", "Interact KeyBoard");
 			Assert.True(run.Find("Dogs.Map.TreasureBox").IsOpen());

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Reflection;
 using Xunit;
 
@@ -146,10 +145,7 @@ namespace Game.Tests
 		{
 			var (run, dog, enemy, cannon) = NewGame();
 			var faults = new List<string>();
-			var ev = run.T("UnityEngine.Application").GetEvent("logMessageReceived");
-			Action<string, string, object> seen = (m, st, type) => { if (type.ToString() == "Exception") faults.Add(m); };
-			var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(seen), ps[0], ps[1], Expression.Convert(ps[2], typeof(object))), ps).Compile());
+			run.On("UnityEngine.Application", "logMessageReceived", log => { if (log[2].ToString() == "Exception") faults.Add((string)log[0]); });
 			var entity = dog.GetEntity();
 			entity.Hp = 2;
 			entity.AddBuff("BF_DOT_POISON_EC", false);	// 2-3 a second
@@ -172,14 +168,8 @@ namespace Game.Tests
 		[InlineData(2, 0, "CL_COLLAR_01")]	// the collar's bomb and its collider wave
 		public void EachWeaponKindIsBoughtPutOnAndFiredAtTheEnemiesByButtons(int tab, int row, string itemId)
 		{
-			var run = new ProgramRun(Path.Combine(Path.GetTempPath(), "dogs-weapons-" + Guid.NewGuid().ToString("N")));
-			run.OnFirstLoad("Camp", () =>
-			{
-				foreach (var quest in new[] { "SF_QUEST_000", "SF_QUEST_010" }) run.Call("Garvaren.Core.FlagManager", "SetFlag", quest, 3);
-				foreach (var menu in new[] { "STORAGE", "DOGHOUSE", "SHOP", "CUSTOMIZE_SHOP" }) run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_CAMP_OPEN_" + menu, 1);
-				run.Call("Dogs.Core.GameManager", "AddGold", 200);
-			});
-			run.Play(Enter, Enter, Enter);
+			var run = DogsItemTests.ToTheCamp("SF_CAMP_OPEN_STORAGE", "SF_CAMP_OPEN_DOGHOUSE", "SF_CAMP_OPEN_SHOP", "SF_CAMP_OPEN_CUSTOMIZE_SHOP");
+			run.Call("Dogs.Core.GameManager", "AddGold", 200);
 			bool collar = tab == 2;
 			var buy = new List<string> { Down, Down, Enter, Enter };	// Shop, Buy
 			if (collar) buy.AddRange(new[] { Enter, Down, Down, Enter, Left, Enter, Back });	// the triple cannon first

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Reflection;
 using Xunit;
 
@@ -22,20 +21,8 @@ namespace Game.Tests
 		// camp leaves it) and the dog sets off on QUEST_020 from the quest list.
 		static (ProgramRun run, dynamic dog) ToQuest020(bool cannon)
 		{
-			var run = new ProgramRun();
-			run.Call("Start.Program", "Launch", "dogs", World.Root, Path.Combine(Path.GetTempPath(), "dogs-enemy-" + Guid.NewGuid().ToString("N")));
-			var ev = run.T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
-			var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-			Action<dynamic> arrive = scene =>
-			{
-				if (scene.name != "Camp" || run.Flag("SF_QUEST_000") != 0) return;
-				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_000", 3);
-				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_QUEST_010", 3);
-				run.Call("Garvaren.Core.FlagManager", "SetFlag", "SF_CAMP_OPEN_DOGHOUSE", 1);
-				if (cannon) run.Find("Garvaren.UI.InventoryManager").SendToInventory((dynamic)Activator.CreateInstance(run.T("Dogs.Item.ItemEntity"), "WP_CANNON_01", null));	// QUEST_010's reward
-			};
-			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(arrive), Expression.Convert(ps[0], typeof(object))), ps).Compile());
-			run.Call("Start.Program", "Play", new[] { Enter, Enter, Enter }, 30);
+			var run = DogsItemTests.ToTheCamp("SF_CAMP_OPEN_DOGHOUSE");
+			if (cannon) run.Find("Garvaren.UI.InventoryManager").SendToInventory((dynamic)Activator.CreateInstance(run.T("Dogs.Item.ItemEntity"), "WP_CANNON_01", null));	// QUEST_010's reward
 			if (cannon) run.Press("Cursor Down", Enter, Enter, "Cursor Down", Enter, Enter, "Cancel KeyBoard", "Cancel KeyBoard", "Cursor Up");	// the dog house: the cannon on the centre mount
 			run.Press(Enter);	// Quest; the cursor down to QUEST_020 in the list; "Set off?" Yes
 			var menu = run.Find("Garvaren.UI.CampMenuQuest");

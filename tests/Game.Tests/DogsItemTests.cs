@@ -20,7 +20,7 @@ namespace Game.Tests
 
 		// New Game through the start into the camp, where the state the first two quests leave (and
 		// the camp's commands asked for) is put in as it loads.
-		static ProgramRun ToTheCamp(params string[] open)
+		internal static ProgramRun ToTheCamp(params string[] open)
 		{
 			var run = new ProgramRun(Path.Combine(Path.GetTempPath(), "dogs-item-" + Guid.NewGuid().ToString("N")));
 			run.OnFirstLoad("Camp", () =>

@@ -48,12 +48,15 @@ namespace Game.Tests
 		}
 
 		/// <summary>Calls back with the scene's name each time one loads in this run.</summary>
-		public void OnSceneLoaded(Action<string> loaded)
+		public void OnSceneLoaded(Action<string> loaded) => On("UnityEngine.SceneManagement.SceneManager", "sceneLoaded", args => loaded((string)((dynamic)args[0]).name));
+
+		/// <summary>Calls back with the arguments each time the type's static event is raised in this run.</summary>
+		public void On(string type, string eventName, Action<object[]> raised)
 		{
-			var ev = T("UnityEngine.SceneManagement.SceneManager").GetEvent("sceneLoaded");
+			var ev = T(type).GetEvent(eventName);
 			var ps = ev.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-			Action<dynamic> call = scene => loaded((string)scene.name);
-			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(call), Expression.Convert(ps[0], typeof(object))), ps).Compile());
+			var args = Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object))));
+			ev.AddEventHandler(null, Expression.Lambda(ev.EventHandlerType, Expression.Invoke(Expression.Constant(raised), args), ps).Compile());
 		}
 
 		/// <summary>Each argument as the start plays it (held buttons, chords, waits), without the start's wait before.</summary>
