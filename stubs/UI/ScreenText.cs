@@ -16,10 +16,21 @@ namespace UnityEngine
 		public static List<string> ScreenText()
 		{
 			var lines = new List<string>();
+			foreach (var comp in Drawn())
+			{
+				string text = comp is Graphic g && g.isActiveAndEnabled ? (g as Text)?.text ?? (g as TMPro.TMP_Text)?.text : null;
+				text = blanks.Replace(tags.Replace(text ?? "", ""), " / ").Trim();
+				if (text.Length > 0) lines.Add(comp.gameObject.name + ": " + (text.Length > 100 ? text.Substring(0, 100) + "..." : text));
+			}
+			return lines;
+		}
+
+		/// <summary>The components of active objects under active and enabled canvases, in drawing order.</summary>
+		internal static IEnumerable<Component> Drawn()
+		{
 			var roots = live.Where(g => !g.destroyed && g.transform.par is null && g.activeSelf)
 				.SelectMany(g => Canvases(g.transform)).OrderBy(c => c.sortingOrder).ToList();
-			foreach (var c in roots) Draw(c.transform, lines);
-			return lines;
+			return roots.SelectMany(c => Draw(c.transform)).ToList();
 		}
 
 		// The top-most active canvases at or under t.
@@ -30,16 +41,14 @@ namespace UnityEngine
 			return t.kids.Where(k => k.go.activeSelf).SelectMany(Canvases).ToArray();
 		}
 
-		static void Draw(Transform t, List<string> lines)
+		static IEnumerable<Component> Draw(Transform t)
 		{
 			foreach (var comp in t.go.components)
 			{
-				if (comp is Canvas cv && !cv.enabled) return;
-				string text = comp is Graphic g && g.isActiveAndEnabled ? (g as Text)?.text ?? (g as TMPro.TMP_Text)?.text : null;
-				text = blanks.Replace(tags.Replace(text ?? "", ""), " / ").Trim();
-				if (text.Length > 0) lines.Add(t.go.name + ": " + (text.Length > 100 ? text.Substring(0, 100) + "..." : text));
+				if (comp is Canvas cv && !cv.enabled) yield break;
+				yield return comp;
 			}
-			foreach (var k in t.kids) if (k.go.activeSelf) Draw(k, lines);
+			foreach (var k in t.kids) if (k.go.activeSelf) foreach (var comp in Draw(k)) yield return comp;
 		}
 	}
 }

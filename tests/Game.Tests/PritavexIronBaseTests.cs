@@ -142,6 +142,23 @@ namespace Game.Tests
 		}
 	
 		[Fact]
+		public void TheBuggyIsRenamedByTypingOnItsStatusPageButNotToNineLetters()
+		{
+			AtTheIronBase();
+			var buggy = Pritavex.Character.VehicleEntity.Create("VE_BUGGY_010", "CHASSIS_BUGGY_010", true);
+			GameManager.Instance.GetPartyMenber(0).ChangeVehicleAssociation(buggy.EntityId);
+			// the status's vehicle, Rename, a name typed into its field, then Decide
+			Press("OpenMainMenu", "Cursor Right", "Decide", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "type:Excavator", "Decide");
+			Assert.Contains("Msg: A name has at most 8 letters.", Screen);
+			Press("Decide", "Decide", "type:Rover", "Decide");
+			Assert.Contains("Msg: Rename it to this? / Sub: Rover", Screen);
+			Assert.Equal("Buggy", buggy.VehicleName);
+			Press("Cursor Left", "Decide");
+			Assert.Equal("Rover", buggy.VehicleName);
+			Assert.Contains("_textCaharaName: Rover", Screen);
+		}
+	
+		[Fact]
 		public void TheGarageMakesALightCannonFromTheCratesScrapPlatesThenReinforcesIt()
 		{
 			// the outpost's box (150 gold), the road to the iron base, then its crate past the garage: three Scrap Plates

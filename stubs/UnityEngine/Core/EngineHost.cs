@@ -125,7 +125,7 @@ namespace UnityEngine
 
 		// Input device. Each queued entry is a chord, started when the one before is released: names joined
 		// by '&' go down together; "name@s" holds that one for s seconds, else for one frame; "-" presses
-		// nothing (a wait). A name reads as held (GetButton/GetAxis) while down, as pressed (GetButtonDown)
+		// nothing (a wait); "type:text" types the text on the keyboard (TypeText) in one frame. A name reads as held (GetButton/GetAxis) while down, as pressed (GetButtonDown)
 		// in its first frame and as released (GetButtonUp) in the frame after its last.
 		static readonly Queue<string> chords = new Queue<string>();
 		static readonly Dictionary<string, (int down, int last)> held = new Dictionary<string, (int, int)>(StringComparer.OrdinalIgnoreCase);
@@ -144,7 +144,9 @@ namespace UnityEngine
 			foreach (var k in held.Where(h => h.Value.last < now).Select(h => h.Key).ToArray()) { held.Remove(k); ups[k] = now; }
 			if (chordLast >= now || chords.Count == 0) return;
 			chordLast = now;
-			foreach (var part in chords.Dequeue().Split('&'))
+			string chord = chords.Dequeue();
+			if (chord.StartsWith("type:")) { TypeText(chord.Substring(5)); return; }
+			foreach (var part in chord.Split('&'))
 			{
 				int at = part.LastIndexOf('@');
 				if (at <= 0 || !float.TryParse(part.Substring(at + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds)) { at = part.Length; seconds = 0f; }
@@ -153,6 +155,15 @@ namespace UnityEngine
 				chordLast = Math.Max(chordLast, now + frames - 1);
 				if (name != "-" && name.Length > 0) held[name] = (now, now + frames - 1);
 			}
+		}
+
+		// The keyboard's text goes to the input field being edited, else to the one drawn on top, which a click starts editing.
+		static void TypeText(string text)
+		{
+			var field = FindAll(typeof(TMPro.TMP_InputField), false).Cast<TMPro.TMP_InputField>().FirstOrDefault(f => f.editing && f.isActiveAndEnabled)
+				?? Drawn().OfType<TMPro.TMP_InputField>().LastOrDefault(f => f.isActiveAndEnabled && f.interactable);
+			if (field != null) field.Type(text);
+			else Debug.LogWarning("type: no input field is shown");
 		}
 
 		internal static void Quit() { if (quitting) return; quitting = true; foreach (var mb in behaviours.ToArray()) Call(mb, "OnApplicationQuit"); }
