@@ -55,6 +55,37 @@ namespace Game.Tests
 			Assert.Equal(4, (int)((object)gauge).GetType().GetField("_level", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gauge));
 		}
 
+		// Another language chosen in Options (the title's Language, a new launch being needed to see it
+		// everywhere): the next run continues into the camp with the texts of that language and the camp's
+		// status HUD, which names the dog in it. Each language the list offers has its font table and its
+		// rows in the masters.
+		[Fact]
+		public void AnotherLanguageChosenInOptionsStartsTheNextRunIntoTheCampWithItsTexts()
+		{
+			// a game saved in the camp by its menu: Save (second row), the first slot, Yes
+			var camp = DogsItemTests.ToTheCamp();
+			camp.Play("Cursor Down", Enter, Enter, "Cursor Left", Enter);
+			string saves = (string)camp.Get("UnityEngine.Application", "persistentDataPath");
+			Assert.True(File.Exists(Path.Combine(saves, "save_data1")));
+
+			// any key; Language (fifth: Continue, Load, New Game, Option, Language); 한글, the last of five; back
+			var choose = new ProgramRun(saves);
+			choose.Play(Enter, Down, Down, Down, Down, Enter, "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", Enter, Back);
+			Assert.Equal("KOR", choose.Get("Dogs.Core.SystemConfig", "Language").ToString());
+
+			// any key; Continue: without a fault (the texts load the language's font table)
+			var next = new ProgramRun(saves);
+			var faults = new List<string>();
+			next.On("UnityEngine.Application", "logMessageReceived", log => { if (log[2].ToString() == "Exception") faults.Add((string)log[0]); });
+			next.Play(Enter, Enter);
+			Assert.Empty(faults);
+			Assert.Equal(("Camp", "KOR"), (next.Scene, next.Get("Dogs.Core.SystemConfig", "Language").ToString()));
+			string dog = ((dynamic)next.Get("Dogs.Core.MasterManager", "Characters")).Find("DC001").PublicName;
+			Assert.Contains("_playerName: " + dog, next.Screen);
+			Assert.Contains((string)next.Call("Garvaren.UI.UiUtils", "GetTextMessageMaster", "QUEST_MENU_TITLE"), Shown(next));
+			Assert.DoesNotContain("出撃", Shown(next));
+		}
+
 		// A list shows three rows a page: moving down past a page's last row turns to the next page
 		// (a page of one row too), past the last page back to the first, and up past the first row
 		// to the last page's last row. The title's option list has four rows.
