@@ -168,7 +168,7 @@ namespace Game.Tests
 
 		// The main menu's Equip lists the dog's slots; the centre slot's candidates are the bag's
 		// cannons, the compare screen sets the focused one beside what is worn, and the choice is
-		// equipped.
+		// equipped; Cancel then closes the menu back to the dungeon.
 		[Fact]
 		public void ACannonFromTheBagIsEquippedWithTheCompareScreen()
 		{
@@ -185,6 +185,8 @@ namespace Game.Tests
 			Assert.Contains("_name: Pea Shooter", shown);
 			run.Press(Enter);
 			Assert.Same(cannon, Pc(run).GetEquipment(Slot(run, "WEAPON_CENTER"), true));
+			run.Press("Cancel KeyBoard");	// closed, back to the dungeon
+			Assert.False(Is(run, "WEAPON_EQUIP") || Is(run, "ROOT"));
 		}
 
 		// Treasure Hunt's challenge is to open its box: met, the result hands over its reward of two
@@ -383,9 +385,9 @@ namespace Game.Tests
 			var lots = ((IEnumerable)((dynamic)run.Get("Dogs.Core.MasterManager", "ItemLotteries")).List).Cast<dynamic>().Select(l => (string)l.Id).ToList();
 			for (int i = 0; i < lots.IndexOf("LOT_DISPOSABLE_01"); i++) run.Press(Down);
 			run.Press(Enter);
-			var drawn = Assert.Single(((IEnumerable)Bag(run).GetInventoryItems()).Cast<dynamic>());
-			Assert.Contains((string)drawn.ItemId, new[] { "DOID_HEAL_CAPSULE", "DOID_BURN_HEAL" });
-			Assert.Contains("_name: " + drawn.PublicName, (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
+			var drawn = Assert.Single(((IEnumerable)Bag(run).GetAllInventoryInfo()).Cast<dynamic>());	// the bag's rows as the Items menu lists them
+			Assert.Contains((string)drawn.id, new[] { "DOID_HEAL_CAPSULE", "DOID_BURN_HEAL" });
+			Assert.Contains("_name: " + drawn.name, (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText"));
 			run.Press(Enter, Down, "Function2");	// the description put away; LOT_WEAPON_01's odds
 			Assert.True(Is(run, "LOTTERY_DESCRIPTION"));
 			shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");

@@ -57,9 +57,9 @@ namespace Game.Tests
 
 		// A list shows three rows a page: moving down past a page's last row turns to the next page
 		// (a page of one row too), past the last page back to the first, and up past the first row
-		// to the last page's last row. The title's option list has four rows.
+		// to the last page's last row; left or right moves nowhere. The title's option list has four rows.
 		[Fact]
-		public void MovingPastAPagesEdgeTurnsThePage()
+		public void MovingPastAPagesEdgeTurnsThePageAndSidewaysMovesNowhere()
 		{
 			var run = new ProgramRun(folder);
 			run.Play(Enter, Down, Enter);
@@ -69,6 +69,8 @@ namespace Game.Tests
 			Func<string, string> row = id => "Factor:" + (string)run.Call("Garvaren.UI.UiUtils", "GetTextMessageMaster", id);
 			Assert.Equal(row("OPTION_DISPLAY_TITLE"), focused());
 			Assert.Equal("1/2", (string)module.GetPageCountText());
+			run.Press("Cursor Left", "Cursor Right");
+			Assert.Equal(row("OPTION_DISPLAY_TITLE"), focused());
 			run.Press("Cursor Down", "Cursor Down", "Cursor Down");
 			Assert.Equal(row("OPTION_CONTROLLER_TITLE"), focused());
 			Assert.Equal("2/2", (string)module.GetPageCountText());

@@ -106,7 +106,7 @@ namespace Garvaren.UI
 			// built from.
 			string id2 = this._lotList[id].Id;
 			ItemEntity itemEntity = ItemLotUtils.CreateLotItem(id2);
-			Singleton<InventoryManager>.Instance.SendToInventory(itemEntity);
+			Singleton<InventoryManager>.Instance.SendToInventoryAutoDivide(itemEntity);
 			// The return value is discarded; the lottery data is fetched and nothing keeps it.
 			ItemLotUtils.GetLotteryData(id2);
 			// While this flag is set, the next decide or cancel only closes the description panel.
