@@ -120,6 +120,18 @@ namespace Game.Tests
 			Assert.Equal(0.5f, sun.intensity, 1);
 		}
 
+		// By buttons: the debug menu's Time page at 0:00 makes it night, and the player's flashlight (HumanSpotlight) comes on
+		// once at its locator and stays one light while the player walks on.
+		[Fact]
+		public void AtNightThePlayersFlashlightComesOnOnce()
+		{
+			OnTheField();
+			Press("-@3", "OnDebug&DebugMenu", "Decide", "Decide", "OnDebug&DebugMenu", "+Move Vertical@1");
+			Assert.True(GameManager.Instance.IsNightTime);
+			var light = Assert.Single(UnityEngine.Object.FindObjectsOfType<HumanSpotlight>(), l => l.transform.parent.parent == Player);
+			Assert.Equal("__LIGHT", light.transform.parent.name);
+		}
+
 		[Fact]
 		public void TheRoadLeadsToTheIronBaseAndBack()
 		{
