@@ -193,6 +193,19 @@ namespace Game.Tests
 			Assert.Single(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>(), i => i.ItemId == "HOID_HEAL_010" || i.ItemId == "HOID_GRENADE_010");
 		}
 
+		// By buttons: the handgun taken off on the status (Function1 on its slot), Attack fights with bare hands (HUMAN_WEAPON_SUDE's
+		// blank model in the hand): the punches hit turn after turn until the rat falls and the battle ends.
+		[Fact]
+		public void BareHandsAttacksWinTheBattle()
+		{
+			var enemy = OnTheField();
+			PritavexFieldTests.Press("-@2", "OpenMainMenu", "Decide", "Decide", "Function1", "OpenMainMenu");
+			Assert.Null(GameManager.Instance.GetPartyMenber(0).GetWeapon(0));
+			Approach(enemy);
+			AttackUntil(() => enemy.GetBattleBrain().IsDead);
+			Assert.True(EngineHost.RunUntil(() => !BattleManager.IsInWar, 600));
+		}
+
 		// Skill, its second entry (Smoke Bomb), the rat: the rat carries the skill's blinding buff and the skill has one use left.
 		[Fact]
 		public void ASkillChosenOnTheActionMenuBlindsTheEnemyAndSpendsAUse()
