@@ -193,6 +193,19 @@ namespace Game.Tests
 			Assert.Single(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>(), i => i.ItemId == "HOID_HEAL_010" || i.ItemId == "HOID_GRENADE_010");
 		}
 
+		// By buttons: the handgun taken off on the status (Function1 on its slot), Attack fights with bare hands (HUMAN_WEAPON_SUDE's
+		// blank model in the hand): the punches hit turn after turn until the rat falls and the battle ends.
+		[Fact]
+		public void BareHandsAttacksWinTheBattle()
+		{
+			var enemy = OnTheField();
+			PritavexFieldTests.Press("-@2", "OpenMainMenu", "Decide", "Decide", "Function1", "OpenMainMenu");
+			Assert.Null(GameManager.Instance.GetPartyMenber(0).GetWeapon(0));
+			Approach(enemy);
+			AttackUntil(() => enemy.GetBattleBrain().IsDead);
+			Assert.True(EngineHost.RunUntil(() => !BattleManager.IsInWar, 600));
+		}
+
 		// Skill, its second entry (Smoke Bomb), the rat: the rat carries the skill's blinding buff and the skill has one use left.
 		[Fact]
 		public void ASkillChosenOnTheActionMenuBlindsTheEnemyAndSpendsAUse()
@@ -204,6 +217,21 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => enemy.FindBuff("BF_SMOKE_PG") != null, 600));
 			Assert.Equal(-20, enemy.FindBuff("BF_SMOKE_PG").Accuracy);
 			Assert.Equal(1, skill.GetRemainningCount());
+		}
+
+		// The skill list's ends (its end markers' OnDown/OnUp): Down past the last skill wraps to the first, Up past the first to
+		// the last, and the menu still answers: Decide there uses Smoke Bomb on the rat.
+		[Fact]
+		public void TheSkillListWrapsAtItsEndsAndStillAnswers()
+		{
+			NewGame();
+			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>().GetBattleBrain();
+			Press("Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Down");
+			Assert.StartsWith("First Aid", MenuCursor.Instance.Current.GetComponent<ListFactor>().GetName());
+			Press("Cursor Up");
+			Assert.StartsWith("Smoke Bomb", MenuCursor.Instance.Current.GetComponent<ListFactor>().GetName());
+			Press("Decide", "Decide");
+			Assert.True(EngineHost.RunUntil(() => enemy.FindBuff("BF_SMOKE_PG") != null, 600));
 		}
 
 		// Item, the grenade in the bag, the rat: the grenade leaves the bag and its blast lowers the rat's HP.
