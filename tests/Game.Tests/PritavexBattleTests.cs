@@ -193,6 +193,23 @@ namespace Game.Tests
 			Assert.Single(GameManager.Instance.GetInventoryItems<ItemHumanOtherEntity>(), i => i.ItemId == "HOID_HEAL_010" || i.ItemId == "HOID_GRENADE_010");
 		}
 
+		// By buttons, the walk left from the outpost meets the wanted Scrap Hound: its script shows the poster as the battle
+		// begins (the wanted's flag 1, met); attacks until it falls, and its defeat's script records it (flag 2) beside the kill count.
+		[Fact]
+		public void TheWantedsPosterShowsWhenItIsMetAndItsDefeatIsRecorded()
+		{
+			OnTheField();
+			Start.Program.Act("-Move Horizontal@11");
+			Assert.True(EngineHost.RunUntil(() => PritavexFieldTests.Screen.Contains("_text_name: Scrap Hound / _text_reward: 500 G"), 600));
+			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("SF_WANTED_010"));
+			var hound = UnityEngine.Object.FindObjectsOfType<EnemyBrain>().Single(e => e.GetEntity().EnemyId == "EC00101");
+			Assert.True(EngineHost.RunUntil(() => GameManager.Instance.GetPlayerBrain(false).IsWaitingBattleActionMenu && ActionMenu.Instance.IsOpened, 1200));
+			AttackUntil(() => hound.GetBattleBrain().IsDead);
+			Assert.True(EngineHost.RunUntil(() => !BattleManager.IsInWar, 600));
+			Assert.Equal(2, GameManager.Instance.GetIntegerFlag("SF_WANTED_010"));
+			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("SF_RECORD_GEKIHA_WANTED"));
+		}
+
 		// Skill, its second entry (Smoke Bomb), the rat: the rat carries the skill's blinding buff and the skill has one use left.
 		[Fact]
 		public void ASkillChosenOnTheActionMenuBlindsTheEnemyAndSpendsAUse()

@@ -132,7 +132,7 @@ namespace Game.Tests
 			// the map-in script greets on the first visit, and the base's travel point is recorded
 			Assert.Contains("Text: The Iron Base. The way back to the Outpost is behind you.", Screen);
 			Assert.True(GameManager.Instance.IsUserControlLocked);
-			Press("Decide", "Decide");
+			Press("Decide", "Decide", "-@2"); // the greeting, then the main quest's pop-up
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("F_IB_T010"));
 
@@ -143,11 +143,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheIronBasesDoorOpensAsThePlayerWalksIntoIt()
+		public void TheIronBasesFirstVisitShowsWheelsProgressPopUpWhichSetsItsBits()
 		{
 			OnTheField();
 			WalkTo("IB", "-Move Vertical@5.5");
 			Press("Decide", "Decide");
+			// the first checkpoint ticked (its clear bit) and the garage added (its release bit) as the pop-up shows them
+			Assert.Contains("Title: Wheels / Situation: The quest moves on. / Text_Contents01: To the Iron Base / Text_Contents01: The garage", Screen);
+			Assert.True(QuestFlagManager.Instance.GetQuestClearFlag("QUEST_MAIN_010", 1));
+			Assert.True(QuestFlagManager.Instance.GetQuestReleaseFlag("QUEST_MAIN_010", 2));
+			Assert.False(QuestFlagManager.Instance.GetQuestClearFlag("QUEST_MAIN_010", 2));
+			// the map-in script waits until it has gone
+			Assert.True(GameManager.Instance.IsUserControlLocked);
+			Press("-@2");
+			Assert.DoesNotContain("Title: Wheels", Screen);
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
+		public void TheIronBasesDoorOpensAsThePlayerWalksIntoIt()
+		{
+			OnTheField();
+			WalkTo("IB", "-Move Vertical@5.5");
+			Press("Decide", "Decide", "-@2"); // the greeting, then the main quest's pop-up
 			// the door stands back and left of the base's point
 			Press("-Move Horizontal@0.75", "-Move Vertical@0.75");
 			EngineHost.Run(60);
@@ -169,7 +187,7 @@ namespace Game.Tests
 		{
 			OnTheField();
 			WalkTo("IB", "-Move Vertical@5.5");
-			Press("Decide", "Decide");
+			Press("Decide", "Decide", "-@2"); // the greeting, then the main quest's pop-up
 			// the terminal stands back and right: its buttons' choice, Decide reads the orders (the system script)
 			Press("+Move Horizontal@0.75", "-Move Vertical@0.75", "Interact");
 			Assert.Contains("Read: Decide: Read the orders / Leave: Cancel: Step away", Screen);
@@ -195,7 +213,7 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => MapJumpManager.Instance.CurrentSceneName == "IB" && FieldController.IsInitialized, 60 * 30));
 			EngineHost.Run(60 * 4);
 			Assert.Equal(GameObject.Find("IB_0010/Human0").transform.position.z, Player.position.z, 3);
-			Press("Decide", "Decide");
+			Press("Decide", "Decide", "-@2"); // the greeting, then the main quest's pop-up
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 		}
 

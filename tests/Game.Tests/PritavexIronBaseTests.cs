@@ -33,6 +33,30 @@ namespace Game.Tests
 		static void Press(params string[] buttons) => PritavexFieldTests.Press(buttons);
 		static string Screen => PritavexFieldTests.Screen;
 
+		// The wanted's flag at 2 (as its defeat leaves it): the iron base's map-in pays its bounty through the reward
+		// pop-up, whose count-down adds the prize to the gold and the records' reward total; Decide closes it. Once.
+		[Fact]
+		public void TheDefeatedWantedsBountyIsPaidAtTheIronBaseOnce()
+		{
+			Play(new[] { "Decide", "Decide", "-@3" });
+			var gm = GameManager.Instance;
+			gm.SetFlag("SF_WANTED_010", 2);
+			Press("-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2");
+			Assert.Contains("_text_name: Scrap Hound / _text_reward: 500 G / _text_money: 0", Screen);
+			Assert.True(EngineHost.RunUntil(WantedSonS_Finish.IsWait, 60 * 15));
+			Assert.Contains("_text_reward: 0 G / _text_money: 500 / Stamp: Paid", Screen);
+			Assert.Equal(500, gm.Gold);
+			Assert.Equal(500, gm.GetIntegerFlag("SF_ACHIEVEMENT_TOTAL_WANTED_REWARD"));
+			Press("-", "Decide");
+			Assert.DoesNotContain("Scrap Hound", Screen);
+			Assert.False(gm.IsUserControlLocked);
+			// back to the outpost and in again: nothing more is paid
+			Press("-Move Vertical@2", "-@4", "-Move Vertical@2", "-@4");
+			Assert.Equal("IB", MapJumpManager.Instance.CurrentSceneName);
+			Assert.DoesNotContain("Scrap Hound", Screen);
+			Assert.Equal(500, gm.Gold);
+		}
+
 		[Fact]
 		public void TheCounterTheBarAndTheJukeBoxOpenFromTheirPlaces()
 		{

@@ -1,29 +1,53 @@
+using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using Pritavex.Core;
+using Pritavex.Master;
+using Pritavex.UI;
 
 namespace Pritavex.ScriptEngine.Actions
 {
 	/// <summary>
-	/// Sets a quest's release bit (a checkpoint opened) or, with clear, its clear bit, through
-	/// QuestFlagManager.
+	/// Sets a quest's release bits (checkpoints opened) and clear bits. A main quest's go through
+	/// its progress pop-up QuestFieldMain, which sets them as it shows them (with waitEnd the state
+	/// goes on once the pop-up has gone); other quests' are set through QuestFlagManager.
 	/// </summary>
 	public class QuestFlagSet : FsmStateAction
 	{
 		public string questId;
-		public int bit;
-		public bool clear;
+		public int[] releaseBits = new int[0];
+		public int[] clearBits = new int[0];
+		public bool waitEnd;
 
 		public override void OnEnter()
 		{
-			if (clear)
+			if (MasterManager.Instance.QuestGuides.Find(questId).questType == MmQuestGuide.QuestGuideType.MAIN)
 			{
-				QuestFlagManager.Instance.SetQuestClearFlag(questId, bit, true);
+				QuestFieldMain.Open(questId, new List<int>(clearBits), new List<int>(releaseBits));
+				if (waitEnd)
+				{
+					return;
+				}
 			}
 			else
 			{
-				QuestFlagManager.Instance.SetQuestReleaseFlag(questId, bit, true);
+				foreach (int bit in releaseBits)
+				{
+					QuestFlagManager.Instance.SetQuestReleaseFlag(questId, bit, true);
+				}
+				foreach (int bit in clearBits)
+				{
+					QuestFlagManager.Instance.SetQuestClearFlag(questId, bit, true);
+				}
 			}
 			Finish();
+		}
+
+		public override void OnUpdate()
+		{
+			if (QuestFieldMain.IsEnd())
+			{
+				Finish();
+			}
 		}
 	}
 }
