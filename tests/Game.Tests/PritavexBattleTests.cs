@@ -199,7 +199,7 @@ namespace Game.Tests
 		public void TheWantedsPosterShowsWhenItIsMetAndItsDefeatIsRecorded()
 		{
 			OnTheField();
-			Start.Program.Act("-Move Horizontal@11");
+			Start.Program.Act("-Move Horizontal@12");
 			Assert.True(EngineHost.RunUntil(() => PritavexFieldTests.Screen.Contains("_text_name: Scrap Hound / _text_reward: 500 G"), 600));
 			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("SF_WANTED_010"));
 			var hound = UnityEngine.Object.FindObjectsOfType<EnemyBrain>().Single(e => e.GetEntity().EnemyId == "EC00101");
