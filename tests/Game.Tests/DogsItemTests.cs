@@ -250,6 +250,7 @@ namespace Game.Tests
 			var shown = (List<string>)run.Call("UnityEngine.EngineHost", "ScreenText");
 			Assert.Contains("_textSelected: Heal Capsule×1", shown);
 			Assert.Contains("_description: Restores 30 HP.", shown);
+			Assert.DoesNotContain(shown, l => l.EndsWith("textMasterID is Empty"));	// every text its own, the other kinds' lanes hidden
 			run.Press(Enter, Enter);	// the capsule: Use, Set, Throw Away; Use
 			Assert.True(Menus(run).IsDialogOpen());
 			run.Press(Left, Enter);	// Yes

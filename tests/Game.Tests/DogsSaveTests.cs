@@ -69,6 +69,7 @@ namespace Game.Tests
 			var second = new ProgramRun(folder);
 			// any key; Load (under Continue); in its list the row under the autosave, "manual 1"
 			second.Play(Enter, Down, Enter, Down, Enter);
+			Assert.DoesNotContain(second.Screen, l => l.EndsWith("textMasterID is Empty"));	// the load menu's title, subtitle and page count
 			// its header tells who saved where and when: the confirmation shows it
 			dynamic header = second.Call("Garvaren.Core.SaveManager", "GetSaveDataHeader", 1);
 			Assert.Equal("DC001:CAMP::CASUAL:ACTOR_A", (string)header.m_place);
