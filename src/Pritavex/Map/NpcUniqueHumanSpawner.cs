@@ -139,6 +139,7 @@ namespace Pritavex.Map
 
 					// hack:
 					brain.gameObject.AddComponent<Interact.ActionTarget>();
+					brain.gameObject.AddComponent<Interact.NewTalkBridge>().Initialize(_pcId, brain.gameObject.GetComponent<Interact.ActionTarget>());
 
 					PlayMakerFSM fsm = brain.gameObject.GetComponent<PlayMakerFSM>();
 					AssetUtils.LoadAsset<FsmTemplate>("EventScript/" + _fsmTemplate, delegate (FsmTemplate x)
