@@ -426,5 +426,37 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => buggy.Sp == buggy.SpMax - 50, 600));
 			Assert.False(GameManager.Instance.HasItem("HOID_REPAIR_010"));
 		}
+
+		// By buttons with the box's gold: a Spare Ammunition and a Damage Repair Kit bought at the iron base, the buggy's hull broken
+		// by the debug menu; in the rat's battle after a cannon shot the ammunition opens the parts target menu on the cannon (5 / 6)
+		// and refills it, and after the battle the kit lists the broken hull and mends it.
+		[Fact]
+		public void SpareAmmunitionRefillsTheCannonAndADamageRepairKitMendsTheHull()
+		{
+			Start.Program.Launch("pritavex", World.Root, Path.Combine(Path.GetTempPath(), "pritavex-battle-" + Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			Start.Program.Play(new[] { "Decide", "Decide", "-@3", "+Move Horizontal@1", "Interact", "-@1", "-Move Horizontal@1", "-Move Vertical@5.5", "-@3", "Decide", "Decide", "-@2",
+				"-Move Horizontal@1", "Interact", "Decide", "Decide", "Cursor Down", "Decide", "Cursor Down", "Decide", "Decide", "Cursor Left", "Decide", "Cursor Down", "Cursor Down", "Decide", "Decide",
+				"Cursor Left", "Decide", "Cancel", "Cancel", "Cancel", "Cancel", "Cancel", "-@2", "+Move Horizontal@2", "Interact", "Decide", "Decide", "-@1", "-Move Horizontal@2", "Interact",
+				"Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Right", "Decide", "Decide", "Cursor Up", "Decide", "Decide", "Decide", "-@10",
+				"OnDebug&DebugMenu", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down",
+				"Cursor Down", "Cursor Down", "Decide", "Decide", "OnDebug&DebugMenu", "RideMenu", "Decide", "Decide", "-@3", "-Move Horizontal@2", "-@6",
+				"Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "-@2", "Decide", "-@2", "Decide", "-@2", "Decide", "-@8" });
+			Assert.Equal(90, GameManager.Instance.Gold);
+			var buggy = GameManager.Instance.GetPartyMenber(0).GetLastVehicle();
+			var cannon = buggy.GetWeapon(0);
+			Assert.Equal(5, cannon.BulletCount);
+			Assert.Equal(BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN, buggy.RequestDamagedCondition());
+			foreach (var b in new[] { "Cursor Down", "Decide", "-@1", "Cursor Down", "Cursor Down", "Decide", "-@1" }) Start.Program.Act(b);
+			Assert.Contains("_publicName_focus: Light Cannon / _remainningCount_focus: 5 / _slash_focus: / / _maxCount_focus: 6", EngineHost.ScreenText().Where(t => !t.Contains("defocus")).Aggregate((a, t) => a + " / " + t));
+			Start.Program.Act("Decide");
+			Assert.True(EngineHost.RunUntil(() => cannon.BulletCount == 6, 600));
+			Assert.True(EngineHost.RunUntil(() => !BattleManager.IsInWar, 3600));
+			foreach (var b in new[] { "-@2", "ActionMenu", "-@1", "Cursor Down", "-@1", "Decide", "-@1", "Decide", "-@1" }) Start.Program.Act(b);
+			Assert.Contains("_publicName_focus: Buggy", EngineHost.ScreenText());
+			Start.Program.Act("Decide");
+			Assert.True(EngineHost.RunUntil(() => buggy.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.NORMAL, 600));
+			Assert.False(GameManager.Instance.HasItem("HOID_DAMAGE_REPAIR_KIT"));
+		}
 	}
 }

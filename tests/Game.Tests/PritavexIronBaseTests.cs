@@ -258,5 +258,23 @@ namespace Game.Tests
 			Assert.True(taris.IsRiding);
 			Assert.False(gm.IsUserControlLocked);
 		}
+
+		// Mira stands at the base (her spawner's NewTalkBridge records a talk): her marker shows until she is talked to;
+		// joined by the debug menu near the outpost's rat, her turns in its battle raise her count and bring it back.
+		[Fact]
+		public void MirasNewTalkMarkerClearsOnATalkAndComesBackAfterABattle()
+		{
+			AtTheIronBase();
+			Assert.Contains("NewTalk: !", Screen);
+			Press("-Move Horizontal@0.5", "+Move Vertical@0.5", "Interact", "-@2", "Decide", "-@1");
+			Assert.DoesNotContain("NewTalk", Screen);
+			Press("+Move Horizontal@0.45", "-Move Vertical@2.5", "-@4", "+Move Vertical@13.5", "OnDebug&DebugMenu", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down",
+				"Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide", "OnDebug&DebugMenu", "-@1", "OnDebug&DebugMenu", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Decide",
+				"Cursor Down", "Decide", "OnDebug&DebugMenu", "-@1", "+Move Vertical@2", "-@4", "Decide", "-@2", "Decide", "-@2", "Decide", "-@1.5", "OpenMainMenu", "-@2", "Decide", "-@2", "Decide", "-@2", "Decide");
+			Assert.True(EngineHost.RunUntil(() => !Pritavex.Battle.BattleManager.IsInWar, 3600));
+			Assert.True(GameManager.Instance.GetHumanEntity("PC001").LikeabilityUpCount > GameManager.Instance.HasTalkedTo("PC001"));
+			Press("-@2", "OpenMainMenu", "-@1", "MainTab Next", "-@1", "Decide", "-@1", "Decide", "-@1", "Cursor Left", "Decide", "-@4");
+			Assert.Contains("NewTalk: !", Screen);
+		}
 	}
 }
