@@ -124,7 +124,8 @@ namespace Game.Tests
 			var gm = NewGame();
 			HumanBrain brain = null;
 			AssetUtils.InstantiateHumanCharacterAsset(gm.GetAllPartyMembers()[0], b => brain = b);
-			EngineHost.Step();
+			Assert.True(EngineHost.RunUntil(() => brain != null, 60));
+			EngineHost.Step(); // its Start
 			return brain.GetBattleBrain();
 		}
 

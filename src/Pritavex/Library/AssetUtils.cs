@@ -67,6 +67,8 @@ namespace Pritavex.Library
 
 		IEnumerator LoadRoutine<T>(string key, UnityAction<T> completed, bool selfManagement, bool hurry, bool noQueue, UnityAction<AsyncOperationHandle> keep)
 		{
+			// An asset load completes no sooner than the next frame, so the caller holds the returned loader before its callback runs.
+			yield return null;
 			if (!noQueue)
 			{
 				if (hurry) s_queue.Insert(0, this); else s_queue.Add(this);
