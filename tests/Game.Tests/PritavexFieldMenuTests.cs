@@ -155,6 +155,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheDebugMenusFlagPageListsTheFlagsAndSetsOne()
+		{
+			OnTheField();
+			Press("OnDebug&DebugMenu");
+			// the Flag tab, its FlagCount page: MmFlag's rows with the values the game holds
+			foreach (var b in new[] { "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "Decide" }) Press(b);
+			string Row(int i) => Cursor.transform.parent.GetChild(i).Find("Text").GetComponent<UnityEngine.UI.Text>().text;
+			Assert.Equal("F_OP_VISITED(1)", Row(0));
+			Assert.Equal("F_IB_T010(0)", Row(5));
+			// the travel point's flag one up: the map's travel list reads it
+			foreach (var b in new[] { "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Down", "Cursor Right" }) Press(b);
+			Assert.Equal("F_IB_T010(1)", Row(5));
+			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("F_IB_T010"));
+			Press("OnDebug&DebugMenu");
+			Assert.False(GameManager.Instance.IsUserControlLocked);
+		}
+
+		[Fact]
 		public void CancelClosesOneLevelAtATime()
 		{
 			OnTheField("OpenMainMenu", "Decide");
