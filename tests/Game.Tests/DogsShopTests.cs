@@ -52,9 +52,16 @@ namespace Game.Tests
 			try
 			{
 				Press(ToTheCannon);
+				Assert.Contains("_menuTitle: " + MasterManager.MessageTexts.Find("SHOP_MENU_BUY").Text, EngineHost.ScreenText());
 				Press(Left, Enter);	// the dialog's Yes
 				Assert.Equal(200, GameManager.Gold);
 				var cannon = Assert.Single(Bag.GetInventoryItems(), i => i.ItemId == "WP_CANNON_01");
+				Press(Back, Down, Down, Down, Enter, Enter);	// Disposables, the first: its count dialog
+				var shown = EngineHost.ScreenText();
+				Assert.Contains(shown, l => l.StartsWith("_textMessage: ") && l.EndsWith(MasterManager.MessageTexts.Find("SHOP_MENU_BUY_DIALOG").Text));
+				Assert.Contains("_textValue: 1", shown);
+				Assert.DoesNotContain(shown, l => l.EndsWith("textMasterID is Empty"));
+				Press(Back);	// closes it
 				Press(Back, Back, Down, Enter, Enter, Enter, Left, Enter);	// back to the shop, Sell, the bag, the cannon, Yes
 				Assert.Equal(250, GameManager.Gold);
 				Assert.DoesNotContain(cannon, Bag.GetInventoryItems());
