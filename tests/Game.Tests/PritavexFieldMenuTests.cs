@@ -155,7 +155,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheDebugMenusFlagPageListsTheFlagsAndSetsOne()
+		public void TheDebugMenusFlagPageSetsAFlagAndItsSystemPageTheLanguage()
 		{
 			OnTheField();
 			Press("OnDebug&DebugMenu");
@@ -170,6 +170,13 @@ namespace Game.Tests
 			Assert.Equal(1, GameManager.Instance.GetIntegerFlag("F_IB_T010"));
 			Press("OnDebug&DebugMenu");
 			Assert.False(GameManager.Instance.IsUserControlLocked);
+			// the System tab's Language row (the sixth), then English
+			Press("OnDebug&DebugMenu");
+			for (int i = 0; i < 15; i++) Press("Cursor Down");
+			Press("Decide");
+			for (int i = 0; i < 5; i++) Press("Cursor Down");
+			foreach (var b in new[] { "Decide", "Cursor Down", "Decide" }) Press(b);
+			Assert.Equal(Pritavex.Master.Language.ENG, GameManager.Instance.Language);
 		}
 
 		[Fact]

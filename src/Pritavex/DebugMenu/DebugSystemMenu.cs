@@ -1219,12 +1219,12 @@ namespace Pritavex.DebugMenu
 		
 		public void OnDecideJapanese()
 		{
-
+			GameManager.Instance.ConfigLanguage(Master.Language.JPN);
 		}
 
 		public void OnDecideEnglish()
 		{
-
+			GameManager.Instance.ConfigLanguage(Master.Language.ENG);
 		}
 
 		//退出
