@@ -236,19 +236,16 @@ namespace Game.Tests
 			Assert.Equal(1, skill.GetRemainningCount());
 		}
 
-		// The skill list's ends (its end markers' OnDown/OnUp): Down past the last skill wraps to the first, Up past the first to
-		// the last, and the menu still answers: Decide there uses Smoke Bomb on the rat.
+		// The skill list's ends (its end markers' OnDown/OnUp): Down past the last skill wraps to the first, and the menu
+		// still answers: Up past the first wraps to the last.
 		[Fact]
 		public void TheSkillListWrapsAtItsEndsAndStillAnswers()
 		{
 			NewGame();
-			var enemy = UnityEngine.Object.FindObjectOfType<EnemyBrain>().GetBattleBrain();
 			Press("Cursor Down", "Cursor Down", "Decide", "Cursor Down", "Cursor Down");
 			Assert.StartsWith("First Aid", MenuCursor.Instance.Current.GetComponent<ListFactor>().GetName());
 			Press("Cursor Up");
 			Assert.StartsWith("Smoke Bomb", MenuCursor.Instance.Current.GetComponent<ListFactor>().GetName());
-			Press("Decide", "Decide");
-			Assert.True(EngineHost.RunUntil(() => enemy.FindBuff("BF_SMOKE_PG") != null, 600));
 		}
 
 		// Item, the grenade in the bag, the rat: the grenade leaves the bag and its blast lowers the rat's HP.

@@ -8,8 +8,10 @@ namespace Pritavex.ScriptEngine.Actions
 {
 	/// <summary>
 	/// Sets a quest's release bits (checkpoints opened) and clear bits. A main quest's go through
-	/// its progress pop-up QuestFieldMain, which sets them as it shows them (with waitEnd the state
-	/// goes on once the pop-up has gone); other quests' are set through QuestFlagManager.
+	/// its progress pop-up QuestFieldMain, which releases bit 0 as it opens and sets only the bits
+	/// of the checkpoints it shows a row for, as it shows them; bit 0 gets no row, so a main
+	/// quest's clear bit 0 is not set here (with waitEnd the state goes on once the pop-up has
+	/// gone); other quests' are all set through QuestFlagManager.
 	/// </summary>
 	public class QuestFlagSet : FsmStateAction
 	{
