@@ -177,6 +177,9 @@ namespace Game.Tests
 			for (int i = 0; i < 5; i++) Press("Cursor Down");
 			foreach (var b in new[] { "Decide", "Cursor Down", "Decide" }) Press(b);
 			Assert.Equal(Pritavex.Master.Language.ENG, GameManager.Instance.Language);
+			foreach (var b in new[] { "Cursor Up", "Decide" }) Press(b);
+			Assert.Equal(Pritavex.Master.Language.JPN, GameManager.Instance.Language);
+			Press("OnDebug&DebugMenu");
 		}
 
 		[Fact]
