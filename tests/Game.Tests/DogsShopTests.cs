@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// The Dogs camp shop: after New Game, with the first quest done, the camp menu's shop sells an
-	// item for its price in gold into the bag and buys it back for gold; and the rules it rests on.
+	// item for its price in gold into the bag (or the storage) and buys it back for gold; and the rules it rests on.
 	[Collection("EngineHost")]
 	public class DogsShopTests
 	{
@@ -45,7 +45,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheShopSellsTheCannonForItsPriceAndBuysItBackForHalf()
 		{
-			ToTheCamp(300);
+			ToTheCamp(300, "SF_CAMP_EVENT_STORAGE");
 			var faults = new List<string>();
 			Application.LogCallback seen = (m, st, t) => { if (t == LogType.Exception) faults.Add(m); };
 			Application.logMessageReceived += seen;
@@ -66,6 +66,9 @@ namespace Game.Tests
 				Assert.Equal(250, GameManager.Gold);
 				Assert.DoesNotContain(cannon, Bag.GetInventoryItems());
 				Assert.True(MenuManager.Instance.IsActiveMenuID(MenuManager.MenuID.SHOP_SELL));
+				Press(Back, Back, Down, Enter, Enter, Enter, Enter);	// the shop's Buy to storage (after Sell), Disposables (kept), the first, its count 1
+				Assert.Contains("_menuTitle: " + MasterManager.MessageTexts.Find("SHOP_MENU_BUY_TO_STORAGE").Text, EngineHost.ScreenText());
+				Assert.Equal((230, 1), (GameManager.Gold, Bag.GetStackStorageCount("DOID_MODTICKET")));
 			}
 			finally { Application.logMessageReceived -= seen; }
 			Assert.Empty(faults);
