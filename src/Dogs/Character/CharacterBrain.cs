@@ -368,6 +368,15 @@ public class CharacterBrain : MonoBehaviour, IBulletReceiver
 		{
 			var location = LocatorFinder.Find(this.gameObject, Const.CAMERA_LOCATOR_NAME);
 			var v = target.position - location.position;
+			var hits = Physics.RaycastAll(location.position, v.normalized, v.magnitude, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore);
+			bool blocked = false;
+			foreach (var hit in hits)
+			{
+				if (hit.transform.IsChildOf(transform) || hit.transform.IsChildOf(target.root)) continue;
+				blocked = true;
+				break;
+			}
+			info.m_lastResult = !blocked;
 			info.m_lastFrameCount = Time.frameCount;
 		}
 		return info.m_lastResult;

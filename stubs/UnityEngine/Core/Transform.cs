@@ -41,6 +41,8 @@ namespace UnityEngine
 		}
 		static float Div(float a, float b) => b == 0f ? a : a / b;
 
+		public bool IsChildOf(Transform parent) { for (var t = this; !(t is null); t = t.par) if (ReferenceEquals(t, parent)) return true; return false; }
+
 		public int GetSiblingIndex() => par is null ? 0 : par.kids.IndexOf(this);
 		public void SetSiblingIndex(int index)
 		{

@@ -125,6 +125,7 @@ namespace UnityEngine
         public int triangleIndex { get; set; }
         public Collider collider { get; set; }
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+        public Transform transform => rigidbody != null ? rigidbody.transform : collider != null ? collider.transform : null;
     }
 
     public struct ContactPoint
