@@ -92,6 +92,7 @@ namespace Dogs.Character
 				if( ( m_hp > half && value <= half ) || ( m_hp <= half && value > half ) )
 				{
 					m_dirtySpeed = true;
+					m_dirtySpeedRatio = true;
 				}
 
 				// The clamp runs after the threshold check, so that check compares the raw
@@ -999,7 +1000,12 @@ namespace Dogs.Character
 
 		public void ClearBuffs()
 		{
+			for( int i = m_buffs.Count - 1; i >= 0; i-- )
+			{
+				CallBuffListeners( m_buffRemoveListeners, m_buffs[i] );
+			}
 			m_buffs.Clear();
+			m_condition?.Clear();
 			SetDirty();
 		}
 
