@@ -129,6 +129,11 @@ namespace Dogs.Character
 				}
 			}
 
+			if (!names.Contains("belt"))
+			{
+				names.Add("belt");
+			}
+
 			m_assetNames = names.ToArray();
 
 			m_started = true;
@@ -160,8 +165,8 @@ namespace Dogs.Character
 				
 				ActiveAsset(curCollar);
 				ActiveAsset(curVest);
-                // The belt is shown only when no vest is equipped, and it is not in the hide list,
-                // so once shown it stays active after a vest is equipped later.
+                // The belt is shown only when no vest is equipped; it is in the hide list,
+                // so it is hidden again when a vest is equipped later.
                 if (curVest == null)
                 {
 					ActiveAsset("belt");
