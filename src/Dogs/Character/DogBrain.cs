@@ -143,12 +143,12 @@ namespace Dogs.Character
                     for (int i = 0; i < l; i++)
                     {
                         // Up to ten random offsets within a radius of 3 are tried. Each is sampled
-                        // around the world origin rather than the dog, yet the trap spawns at the
-                        // dog's position plus the offset, and nothing is spawned if all ten fail.
+                        // at the dog's position plus the offset, where the trap spawns, and nothing
+                        // is spawned if all ten fail.
                         pos = UnityEngine.Random.insideUnitCircle * 3.0f;
                         tpos = new Vector3(pos.x, 0.0f, pos.y);
                         NavMeshHit m_navMeshHit;
-                        if (NavMesh.SamplePosition(tpos, out m_navMeshHit, 0.5f, -1))
+                        if (NavMesh.SamplePosition(transform.position + tpos, out m_navMeshHit, 0.5f, -1))
                         {
                             //トラップ生成
                             string TRAP_ID = "TRAP_10_2P";
