@@ -207,8 +207,8 @@ namespace Dogs.Character
             IReadOnlyList<string> fxIds = BulletSource.CollectFxId(item, 0);
             foreach (string fxId in fxIds)
             {
-                FxManager.Instance.Load(mmItem.FxId);
-                yield return new WaitUntil(() => FxManager.Instance.IsReady(mmItem.FxId));
+                FxManager.Instance.Load(fxId);
+                yield return new WaitUntil(() => FxManager.Instance.IsReady(fxId));
             }
 
             if (m_loadingQueue.Count > 0)
