@@ -331,9 +331,9 @@ namespace Dogs.Character
             }
 
             bool wait;
-            // Waits only while the path is partial or invalid, then reports DONE; it does not wait
-            // to reach the destination.
-            while (wait = m_agent.pathStatus == NavMeshPathStatus.PathPartial || m_agent.pathStatus == NavMeshPathStatus.PathInvalid)
+            // Waits while the path is being computed or the agent has not yet reached the end of its
+            // path, then reports DONE.
+            while (wait = m_agent.pathPending || (m_agent.hasPath && m_agent.remainingDistance > m_agent.stoppingDistance))
             {
                 if (IsInsight())
                 {

@@ -111,6 +111,7 @@ namespace UnityEngine.AI
         Vector3 m_Next; bool m_NextSet;
         public Vector3 destination { get; set; }
         public bool hasPath { get; private set; }
+        public bool pathPending => false; // paths are computed at once
         public NavMeshPathStatus pathStatus { get; private set; } = NavMeshPathStatus.PathComplete;
         public bool isStopped { get; set; }
         public bool isOnNavMesh => true;
