@@ -185,6 +185,7 @@ namespace Dogs.Character
         protected override void OnAwake()
         {
             m_agent = GetComponent<NavMeshAgent>();
+            m_allColliders = GetComponentsInChildren<Collider>();
         }
 
         private void OnDestroy()
