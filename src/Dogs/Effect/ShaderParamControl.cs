@@ -86,9 +86,8 @@ namespace Dogs.Effect
 		{
 			if (m_initialized && m_mtls != null)
 			{
-				// A fixed 12 is handed to GetAdjustedTime each frame, and the m_time field is
-				// never read.
-				var time = 12.0f;
+				// The m_time field is handed to GetAdjustedTime each frame.
+				var time = m_time;
 
 				time = GlobalParam.GetAdjustedTime(time);
 				
