@@ -248,7 +248,8 @@ namespace Dogs.Fx
                 }
             }
             // Fx : direct hit charas
-            FxEmitter.CentralHitFx(source, source.OwnerObj.Object, directChara != null ? directChara.gameObject : null, centerPoint);
+            var owner = source.OwnerObj != null ? source.OwnerObj.Object : null;
+            FxEmitter.CentralHitFx(source, owner, directChara != null ? directChara.gameObject : null, centerPoint);
 
             // At most 25 mods of one type are found per query; the same array is reused for buffs
             // and then for AoE.
@@ -259,7 +260,7 @@ namespace Dogs.Fx
                 source.HitCenterPoint = centerPoint;
                 ((IBulletReceiver)chara).OnBulletHit(source);
                 // fx
-                FxEmitter.EachHitFx(source, source.OwnerObj.Object, chara.gameObject, chara.transform.position + Vector3.up);
+                FxEmitter.EachHitFx(source, owner, chara.gameObject, chara.transform.position + Vector3.up);
 
                 // BUFF
                 int num = ModUtils.FindModOfType(MmMod.ProcessType.BUFF, ref mods, source);
@@ -272,7 +273,7 @@ namespace Dogs.Fx
             if (directChara == null)
             {
                 // No hit
-                FxEmitter.EachHitFx(source, source.OwnerObj.Object, null, centerPoint);
+                FxEmitter.EachHitFx(source, owner, null, centerPoint);
             }
 
             // ModProcess - AoE
