@@ -59,6 +59,7 @@ namespace Dogs.Character
 						Dogs.Fx.Bullet bullet = Fx.FxEmitter.EmitBullet(fxParam, myself, target, weapon, 0, groupLocatorOrder,
 							(fx)=>{ fx.transform.Rotate(0f, angle, 0f, Space.World); }
 						);
+						if (bullet == null) return;
 						BulletSource ds = Replicate(bulletSource, owner, myselfRef);
 						ds.SourceDefinishionId = bulletSource.SourceDefinishionId;
 						ds.Rush = rush;
@@ -78,6 +79,7 @@ namespace Dogs.Character
 						Dogs.Fx.Bullet bullet = Fx.FxEmitter.EmitBullet(fxParam, myself, target, weapon, 0, groupLocatorOrder,
 							(fx)=>{ fx.transform.Rotate(0f, UnityEngine.Random.Range(-half, half), 0f, Space.World); }
 						);
+						if (bullet == null) return;
 						BulletSource ds = Replicate(bulletSource, owner, myselfRef);
 						ds.SourceDefinishionId = bulletSource.SourceDefinishionId;
 						ds.Rush = rush;
@@ -89,6 +91,7 @@ namespace Dogs.Character
 			}
 			{
 				Dogs.Fx.Bullet bullet = Fx.FxEmitter.EmitBullet(fxParam, myself, target, weapon, 0, groupLocatorOrder,null);
+				if (bullet == null) return;
 				BulletSource ds = Replicate(bulletSource, owner, myselfRef);
 				ds.SourceDefinishionId = bulletSource.SourceDefinishionId;
 				ds.Rush = rush;

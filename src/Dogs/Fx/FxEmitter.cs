@@ -242,9 +242,14 @@ namespace Dogs.Fx
 			ReferenceHelper ownerReference = ReferenceHelper.Get(owner);
 			ReferenceHelper targetReference = target != null ? ReferenceHelper.Get(target) : ownerReference;
 			ReferenceHelper weaponReference = weapon != null ? ReferenceHelper.Get(weapon) : ownerReference;
-			// Index 0 throws when define has no BULLET record or none could be created, such as
+			// No bullet is returned when define has no BULLET record or none could be created, such as
 			// when the prefab is missing.
-			GameObject mainEffect = Emit(FrameType.BULLET, define, ownerReference, targetReference, weaponReference, delayOffset, groupLocatorOrder, onActivated)[0];
+			List<GameObject> mainEffects = Emit(FrameType.BULLET, define, ownerReference, targetReference, weaponReference, delayOffset, groupLocatorOrder, onActivated);
+			if (mainEffects.Count == 0)
+			{
+				return null;
+			}
+			GameObject mainEffect = mainEffects[0];
 
 			// 子要素を生成
 			foreach (GameObject child in Emit(FrameType.BULLET_CHILD, define, ownerReference, targetReference, weaponReference, delayOffset, groupLocatorOrder, null))
@@ -626,6 +631,10 @@ namespace Dogs.Fx
 
 				// 再生
 				effect.Play();
+			}
+			else
+			{
+				return;
 			}
 
 			// サウンド
