@@ -56,11 +56,12 @@ namespace Dogs.Item
         #region Implementation of ISerializationCallbackReceiver
 
         /// <summary>
-        /// Only m_mmEnemyAct is restored here, so m_mmItem stays unset after deserialization.
+        /// Both m_mmEnemyAct and m_mmItem are restored here after deserialization.
         /// </summary>
         void ISerializationCallbackReceiver.OnAfterDeserialize()
         {
             m_mmEnemyAct = MasterManager.EnemyActs.Find(m_itemId);
+            m_mmItem = m_mmEnemyAct;
         }
 
         #endregion
