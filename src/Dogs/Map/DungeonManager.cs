@@ -507,14 +507,13 @@ namespace Dogs.Map
         /// </summary>
         private void ApplyDungeonFlow()
         {
-            string dungeonID = MasterManager.MmQuests.Dict[_questLog.GetQuestID()].DungeonId;
-            Dogs.Master.MmDungeon.Param dungeonData = MasterManager.Dungeons.Dict[dungeonID];
-            string floorDungeonFlowId = dungeonData.FloorsData[_nowFloor].FloorDungeonFlowId;
+            Dogs.Master.MmDungeon.FloorData floorData = GetFloorData();
+            string floorDungeonFlowId = floorData != null ? floorData.FloorDungeonFlowId : _dungeonFlowID;
 
             // 背景の切り替え
-            if (!string.IsNullOrEmpty(dungeonData.FloorsData[_nowFloor].FloorBgId))
+            if (floorData != null && !string.IsNullOrEmpty(floorData.FloorBgId))
             {
-                SetBackGroundAndPostProcess(dungeonData.FloorsData[_nowFloor].FloorBgId);
+                SetBackGroundAndPostProcess(floorData.FloorBgId);
             }
 
             if (floorDungeonFlowId != _dungeonFlowID)
