@@ -83,8 +83,8 @@ namespace DunGen
 					var mAgent = pc.gameObject.GetComponent<UnityEngine.AI.NavMeshAgent>();
 					// Snaps the player to the nearest NavMesh point within 5 units, limited to the
 					// agent's areas.
-					UnityEngine.AI.NavMesh.SamplePosition(pos, out var hit, 5f, mAgent.areaMask);
-					pc.transform.position = hit.position;
+					if (UnityEngine.AI.NavMesh.SamplePosition(pos, out var hit, 5f, mAgent.areaMask))
+						pc.transform.position = hit.position;
 					yield return null;
 				}		
 				
