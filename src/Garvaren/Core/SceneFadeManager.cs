@@ -97,6 +97,7 @@ public class SceneFadeManager : Singleton<SceneFadeManager> {
         s_fadeTime = sec;
         s_fadeImage.color = Color.clear;
         s_fadeCanvas.enabled = true;
+        s_isFadeIn = false;
         s_isFadeOut = true;
     }
 
