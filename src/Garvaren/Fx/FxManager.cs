@@ -152,7 +152,8 @@ namespace Garvaren.Fx
                 for (var i = 0; i < m_releasing.Count; i++) {
                     if (m_releasing[i].fxId == info.fxId) {
                         m_releasing.RemoveAt(i);
-                        info.state = State.READY;
+                        if (info.state == State.RELEASING)
+                            info.state = State.READY;
                         info.timeToRelease = 0f;
                         break;
                     }
@@ -181,10 +182,11 @@ namespace Garvaren.Fx
             if(info.state != State.QUEUEING) throw new InvalidProgramException();
             info.state = State.LOADING;
 
-            // An id missing from the master source stays LOADING with no prefabs, so WaitReady
-            // never finishes for it.
-            if(!_fxMasterSource.ContainsKey(info.fxId))
+            // An id missing from the master source is marked FAILED with no prefabs.
+            if(!_fxMasterSource.ContainsKey(info.fxId)) {
+                info.state = State.FAILED;
                 yield break;
+            }
 
             var mmFx = _fxMasterSource[info.fxId];
             var prefabs = new List<PrefabInfo>();
@@ -240,12 +242,12 @@ namespace Garvaren.Fx
             }
 
             // Returns at once for unknown or releasing ids; otherwise waits each frame until
-            // READY.
+            // READY or FAILED.
             if(!IsManaged(fxId) || m_assetDictionary[fxId].state == State.RELEASING)
                 yield break;
             
             var info = m_assetDictionary[fxId];
-            while(info.state != State.READY) {
+            while(info.state != State.READY && info.state != State.FAILED) {
                 yield return null;
             }
         }
