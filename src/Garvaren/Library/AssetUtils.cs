@@ -119,6 +119,17 @@ namespace Garvaren.Library
             if( handle != null )
             {
                 if( handle.Value.Status == AsyncOperationStatus.Succeeded ) ret = handle.Value.Result;
+                else if( !selfManagement && _loadedAssetCatalog.Remove(key) )
+                {
+                    try
+                    {
+                        Addressables.Release(handle.Value);
+                    }
+                    catch
+                    {
+                        //noop
+                    }
+                }
             }
 
             s_lock = null;
