@@ -138,6 +138,7 @@ namespace Garvaren.Map
 
             if (m_mtl != null)
             {
+                Destroy(m_mtl);
                 m_mtl = null;
             }
 
