@@ -29,6 +29,7 @@ namespace Garvaren.UI
 			{
 				this.voiceGauge.Down = null;
 				this._dogVoiceMode.gameObject.SetActive(false);
+				this._newVoiceType = Singleton<SoundManager>.Instance.GetVoiceType();
 			}
 			else
 			{
