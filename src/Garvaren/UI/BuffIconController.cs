@@ -42,8 +42,8 @@ namespace Garvaren.UI
 			// The buff list reference is kept, not copied, so later changes to the character's
 			// buffs show up on each idle tick.
 			_processTypeList = GameManager.GetActivePc().Buffs;
-			// The bad-condition list is read once here; the idle tick reuses this same list and
-			// never fetches it again.
+			// The bad-condition list is read here first; the idle tick fetches it again on each
+			// pass.
 			_badConditionList = GameManager.GetActivePc().GetBadCondition();
 
 			// ステートの生成 
@@ -342,6 +342,7 @@ namespace Garvaren.UI
 
 			public override void StateUpdate()
 			{
+				_buffIconController._badConditionList = GameManager.GetActivePc().GetBadCondition();
 				_buffIconController.UpdateBuffIconList(_buffIconController._processTypeList, _buffIconController._badConditionList);
 
 				if (_buffIconController._buffIconList.Count == 0)
