@@ -177,8 +177,12 @@ namespace Garvaren.UI
         /// </summary>
         public override void MenuInitualize()
         {
-            // Returns before the state machine is built when the game is not ready or no character
-            // is active, so MenuUpdate would then reach a null _stateMachine.
+            _waitState = new WaitState(this);
+            _countState = new CountState(this);
+            _stateMachine = new UIInnerStateMachine(_waitState);
+
+            // The state machine is built first, so MenuUpdate has one even when the game is not
+            // ready or no character is active here.
             if (GameManager.IsReady() is false)
                 return;
             var activePc = GameManager.GetActivePc();
@@ -188,19 +192,15 @@ namespace Garvaren.UI
             UpdateGold(GameManager.Gold);
             UpdateLv(activePc.Level);
 
-            // With no sprite table this returns before the state machine is created and before the
-            // hard-core panel is set, so both stay as they were.
-            if (_charcterSprites == null)
-                return;
-            var icon = _charcterSprites.GetCharacterSprite(activePc.CharacterId);
-            if (icon != null)
+            // With no sprite table the icon is skipped; the hard-core panel is still set.
+            if (_charcterSprites != null)
             {
-                UpdatePlayerIcon(icon);
+                var icon = _charcterSprites.GetCharacterSprite(activePc.CharacterId);
+                if (icon != null)
+                {
+                    UpdatePlayerIcon(icon);
+                }
             }
-
-            _waitState = new WaitState(this);
-            _countState = new CountState(this);
-            _stateMachine = new UIInnerStateMachine(_waitState);
 
             // A flag value of 0 hides the hard-core panel; any other value shows it.
             if (FlagManager.GetIntegerFlag("SF_EXTEND_FLAG_001") == 0)
