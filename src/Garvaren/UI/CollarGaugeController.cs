@@ -299,11 +299,12 @@ namespace Garvaren.UI
                     return;
                 }
 
-                // Below 100 rush power the gauge goes to charging. The alpha below is still
-                // written this frame.
+                // Below 100 rush power the gauge goes to charging. The alpha below is not
+                // written in that case.
                 if (playerBrain.GetRushPower() < 100)
                 {
                     _collarGaugeController.ChangeState(EquipmentGaugeState.LOADING);
+                    return;
                 }
 
                 //透明度変更
