@@ -208,10 +208,9 @@ namespace Garvaren.UI
         /// </summary>
         private void ItemGetCallBack(int id)
         {
-            // The id indexes the full item list, not the filtered names shown in ItemGet, so
-            // positions match only when no type filtering removed anything. The entity is created
-            // but not stored anywhere.
-            var item = new ItemEntity(MasterManager.Items.List[id].Id);
+            // The id indexes the items filtered by _lastSelectItemType, as shown in ItemGet, and
+            // the entity is sent to the inventory.
+            ItemGetNewCallBack(id);
         }
 
         /// <summary>
@@ -304,7 +303,7 @@ namespace Garvaren.UI
         }
 
         /// <summary>
-        /// Like ItemGetCallBack, id indexes the unfiltered item master.
+        /// The id indexes the unfiltered item master.
         /// </summary>
         private void ItemGetCallBackStack(int id)
         {
@@ -778,9 +777,9 @@ namespace Garvaren.UI
 
         private void SetInvincible()
         {
-            // GetComponent is called on the player object without a null check, so this needs
-            // player 0 to exist. Only a missing DogBrain is tolerated.
-            var player = GameManager.GetPlayerGameObject(0).GetComponent<DogBrain>();
+            // Nothing happens when player 0 or its DogBrain is missing.
+            var playerObject = GameManager.GetPlayerGameObject(0);
+            var player = playerObject != null ? playerObject.GetComponent<DogBrain>() : null;
 
             if (player != null)
             {
@@ -1036,7 +1035,14 @@ namespace Garvaren.UI
 
         private void ChoiceItemQuestLog(int id)
         {
-            string itemId = MasterManager.Items.List[id].ItemId;
+            // アイテム種別でフィルタ
+            List<MmItem.Param> sameParam = new List<MmItem.Param>();
+            foreach (var item in MasterManager.Items.List)
+            {
+                if (item.ItemType != _lastSelectItemType) continue;
+                sameParam.Add(item);
+            }
+            string itemId = sameParam[id].ItemId;
             DungeonManager.UseWeapon(itemId);
             Debug.LogWarning(">>>" + itemId);
         }
@@ -1230,12 +1236,13 @@ namespace Garvaren.UI
         private void GenerateTreasureBox()
         {
             // The prefab is loaded asynchronously, and a failed load is ignored. The player is
-            // looked up only when the callback runs, and a missing player 0 is not checked.
+            // looked up only when the callback runs, and a missing player 0 is also ignored.
             AssetUtils.LoadAsset<GameObject>("TreasureBoxA", (UnityAction<GameObject>)(prefab =>
             {
                 if (prefab == null) return;
-                var go = UnityEngine.Object.Instantiate(prefab);
                 var player = GameManager.GetPlayerGameObject(0);
+                if (player == null) return;
+                var go = UnityEngine.Object.Instantiate(prefab);
 
                 go.transform.position = player.transform.position;
             }));
@@ -1434,12 +1441,34 @@ namespace Garvaren.UI
             InstantiateListModule(listParameter);
         }
 
+        private bool TryGetDLCRowAppId(int row, out uint appId)
+        {
+            int index = 0;
+            foreach (var list in MasterManager.FlagSteamAppID.List)
+            {
+                uint parsedID;
+                if (!uint.TryParse(list.SteamAppId, out parsedID)) continue;
+                foreach (var DLCstrings in list.FlagsId)
+                {
+                    if (DLCstrings == "NONE") continue;
+                    if (index == row)
+                    {
+                        appId = parsedID;
+                        return true;
+                    }
+                    index++;
+                }
+            }
+            appId = 0;
+            return false;
+        }
+
         private void DLCFlagCallback(int id)
         {
             uint nowID;
-            // The id is the row index, but rows are generated per flag and per parsable app id. It
-            // matches the FlagSteamAppID index only when each entry gives exactly one row.
-            if (uint.TryParse(MasterManager.FlagSteamAppID.List[id].SteamAppId, out nowID))
+            // The id is the row index. Rows are generated per flag and per parsable app id, so the
+            // app id is found by walking the entries in the same way as MakeDLCList.
+            if (TryGetDLCRowAppId(id, out nowID))
             {
                 var temp = new Steamworks.AppId_t(nowID);
                 // Installs the app through Steamworks when it is not installed and uninstalls it
