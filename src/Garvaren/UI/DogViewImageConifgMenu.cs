@@ -92,20 +92,20 @@ namespace Garvaren.UI
 				for (int i = 0; i < _imageDataList.Count; i++)
 				{
 					// Items whose add-on flag is off are left out entirely rather than shown as
-					// hidden, so the index passed to callbacks is not the list index once anything
-					// is skipped.
+					// hidden, so callbacks use the captured data index rather than the row index.
 					if (ThroughDlcDisplay(i))
 					{
 						continue;
 					}
+					var dataIndex = i;
 					var menuParam = new MenuListModuleParameterBase();
 					// Only unlocked items get a decide callback; hidden entries can be focused and
 					// cancelled but never chosen.
 					if (CanDisplay(i))
 					{
 						menuParam.SetName(GetImageName(i));
-						menuParam.decideCallback = OnDecide;
-						menuParam.focusCallback = OnFocus;
+						menuParam.decideCallback = (_) => OnDecide(dataIndex);
+						menuParam.focusCallback = (_) => OnFocus(dataIndex);
 						if (MenuManager.Instance.IsDogViewDecorationNew(_imageDataList[i].DogViewDecorationType))
 						{
 							menuParam.extensionText.Add(QuestMenuListFactor._newKey);
