@@ -835,6 +835,9 @@ namespace Garvaren.UI
                     // Suspend.
                     _canvasGroupOperation.alpha = 0;
 
+                    //メニュー閉じるボタンのコールバックを閉じるようにする。
+                    Singleton<MenuManager>.Instance.SetCloseButtonCallBack(MenuClose);
+
                     break;
 
                 case ListType.OPERATION:
