@@ -212,6 +212,8 @@ namespace Garvaren.UI
 			// blanked to empty text.
 			if (upperTexts.Count == 0) {
 				this.questProgressRoot.SetActive (false);
+			} else {
+				this.questProgressRoot.SetActive (true);
 			}
 			// Slots beyond the number of progress lines are blanked, so text from an earlier quest
 			// does not stay on screen.
