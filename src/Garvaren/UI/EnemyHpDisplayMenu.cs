@@ -102,8 +102,8 @@ namespace Garvaren.UI
         {
             foreach (EnemyHpHud hpHud in this._enemyList)
             {
-                // Gauges are destroyed but _currentBossEntity is kept. Targeting the same boss
-                // again after a clear skips Setup, so the boss gauge stays hidden.
+                // Gauges are destroyed and _currentBossEntity is reset, so targeting the same boss
+                // again after a clear runs Setup and shows the boss gauge.
                 Destroy(hpHud.gameObject);
             }
 
@@ -111,6 +111,7 @@ namespace Garvaren.UI
 
             this._enemyList.Clear();
             this._currentEntity = null;
+            this._currentBossEntity = null;
         }
 
         /// <summary>
