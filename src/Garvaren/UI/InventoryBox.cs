@@ -104,10 +104,11 @@ namespace Garvaren.UI
             // own in the list.
             if (itemEntity.ItemType == ItemType.DISPOSABLE || itemEntity.ItemType == ItemType.OTHER)
             {
-                // Reports success before the stack add runs, because SendToStackInventory returns
-                // nothing; a full bag or an ID missing from the master still reports true here.
-                result = true;
+                // SendToStackInventory returns nothing, so success is read from the stack count
+                // rising; a full bag or an ID missing from the master reports false here.
+                var beforeCount = GetStackInventoryCount(itemEntity.ItemId);
                 SendToStackInventory(itemEntity);
+                result = GetStackInventoryCount(itemEntity.ItemId) > beforeCount;
             }
             else
             {
