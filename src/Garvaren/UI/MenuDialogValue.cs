@@ -263,6 +263,7 @@ namespace Garvaren.UI
             // are handled by base.MenuUpdate.
             if (_lasControlModeGamePad && _menuCursor.Current != _cursorTargetValue)
             {
+                base.MenuUpdate();
                 return;
             }
             // Mouse holds on the plus/minus arrows only count outside pad mode. Checks run in
