@@ -469,7 +469,10 @@ namespace Garvaren.UI
                         if (loopCount == 0)  //一番上に乗せる
                         {
                             var cursorTarget = element.GetComponent<MenuCursorTarget>();
-                            _menuCursor.ForceMove(cursorTarget);
+                            if (_menuCursor != null)
+                            {
+                                _menuCursor.ForceMove(cursorTarget);
+                            }
 
                             factor.ControlChangeForcus();
                         }
@@ -774,7 +777,7 @@ namespace Garvaren.UI
             string text = "";
             #region US.RIMOKON SET：ページカウント表記計算式
             // ページ計算
-            int displaySelectedPage = (_listFactorParameter.Count / _onePageCount) + 1;
+            int displaySelectedPage = (_listFactorParameter.Count + _onePageCount - 1) / _onePageCount;
             int displayNowPage = _nowPageCount + 1;
             text = displayNowPage + "/" + displaySelectedPage;
             #endregion US.RIMOKON SET：ページカウント表記計算式
