@@ -284,6 +284,7 @@ namespace Garvaren.UI
 		public override void MenuChangeLanguage(Language lang)
 		{
 			// The list is remade so item labels use the new language.
+			UpdateCommandList();
 			MakeMenuList();
 
 			_optionRootTitle.text = (string)MasterManager.MessageTexts.Find("OPTION_ROOT_TITLE").Text;
