@@ -1075,6 +1075,7 @@ namespace Garvaren.UI
 
             // 装備リストに移行するから、モードを切り替える.
             this.OperationSwitch(OperationType.EQUIP);
+            Singleton<MenuManager>.Instance.SetCloseButtonCallBack(this.MenuClose);
 
             // In a dungeon this marks that effect resources must be loaded when the menu ends.
             this.ResourceLoadingRequired();
