@@ -15,6 +15,8 @@ namespace Garvaren.UI
 
         private UnityAction _completed;
 
+        private Coroutine _animation;
+
         /// <summary>
         /// 処理を中断させて演出終了させる
         /// </summary>
@@ -25,10 +27,19 @@ namespace Garvaren.UI
                 return;
             }
 
-            // Can run more than once, from the animation end, from the decide button or when the
-            // main menu opens, so the callback may fire repeatedly. The animator object is not
-            // hidden here.
-            _completed?.Invoke();
+            // Can run from the animation end, from the decide button or when the main menu opens;
+            // the callback is cleared so it fires only once, and the animator object is hidden.
+            if (_animation != null)
+            {
+                StopCoroutine(_animation);
+                _animation = null;
+            }
+
+            _animator.gameObject.SetActive(false);
+
+            var completed = _completed;
+            _completed = null;
+            completed?.Invoke();
         }
 
         public void Show(UnityAction completed)
@@ -40,7 +51,7 @@ namespace Garvaren.UI
 
             _completed = completed;
             Singleton<SoundManager>.Instance.PlayVoice("VOICE_ROAR");
-            StartCoroutine(StartAnimation());
+            _animation = StartCoroutine(StartAnimation());
         }
 
         /// <summary>
