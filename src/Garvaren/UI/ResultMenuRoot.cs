@@ -56,10 +56,10 @@ namespace Garvaren.UI
             SEND_ITEM,
         }
         /// <summary>
-        /// Starts at QUEST, so if the floor boss list is null neither the wanted reward nor the
-        /// howl step runs and the quest panel stays hidden until the next button moves on.
+        /// Starts at DOG_HOWL, so if the floor boss list is null the wanted reward is skipped
+        /// and the howl step still shows the quest panel.
         /// </summary>
-        private RESULT_STEP _resultStep = RESULT_STEP.QUEST;
+        private RESULT_STEP _resultStep = RESULT_STEP.DOG_HOWL;
 
         /// <summary>
         /// WanteReward読み込み完了を待ちます
@@ -345,9 +345,8 @@ namespace Garvaren.UI
                     else
                     {
                         _resultStep = RESULT_STEP.WANTED_REWARD;
-                        // The panel gets the first boss in the list, which may differ from the
-                        // wantedId that matched the master.
-                        _wantedReward.Initialize(listFloorBossId[0]);
+                        // The panel gets the wantedId that matched the master.
+                        _wantedReward.Initialize(wantedId);
                         if (wantedId == "EC02650")
                         {
                             FlagManager.SetFlag("SF_DESTROYED_ROMMEL_GHOST", 1);
