@@ -518,7 +518,7 @@ namespace Garvaren.UI
             // When the earlier search fails, -1 + 1 restarts the search from 0, so the later
             // indices are only valid once dataIndex1 has been checked.
             var dataIndex2 = src.IndexOf(":", dataIndex1 + 1);
-            var dataIndex3 = src.IndexOf(":", dataIndex2 + 1);
+            var dataIndex3 = dataIndex2 != -1 ? src.IndexOf(":", dataIndex2 + 1) : -1;
 
             if (dataIndex1 == -1)
             {
