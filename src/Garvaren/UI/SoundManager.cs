@@ -309,8 +309,8 @@ namespace Garvaren.UI
         public void VoiceResourceLoad(string dogID, VoiceType voiceType = VoiceType.ACTOR_A)
         {
             // A reload happens only when the ID or voice type differs from the last finished load.
-            // SetVoiceType changes _dogVoiceType directly, so it can make a later call skip
-            // loading.
+            // SetVoiceType clears the recorded ID when the type changes, so a later call
+            // reloads.
             if (_dogVoiceID != dogID || _dogVoiceType != voiceType)
             {
                 List<string> listDoguniShiba = new List<string>();
@@ -428,6 +428,10 @@ namespace Garvaren.UI
         /// </summary>
         public void SetVoiceType(VoiceType voiceType)
         {
+            if (_dogVoiceType != voiceType)
+            {
+                _dogVoiceID = "";
+            }
             _dogVoiceType = voiceType;
         }
 
@@ -677,11 +681,8 @@ namespace Garvaren.UI
             {
                 return;
             }
-            // The flag is set before the dictionary checks. If playType has no clip, it stays true
-            // and every later cross-fade and jingle request returns early until Initialize builds
-            // the dictionaries.
-            _nowCrossFade = true;
-
+            // The flag is set after the dictionary checks, only when the coroutine that clears it
+            // is started.
             if (IngameBgmDictionary == null)
             {
                 return;
@@ -694,6 +695,7 @@ namespace Garvaren.UI
             {
                 return;
             }
+            _nowCrossFade = true;
             StartCoroutine(CrossFadePlay(playType));
         }
         public bool IsCorssFading()
@@ -835,10 +837,8 @@ namespace Garvaren.UI
                 return;
             }
 
-            // The flag is set before the duplicate and missing-type checks. When either check
-            // returns, no coroutine runs to clear it, so IsJinglePlaying stays true.
-            _nowJinglePlaying = true;
-
+            // The flag is set after the duplicate and missing-type checks, only when the
+            // coroutine that clears it is started.
             // 再生中のジングルは重複ブロック
             if (jingleSource != null)
             {
@@ -850,6 +850,7 @@ namespace Garvaren.UI
                 return;
             }
 
+            _nowJinglePlaying = true;
             jingleSource = mainCamera.AddComponent<AudioSource>();
             jingleSource.clip = jingleDictionary[jingleType];
             jingleSource.loop = false;
@@ -1346,8 +1347,12 @@ namespace Garvaren.UI
                     listVoiceID.Add("#F0" + i);
                 }
             }
-            // Voice variants are seID + "#F00".."#F09". With none present, Range(0,0) returns 0
-            // and indexing the empty list throws instead of reaching the null return.
+            // Voice variants are seID + "#F00".."#F09". With none present, the base entry is
+            // used if it exists.
+            if (listVoiceID.Count == 0)
+            {
+                return voiceTableDictionary.ContainsKey(voiceID) ? voiceTableDictionary[voiceID] : null;
+            }
             string tempSeID = voiceID + listVoiceID[UnityEngine.Random.Range(0, listVoiceID.Count)];
             if (voiceTableDictionary.ContainsKey(tempSeID))
             {
