@@ -236,6 +236,7 @@ namespace Garvaren.UI
             IsStarted = false;
             IsLoaded = false;
             IsFinished = false;
+            _prizeMoney = 0;
 
             // 指名手配に関係ない敵
             if(string.IsNullOrEmpty(wantedId))
