@@ -277,6 +277,7 @@ namespace Garvaren.UI
 			_weaponName.text = (string)MasterManager.MessageTexts.Find("COMMON_NO_EQUIP").Text;
 			_weaponName.color = Color.white;
 			_magazineCount.text = string.Empty;
+			_previousMagazineCount = int.MinValue;
 			// State change comes before ClearBullet; with no weapon the loaded state skips its
 			// update.
 			ChangeState(Weapon_Hud_State.LODED);
@@ -440,6 +441,7 @@ namespace Garvaren.UI
 				{
 					_magazineCount.SetText(string.Empty);
 				}
+				_previousMagazineCount = int.MinValue;
 				return;
 			}
 			WeaponCategoly categoly = weapon.Categoly;
