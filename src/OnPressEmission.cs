@@ -15,6 +15,8 @@ public class OnPressEmission : MonoBehaviour {
 
     [HideInInspector] private Renderer r;
 
+    bool playerNear;
+
     private void Start()
     {
         animator = GetComponent<Animator>();
@@ -23,10 +25,10 @@ public class OnPressEmission : MonoBehaviour {
         doorText.SetActive(false);
     }
 
-    private void OnTriggerStay(Collider colider)
+    private void Update()
     {
 
-        if (colider.gameObject.tag == "Player")
+        if (playerNear)
         {
             
             if (Input.GetKeyDown("e") && !trigger)
@@ -50,14 +52,20 @@ public class OnPressEmission : MonoBehaviour {
     {
 
         if (colider.gameObject.tag == "Player")
+        {
             doorText.SetActive(true);
+            playerNear = true;
+        }
     }
 
     private void OnTriggerExit(Collider colider)
     {
 
         if (colider.gameObject.tag == "Player")
+        {
             doorText.SetActive(false);
+            playerNear = false;
+        }
     }
 
 }
