@@ -8,6 +8,7 @@ public class OnPressScript : MonoBehaviour {
     /// True while open; flips on every accepted press.
     /// </summary>
     bool trigger;
+    bool playerInside;
 
     public Color EmissionColor;
     public AudioClip SoundOpen, SoundClose;
@@ -24,9 +25,9 @@ public class OnPressScript : MonoBehaviour {
 
     }
 
-    private void OnTriggerStay(Collider colider)
+    private void Update()
     {
-        if (colider.gameObject.tag == "Player")
+        if (playerInside)
         {
             // GetKeyDown is true only on the frame the key goes down, so holding E toggles once.
             if (Input.GetKeyDown("e") && !trigger)
@@ -47,12 +48,18 @@ public class OnPressScript : MonoBehaviour {
     private void OnTriggerEnter(Collider colider)
     {
         if (colider.gameObject.tag == "Player")
+        {
+            playerInside = true;
             doorText.SetActive(true);
+        }
     }
     private void OnTriggerExit(Collider colider)
     {
         if (colider.gameObject.tag == "Player")
+        {
+            playerInside = false;
             doorText.SetActive(false);
+        }
     }
 
 }
