@@ -21,9 +21,9 @@ public class PS4_Main : UnityEngine.MonoBehaviour
 
     private void Awake()
     {
-        // The component removes itself on creation, so instance methods run only on the call that
+        // The component removes its GameObject on creation, so instance methods run only on the call that
         // created it.
-        UnityEngine.Object.DestroyObject(this);
+        UnityEngine.Object.DestroyObject(gameObject);
     }
 
 	#region State
