@@ -87,7 +87,8 @@ namespace Pritavex.Battle
                         if (actor is HumanBattleBrain || actor is VehicleBattleBrain)
                         {
                             // 見えてる敵全て
-                            targets.AddRange(BattleManager.GetEnemies().Select(x => ReferenceHelper.Get(x.gameObject)).ToArray());
+                            if (!isFriendlyArea)
+                                targets.AddRange(BattleManager.GetEnemies().Select(x => ReferenceHelper.Get(x.gameObject)).ToArray());
                             foreach (var target in others)
                                 if (target.IsAlive && !targets.Contains(target))
                                     if (Utils.GetCharaToCharaDistance(target.Object, actor.gameObject) < rangeDistance)
