@@ -587,8 +587,10 @@ namespace Pritavex.Battle
 					}
 					else
 					{
+						BuffEntity nextHead = buffEntity._groupList[0];
+						nextHead._groupList = buffEntity._groupList;
 						this._buffs.RemoveAt(i);
-						this._buffs.Insert(i, buffEntity._groupList[0]);
+						this._buffs.Insert(i, nextHead);
 					}
 				}
 			}
