@@ -37,8 +37,9 @@ namespace Pritavex.Battle
         }
 
         /// <summary>
-        /// Each listener records the damage on the attacker before running the script, so the
-        /// script can read the latest hit.
+        /// Each listener records the damage before running the script, on the attacker for a hit
+        /// or kill it made and on this defender for one it received, so the script can read the
+        /// latest hit.
         /// </summary>
         void HitTargetListener(DamageStatement damageInfo)
         {
@@ -61,7 +62,7 @@ namespace Pritavex.Battle
         /// </summary>
         void BeHitListener(DamageStatement damageInfo)
         {
-            ((MonoBehaviour)damageInfo.Attacker).GetComponent<IDamageStatement>().LastReceivedDamageStatement = damageInfo;
+            GetComponent<IDamageStatement>().LastReceivedDamageStatement = damageInfo;
             if (!_battleBrain.IsDead)
             {
                 CallScripts(_onBeAttacked);
@@ -70,7 +71,7 @@ namespace Pritavex.Battle
 
         void BeKilledListener(DamageStatement damageInfo)
         {
-            ((MonoBehaviour)damageInfo.Attacker).GetComponent<IDamageStatement>().LastReceivedDamageStatement = damageInfo;
+            GetComponent<IDamageStatement>().LastReceivedDamageStatement = damageInfo;
             CallScripts(_onBeKilled);
         }
     }
