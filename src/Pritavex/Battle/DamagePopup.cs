@@ -80,11 +80,11 @@ namespace Pritavex.Battle
 			// 180. The result is stored back, so successive popups tend to spread in different
 			// directions rather than pile up.
 			float rad = 180f + Random.Range(s_lastAngle - 100f, s_lastAngle + 100f);
-			damagePopup._popupVector = new Vector2(Mathf.Sin(rad), Mathf.Cos(rad));
+			damagePopup._popupVector = new Vector2(Mathf.Sin(rad * Mathf.Deg2Rad), Mathf.Cos(rad * Mathf.Deg2Rad));
 			// Drift distance in screen units, between 30 and 100, reached as the ease-out
 			// completes.
 			damagePopup._popupMagnitude = Random.Range(30f, 100f);
-			s_lastAngle = rad;
+			s_lastAngle = Mathf.Repeat(rad, 360f);
 			return damagePopup;
 		}
 
