@@ -456,6 +456,10 @@ namespace Pritavex.Character
                     }
                 }
             }
+            else
+            {
+                _blinded = 0f;
+            }
         }
 
         public float GetRemainningTimeToLost()
