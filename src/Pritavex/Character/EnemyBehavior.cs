@@ -486,7 +486,7 @@ namespace Pritavex.Character
 				}
 				if (_akGameObj.enabled)
 				{
-					if (num > _sqrSeEffectiveRange)
+					if (!_inBattle && num > _sqrSeEffectiveRange)
 					{
 						_akGameObj.enabled = false;
 					}
