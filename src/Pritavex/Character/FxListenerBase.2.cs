@@ -503,16 +503,20 @@ namespace Pritavex.Character
                 else
                 {
                     // If the shooter dies mid-sequence, one emit and one null release are reported
-                    // before stopping. Counters that wait for every remaining shot can then stay
-                    // below their total, and ObserveAllBulletsCompleted ends only on its timeout.
-                    if (onEmitted != null)
+                    // for every remaining shot before stopping, so the counters still reach their
+                    // totals.
+                    var remaining = (targets.Length - i) * info.rangeParam.FireCount;
+                    for (var r = 0; r < remaining; r++)
                     {
-                        onEmitted();
-                    }
+                        if (onEmitted != null)
+                        {
+                            onEmitted();
+                        }
 
-                    if (onReleased != null)
-                    {
-                        onReleased(null);
+                        if (onReleased != null)
+                        {
+                            onReleased(null);
+                        }
                     }
 
                     break;
@@ -609,9 +613,14 @@ namespace Pritavex.Character
                     InitBulletBehavior(emitted, targets[0], targets, true, info.rangeParam.AimEach, false);
                 }
 
+                if (onEmitted != null)
+                {
+                    onEmitted();
+                }
+
                 // The wait happens before the camera impulse, so each impulse fires one
                 // FireInterval after its volley, except for the last volley. onEmitted is called
-                // once, after all volleys.
+                // once per volley, before the wait.
                 if (i + 1 < info.rangeParam.FireCount)
                 {
                     yield return new WaitForSeconds(info.rangeParam.FireInterval);
@@ -623,11 +632,6 @@ namespace Pritavex.Character
                 {
                     _impulseSource.GenerateImpulse();
                 }
-            }
-
-            if (onEmitted != null)
-            {
-                onEmitted();
             }
         }
 
@@ -680,9 +684,8 @@ namespace Pritavex.Character
         {
             if (info.rangeParam.AimEach)
             {
-                // For example, with 3 aim targets and a FireCount of 2, total is 6. However,
-                // EmitBullet calls onEmitted once per target, not once per volley, so the emitted
-                // count only reaches total when FireCount is 1. Releases are counted per volley.
+                // For example, with 3 aim targets and a FireCount of 2, total is 6. Emits and
+                // releases are both counted per volley.
                 var total = info.aimOrder.Length * info.rangeParam.FireCount;
                 if (total > 0)
                 {
@@ -723,9 +726,8 @@ namespace Pritavex.Character
             }
             else
             {
-                // In this single-target path, one onEmitted call per EmitBullet is compared with
-                // FireCount. allBulletEmitted is therefore set only when FireCount is 1. With a
-                // count of zero, only the released flag is set.
+                // In this single-target path, one onEmitted call per volley is compared with
+                // FireCount. With a count of zero, only the released flag is set.
                 if (info.rangeParam.FireCount > 0)
                 {
                     var emitted = 0;
