@@ -1038,7 +1038,7 @@ namespace Pritavex.Character
                 actionInfoX.selectTarget = reference;
                 actionInfoX.decidedTargets = AttackRangeTarget.FindTargetsInAttackRange(this.GetBattleBrain(), reference, weaponEntity.MasterData.RangeShapeType, weaponEntity.MasterData.RangeSize, weaponEntity.MasterData.RangeDistance);
                 AttackRangeParam rangeParam = new AttackRangeParam(weaponEntity.MasterData);
-                yield return this.Attack(actionInfo, weaponEntity, rangeParam, null);
+                yield return this.Attack(actionInfoX, weaponEntity, rangeParam, null);
                 // The loop stops early once the chosen target is no longer alive.
                 if (!reference.IsAlive)
                 {
@@ -1081,7 +1081,7 @@ namespace Pritavex.Character
                 actionInfo2.selectTarget = mainTarget;
                 actionInfo2.decidedTargets = AttackRangeTarget.FindTargetsInAttackRange(GetBattleBrain(), mainTarget, itemHumanWeaponEntity.MasterData.RangeShapeType, itemHumanWeaponEntity.MasterData.RangeSize, itemHumanWeaponEntity.MasterData.RangeDistance);
                 AttackRangeParam rangeParam = new AttackRangeParam(itemHumanWeaponEntity.MasterData);
-                yield return Attack(actionInfo, itemHumanWeaponEntity, rangeParam);
+                yield return Attack(actionInfo2, itemHumanWeaponEntity, rangeParam);
                 if (!mainTarget.IsAlive)
                 {
                     break;
