@@ -1294,9 +1294,9 @@ namespace Pritavex.Character
 						if (UnityEngine.AI.NavMesh.CalculatePath(point.position, human, -1, path))
 						{
 							float distance = 0;
-							// Starts from human even though the path begins at the exit point, so
-							// the first leg measures from the human position to the first corner.
-							Vector3 prevCorner = human;
+							// Starts from the exit point where the path begins, so the first leg
+							// measures from the exit point to the first corner.
+							Vector3 prevCorner = point.position;
 
 							for (int i = 0; i < path.corners.Length; i++)
 							{
