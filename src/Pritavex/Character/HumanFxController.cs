@@ -47,6 +47,9 @@ namespace Pritavex.Character
     [NonSerialized]
     private float _bundledInterval;
 
+    [NonSerialized]
+    private int _bundleGeneration;
+
     /// <summary>
     /// エフェクト表示アクセスキーをまとめて指定し、好きなインターバルで発生させる。
     /// </summary>
@@ -77,8 +80,10 @@ namespace Pritavex.Character
     public override string PrepareFxInfo(MmBattleEffect.Param effectDefine, IAttackRangeParam attackRangeParam, GameObject source, SelectionInfo actionInfo, IReadOnlyList<ReferenceHelper> decidedTargets, bool forAnimationEvent, bool interceptableBullet, bool ignoreNeutralizeAttackThreshold)
     {
       // A bundle is valid for one prepared effect only; preparing the next one clears it, so the
-      // FX_ calls go back to the single-shot base path.
+      // FX_ calls go back to the single-shot base path. One prepared for the animation events also
+      // ends a burst still running, so that burst cannot point them back at its old keys.
       _bundledAccessKeys = null;
+      if(forAnimationEvent) { _bundleGeneration++; }
       return base.PrepareFxInfo(effectDefine, attackRangeParam, source, actionInfo, decidedTargets, forAnimationEvent, interceptableBullet, ignoreNeutralizeAttackThreshold);
     }
 
@@ -121,11 +126,13 @@ namespace Pritavex.Character
 
     private IEnumerator MultiCharge()
     {
-      // The copy is taken so that a later SetBundledAccessKeys or PrepareFxInfo does not change a
-      // burst that is already running.
+      // The copy is taken so that a later SetBundledAccessKeys does not change a burst that is
+      // already running; a later PrepareFxInfo for the animation events ends it.
       var accessKies = new List<string>(_bundledAccessKeys);
+      var generation = _bundleGeneration;
       for(var i = 0; i < accessKies.Count; i++)
       {
+        if(generation != _bundleGeneration) { yield break; }
         // Each step points the base event at the next key before it plays, so keys fire in array
         // order, which is why they must be sorted by sequence number.
         _infoForAnimationEvent = accessKies[i];
@@ -139,8 +146,10 @@ namespace Pritavex.Character
     private IEnumerator MultiMuzzle()
     {
       var accessKies = new List<string>(_bundledAccessKeys);
+      var generation = _bundleGeneration;
       for(var i = 0; i < accessKies.Count; i++)
       {
+        if(generation != _bundleGeneration) { yield break; }
         _infoForAnimationEvent = accessKies[i];
         base.FX_Muzzle();
         yield return new WaitForSeconds(_bundledInterval);
@@ -150,8 +159,10 @@ namespace Pritavex.Character
     private IEnumerator MultiBullet()
     {
       var accessKies = new List<string>(_bundledAccessKeys);
+      var generation = _bundleGeneration;
       for(var i = 0; i < accessKies.Count; i++)
       {
+        if(generation != _bundleGeneration) { yield break; }
         _infoForAnimationEvent = accessKies[i];
         base.FX_Bullet();
         yield return new WaitForSeconds(_bundledInterval);
