@@ -90,8 +90,8 @@ namespace Pritavex.Character.Movement
 				x.SetParent(_joint);
 			});
 			_heightOffset = UnityEngine.Random.Range(_heightOffsetMin, _heightOffsetMax);
-			// Used as a deceleration rate; with defaults 2/5 gives 0.4 per second.
-			_deacceleration = _stoppingDistance / _speed;
+			// Used as a deceleration rate that stops from full speed within the stopping distance; with defaults 5*5/(2*2) gives 6.25 per second.
+			_deacceleration = _speed * _speed / (2f * _stoppingDistance);
 			CapsuleCollider component = GetComponent<CapsuleCollider>();
 			if (component != null)
 			{
@@ -272,7 +272,7 @@ namespace Pritavex.Character.Movement
 					_lastGround = hitInfo.point.y;
 					_lastHeight = base.transform.position.y - _lastGround;
 				}
-				if (Physics.Raycast(center + new Vector3(vector.x, float.IsNaN(_lastGround) ? base.transform.position.y : _lastGround, vector.y) + Vector3.up * 10f, Vector3.down, out hitInfo, 50f, LayerMask.GetMask(Const.FIELD_COLLISION)))
+				if (Physics.Raycast(new Vector3(center.x + vector.x, float.IsNaN(_lastGround) ? base.transform.position.y : _lastGround, center.z + vector.y) + Vector3.up * 10f, Vector3.down, out hitInfo, 50f, LayerMask.GetMask(Const.FIELD_COLLISION)))
 				{
 					Vector3 point = hitInfo.point;
 					// The destination keeps the measured hover height above its own ground point.
