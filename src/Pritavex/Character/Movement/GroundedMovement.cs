@@ -293,9 +293,9 @@ namespace Pritavex.Character.Movement
             Vector3 randomDirection = UnityEngine.Random.insideUnitSphere * radius + pos;
 
             NavMeshHit hit;
-            Vector3 finalPosition = Vector3.zero;
+            Vector3 finalPosition = pos;
             // Samples within the same radius as the random offset, on area mask 1. If nothing is
-            // found the result is the world origin, not the center.
+            // found the result is the center.
             if (NavMesh.SamplePosition(randomDirection, out hit, radius, 1))
             {
                 finalPosition = hit.position;
