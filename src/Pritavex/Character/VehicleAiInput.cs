@@ -106,9 +106,9 @@ namespace Pritavex.Character
                 return State.DEAD_DRIVER;
             }
 
-            // Reached only when the driver is alive; when both the leader and the driver are null
-            // this dereferences null, so a null driver must be caught before here.
-            if (leader == driver && driver.IsRiding)
+            // Reached only when the driver is alive; a null driver is skipped here even when the
+            // leader is also null.
+            if (driver != null && leader == driver && driver.IsRiding)
             {
                 return State.MANUAL;
             }
