@@ -1143,6 +1143,14 @@ namespace Pritavex.Character
 			}
 			else
 			{
+				if (mount != null && mount.GetWeapon() != null)
+				{
+					var keptController = mount.GetWeapon().GetComponent<VehicleMaterialController>();
+					if (keptController != null)
+					{
+						_weaponMaterialControllers.Add(keptController);
+					}
+				}
 				completed?.Invoke(null);
 			}
 		}
