@@ -145,9 +145,9 @@ namespace Pritavex.Character
                 // The third argument is true only when accel and brake are both still pressed.
                 brain.SetControl(h, v, accel && brake);
 
-                // Outside battle the timer is frozen, so the damaged voice check only advances in
-                // war.
-                _time = BattleManager.IsInWar ? Time.time : _time;
+                // Outside battle the timer follows the clock, so the damaged voice check only
+                // advances in war.
+                _time = BattleManager.IsInWar ? _time : Time.time;
                 // Every 20 seconds in battle there is a 37.5 percent chance of a damaged condition
                 // voice.
                 if (Time.time - _time > 20f)
