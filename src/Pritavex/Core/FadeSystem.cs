@@ -113,7 +113,8 @@ namespace Pritavex.Core
             var done = false;
             // Wraps the callback form so callers can yield on it from their own coroutine.
             FadeOut(duration, color, () => done = true);
-            yield return new WaitUntil(() => done);
+            var own = _coroutine;
+            yield return new WaitUntil(() => done || _coroutine != own);
         }
 
         /// <summary>
@@ -124,7 +125,8 @@ namespace Pritavex.Core
         public IEnumerator FadeIn(float duration) {
             var done = false;
             FadeIn(duration, () => done = true);
-            yield return new WaitUntil(() => done);
+            var own = _coroutine;
+            yield return new WaitUntil(() => done || _coroutine != own);
         }
 
         /// <summary>
@@ -167,8 +169,8 @@ namespace Pritavex.Core
                 var b0 = _fillColor.color.b;
                 var a0 = _fillColor.color.a;
                 var t = 0f;
-                // With duration 0 the loop is skipped and the colour is left unchanged, so an
-                // instant fade-out from hidden leaves alpha 0.
+                // With duration 0 the loop is skipped and the target colour is applied directly
+                // after it.
                 while (t < duration) {
                     yield return new WaitForEndOfFrame();
                     // Clamping makes the last step land exactly on the target; e.g. duration 2, t
@@ -181,6 +183,7 @@ namespace Pritavex.Core
                     var a1 = a0 + (color.a - a0) * ratio;
                     _fillColor.color = new Color(r1, g1, b1, a1);
                 }
+                _fillColor.color = color;
             }
             // Cleared before the callback so a callback that starts another fade sees IsFading
             // false and its new coroutine is not overwritten.
