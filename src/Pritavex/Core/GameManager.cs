@@ -1818,6 +1818,11 @@ namespace Pritavex.Core
                     SwapPartyMember(i, i + 1);
                 }
             }
+            if (_saveData._currentLeader > partyIndex && _saveData._currentLeader < MAX_PARTY_HUMANS)
+            {
+                _saveData._currentLeader--;
+            }
+            _dirtyPcTransform = true;
         }
         public void SwapPartyMember(int a, int b)
         {
@@ -2629,9 +2634,12 @@ namespace Pritavex.Core
                 throw new NotImplementedException(item.GetType().FullName);
             }
 
-            // Throws when the item is not in the count cache. This happens for scrap the first
-            // time a stack is removed, since scrap is never counted.
-            RemoveItemCount(item);
+            // Scrap is counted only when it was loaded from a save, so an uncounted scrap stack
+            // is skipped here.
+            if (!(item is ItemScrapEntity) || _itemsOwned.ContainsKey(item.ItemId))
+            {
+                RemoveItemCount(item);
+            }
         }
 
         /// <summary>
