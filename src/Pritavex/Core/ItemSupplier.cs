@@ -248,6 +248,7 @@ namespace Pritavex.Core
                     if (lotRate < total2)
                     {
                         AddId(ref items, itemLotList[dropIndex].ItemId);
+                        total -= (int) itemLotList[dropIndex].LotRate;
                         itemLotList.RemoveAt(dropIndex);
                         break;
                     }
