@@ -47,7 +47,7 @@ namespace Pritavex.Core
             // Clear every image first so exactly one is active after the pick below.
             HideAllImages();
 
-            GameObject[] images = GameManager.Instance.IsNightTime ? _dayImages : _nightImages;
+            GameObject[] images = GameManager.Instance.IsNightTime ? _nightImages : _dayImages;
             // The upper bound is exclusive, so any element can be chosen; the chosen array must
             // hold at least one image.
             images[Random.Range(0, images.Length)].SetActive(true);
