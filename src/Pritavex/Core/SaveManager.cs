@@ -240,7 +240,14 @@ public class SaveManager : MonoBehaviour
 				{
 					yield return null;
 				}
-				SetReadFile(false);
+				try
+				{
+					SetReadFile(false);
+				}
+				catch (Exception exception)
+				{
+					Debug.LogException(exception);
+				}
 				yield return null;
 			}
 			else
