@@ -128,7 +128,7 @@ namespace Pritavex.Core
                 return -1;
             }
             ret = Search(ret, PAGE_CURRENT_TAG);
-            return int.Parse(ret);
+            return ret == null ? -1 : int.Parse(ret);
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace Pritavex.Core
             }
 
             ret = Search(ret, PAGE_LAST_TAG);
-            return int.Parse(ret);
+            return ret == null ? -1 : int.Parse(ret);
         }
 
         /// <summary>
@@ -353,8 +353,7 @@ namespace Pritavex.Core
             foreach (Match match in matchCollection)
             {
                 var value = match.Value.Substring(tag.Length + 2, match.Value.Length - (tag.Length + 3));
-                // Only the first matching tag is read; null is returned when none exists, which
-                // makes the page int.Parse calls throw.
+                // Only the first matching tag is read; null is returned when none exists.
                 return value;
             }
             return null;
