@@ -43,7 +43,13 @@ namespace Pritavex.DebugMenu
                 _baseColor = _effectList.transform.GetChild(0).Find("Image").GetComponent<Image>().color;
             }
 
-            PostProcessVolume volume = GameObject.FindWithTag("PostProcessingVolume").GetComponent<PostProcessVolume>();
+            GameObject volumeObject = GameObject.FindWithTag("PostProcessingVolume");
+            if (volumeObject == null)
+            {
+                return;
+            }
+
+            PostProcessVolume volume = volumeObject.GetComponent<PostProcessVolume>();
             if (volume == null)
             {
                 return;
@@ -121,6 +127,21 @@ namespace Pritavex.DebugMenu
                     {
                         // DestroyImmediate removes the child at once, so the childCount and
                         // indices read below already exclude it.
+                        MenuCursorTarget removed = child.GetComponent<MenuCursorTarget>();
+                        foreach (Transform other in _effectList.transform)
+                        {
+                            MenuCursorTarget target = other.GetComponent<MenuCursorTarget>();
+                            if (target.Up == removed)
+                            {
+                                target.Up = removed.Up;
+                            }
+
+                            if (target.Down == removed)
+                            {
+                                target.Down = removed.Down;
+                            }
+                        }
+
                         DestroyImmediate(child.gameObject);
                     }
                 }
@@ -306,7 +327,7 @@ namespace Pritavex.DebugMenu
             
             if (!_screenSpaceReflections.enabled.value)
             {
-                _screenSpaceReflections.enabled.value = true;
+                _screenSpaceReflections.enabled.Override(true);
                 txt.text = "Enabled: true";
             }
             else
