@@ -154,9 +154,14 @@ namespace Pritavex.DebugMenu
                 nullCursor.Left.Right = nullCursor;
             }
             nullCursor.OnFocus.AddListener(cursor2 =>{ OnFocusProtector(list, cursor2); });
-            // The NONE row reads the slot type from data[0], so it assumes the list has at least
-            // one item; with an empty category this handler would index past the end when decided.
-            nullCursor.OnDecide.AddListener(cursor2 =>{ OnDecideUnEquip(list, data[0].MasterData.Type); });
+            // The NONE row takes the slot type from the column it belongs to, so it also works
+            // when the category has no items.
+            var noneType = list == _protectorHeadList ? MmItemHumanProtector.ProtectorType.HEAD
+                : list == _protectorBodyList ? MmItemHumanProtector.ProtectorType.BODY
+                : list == _protectorArmList ? MmItemHumanProtector.ProtectorType.ARM
+                : list == _protectorFootList ? MmItemHumanProtector.ProtectorType.FOOT
+                : MmItemHumanProtector.ProtectorType.ACCE;
+            nullCursor.OnDecide.AddListener(cursor2 =>{ OnDecideUnEquip(list, noneType); });
             nullCursor.OnCancel.AddListener(cursor2 => { MenuCursor.Instance.MoveBack(); });
 
             foreach (var item in data)
