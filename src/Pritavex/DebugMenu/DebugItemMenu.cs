@@ -78,6 +78,10 @@ namespace Pritavex.DebugMenu
 			{
 				return;
 			}
+			if(_currentList == null || Singleton<MenuCursor>.Instance.Current.transform.parent != _currentList.transform)
+			{
+				return;
+			}
 			if(Input.GetButtonDown("Cursor Left"))
 			{
 				// Left jumps back 28 rows, so 28 rows make one column of the list. From row 30 the
@@ -86,8 +90,8 @@ namespace Pritavex.DebugMenu
 				int num = Singleton<MenuCursor>.Instance.Current.transform.GetSiblingIndex() - 28;
 				if(num > 0)
 				{
-					// _currentList is set only by OnFocusItem. Pressing left or right before an
-					// item row has been focused finds it null.
+					// _currentList is set only by OnFocusItem. Left and right are ignored unless
+					// the cursor is on a row of that list.
 					Singleton<MenuCursor>.Instance.Move(_currentList.transform.GetChild(num).GetComponent<MenuCursorTarget>());
 				}
 				else
