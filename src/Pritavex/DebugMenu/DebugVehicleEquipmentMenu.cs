@@ -172,7 +172,10 @@ namespace Pritavex.DebugMenu
 				});
 				component.OnDecide.AddListener(delegate(MenuCursorTarget cursor)
 				{
-					Singleton<MenuCursor>.Instance.MoveInto(this._itemList.transform.GetChild(0).GetComponent<MenuCursorTarget>());
+					if (this._itemList.transform.childCount > 0)
+					{
+						Singleton<MenuCursor>.Instance.MoveInto(this._itemList.transform.GetChild(0).GetComponent<MenuCursorTarget>());
+					}
 				});
 				component.OnCancel.AddListener(delegate(MenuCursorTarget cursor)
 				{
@@ -279,7 +282,7 @@ namespace Pritavex.DebugMenu
 		{
 			this.ClearItemList(this._itemList);
 			// A NONE mount takes no weapon, so its item list stays empty. The slot's OnDecide
-			// still moves into _itemList's first child, so it assumes that list has a row.
+			// moves into _itemList's first child only when that list has a row.
 			if (hallType == MmItemVehicleWeapon.VehicleWeaponType.NONE)
 			{
 				return;
