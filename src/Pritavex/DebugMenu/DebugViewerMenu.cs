@@ -922,9 +922,9 @@ namespace Pritavex.DebugMenu
 					// AddPartyMember appends, so the newcomer is swapped into the chosen slot.
 					// With 3 members and slot 1, the new member at index 2 is swapped with index
 					// 1.
-					if(_currentPcIndex != partyMembersAfter.Count - 1)
+					for (int i = partyMembersAfter.Count - 1; i > _currentPcIndex; i--)
 					{
-						GameManager.Instance.SwapPartyMember(partyMembersAfter.Count - 1, _currentPcIndex);
+						GameManager.Instance.SwapPartyMember(i, i - 1);
 					}
 				}
 
