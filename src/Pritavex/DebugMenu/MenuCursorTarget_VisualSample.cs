@@ -74,6 +74,7 @@ namespace Pritavex.DebugMenu
     public void OnDefocusProc(MenuCursorTarget sendor)
     {
       _image.color = _color;
+      _cursorMark.enabled = false;
     }
 
     /// <summary>
