@@ -111,8 +111,8 @@ namespace Pritavex
 								var prefab = info.prefabs[Q];
 								m_prefabDictionary[prefab.name].Add( prefab );
 							}
+							info.state = State.READY;
 						}
-						info.state = State.READY;
 						info.timeToRelease = 0f;//回収カウントリセット
 						break;//ループ脱出
 					}
@@ -203,7 +203,7 @@ namespace Pritavex
 		{
 			if ( !IsManaged( fxId ) || m_assetDictionary[fxId].state == State.RELEASING ) { yield break; }
 			var info = m_assetDictionary[fxId];
-			while ( info.state != State.READY ) {
+			while ( info.state != State.READY && info.state != State.FAILED ) {
 				yield return null;
 			}
 		}
