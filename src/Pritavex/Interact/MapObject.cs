@@ -173,6 +173,10 @@ namespace Pritavex.Interact
                     {
                         m_enable = false;
                     }
+                    else
+                    {
+                        m_opened = false;
+                    }
                 }
             }
             //消えていた場合
