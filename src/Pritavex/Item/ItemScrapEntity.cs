@@ -74,13 +74,13 @@ namespace Pritavex.Item
 
             var subId = itemId.Substring(0, index);
             // Underscores after the separator become decimal points, so "SCRAP_A__123_45" gives
-            // sub id "SCRAP_A" and weight 123.45. float.Parse uses the current culture.
+            // sub id "SCRAP_A" and weight 123.45. float.Parse uses the invariant culture.
             var weightString = itemId.Substring(index + 2).Replace("_", ".");
 
             instance._itemId = subId;
             // The entity id equals the sub id, so all scrap of one kind shares one entity id.
             instance._entityId = subId;
-            instance._weight = float.Parse(weightString);
+            instance._weight = float.Parse(weightString, System.Globalization.CultureInfo.InvariantCulture);
 
             return instance;
         }
