@@ -341,6 +341,9 @@ namespace Pritavex.Item
         {
             // Ammo is copied here because the base clone constructor does not copy it.
             _bulletCount = src._bulletCount;
+            _colorIndex = src._colorIndex;
+            _camouflagePaint = src._camouflagePaint;
+            _dirt = src._dirt;
         }
 
         /// <summary>
