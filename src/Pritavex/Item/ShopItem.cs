@@ -246,6 +246,7 @@ namespace Pritavex.Item
 						}
 					}
 					
+					if (itemInventory.Count < num) { throw new System.ArgumentOutOfRangeException(string.Format("item count is {0}", itemInventory.Count)); }
 					for (int m = 0; m < num; m++)
 					{
 						Singleton<GameManager>.Instance.AddGold(person_price);
