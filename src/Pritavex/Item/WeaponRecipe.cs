@@ -295,10 +295,14 @@ namespace Pritavex.Item
 
 				if (instance != null)
 				{
-					// The same instance is added num times, and it is the one returned.
+					// A separate instance is added for each of the num items, and the first one is returned.
 					for (int i = 0; i < num; i++)
 					{
-						Singleton<GameManager>.Instance.AddItemIntoInventory(instance);
+						Item.ItemEntityBase created = (i == 0) ? instance : CreateSingle(recipe.WeaponId, rarity);
+						if (created != null)
+						{
+							Singleton<GameManager>.Instance.AddItemIntoInventory(created);
+						}
 					}
 				}
 			}
@@ -306,6 +310,17 @@ namespace Pritavex.Item
 			return instance;
 		}
         
+		private static Item.ItemEntityBase CreateSingle(string weaponId, int rarity)
+		{
+			int min = (rarity == -1) ? 0 : rarity;
+			int max = (rarity == -1) ? 4 : rarity;
+			if (Core.Singleton<MasterManager>.Instance.ItemVehicleWeapons.Dict.ContainsKey(weaponId))
+			{
+				return ItemVehicleWeaponEntity.Create(weaponId, min, max);
+			}
+			return ItemVehicleEngineEntity.Create(weaponId, min, max);
+		}
+
 		private static bool IsOwner(ItemEntityBase itemEntity)
 		{
 			bool flag = false;
