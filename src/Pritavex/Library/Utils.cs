@@ -641,7 +641,7 @@ namespace Pritavex.Library
                     num2 -= 360f;
                     num1 += radiusStep;
                 }
-            } while ((double) num1 <= (double) radiusMax || (double) num1 <= 200.0);
+            } while ((double) num1 <= (double) radiusMax);
 
             // Without strict, the nearest reachable spot beyond the path limit is used when no
             // spot within it was free.
