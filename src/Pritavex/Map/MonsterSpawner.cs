@@ -234,7 +234,7 @@ namespace Pritavex.Map
 						{
 							var v = Random.insideUnitCircle * _homeRadius;
 							nextPos = transform.position + new Vector3(v.x,
-									transform.position.y + Random.value * brain.Movement.Radius, v.y);
+									Random.value * brain.Movement.Radius, v.y);
 							dup = !CheckDuplicated(brain, nextPos, brain.Movement.Radius);
 							if (dup && ++z > 10)
 							{
@@ -559,7 +559,7 @@ namespace Pritavex.Map
 				NavMeshHit hit;
 				if (NavMesh.SamplePosition(position, out hit, findFrom, layerMask))
 				{   // navmesh上に座標が見つかった
-					pos = position;
+					pos = hit.position;
 					if (CheckDuplicated(brain, pos, brain.Movement.Radius) == false)
 					{
 						// 重複したので指定位置を外して生成し直す
