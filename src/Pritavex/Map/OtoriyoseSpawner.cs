@@ -72,8 +72,9 @@ namespace Pritavex.Map {
 				} );
 			}
 			catch( ArgumentException ) {
-				// An ArgumentException from entity creation ends the wait, but WaitForSpawned
-				// keeps waiting since the target flag stays unset.
+				// An ArgumentException from entity creation ends the wait, and WaitForSpawned
+				// completes and reports null.
+				_spawnedOtoriyoseTarget = true;
 				done = true;
 			}
 
