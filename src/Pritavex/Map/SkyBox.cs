@@ -105,7 +105,7 @@ namespace Pritavex.Map {
 			}
 
 			//使われていた場合は開放する
-			if( null != m_mtl ) m_mtl = null;
+			if( null != m_mtl ) { Destroy( m_mtl ); m_mtl = null; }
 
 			// 遷移用スカイボックスを作成
 			if( m_mtl == null ) {
