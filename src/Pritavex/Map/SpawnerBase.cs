@@ -200,6 +200,15 @@ namespace Pritavex.Map {
 		/// despawned by this spawner.
 		/// </summary>
 		private void OnDisable() {
+			// Unity stops this spawner's coroutines here, so the shared slot and spawn state are
+			// released to let other spawners continue and this one spawn again when re-enabled.
+			if (_doSpawnCoroutine != null) {
+				_doSpawnCoroutine = null;
+				_spawned = false;
+			}
+			if (s_spawning == this) {
+				s_spawning = null;
+			}
 			_spawnedObjects.Clear();
 		}
 
