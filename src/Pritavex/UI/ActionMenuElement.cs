@@ -74,7 +74,7 @@ public class ActionMenuElement : MenuElementBase
                 _slash_focus.text   = "/";
             }
 
-            if (_publicName_defocus != null)
+            if (_maxCount_defocus != null)
             {
                 _maxCount_defocus.text	= maxCount;
                 _maxCount_focus.text	= maxCount;
