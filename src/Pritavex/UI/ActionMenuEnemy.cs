@@ -816,11 +816,29 @@ namespace Pritavex.UI
                             }
                             else if (((SkillEntity)_info.data1).MasterData.SkillId == "FIRE_ALL" || ((SkillEntity)_info.data1).MasterData.SkillId == "MOBILE_STORM")
                             {
-                                weaponData = GetLowRangeWeapon().MasterData;
+                                ItemVehicleWeaponEntity lowRangeWeapon = GetLowRangeWeapon();
+                                if (lowRangeWeapon != null)
+                                {
+                                    weaponData = lowRangeWeapon.MasterData;
+                                }
                             }
                             else if (UiUtils.IsHumanWeaponNeedSkill(((SkillEntity)_info.data1).MasterData.SkillId))
                             {
-                                weaponData = GetLowRangeHumanWeapon().MasterData;
+                                ItemHumanWeaponEntity lowRangeHumanWeapon = GetLowRangeHumanWeapon();
+                                if (lowRangeHumanWeapon != null)
+                                {
+                                    weaponData = lowRangeHumanWeapon.MasterData;
+                                }
+                                else
+                                {
+                                    foreach (Param param in MasterManager.Instance.ItemHumanWeapons.List)
+                                    {
+                                        if (param.ItemId == "HUMAN_WEAPON_SUDE")
+                                        {
+                                            weaponData = param;
+                                        }
+                                    }
+                                }
                             }
                             else if (((SkillEntity)_info.data1).MasterData.SkillId == "SMOKE_BOMB")
                             {
