@@ -272,6 +272,7 @@ namespace Pritavex.UI
 			case TargetType.PARTY_ALL:
 			case TargetType.PARTY_WALKING_ALL:
 				// Every party member becomes a target, with the user as the selected target.
+				_info.actionCharacter = ReferenceHelper.Get(Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity).gameObject, true, true);
 				_info.selectTarget = ReferenceHelper.Get(Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity).gameObject, true, true);
 				_info.decidedTargets = new List<ReferenceHelper>();
 				{
