@@ -304,11 +304,11 @@ namespace Pritavex.UI
 			}
 
 			// This unlock only runs if something set the lock flag. Closing otherwise leaves
-			// player control untouched.
+			// menu cursor input untouched.
 			if (_lockingUserInput)
 			{
 				_lockingUserInput = false;
-				Singleton<GameManager>.Instance.UnlockPlayerControl();
+				Singleton<MenuCursor>.Instance.UnlockUserInput();
 			}
 
 			//TacticsCommandなどから来ている場合に解除。コントローラ操作時にコマンドをとばされてしまうので、連続入力を受け入れるように
