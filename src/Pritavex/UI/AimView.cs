@@ -78,7 +78,7 @@ namespace Pritavex.UI
 			var givenVehicle = vehicle.GetEntity();
 			ItemVehicleWeaponEntity givenWeapon = null;
 			// Contactables are disabled before the weapon check, so the FORCE_CANCELED path
-			// returns with them still disabled and _isOpened still true.
+			// enables them again and clears _isOpened before returning.
 			ContactableBase.DisableAll();
 			if (decidedWeapon != null) {
 				givenWeapon = decidedWeapon;
@@ -95,6 +95,8 @@ namespace Pritavex.UI
 			// 武器が無い場合は強制キャンセル
 			if (_activeWeapon == null) {
 				callback.Invoke(null, Sequence.FORCE_CANCELED);
+				_isOpened = false;
+				ContactableBase.EnableAll();
 				return;
 			}
 
