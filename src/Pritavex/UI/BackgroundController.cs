@@ -17,6 +17,7 @@ namespace Pritavex.UI
         Texture _texture = null;
         string _lastResourceName = null;
         Sprite _lastSprite = null;
+        int _showRequests = 0;
 
         /// <summary>
         /// The singleton registers in base.Awake before the object is deactivated, so Instance is
@@ -35,6 +36,7 @@ namespace Pritavex.UI
         /// <param name="completed">背景画像が表示されたときのコールバック</param>
         public void Show(string resourceName, UnityAction completed)
         {
+            _showRequests++;
             gameObject.SetActive(true);
 
             var state = _animator.GetCurrentAnimatorStateInfo(0);
@@ -66,11 +68,14 @@ namespace Pritavex.UI
         public void Hide(UnityAction completed)
         {
             // The object must be active for its coroutines to run; it is deactivated again only
-            // after completed has been called.
+            // after completed has been called, and only if no Show was requested meanwhile.
             gameObject.SetActive(true);
+            var requests = _showRequests;
             StartCoroutine(StartHide(() => {
                 completed?.Invoke();
-                gameObject.SetActive(false);
+                if (requests == _showRequests) {
+                    gameObject.SetActive(false);
+                }
             }));
         }
 
