@@ -42,6 +42,8 @@ namespace Pritavex.UI
 			{
 				_image.gameObject.SetActive( false);
 
+				_lastImageId = spriteId;
+
 				completed?.Invoke( true);
 			}
 			else
