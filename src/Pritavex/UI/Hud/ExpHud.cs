@@ -224,9 +224,9 @@ namespace Pritavex.UI.Hud
 				}
 				else
 				{
-					// A zero lap count gives 0/0; Mathf.Clamp returns NaN unchanged, so no
+					// A zero lap count would give 0/0, so the gauge value stays at zero and no
 					// level-up fires in that case.
-					getGaugeValue = Mathf.Clamp(time / duration * _gaugeLapCount, 0f, _gaugeLapCount);
+					getGaugeValue = duration > 0f ? Mathf.Clamp(time / duration * _gaugeLapCount, 0f, _gaugeLapCount) : 0f;
 
 					// Each crossing of an integer boundary past the start fires exactly one
 					// LevelUp, which advances the next boundary.
