@@ -141,8 +141,13 @@ namespace Pritavex.UI
             if (this._sortList.Count > 0)
             {
                 // Reapplies the sort type at the saved _sortCount, so a list built again keeps the
-                // sort the player last cycled to. _sortCount is not reset here, so it must still
-                // be a valid index into _sortList.
+                // sort the player last cycled to. A _sortCount that no longer indexes _sortList
+                // falls back to the first sort type.
+                if (this._sortCount >= this._sortList.Count)
+                {
+                    this._sortCount = 0;
+                }
+
                 this.SetSortType(this._sortList[this._sortCount]);
             }
 
@@ -534,9 +539,8 @@ namespace Pritavex.UI
                 this._nowPage = this.GetNowPage(this._cursorPosition, this._listFactorMaxCount);
                 this._cursorPosition =
                     this.GetCursorPosition(this._cursorPosition, this._nowPage, this._listFactorMaxCount);
-                // The test uses > rather than >=, so a row equal to the row count still passes
-                // through and the Move below would throw.
-                if (this._cursorPosition > this._listFactorObject.Count)
+                // A row at or past the number of built rows clamps to the last built row.
+                if (this._cursorPosition >= this._listFactorObject.Count)
                 {
                     this._cursorPosition = this._listFactorObject.Count - 1;
                 }
