@@ -1258,6 +1258,10 @@ namespace Pritavex.UI.MainMenu
         {
             if (_instanceGameObject != null)
             {
+                if (_instance != null)
+                {
+                    _instance._nowLoading = false;
+                }
                 _instanceGameObject.SetActive(value: false);
             }
         }
