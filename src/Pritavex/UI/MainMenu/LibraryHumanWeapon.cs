@@ -444,6 +444,10 @@ namespace Pritavex.UI.MainMenu
             }
 
             GameObject modelObject = _menuRendeHuman.GetModel();
+            if (modelObject == null)
+            {
+                return;
+            }
 
             HumanBrain brain = modelObject.GetComponent<HumanBrain>();
 
