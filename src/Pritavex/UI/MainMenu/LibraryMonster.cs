@@ -542,7 +542,7 @@ namespace Pritavex.UI.MainMenu
       // In drop-item mode, choosing a monster does nothing, so the list is view-only.
       if (this._dropItemTarget != "")
         return;
-      string id1 = this._listBio[id].masterData.EnemyId;
+      string id1 = this._listBio[id].masterData?.EnemyId;
       this.CallBackMonsterID(id1, this._listBio[id].openFlag);
     }
 
@@ -571,7 +571,7 @@ namespace Pritavex.UI.MainMenu
     {
       if (this._dropItemTarget != "")
         return;
-      string id1 = this._listMachine[id].masterData.EnemyId;
+      string id1 = this._listMachine[id].masterData?.EnemyId;
       this.CallBackMonsterID(id1, this._listMachine[id].openFlag);
     }
 
@@ -598,7 +598,7 @@ namespace Pritavex.UI.MainMenu
     {
       if (this._dropItemTarget != "")
         return;
-      string id1 = this._listCyber[id].masterData.EnemyId;
+      string id1 = this._listCyber[id].masterData?.EnemyId;
       this.CallBackMonsterID(id1, this._listCyber[id].openFlag);
     }
 
@@ -625,7 +625,7 @@ namespace Pritavex.UI.MainMenu
     {
       if (this._dropItemTarget != "")
         return;
-      string id1 = this._listSons[id].masterData.EnemyId;
+      string id1 = this._listSons[id].masterData?.EnemyId;
       this.CallBackMonsterID(id1, this._listSons[id].openFlag);
     }
 
@@ -652,7 +652,7 @@ namespace Pritavex.UI.MainMenu
     {
       if (this._dropItemTarget != "")
         return;
-      string id1 = this._listWanted[id].masterData.EnemyId;
+      string id1 = this._listWanted[id].masterData?.EnemyId;
       this.CallBackMonsterID(id1, this._listWanted[id].openFlag);
     }
 
