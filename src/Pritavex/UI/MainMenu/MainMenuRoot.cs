@@ -157,6 +157,10 @@ namespace Pritavex.UI.MainMenu
 
         private void ChangeTab(bool isNext)
         {
+            if (_currentMenu == null)
+            {
+                return;
+            }
             // 次のタブ
             int index = isNext ? (int)(_currentMenuTab + 1) : (int)(_currentMenuTab - 1);
             // Tabs wrap around: after Data comes Status, and before Status comes Data.
