@@ -748,6 +748,11 @@ namespace Pritavex.UI.MainMenu
 
             //チェックポイントのリストを作る
             MakeCheckPointList();
+            if (_checkPointListData.Count == 0)
+            {
+                _listGroup.Open(_lastSelect);
+                return;
+            }
 
             //タイトルバーにクエスト名を表示する
             _textQuestTitle.text = _questListData[id].questName;
@@ -775,6 +780,11 @@ namespace Pritavex.UI.MainMenu
 
             //チェックポイントのリストを作る
             MakeCheckPointList();
+            if (_checkPointListData.Count == 0)
+            {
+                _listGroup.Open(_lastSelect);
+                return;
+            }
 
             //タイトルバーにクエスト名を表示する
             _textQuestTitle.text = _questListDataSub[id].questName;
@@ -803,6 +813,11 @@ namespace Pritavex.UI.MainMenu
 
             //チェックポイントのリストを作る
             MakeCheckPointList();
+            if (_checkPointListData.Count == 0)
+            {
+                _listGroup.Open(_lastSelect);
+                return;
+            }
 
             //タイトルバーにクエスト名を表示する
             _textQuestTitle.text = _questListDataMini[id].questName;
@@ -823,9 +838,8 @@ namespace Pritavex.UI.MainMenu
             //もしチェックポイントが何もなかったらリストを作らない
             if (_checkPointListData.Count == 0)
             {
-                // Returns without activating the checkpoint list. The caller has already hidden
-                // the quest list and will hide the tabs, so no list is shown until the screen is
-                // rebuilt.
+                // Returns without activating the checkpoint list. The caller reopens the quest
+                // list tab in that case.
                 return;
             }
 
