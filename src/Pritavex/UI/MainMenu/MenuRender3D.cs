@@ -23,6 +23,8 @@ namespace Pritavex.UI.MainMenu
 
         private GameObject _lastModel;
 
+        private int _createPhotographCount = 0;
+
         private void Awake()
         {
             // The prefab must carry a Photograph3D component and a direct child named "Camera".
@@ -52,6 +54,7 @@ namespace Pritavex.UI.MainMenu
 
         protected IEnumerator CreatePhotograph(GameObject model, Vector3 CreatePos, int SetFov = -1)
         {
+            int createId = ++_createPhotographCount;
             _finishCreatePhotograph = false;
 
             if (_lastModel != null)
@@ -66,6 +69,15 @@ namespace Pritavex.UI.MainMenu
                 yield return null;
             }
 
+            if (createId != _createPhotographCount)
+            {
+                if (model != null)
+                {
+                    Destroy(model);
+                }
+                yield break;
+            }
+
             _lastModel = model;
 
             GameObject cameraObject = _targetRoot.transform.Find("Camera").gameObject;
@@ -78,6 +90,8 @@ namespace Pritavex.UI.MainMenu
 
             yield return null;
 
+            if (createId != _createPhotographCount) yield break;
+
             // A field of view of zero or below, including the default -1, keeps the camera's
             // current value.
             if ( SetFov > 0)
@@ -89,6 +103,8 @@ namespace Pritavex.UI.MainMenu
 
             yield return null;
 
+            if (createId != _createPhotographCount) yield break;
+
             // A null model still re-enables the camera. The texture then shows the empty stage and
             // _lastModel stays null.
             if (model != null)
@@ -99,6 +115,8 @@ namespace Pritavex.UI.MainMenu
 
             yield return null;
 
+            if (createId != _createPhotographCount) yield break;
+
             cameraComponent.enabled = true;
             cameraObject.SetActive(true);
 
@@ -107,6 +125,8 @@ namespace Pritavex.UI.MainMenu
 
             // Polled through IsFnishCreatePhotograph; it is false from the start of a build until
             // the camera is back on.
+            if (createId != _createPhotographCount) yield break;
+
             _finishCreatePhotograph = true;
         }
 
