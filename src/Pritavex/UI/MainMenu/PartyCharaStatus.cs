@@ -253,7 +253,11 @@ namespace Pritavex.UI.MainMenu
 
 		public void UpdateVehicleName()
 		{
-			this._vehicleName.text = this._vehicleName.text;
+			var vehicle = this._humanEntity != null ? this._humanEntity.GetLastVehicle() : null;
+			if (vehicle != null)
+			{
+				this._vehicleName.text = vehicle.VehicleName;
+			}
 		}
 	}
 }
