@@ -410,14 +410,15 @@ namespace Pritavex.UI.MainMenu
             // Wraps backwards. From index 0 it goes to the last member, Count - 1.
             if (_targetCharaIndex < 0) { _targetCharaIndex = humanEntitys.Count - 1; }
                   ChangeTargetMember();
-            // The existing sheet is retargeted to the new member using the tree name of the
-            // category loaded last.
-            if (_skillTreeSheet != null) { _skillTreeSheet.SetTargetHuman(_humanEntity, _skillTreeName); }
 
                   SetSkillMenuData(_humanEntity.PcId);
+            // The existing sheet is retargeted to the new member when that member has the tree of
+            // the category loaded last. Otherwise the sheet is loaded again for the new list.
+            bool keepSheet = RetargetSkillSheet();
 
                   // _lastFocusIndex carries over to the rebuilt list of the new member.
                   InitializeSkillList(true);
+            if (!keepSheet) { FocusSkill(_lastFocusIndex); }
         }
                    
         void ChangeTargetMemberNext()
@@ -428,11 +429,29 @@ namespace Pritavex.UI.MainMenu
             // members.
             if (humanEntitys.Count == _targetCharaIndex) { _targetCharaIndex = 0; }                                   
                   ChangeTargetMember();
-            if (_skillTreeSheet != null) { _skillTreeSheet.SetTargetHuman(_humanEntity, _skillTreeName); }    
                   
                   SetSkillMenuData(_humanEntity.PcId);
+            bool keepSheet = RetargetSkillSheet();
 
                   InitializeSkillList(true);
+            if (!keepSheet) { FocusSkill(_lastFocusIndex); }
+        }
+
+        /// <summary>
+        /// Keeps the loaded sheet for the new member when the focused category has the same tree.
+        /// Returns false when the sheet has to be loaded again.
+        /// </summary>
+        private bool RetargetSkillSheet()
+        {
+            if (_skillTreeSheet == null) { return true; }
+            if (_lastFocusIndex < listSkillTreeData.Count
+                && GetMasterUseTreeName(_humanEntity.PcId, listSkillTreeData[_lastFocusIndex].type) == _skillTreeName)
+            {
+                _skillTreeSheet.SetTargetHuman(_humanEntity, _skillTreeName);
+                return true;
+            }
+            if (_lastFocusIndex >= listSkillTreeData.Count) { _lastFocusIndex = listSkillTreeData.Count - 1; }
+            return false;
         }
 
         /// <summary>
