@@ -268,8 +268,8 @@ namespace Pritavex.UI.MainMenu
             else
                 point = _humanEntity.SkillPoint;
 
-            // A skill not yet learned is checked only for the first rank's cost and its
-            // prerequisites; its required level is not checked here.
+            // A skill not yet learned is checked for the first rank's cost, its prerequisites
+            // and its required level.
             if (learnedSkills == null)//未習得の時の処理
             {
                 if (point < reqPoints[0])
@@ -282,6 +282,10 @@ namespace Pritavex.UI.MainMenu
                 else if (!IsPrecondition(learnedSkillList, selectSkillNode, _skillID))
                 {
                     OpenUnderPreconditionDialog();
+                }
+                else if (reqLevels.Count > 0 && reqLevels[0] > _humanEntity.Level)//必要レベル足りているかチェック
+                {
+                    OpenUnderLevelDialog();
                 }
                 else
                 {
