@@ -568,9 +568,10 @@ namespace Pritavex.UI.MainMenu
             else
             {
                 // Closing a mount is previewed as removing the weapon at that index, together with
-                // the weight change for closing the mount. The result is only stored in
-                // _afterVehicle.
+                // the weight change for closing the mount. The result is stored in
+                // _afterVehicle and then drawn as a comparison.
                 UpdateParameterRemoveItem(ItemType.WEAPON, index, 0, flg);
+                ComparisonParameter(_afterVehicle);
             }
 
             return IsOverloadCapacity(true);
@@ -602,6 +603,7 @@ namespace Pritavex.UI.MainMenu
                 // Closing a socket is previewed as removing the chip there, together with the
                 // defence change for closing the socket.
                 UpdateParameterRemoveItem(ItemType.CHIP, index, 0, 0, flg);
+                ComparisonParameter(_afterVehicle);
             }
             return IsOverloadCapacity(true);
         }
