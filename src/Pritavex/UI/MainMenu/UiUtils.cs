@@ -78,12 +78,12 @@ namespace Pritavex.UI.MainMenu
         public static Color GetTextColor(ColorType type)
         {
             Dictionary<ColorType, Color> table = new Dictionary<ColorType, Color>();
-            table.Add(ColorType.NORMAL, new Color(255f, 255f, 255f));
-            table.Add(ColorType.GRAY, new Color(170f, 170f, 170f));
-            table.Add(ColorType.RED, new Color(255f, 141f, 141f));
-            table.Add(ColorType.ORANGE, new Color(255f, 160f, 0f));
-            table.Add(ColorType.YELLOW, new Color(139f, 176f, 0f));
-            table.Add(ColorType.BLUE, new Color(124f, 242f, 255f));
+            table.Add(ColorType.NORMAL, new Color(255f / 255f, 255f / 255f, 255f / 255f));
+            table.Add(ColorType.GRAY, new Color(170f / 255f, 170f / 255f, 170f / 255f));
+            table.Add(ColorType.RED, new Color(255f / 255f, 141f / 255f, 141f / 255f));
+            table.Add(ColorType.ORANGE, new Color(255f / 255f, 160f / 255f, 0f));
+            table.Add(ColorType.YELLOW, new Color(139f / 255f, 176f / 255f, 0f));
+            table.Add(ColorType.BLUE, new Color(124f / 255f, 242f / 255f, 255f / 255f));
             return table[type];
         }
 
@@ -326,8 +326,8 @@ namespace Pritavex.UI.MainMenu
             IEnumerable<ItemEntityBase> result = new List<ItemEntityBase>();
 
             // Both checks are off, so both flags must be true to pass, which is why only
-            // false/false is used here. The result is every human weapon.
-            result = GetInventoryHumanWeapon(false, false, false, false);
+            // true/true is used here. The result is every human weapon.
+            result = GetInventoryHumanWeapon(true, true, false, false);
 
             if (removeDeuplicate)
             {
@@ -1059,7 +1059,7 @@ namespace Pritavex.UI.MainMenu
                             Debug.LogWarning("必要武器数：" + rushWeaponCount);
 
                             // rushWeaponCount 以上はみでてはならない
-                            if (i < rushWeaponCount)
+                            if (chipableWeapons[i] < rushWeaponCount)
                             {
                                 int target = chipableWeapons[i];
 
