@@ -422,6 +422,7 @@ namespace Pritavex.UI.MainMenu
 				this._vehicleEntity.ColorIndex = this._vehicleEntity.MasterData.DefaultColor;
 				this._defaultChange = this._vehicleEntity.ColorIndex;
 			}
+			this._listVehicleParam[this._choiceID].colorIndexBackup = this._defaultChange;
 			// Rebuilds the model through SetUpParameter rather than RepaintVehicleModel, unlike
 			// the other color paths.
 			this._vehicleData.SetUpParameter(this._vehicleEntity, true, false);
