@@ -1527,9 +1527,9 @@ namespace Pritavex.UI.MainMenu
 			}
 			else
 			{
-				// Here the chip is removed at once, before the price and confirmation dialog, so
-				// choosing No on that dialog does not put the chip back.
-				UnequipThreeSocketChip(_targetThreeSocketChipEntity);
+				// Here too the chip removal is only reserved; ApplyCustom removes it after the
+				// price and confirmation dialog is accepted.
+				_reserveUneqipChip = true;
 				ChangeStep(CustomStep.OPEN_DIALOG);
 			}
 		}
