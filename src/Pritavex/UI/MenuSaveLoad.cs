@@ -179,6 +179,7 @@ namespace Pritavex.UI
             m_isSave = isSave;
 
             m_now_y = m_destination_y = m_default_y;
+            m_DrawLine = 0;
 
 
             int saveTotal = 0;
