@@ -39,7 +39,7 @@ namespace Pritavex.UI
 		/// <param name="callBack">_callBackIn</param>
 		public void StartIn(Callback callBack = null)
         {
-            if (!gameObject.activeSelf)
+            if (!gameObject.activeInHierarchy)
             {
                 return;
             }
@@ -68,7 +68,7 @@ namespace Pritavex.UI
         /// <param name="callBack">_callBackOut</param>
         public void StartOut(Callback callBack = null)
         {
-            if (!gameObject.activeSelf)
+            if (!gameObject.activeInHierarchy)
             {
                 return;
             }
@@ -125,6 +125,27 @@ namespace Pritavex.UI
             if (_callBackOut != null)           // コールバック呼び出し
             {
                 _callBackOut();
+            }
+        }
+
+        private void OnDisable()
+        {
+            StopAllCoroutines();
+            if (!_finishSlideIn)
+            {
+                _finishSlideIn = true;
+                if (_callBackIn != null)
+                {
+                    _callBackIn();
+                }
+            }
+            if (!_finishSlideOut)
+            {
+                _finishSlideOut = true;
+                if (_callBackOut != null)
+                {
+                    _callBackOut();
+                }
             }
         }
 
