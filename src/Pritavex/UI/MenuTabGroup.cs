@@ -33,6 +33,11 @@ namespace Pritavex.UI
             }
         }
 
+        private void OnEnable()
+        {
+            _inputSafeFrame = 0;
+        }
+
         void Update()
         {
             if (_members.Count > 0)
