@@ -24,6 +24,8 @@ namespace Pritavex.UI {
 		private MenuCursorTarget _okCursorTarget = null;
 		// カーソル移動処理を行うか
 		private bool _cursor_enable = false;
+		// 終了処理済みか
+		private bool _closed = false;
 
 		static State _state = State.None;
 
@@ -35,10 +37,13 @@ namespace Pritavex.UI {
 
 		/// <summary>
 		/// OnDecide calls this directly to close, so cursor restoration and the Done state happen
-		/// before Unity destroys the object; restoration runs again if Unity later fires OnDestroy
-		/// itself.
+		/// before Unity destroys the object; a later OnDestroy fired by Unity itself does nothing.
 		/// </summary>
 		void OnDestroy() {
+			if (_closed) {
+				return;
+			}
+			_closed = true;
 			if (_cursor_enable) {
 				Singleton<MenuCursor>.Instance.MoveHistoryPop();
 				Singleton<MenuCursor>.Instance.MoveBack();
