@@ -125,7 +125,7 @@ namespace Pritavex.UI
 
             // A subclass can veto the marker by returning false. The object is then destroyed and
             // never listed, and LateUpdate keeps it hidden.
-            if (OnInitialize(_questGuide, _checkPoint))
+            if (OnInitialize(questGuide, checkPoint))
             {
                 _initialized = true;
             }
