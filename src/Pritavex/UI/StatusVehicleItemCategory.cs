@@ -104,9 +104,8 @@ namespace Pritavex.UI
                 else {
                     (this._elements[j] as MainMenuItemElement).HideIcon();
                 }
-                if ((this._isCountView == true)) {
-                    // Count view reads itemEntityBase without a null check, so an empty slot
-                    // throws here.
+                if ((this._isCountView == true && itemEntityBase != null)) {
+                    // Count view only reads filled slots; an empty slot hides the count.
                     float itemCount = GameManager.Instance.GetItemCount(itemEntityBase.ItemId);
                     string countString = itemEntityBase.GetCountString((float)(itemCount));
                     (this._elements[j] as MainMenuItemElement).ShowCount(countString);
