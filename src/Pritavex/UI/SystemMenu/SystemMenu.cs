@@ -94,6 +94,9 @@ namespace Pritavex.UI.SystemMenu
 
     private ButtonGuideType _currentButtonGuideType;
 
+    private bool _controllerImagePS4Active;
+    private bool _controllerImageNintendoSwitchActive;
+
     /**************************************/
 
     [SerializeField] private MenuCursorTarget _quitGameDummy;
@@ -145,6 +148,9 @@ namespace Pritavex.UI.SystemMenu
       _allOptionMenuList.Add(_optionController);
 
       _returnToTitle = false;
+
+      _controllerImagePS4Active = _optionControllerImagePS4.activeSelf;
+      _controllerImageNintendoSwitchActive = _optionControllerImageNintendoSwitch.activeSelf;
 
       MenuIn();
 
@@ -421,6 +427,8 @@ namespace Pritavex.UI.SystemMenu
     public void OnOption_Controller()
     {
       ChangeMenu_Option(_optionController);
+      _optionControllerImagePS4.SetActive(_controllerImagePS4Active);
+      _optionControllerImageNintendoSwitch.SetActive(_controllerImageNintendoSwitchActive);
     }
 
     public void OnOption_QuitGame()
