@@ -15,6 +15,9 @@ namespace Pritavex.UI
         // 非表示のリクエスト数
         private int _hideRequestCount;
 
+        // 隠す前に表示されていたか
+        private bool _wasVisibleBeforeHide;
+
         /// <summary>
         /// 開
         /// </summary>
@@ -23,6 +26,7 @@ namespace Pritavex.UI
             // The text is looked up again on each open, so it follows the current language.
             _cautionText.text = TextUtils.GetMessage("ui_popup_Not_Runnable");
             _cautionPanel.SetActive(true);
+            _wasVisibleBeforeHide = true;
         }
 
         /// <summary>
@@ -30,6 +34,7 @@ namespace Pritavex.UI
         /// </summary>
         public void Close()
         {
+            _wasVisibleBeforeHide = false;
             _cautionPanel.SetActive(false);
         }
 
@@ -47,6 +52,10 @@ namespace Pritavex.UI
         public void RequestHide()
         {
             _hideRequestCount++;
+            if (_hideRequestCount == 1)
+            {
+                _wasVisibleBeforeHide = _cautionPanel.activeSelf;
+            }
             // This is always true after the increment, so every request hides the panel.
             if (_hideRequestCount > 0)
             {
@@ -63,9 +72,9 @@ namespace Pritavex.UI
             if (_hideRequestCount <= 0)
             {
                 // The count is clamped at zero so an extra release cannot push it negative.
-                // Releasing shows the panel even if Close had hidden it.
+                // Releasing shows the panel only if it was open and not closed in the meantime.
                 _hideRequestCount = 0;
-                SetVisible(true);
+                SetVisible(_wasVisibleBeforeHide);
             }
         }
 
