@@ -46,7 +46,8 @@ namespace Pritavex.UI
         }
         private IEnumerator DlayClose() {
             this._finishResult = true;
-            // The wait is never reset, so after one close a reused panel closes on its next frame.
+            // The wait starts from zero on every close, so a reused panel waits the full delay again.
+            this._waitTime = 0f;
             // Unscaled time keeps counting while the game is paused.
             while (this._waitTime < 2.0) {
                 this._waitTime += Time.unscaledDeltaTime;
