@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -62,6 +63,18 @@ namespace Game.Tests
 			source.Rush = true;
 			source.RushPercent = 150f;
 			Assert.Equal(22, (int)source.GetRegularDamage());
+		}
+
+		[Fact]
+		public void ClearingTheBuffsDropsTheirBadConditions()
+		{
+			var run = AtTheTitle();
+			dynamic spitter = run.Call("Dogs.Character.CharacterEntity", "CreateAsEnemy", "EC00002");
+			spitter.AddBuff("BF_DOT_POISON_EC", false);
+			Assert.Equal("POISON", string.Join(",", ((System.Collections.IEnumerable)spitter.GetBadCondition()).Cast<object>()));
+			spitter.ClearBuffs();
+			Assert.Empty((System.Collections.IEnumerable)spitter.Buffs);
+			Assert.Empty((System.Collections.IEnumerable)spitter.GetBadCondition());
 		}
 	}
 }
