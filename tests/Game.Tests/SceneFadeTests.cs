@@ -51,6 +51,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FadeOutCalledDuringAFadeInEndsBlack()
+		{
+			Clear();
+			SceneFadeManager.FadeOut(-1f);
+			EngineHost.Step();
+			SceneFadeManager.FadeIn(1f);
+			EngineHost.Run(20);
+			SceneFadeManager.FadeOut(0.25f);
+			Assert.True(EngineHost.RunUntil(() => !SceneFadeManager.IsFading(), 60));
+			Assert.True(SceneFadeManager.IsBlackOut());
+			Assert.True(Canvas().GetComponent<Canvas>().enabled);
+			Assert.Equal(Color.black, Canvas().Find("ImageFade").GetComponent<Image>().color);
+		}
+
+		[Fact]
 		public void LoadingScreenShowsOnlyAfterTheScreenStaysBlackLongerThanTheWaitAndGoesWithTheFadeIn()
 		{
 			Clear();
