@@ -228,13 +228,13 @@ namespace Dogs.Character.Movement
             // The random point can lie above or below the mesh, so it is snapped to the nearest
             // mesh point within radius.
             NavMeshHit hit;    // 네비메시 위치 
-            Vector3 finalPosition = Vector3.zero;
+            Vector3 finalPosition = pos;
             // Area mask 1 samples the first navigation area only.
             if (UnityEngine.AI.NavMesh.SamplePosition(randomDirection, out hit, radius, 1))
             {
                 finalPosition = hit.position;
             }
-            // This returns Vector3.zero when no mesh point lies within radius.
+            // This returns the center when no mesh point lies within radius.
             return finalPosition;
         }
     }
