@@ -428,6 +428,21 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => enemy.GetEntity().Hp < hp, 1200));
 		}
 
+		// The member's buggy parked 10 m off: its near exit point is 8 m from the member, within the ride limit (15 m).
+		[Fact]
+		public void AVehicleParkedWithinTheRideLimitCanBeRidden()
+		{
+			OnTheField();
+			var member = GameManager.Instance.GetPartyMenber(0);
+			var buggy = VehicleEntity.Create("CHASSIS_BUGGY_010", "CHASSIS_BUGGY_010", true);
+			buggy.LastPosition = member.LastPosition + new Vector3(10, 0, 0);
+			member.ChangeVehicleAssociation(buggy.EntityId);
+			bool spawned = false;
+			GameManager.Instance.InstantiateVehicle(buggy, b => spawned = true);
+			Assert.True(EngineHost.RunUntil(() => spawned, 300));
+			Assert.True(member.CanRide);
+		}
+
 		// By buttons after the departure, the party riding the buggy at the outpost: on the field, ActionMenu, Attack and the
 		// cannon open the aiming view (AimView); the aim turned left finds the rat that waits there, and Decide fires at it.
 		[Fact]
