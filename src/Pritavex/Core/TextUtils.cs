@@ -319,13 +319,13 @@ namespace Pritavex.Core
                     case "*":
                         {
                             var str = match.Value.Substring(tag.Length + 2, match.Value.Length - (tag.Length + 3));
-                            int_value = Mathf.CeilToInt(int_value * float.Parse(str));
+                            int_value = Mathf.CeilToInt(int_value * float.Parse(str, System.Globalization.CultureInfo.InvariantCulture));
                             break;
                         }
                     case "/":
                         {
                             var str = match.Value.Substring(tag.Length + 2, match.Value.Length - (tag.Length + 3));
-                            int_value = Mathf.CeilToInt(int_value / float.Parse(str));
+                            int_value = Mathf.CeilToInt(int_value / float.Parse(str, System.Globalization.CultureInfo.InvariantCulture));
                             break;
                         }
 
