@@ -538,7 +538,7 @@ public class SaveManager : MonoBehaviour
 			{
 				if (saveData._flags_val[i].IndexOf(".") >= 0)
 				{
-					float.TryParse(saveData._flags_val[i], out var result);
+					float.TryParse(saveData._flags_val[i], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out var result);
 					// Decimal values are scaled by 1000 and floored, so "1.5" becomes 1500. Text
 					// that fails to parse becomes 0.
 					int value = Mathf.FloorToInt(result * 1000f);
