@@ -70,6 +70,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LoadingPanelShowsTheDayImageByDayAndTheNightImageAtNight()
+		{
+			NewGame();
+			var panel = Put("LoadingPanel");
+			EngineHost.Step();
+			Singleton<LoadingPanel>.Instance.Show(); // 08:00
+			Assert.True(panel.transform.Find("Day").gameObject.activeSelf);
+
+			Put("DebugTimeMenu").GetComponent<DebugTimeMenu>().OnDecide_0hours();
+			Singleton<LoadingPanel>.Instance.Show();
+			Assert.True(panel.transform.Find("Night").gameObject.activeSelf);
+		}
+
+		[Fact]
 		public void MenuCursorThatDoesNotRegisterIsFoundForTheDebugMenu()
 		{
 			Fresh();

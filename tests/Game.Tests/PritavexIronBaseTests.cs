@@ -213,6 +213,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheReservesAreThereAgainADayLater()
+		{
+			// the reserves, ahead and right of the arrival
+			AtTheIronBase("+Move Horizontal@0.75", "+Move Vertical@0.5", "Interact", "-@1");
+			var gm = GameManager.Instance;
+			Assert.Equal(1, gm.GetIntegerFlag("SF_RESERVES_COUNT"));
+			// the next day's noon, out to the outpost and back, then the reserves again
+			Pritavex.Library.TimeUtils.TimeSpecification(6, 0, 0);
+			Pritavex.Library.TimeUtils.TimeSpecification(12, 0, 0);
+			Press("-Move Vertical@0.5", "-Move Horizontal@0.75", "-Move Vertical@2", "-@4", "-Move Vertical@2", "-@4", "+Move Horizontal@0.75", "+Move Vertical@0.5", "Interact", "-@1");
+			Assert.Equal("IB", MapJumpManager.Instance.CurrentSceneName);
+			Assert.Equal(2, gm.GetIntegerFlag("SF_RESERVES_COUNT"));
+		}
+
+		[Fact]
 		public void WeaponCreateListsNoRecipeUntilItsMaterialIsKnown()
 		{
 			// the counter's Garage, Weapon create, before any Scrap Plate was found
