@@ -88,6 +88,8 @@ namespace Pritavex.UI
         private GameObject _optionControllerImagePS4;
         [SerializeField]
         private GameObject _optionControllerImageNintendoSwitch;
+        private bool _controllerImagePS4Active;
+        private bool _controllerImageNintendoSwitchActive;
 
         /// <summary>
         /// These lists are built in InitTitleMain after the data wait. ChangeMenu and
@@ -116,6 +118,9 @@ namespace Pritavex.UI
             _allOptionMenuList.Add(_optionDisplay);
             _allOptionMenuList.Add(_optionAudio);
             _allOptionMenuList.Add(_optionController);
+
+            _controllerImagePS4Active = _optionControllerImagePS4.activeSelf;
+            _controllerImageNintendoSwitchActive = _optionControllerImageNintendoSwitch.activeSelf;
 
             // The guide is cleared at startup. SetButtonGuide skips a type equal to the current
             // one, and the field starts as CANCEL_ONLY (the first enum value), so an explicit call
@@ -363,6 +368,8 @@ namespace Pritavex.UI
         public void OnOption_Controller()
         {
             this.ChangeMenu_Option(_optionController);
+            _optionControllerImagePS4.SetActive(_controllerImagePS4Active);
+            _optionControllerImageNintendoSwitch.SetActive(_controllerImageNintendoSwitchActive);
         }
 
         // クレジット.
