@@ -140,6 +140,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASkillAboveTheMembersLevelIsRefusedAndCostsNoPoints()
+		{
+			OnTheField();
+			var taris = GameManager.Instance.GetPartyMenber(0);
+			taris.AddSkillPoint(4);
+			// Handling learned as above, then Ram (its second skill: level 2 asked, Taris is 1), Yes if a dialog asks
+			foreach (var b in new[] { "OpenMainMenu", "Decide", "Cursor Down", "Cursor Down", "Cursor Down", "Decide", "Decide", "Decide", "Cursor Left", "Decide", "Cursor Right", "Decide", "Cursor Left", "Decide" }) Press(b);
+			Assert.DoesNotContain(taris.GetAllLearnedSkills(), s => s.SkillId == "DRIVE_RAM");
+			Assert.Equal(3, taris.SkillPoint);
+			Assert.Equal("F1", Cursor.name);
+		}
+
+		[Fact]
 		public void TheDebugMenusItemPageGivesEveryProtector()
 		{
 			OnTheField();
