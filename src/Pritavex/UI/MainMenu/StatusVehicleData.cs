@@ -1226,7 +1226,10 @@ namespace Pritavex.UI.MainMenu
 
         public void UpdateVehicleName()
         {
-            _textCaharaName.text = _textCaharaName.text;
+            if (_vehicleEntity != null)
+            {
+                _textCaharaName.text = string.Format("{0}", _vehicleEntity.VehicleName);
+            }
         }
 
         /// <summary>
