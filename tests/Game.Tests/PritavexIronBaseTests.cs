@@ -228,6 +228,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WeaponCreatesResultWaitsItsTwoSecondsAgainForASecondCannon()
+		{
+			// the box's gold, the crate's three plates and one more, then the counter's Garage, Weapon create: a Light Cannon
+			WithTheBoxsGoldAtTheIronBase("+Move Horizontal@2", "Interact", "-@1");
+			var gm = GameManager.Instance;
+			gm.AddItemIntoInventory(Pritavex.Item.ItemHumanOtherEntity.Create("HOID_MAT_PLATE_010"));
+			Press("-Move Horizontal@3", "Interact", "Cursor Down", "Decide", "Cursor Down", "Cursor Down", "Decide", "Decide", "Cursor Left", "Decide", "Decide", "-@3");
+			// a second one: its result stays up after Decide, as the first did, and closes two seconds later
+			Press("Decide", "Cursor Left", "Decide", "Decide");
+			Assert.Contains("ResultName: Light Cannon", Screen);
+			Press("-@3");
+			Assert.DoesNotContain("ResultName", Screen);
+			Assert.Equal(2, gm.GetInventoryItems("VWID_CANNON_010").Count());
+			Press("Cancel", "Cancel", "Cancel");
+			Assert.False(gm.IsUserControlLocked);
+		}
+
+		[Fact]
 		public void WeaponCreateListsNoRecipeUntilItsMaterialIsKnown()
 		{
 			// the counter's Garage, Weapon create, before any Scrap Plate was found
