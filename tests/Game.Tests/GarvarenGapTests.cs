@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The project's own code written to fill its gaps outside Pritavex (issue 6), run as the
+	// The project's own supporting code outside Pritavex, run as the
 	// program joins it: Singleton<T> through the managers AppInitializer creates, the loot crate's
 	// timed lid, the NavMesh build sources of an area, the minimap mesh, an unknown item supplier
 	// and the straight-line ease.

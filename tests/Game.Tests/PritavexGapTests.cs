@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The gaps filled in src/Pritavex (issue 7) as the game uses them: Singleton<T>'s Instance for the
+	// The supporting code of src/Pritavex as the game uses it: Singleton<T>'s Instance for the
 	// managers the scenes put in, TimeUtils through the debug time menu, ConditionFlag through a
 	// spawner's flags, and the IBattleCalculateSource that decides BattleCalculator's branch.
 	[Collection("EngineHost")]
