@@ -18,15 +18,15 @@ namespace Game.Tests
 	// managers the scenes put in, TimeUtils through the debug time menu, ConditionFlag through a
 	// spawner's flags, and the IBattleCalculateSource that decides BattleCalculator's branch.
 	[Collection("EngineHost")]
-	public class PritavexGapTests
+	public class PritavexSupportTests
 	{
-		/// <summary>A fresh engine reading only tests/Game.Tests/Data/PritavexGap: the few master rows and views these paths need.</summary>
+		/// <summary>A fresh engine reading only tests/Game.Tests/Data/PritavexSupport: the few master rows and views these paths need.</summary>
 		static void Fresh()
 		{
 			EngineHost.Reset();
 			EngineHost.DataFolders.Clear();
-			EngineHost.DataFolders.Add(Path.Combine(World.Root, "tests", "Game.Tests", "Data", "PritavexGap"));
-			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "pritavex-gap-" + Guid.NewGuid().ToString("N"));
+			EngineHost.DataFolders.Add(Path.Combine(World.Root, "tests", "Game.Tests", "Data", "PritavexSupport"));
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "pritavex-support-" + Guid.NewGuid().ToString("N"));
 		}
 
 		static GameObject Put(string view) => UnityEngine.Object.Instantiate(Resources.Load<GameObject>(view));

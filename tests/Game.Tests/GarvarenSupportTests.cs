@@ -16,12 +16,12 @@ namespace Game.Tests
 	// timed lid, the NavMesh build sources of an area, the minimap mesh, an unknown item supplier
 	// and the straight-line ease.
 	[Collection("EngineHost")]
-	public class GarvarenGapTests
+	public class GarvarenSupportTests
 	{
 		// A fresh world reading a temporary data folder holding the given (path, text) pairs.
 		static void Data(params string[] files)
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "garvaren-gap-" + Guid.NewGuid().ToString("N"));
+			string dir = Path.Combine(Path.GetTempPath(), "garvaren-support-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			for (int i = 0; i < files.Length; i += 2) File.WriteAllText(Path.Combine(dir, files[i]), files[i + 1]);
 			EngineHost.Reset();
@@ -49,7 +49,7 @@ namespace Game.Tests
 			var flags = CreateManager<FlagManager>();
 			EngineHost.Step();
 			FlagManager.SetFlag("SF_QUEST_010", 2);
-			UnityEngine.SceneManagement.SceneManager.LoadScene("GapTestNextScene");
+			UnityEngine.SceneManagement.SceneManager.LoadScene("SupportTestNextScene");
 			EngineHost.Run(2);
 			Assert.Same(flags, Singleton<FlagManager>.Instance);
 			Assert.True(Singleton<FlagManager>.IsInitialized);
