@@ -128,14 +128,14 @@ public class SW_Demo : MonoBehaviour
 				{
 					if (mReflections.preset.value < 0) 
 					{
-						mReflections.preset.value = (ScreenSpaceReflectionPreset)0;
+						mReflections.preset.value = 0;
 					}
 
 					// Steps through enum values in order and wraps to 0 after Custom.
-					mReflections.preset.value = (ScreenSpaceReflectionPreset)(mReflections.preset.value + 1);
+					mReflections.preset.value = mReflections.preset.value + 1;
 					if (mReflections.preset.value > ScreenSpaceReflectionPreset.Custom) 
 					{
-						mReflections.preset.value = (ScreenSpaceReflectionPreset)0;
+						mReflections.preset.value = 0;
 					}
 
 					if (txt_V2_ReflectionPreset != null) 

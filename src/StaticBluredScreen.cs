@@ -263,7 +263,7 @@ public class StaticBluredScreen : RawImage
 
         // コルーチン使える機能ないのでコンポーネント借りてコルーチンを制御する
         var canvas = base.canvas.rootCanvas;
-        ((MonoBehaviour)canvas.GetComponent<CanvasScaler>()).StartCoroutine(_CoUpdateTextureOnNextFrame());
+        canvas.GetComponent<CanvasScaler>().StartCoroutine(_CoUpdateTextureOnNextFrame());
 
         // サイズを親に合わせる
         if (m_KeepCanvasSize)

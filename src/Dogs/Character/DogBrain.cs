@@ -1195,7 +1195,7 @@ namespace Dogs.Character
                         CharacterBrain tcbrain = hit.collider.gameObject.GetComponent<CharacterBrain>();
                         if (tcbrain != null)
                         {
-                            sphereMinBrain = tcbrain as CharacterBrain;
+                            sphereMinBrain = tcbrain;
                             //ロックオンしたので記録
                             newDist = distance;
                             continue;
@@ -1446,7 +1446,7 @@ namespace Dogs.Character
                             CharacterBrain tcbrain = hit.collider.gameObject.GetComponent<CharacterBrain>();
                             if (tcbrain != null)
                             {
-                                newTarget = tcbrain as CharacterBrain;
+                                newTarget = tcbrain;
                                 //ロックオンしたので記録
                                 newDist = distance;
                                 find = true;

@@ -352,13 +352,13 @@ namespace Dogs.Character
 
                             // The effect is attached to the character and removed after one
                             // second.
-                            AssetUtils.LoadAsset<GameObject>("FX_Condition_ItemCollect00", (UnityAction<GameObject>)((loadObject) =>
+                            AssetUtils.LoadAsset<GameObject>("FX_Condition_ItemCollect00", (loadObject) =>
                             {
                                 var pos = new Vector3(this.gameObject.transform.position.x, this.gameObject.transform.position.y + 0.5f, this.gameObject.transform.position.z);
                                 var effect = Object.Instantiate(loadObject, this.gameObject.transform.position, Quaternion.identity,this.gameObject.transform);
                                 effect.name = "ItemGetEffect";
                                 Object.Destroy(effect, 1f);
-                            }), false);
+                            }, false);
 
 
                             foreach (GameObject obj in ret)

@@ -16,7 +16,7 @@ namespace Dogs.Core
 			GameObject prefab	= Resources.Load< GameObject >( "GlobalParam" );
 
 			//ゲームオブジェクト.
-			GameObject obj		= MonoBehaviour.Instantiate( prefab ) as GameObject;
+			GameObject obj		= MonoBehaviour.Instantiate( prefab );
 			// Kept across scene loads so the loader survives for the whole session.
 			MonoBehaviour.DontDestroyOnLoad( obj );
 			obj.name = "[" + prefab.name + "]";

@@ -597,7 +597,7 @@ namespace Dogs.Item
         void CharacterEntity.IItemOwnership.SetOwner(CharacterEntity newOwner)
         {
             // Owner ID 0 means unequipped; GetOwner and SetDirty rely on this.
-            this.m_owner = (ulong)(newOwner != null ? newOwner.EntityId : 0u);
+            this.m_owner = newOwner != null ? newOwner.EntityId : 0u;
         }
 
         #endregion

@@ -107,7 +107,7 @@ namespace Dogs.Map
 						}
 
 						GameObject effect = null;
-						effect = (GameObject)GameObject.Instantiate(FxManager.Instance.GetPrefab (listAssetName[counter]));
+						effect = GameObject.Instantiate(FxManager.Instance.GetPrefab (listAssetName[counter]));
 						if (effect != null)
 						{
 							effect.transform.parent = player.transform;
@@ -117,7 +117,7 @@ namespace Dogs.Map
 						if(counter == 1)
 						{
 							GameObject effect2 = null;
-							effect2 = (GameObject)GameObject.Instantiate(FxManager.Instance.GetPrefab (listAssetName[2]));
+							effect2 = GameObject.Instantiate(FxManager.Instance.GetPrefab (listAssetName[2]));
 							effect2.transform.parent = player.transform;
 							effect2.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
 							player.GetComponent<DogBrain>().SetChargeEffect(effect2);

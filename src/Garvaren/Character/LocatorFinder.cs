@@ -50,7 +50,7 @@ namespace Garvaren.Character
 
             if( groups.Count == 0 ) throw new ArgumentException(string.Format("Invalid argument. Locator group name '{0}' not found.", name));
 
-            int realOrder = (int)Mathf.Repeat(order, (int)groups.Count);
+            int realOrder = (int)Mathf.Repeat(order, groups.Count);
 
             return groups.Values.ElementAt(realOrder);
         }

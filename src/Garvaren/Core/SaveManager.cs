@@ -25,7 +25,7 @@ public class SaveManager : MonoBehaviour
     private static SaveDataHeader m_curHeader;
     private static SaveDataHeader[] m_allHeader;
 
-    public static int m_CurrentSaveLoadSlot = (int)0;
+    public static int m_CurrentSaveLoadSlot = 0;
 
     private static bool m_IsInit = false;
 	private static int ms_saveLoadSlot = 0;
@@ -222,7 +222,7 @@ public class SaveManager : MonoBehaviour
     {
 		int idx_empty = -1;
 		int idx_oldest = -1;
-        for (int i = 0; i < (int)AUTO_SAVE_SLOT_MAX+1; i++)
+        for (int i = 0; i < AUTO_SAVE_SLOT_MAX+1; i++)
         {
 			if (m_allHeader[i] == null)
 			{

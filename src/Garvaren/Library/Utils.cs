@@ -269,7 +269,7 @@ public static class Utils
 		for (int i = 0; i < chars.Length; i++)
 		{
 			var letter = chars[i];
-			int val = (int)(letter - 'A');
+			int val = letter - 'A';
 			num += val * (int)Math.Pow(26, i);
 		}
 

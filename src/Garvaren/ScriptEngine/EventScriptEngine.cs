@@ -88,7 +88,7 @@ namespace Garvaren.ScriptEngine
 		private static void Callback(UnityAction<int> callback, int returnCode, GameObject scriptPlayer)
 		{
 			// Skips callbacks whose target is null or a destroyed Unity object.
-			if (callback != null && callback.Target != null && !(callback.Target is UnityEngine.Object && (UnityEngine.Object)callback.Target == (UnityEngine.Object)null))
+			if (callback != null && callback.Target != null && !(callback.Target is UnityEngine.Object && (UnityEngine.Object)callback.Target == null))
 			{
 				callback(returnCode);
 			}

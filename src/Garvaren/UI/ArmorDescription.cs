@@ -122,7 +122,7 @@ namespace Garvaren.UI
 			this.stringBuilder.Append(hpAdd);
 			// Rounded before display so the total and the bracketed bonus agree, e.g. base 50 and
 			// mod sum 7.6 show "58(+8)".
-			num = (float)Mathf.RoundToInt(num);
+			num = Mathf.RoundToInt(num);
 			// The first Append is cleared here, so only the total is kept.
 			this.stringBuilder.Clear();
 			this.stringBuilder.Append(hpAdd + (int)num);
@@ -146,7 +146,7 @@ namespace Garvaren.UI
 			{
 				num = this.ModEffecientSum(MmMod.ProcessType.ADD_MAX_HP, mods);
 			}
-			num = (float)Mathf.RoundToInt(num);
+			num = Mathf.RoundToInt(num);
 			this.stringBuilder.Clear();
 			this.stringBuilder.Append(hpAdd + (int)num);
 			if (num != 0f)

@@ -146,7 +146,7 @@ namespace Garvaren.UI
 		{
 			for (int i = 0; i < this._constVolumeSettings.Length; i++)
 			{
-				if (volume <= (float)this._constVolumeSettings[i])
+				if (volume <= this._constVolumeSettings[i])
 				{
 					return i;
 				}

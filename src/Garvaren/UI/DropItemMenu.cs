@@ -18,7 +18,7 @@ namespace Garvaren.UI
 		{
 			// The prefab is loaded once and reused across openings.
 			if (null == _dropItemTag) {
-				_dropItemTag = Resources.Load<GameObject> ("DropItemNameTag") as GameObject;
+				_dropItemTag = Resources.Load<GameObject> ("DropItemNameTag");
 			}
 			_listDropItemTag.Clear ();
 			Singleton<MenuManager>.Instance.MenuSequenceNext (this, null, null);

@@ -158,7 +158,7 @@ namespace Garvaren.UI
         /// </summary>
         public static float CheckDigit(float value)
         {
-            return (float)Mathf.RoundToInt(value * floorDigit) / floorDigit;
+            return Mathf.RoundToInt(value * floorDigit) / floorDigit;
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace Garvaren.UI
         {
             int checkVal = Mathf.RoundToInt(itemValue * floorDigit);
             int checkPreval = Mathf.RoundToInt(previousItemValue * floorDigit);
-            float diffValue = Mathf.Abs((float)(checkVal - checkPreval) / floorDigit);
+            float diffValue = Mathf.Abs((checkVal - checkPreval) / floorDigit);
             var diff = ItemDescriptionUnit.StatusDiff.NONE;
             // A rounded difference of zero gives 0, which is below the threshold, so it counts as
             // EVEN even if the raw values differ slightly.
@@ -366,7 +366,7 @@ namespace Garvaren.UI
             sub1 = Mathf.RoundToInt(value1 * floorDigit);
             sub2 = Mathf.RoundToInt(value2 * floorDigit);
 
-            return (float)(sub1 - sub2) / floorDigit;
+            return (sub1 - sub2) / floorDigit;
 
         }
 

@@ -112,7 +112,7 @@ namespace Garvaren.UI
                     var listData = new MenuListModuleParameterBase();
                     // extensionText is read by position: ID, owner, score, then use count. Stack
                     // rows pad with nulls so they keep the same layout.
-                    listData.extensionText.Add((string)itemInfos[i].id);
+                    listData.extensionText.Add(itemInfos[i].id);
                     if(itemInfos[i].stack == true)
                     {
                         listData.SetName(UiUtils.GetStackItemListName(itemInfos[i].name, itemInfos[i].count));

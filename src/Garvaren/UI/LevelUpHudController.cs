@@ -30,7 +30,7 @@ namespace Garvaren.UI
 		//------------------
 		public override void MenuInitualize ()
 		{
-			Singleton<MenuManager>.Instance.MenuSequenceNext ((MenuSequenceBase)this, null, null);
+			Singleton<MenuManager>.Instance.MenuSequenceNext (this, null, null);
 		}
 		public override void MenuStartWait ()
 		{
@@ -39,12 +39,12 @@ namespace Garvaren.UI
 
 		public override void MenuStart ()
 		{
-			Singleton<MenuManager>.Instance.MenuSequenceNext ((MenuSequenceBase)this, null, null);
+			Singleton<MenuManager>.Instance.MenuSequenceNext (this, null, null);
 		}
 
 		public override void MenuIn ()
 		{
-			Singleton<MenuManager>.Instance.MenuSequenceNext ((MenuSequenceBase)this, null, null);
+			Singleton<MenuManager>.Instance.MenuSequenceNext (this, null, null);
 		}
 
 		/// <summary>
@@ -81,22 +81,22 @@ namespace Garvaren.UI
 
 		public override void MenuEnd ()
 		{
-			Singleton<MenuManager>.Instance.MenuSequenceNext ((MenuSequenceBase)this, null, null);
+			Singleton<MenuManager>.Instance.MenuSequenceNext (this, null, null);
 		}
 
 		public override void MenuOut ()
 		{
-			Singleton<MenuManager>.Instance.MenuSequenceNext ((MenuSequenceBase)this, null, null);
+			Singleton<MenuManager>.Instance.MenuSequenceNext (this, null, null);
 		}
 
 		public override void MenuFinish ()
 		{
-			Singleton<MenuManager>.Instance.MenuSequenceNext ((MenuSequenceBase)this, null, null);
+			Singleton<MenuManager>.Instance.MenuSequenceNext (this, null, null);
 		}
 
 		public override void MenuDestroy ()
 		{
-			Singleton<MenuManager>.Instance.MenuSequenceNext ((MenuSequenceBase)this, null, null);
+			Singleton<MenuManager>.Instance.MenuSequenceNext (this, null, null);
 		}
 
 		/// <summary>

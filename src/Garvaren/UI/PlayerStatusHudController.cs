@@ -165,7 +165,7 @@ namespace Garvaren.UI
 
             // Percentage of max HP, e.g. 30 of 120 HP gives 25. A max HP of zero makes this float
             // division infinite or NaN rather than throwing.
-            float currentHpRatio = 100f * ((float)(_player.Hp) / (float)(_player.GetMaxHp()));
+            float currentHpRatio = 100f * (_player.Hp / (float)(_player.GetMaxHp()));
             // HP 警告LV1より小さくなったらピンチボイスを出す
             if (currentHpRatio <= Const.Get(_hpWarningLv1))
             {

@@ -335,7 +335,7 @@ namespace Garvaren.UI
 			if (capacity <= 24)
 			{
 				float width = _defaultIconWidth;
-				float value = _bulletsRootWidth / (float)capacity - width;
+				float value = _bulletsRootWidth / capacity - width;
 				if (value > _maxBulletSpacing)
 				{
 					value = _maxBulletSpacing;
@@ -343,7 +343,7 @@ namespace Garvaren.UI
 				else if (value < _minBulletSpacing)
 				{
 					value = _minBulletSpacing;
-					width = _bulletsRootWidth / (float)capacity - value;
+					width = _bulletsRootWidth / capacity - value;
 				}
 				for (int i = 0; i < capacity; i++)
 				{
@@ -356,7 +356,7 @@ namespace Garvaren.UI
 					_bullets.Add(bullet);
 					bullet.SetWidth(width);
 					bullet.SetScale(1f);
-					bullet.GetComponent<RectTransform>().anchoredPosition = new Vector2((width + value) * (float)i, 0f);
+					bullet.GetComponent<RectTransform>().anchoredPosition = new Vector2((width + value) * i, 0f);
 				}
 			}
 			else
@@ -366,7 +366,7 @@ namespace Garvaren.UI
 				int rowCount = ((capacity / 2 >= 24) ? (capacity / 2) : 24);
 				// Half width and half spacing match the 0.5 scale applied to each icon below.
 				float iconWidth = _defaultIconWidth / 2f;
-				float spacing = _bulletsRootWidth / (float)rowCount - iconWidth;
+				float spacing = _bulletsRootWidth / rowCount - iconWidth;
 				if (spacing > _maxBulletSpacing / 2f)
 				{
 					spacing = _maxBulletSpacing / 2f;
@@ -374,7 +374,7 @@ namespace Garvaren.UI
 				else if (spacing < _minBulletSpacing / 2f)
 				{
 					spacing = _minBulletSpacing / 2f;
-					iconWidth = _bulletsRootWidth / (float)rowCount - spacing;
+					iconWidth = _bulletsRootWidth / rowCount - spacing;
 				}
 				for (int j = 0; j < capacity; j++)
 				{
@@ -391,11 +391,11 @@ namespace Garvaren.UI
 					{
 						// First row sits a quarter icon height above centre, the second a quarter
 						// below.
-						bullet.GetComponent<RectTransform>().anchoredPosition = new Vector2((iconWidth + spacing) * (float)j + 3.5f, _defaultIconHeight / 4f);
+						bullet.GetComponent<RectTransform>().anchoredPosition = new Vector2((iconWidth + spacing) * j + 3.5f, _defaultIconHeight / 4f);
 					}
 					else
 					{
-						bullet.GetComponent<RectTransform>().anchoredPosition = new Vector2((iconWidth + spacing) * (float)(j - rowCount) + 3.5f, _defaultIconHeight / -4f);
+						bullet.GetComponent<RectTransform>().anchoredPosition = new Vector2((iconWidth + spacing) * (j - rowCount) + 3.5f, _defaultIconHeight / -4f);
 					}
 				}
 			}
