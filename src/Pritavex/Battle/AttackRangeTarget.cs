@@ -214,7 +214,7 @@ namespace Pritavex.Battle
                             {
                                 if (b.IsMachine() && b.IsInBattle() && Utils.GetCharaToCharaDistance(target.Object, actor.gameObject) < rangeDistance)
                                 {
-                                    float hp = (float)b.Hp / (float)b.HpMax;
+                                    float hp = b.Hp / (float)b.HpMax;
                                     // Ties replace the current pick half the time, which spreads
                                     // equal HP picks without favoring list order.
                                     if (hp < hpratio || (hp == hpratio && Random.value < 0.5f))

@@ -1100,7 +1100,7 @@ namespace Pritavex.Battle
 		{
 			// Agility below 1 is raised to 1 so the logarithm never receives zero or a negative
 			// number.
-			float num = (this.Agility >= 1f) ? ((float)this.Agility) : 1f;
+			float num = (this.Agility >= 1f) ? this.Agility : 1f;
 			// The logarithm to base 0.17 is negative for agility above 1, so higher agility
 			// shortens the wait. Example: agility 10 gives log0.17(10) ≈ -1.30, so the base is
 			// about 5.2 seconds. Agility 1 gives exactly 6.5. Very high agility can drive the base
@@ -1130,11 +1130,11 @@ namespace Pritavex.Battle
 					HumanEntity humanEntity = allPartyMembers[i];
 					if (humanEntity.IsRiding)
 					{
-						list.Add((float)Singleton<GameManager>.Instance.FindVehicleGameObject(humanEntity.GetVehicle()).GetComponent<BattleBrainBase>().Agility);
+						list.Add(Singleton<GameManager>.Instance.FindVehicleGameObject(humanEntity.GetVehicle()).GetComponent<BattleBrainBase>().Agility);
 					}
 					else
 					{
-						list.Add((float)Singleton<GameManager>.Instance.FindHumanGameObject(humanEntity).GetComponent<BattleBrainBase>().Agility);
+						list.Add(Singleton<GameManager>.Instance.FindHumanGameObject(humanEntity).GetComponent<BattleBrainBase>().Agility);
 					}
 				}
 				BattleBrainBase.s_cacheAgilities = (from x in list
@@ -1172,8 +1172,8 @@ namespace Pritavex.Battle
 			// members, rank 0 gives -2 and rank 3 gives +1. Each step adds 0.15, and a random
 			// spread of plus or minus 0.15 is added on top. Rank 0 of 4 therefore yields a
 			// coefficient between 0.55 and 0.85.
-			int num = rank - Mathf.FloorToInt((float)nPcs / 2f);
-			float num2 = 0.15f * (float)num;
+			int num = rank - Mathf.FloorToInt(nPcs / 2f);
+			float num2 = 0.15f * num;
 			float num3 = num2 - 0.15f;
 			float num4 = num2 + 0.15f;
 			return 1f + UnityEngine.Random.Range(num3, num4);
@@ -1684,7 +1684,7 @@ namespace Pritavex.Battle
 			// Outside battle, buffs are cleared once after the configured time, and buff ticks
 			// continue every 3 seconds of in-game time. After a long frame the loop catches up on
 			// every missed tick.
-			if (!this._isBuffCleared && this._notInBattleElapsedTime >= (float)((int)Singleton<MasterManager>.Instance.SystemConsts.Find("TIME_TO_CLEAR_BUFF_AFTER_BATTLE").Value))
+			if (!this._isBuffCleared && this._notInBattleElapsedTime >= (int)Singleton<MasterManager>.Instance.SystemConsts.Find("TIME_TO_CLEAR_BUFF_AFTER_BATTLE").Value)
 			{
 				this._isBuffCleared = true;
 				this.ClearBuffs();

@@ -54,7 +54,7 @@ namespace Pritavex.Battle
 					{
 						// The skill parameter is a percent bonus rounded up. Example: damage 50
 						// with parameter 20 adds ceil(10) = 10, giving 60.
-						damage += Mathf.CeilToInt((float)damage * (float)skillEntity.GetParameter() / 100f);
+						damage += Mathf.CeilToInt(damage * (float)skillEntity.GetParameter() / 100f);
 					}
 				}
 			}
@@ -64,11 +64,11 @@ namespace Pritavex.Battle
 				// Resistance above 100 makes the attack heal or reverse, so the random width is
 				// subtracted there instead of added. Example: damage 80, resistance 25, width 3
 				// gives 80 - 20 + 3 = 63.
-				damage = (int)((float)damage - (float)damage * (attributeResistance / 100f) + ((attributeResistance <= 100f) ? ((float)damageWidth) : ((float)(-(float)damageWidth))));
+				damage = (int)(damage - damage * (attributeResistance / 100f) + ((attributeResistance <= 100f) ? damageWidth : ((float)(-(float)damageWidth))));
 			}
 			else if (attributeResistance >= 101f)
 			{
-				damage = (int)((float)damage - (float)damage * (attributeResistance / 100f));
+				damage = (int)(damage - damage * (attributeResistance / 100f));
 			}
 			if (!buffOff)
 			{
@@ -88,7 +88,7 @@ namespace Pritavex.Battle
 				}
 				// The flat group add is applied before both multipliers. Example: damage 40, add
 				// 10, defender coef 0.5, attack coef 1.2 gives floor(50 * 0.6) = 30.
-				damage = Mathf.FloorToInt((float)(damage + groupDamageAdd) * damageCoef * damageCoefAttack);
+				damage = Mathf.FloorToInt((damage + groupDamageAdd) * damageCoef * damageCoefAttack);
 			}
 			// A zero result is replaced with a small random 0 to 3 so hits usually show a number;
 			// its sign follows the same resistance rule, so absorbers get 0 to -3.
@@ -123,7 +123,7 @@ namespace Pritavex.Battle
 						SkillEntity medicineSkill = ((HumanBattleBrain)attacker).GetEntity().GetLearnedSkill("MEDICINE_IQ");
 						if (medicineSkill != null)
 						{
-							recovery += Mathf.CeilToInt((float)recovery * (float)medicineSkill.GetParameter() / 100f);
+							recovery += Mathf.CeilToInt(recovery * (float)medicineSkill.GetParameter() / 100f);
 						}
 					}
 					statement.damage = -recovery;
@@ -193,7 +193,7 @@ namespace Pritavex.Battle
 						SkillEntity armorSkill = ((HumanBattleBrain)attacker).GetEntity().GetLearnedSkill("ARMOR_MASTER");
 						if (armorSkill != null)
 						{
-							repair += Mathf.CeilToInt((float)repair * (float)armorSkill.GetParameter() / 100f);
+							repair += Mathf.CeilToInt(repair * (float)armorSkill.GetParameter() / 100f);
 						}
 					}
 					statement.damage = -repair;
@@ -259,7 +259,7 @@ namespace Pritavex.Battle
 						SkillEntity bombSkill = ((HumanBattleBrain)attacker).GetEntity().GetLearnedSkill("SECRET_BOM");
 						if (bombSkill != null)
 						{
-							grenadeDamage += Mathf.CeilToInt((float)grenadeDamage * (float)bombSkill.GetParameter() / 100f);
+							grenadeDamage += Mathf.CeilToInt(grenadeDamage * (float)bombSkill.GetParameter() / 100f);
 						}
 					}
 					statement.damage = grenadeDamage;
@@ -461,7 +461,7 @@ namespace Pritavex.Battle
 				case "LOOSENS":
 					if (!defender.IsDead && defender.IsMachine())
 					{
-						float looseCoef = 1f + (float)skill.GetParameter() * 0.01f;
+						float looseCoef = 1f + skill.GetParameter() * 0.01f;
 						damageStatement.buff = BuffEntity.Create(skill.MasterData.TargetsBuff, null, null, null, null, null, null, null, null, null, null, null, null, null, null, new float?(looseCoef), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
 						break;
 					}
@@ -470,7 +470,7 @@ namespace Pritavex.Battle
 				case "MAINT_MAGIC":
 					if (!defender.IsDead && defender.IsMachine())
 					{
-						float attackCoef = 1f + (float)skill.GetParameter() * 0.01f;
+						float attackCoef = 1f + skill.GetParameter() * 0.01f;
 						damageStatement.buff = BuffEntity.Create(skill.MasterData.TargetsBuff, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null);
 						damageStatement.buff.AttackDamageCoef = attackCoef;
 						break;
@@ -482,7 +482,7 @@ namespace Pritavex.Battle
 					if (!defender.IsDead && defender is HumanBattleBrain)
 					{
 						damageStatement.isNonDamage = false;
-						damageStatement.damage = -attacker.SkillParameterToInt((float)skill.GetParameter() * UnityEngine.Random.Range(1f, 1.2f));
+						damageStatement.damage = -attacker.SkillParameterToInt(skill.GetParameter() * UnityEngine.Random.Range(1f, 1.2f));
 						break;
 					}
 					damageStatement.isMiss = true;
@@ -491,7 +491,7 @@ namespace Pritavex.Battle
 					if (!defender.IsDead && defender is HumanBattleBrain)
 					{
 						damageStatement.isNonDamage = false;
-						damageStatement.damage = -attacker.SkillParameterToInt((float)skill.GetParameter() * UnityEngine.Random.Range(1f, 1.2f));
+						damageStatement.damage = -attacker.SkillParameterToInt(skill.GetParameter() * UnityEngine.Random.Range(1f, 1.2f));
 						break;
 					}
 					damageStatement.isMiss = true;
@@ -526,7 +526,7 @@ namespace Pritavex.Battle
 					if (!defender.IsDead && defender is HumanBattleBrain)
 					{
 						damageStatement.isNonDamage = false;
-						damageStatement.damage = -attacker.SkillParameterToInt((float)skill.GetParameter() * UnityEngine.Random.Range(1f, 1.2f));
+						damageStatement.damage = -attacker.SkillParameterToInt(skill.GetParameter() * UnityEngine.Random.Range(1f, 1.2f));
 						break;
 					}
 					damageStatement.isMiss = true;
@@ -542,7 +542,7 @@ namespace Pritavex.Battle
 					}
 					// Success chance is parameter/8. Example: parameter 4 gives 50 percent; then
 					// instadeath resistance can still block it.
-					if ((float)skill.GetParameter() / 8f < UnityEngine.Random.value)
+					if (skill.GetParameter() / 8f < UnityEngine.Random.value)
 					{
 						break;
 					}
@@ -568,7 +568,7 @@ namespace Pritavex.Battle
 					// plus up to 10 more of max HP.
 					if (defender.Hp <= 0 && aedRate > UnityEngine.Random.Range(0, 100))
 					{
-						damageStatement.damage = -defender.SkillParameterToInt(UnityEngine.Random.Range((float)aedRate, (float)aedRate + 10f) * (float)defender.HpMax / 100f);
+						damageStatement.damage = -defender.SkillParameterToInt(UnityEngine.Random.Range(aedRate, aedRate + 10f) * defender.HpMax / 100f);
 						damageStatement.isNonDamage = false;
 						break;
 					}
@@ -603,18 +603,18 @@ namespace Pritavex.Battle
 					BattleCalculator.CalculateItem(damageStatement, attacker, defender, food);
 					int bonusRate = skill.GetParameter();
 					damageStatement.isNonDamage = false;
-					damageStatement.damage += attacker.SkillParameterToInt((float)damageStatement.damage * (float)bonusRate / 100f);
+					damageStatement.damage += attacker.SkillParameterToInt(damageStatement.damage * (float)bonusRate / 100f);
 					break;
 				case "AMOROUSNESS_KICK":
 				case "MASCULINITY_FIST":
-					float hpRate = (float)skill.GetParameter();
+					float hpRate = skill.GetParameter();
 					// Damage is a percent of the attacker's own max HP.
-					float hpDamage = (float)attacker.SkillParameterToInt(hpRate * (float)attacker.HpMax / 100f);
+					float hpDamage = attacker.SkillParameterToInt(hpRate * attacker.HpMax / 100f);
 					damageStatement.isNonDamage = false;
 					damageStatement.damage = attacker.SkillParameterToInt(hpDamage);
 					break;
 				case "OVER_DRIP":
-					int cureTurns = attacker.SkillParameterToInt(UnityEngine.Random.Range(0.3f, 0.8f) * (float)skill.GetParameter());
+					int cureTurns = attacker.SkillParameterToInt(UnityEngine.Random.Range(0.3f, 0.8f) * skill.GetParameter());
 					damageStatement.buff = BuffEntity.Create(skill.MasterData.SelfBuff, new int?(cureTurns), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, new int?(-skill.GetParameter()), new int?(-skill.GetParameter()), null, null, null, null, null, null, null, null, null, null, null, null, null);
 					// The buff created here also heals immediately this turn, using the same roll
 					// as the turn-start cure tick.
@@ -663,13 +663,13 @@ namespace Pritavex.Battle
 				}
 				// Hit chance is the accuracy rate times base plus accuracy minus dodge, floored at
 				// 3 percent. Example: rate 80, base 100, accuracy 20, dodge 40 gives 64.
-				int hitRate = (int)(accuracyRate * (float)(Const.GetInt("ACCURACY_BASE") + attacker.Accuracy - defender.DodgeRate) / 100f);
+				int hitRate = (int)(accuracyRate * (Const.GetInt("ACCURACY_BASE") + attacker.Accuracy - defender.DodgeRate) / 100f);
 				hitRate = ((hitRate < 3) ? 3 : hitRate);
 				// Hit chance above 100 turns into extra attack power. Example: 130 multiplies
 				// attack by 1.3.
 				int attackRate = (hitRate > 100) ? hitRate : 100;
 				attack = attack * attackRate / 100;
-				damageStatement.isMiss = (UnityEngine.Random.Range(0f, 100f) > (float)hitRate);
+				damageStatement.isMiss = (UnityEngine.Random.Range(0f, 100f) > hitRate);
 				if (!damageStatement.isMiss)
 				{
 					bool neutralized = false;
@@ -704,15 +704,15 @@ namespace Pritavex.Battle
 						{
 							int variance = UnityEngine.Random.Range(-5, 6);
 							// A critical ignores defence and varies by plus or minus 5 percent.
-							damageStatement.damage = (int)(((float)attack + (float)attack * (float)variance / 100f) * damageRate);
+							damageStatement.damage = (int)((attack + attack * (float)variance / 100f) * damageRate);
 						}
 						else
 						{
 							// A normal hit is attack minus half defence, floored at 0. The width
 							// then adds a random value up to damage/16 + 1, rounded half up.
 							// Example: damage 64 gives width 0 to 5.
-							damageStatement.damage = Mathf.Max(0, (int)(((float)attack - (float)defence / 2f) * damageRate));
-							float widthMax = (float)damageStatement.damage / 16f + 1f;
+							damageStatement.damage = Mathf.Max(0, (int)((attack - defence / 2f) * damageRate));
+							float widthMax = damageStatement.damage / 16f + 1f;
 							float width = UnityEngine.Random.Range(0f, widthMax);
 							float fraction = width % 1f;
 							damageWidth = (int)(width + ((fraction >= 0.5f) ? 1f : 0f));
@@ -725,7 +725,7 @@ namespace Pritavex.Battle
 								SkillEntity bombSkill = ((HumanBattleBrain)attacker).GetEntity().GetLearnedSkill("SECRET_BOM");
 								if (bombSkill != null)
 								{
-									grenadeDamage += Mathf.CeilToInt((float)grenadeDamage * (float)bombSkill.GetParameter() / 100f);
+									grenadeDamage += Mathf.CeilToInt(grenadeDamage * (float)bombSkill.GetParameter() / 100f);
 								}
 							}
 							damageStatement.damage = grenadeDamage;
@@ -814,7 +814,7 @@ namespace Pritavex.Battle
 			// For CURE buffs the physical damage min and max fields hold a percent of max HP to
 			// heal, so they should be negative.
 			float rate = UnityEngine.Random.Range(buff.GroupPhysicalDamageMin, buff.GroupPhysicalDamageMax);
-			return chara.SkillParameterToInt((float)chara.HpMax * rate / 100f);
+			return chara.SkillParameterToInt(chara.HpMax * rate / 100f);
 		}
 
 		private static IEnumerator PlayBuffEffect(BattleBrainBase chara, string effectId)

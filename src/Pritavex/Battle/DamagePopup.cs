@@ -62,7 +62,7 @@ namespace Pritavex.Battle
 				_dataRoot = GameObject.Find("Canvas - ScreenOverlay/DamagePopupCanvas");
 			// DamagePopup is fetched with GetComponentInChildren. This means the script sits below
 			// the cloned root, which Start later destroys through transform.parent.
-			GameObject popupObject = (GameObject)Object.Instantiate(_dataRoot.transform.Find(TextObjectName[(int)type]).gameObject);
+			GameObject popupObject = Object.Instantiate(_dataRoot.transform.Find(TextObjectName[(int)type]).gameObject);
 			popupObject.transform.SetParent(Singleton<DamagePopupCanvas>.Instance.transform, false);
 			popupObject.transform.gameObject.SetActive(true);
 			DamagePopup damagePopup = popupObject.GetComponentInChildren<DamagePopup>();
@@ -104,7 +104,7 @@ namespace Pritavex.Battle
 			// The gap is half of each line's height plus LINE_SPACING, scaled against a 1080-pixel
 			// reference height. For example, heights of 40 and 30 give 20 + 15 + 4 = 39 at 1080p
 			// and 78 at 2160p.
-			child._pos.y -= (parent._textMesh.preferredHeight / 2f + child._textMesh.preferredHeight / 2f + LINE_SPACING) * ((float)Screen.height / 1080f);
+			child._pos.y -= (parent._textMesh.preferredHeight / 2f + child._textMesh.preferredHeight / 2f + LINE_SPACING) * (Screen.height / 1080f);
 		}
 
 		IEnumerator Start()

@@ -225,7 +225,7 @@ public class CharacterAnimEvent : MonoBehaviour
 				if( m_grand_mtl == GrandMaterial.SAND ) {
 					AddFootStep(m_mtx);
 					if( m_foot_prefab != null ) {
-						GameObject obj = GameObject.Instantiate(m_foot_prefab) as GameObject;
+						GameObject obj = GameObject.Instantiate(m_foot_prefab);
 						obj.transform.position = hit.point;
 						obj.transform.rotation = yawRot;
 					}

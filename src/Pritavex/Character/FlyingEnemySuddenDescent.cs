@@ -104,13 +104,13 @@ namespace Pritavex.Character
         private void UpdateTransform(float deltaTime)
         {
             // Repeat keeps the angle in 0 to 360 so it never grows without bound.
-            m_jointAngle = Mathf.Repeat(m_jointAngle + m_rps * (float)(m_isClockwise ? 1 : -1) * deltaTime, 360f);
+            m_jointAngle = Mathf.Repeat(m_jointAngle + m_rps * (m_isClockwise ? 1 : -1) * deltaTime, 360f);
             float f = m_jointAngle * 3.1415927f / 180f;
             float x = (m_radius + m_divingRadius) * Mathf.Cos(f);
             float y = m_height + m_divingHeight;
             float z = (m_radius + m_divingRadius) * Mathf.Sin(f);
             m_joint.transform.localPosition = new Vector3(x, y, z);
-            m_joint.transform.localRotation = Quaternion.Euler(0f, 0f - m_jointAngle + (m_isClockwise ? 0f : 180f) + m_modelAngle * (float)(m_isClockwise ? -1 : 1), 0f);
+            m_joint.transform.localRotation = Quaternion.Euler(0f, 0f - m_jointAngle + (m_isClockwise ? 0f : 180f) + m_modelAngle * (m_isClockwise ? -1 : 1), 0f);
             if (!m_isDiving)
                 return;
             m_animator.speed = m_animSpeed;
@@ -152,7 +152,7 @@ namespace Pritavex.Character
                     m_modelAngle = 0f;
                     // The joint now sits on the far side, so the angle is turned by 180 to
                     // continue the orbit from there without a jump.
-                    m_jointAngle = Mathf.Repeat(m_jointAngle + 180f * (float)(m_isClockwise ? 1 : -1), 360f);
+                    m_jointAngle = Mathf.Repeat(m_jointAngle + 180f * (m_isClockwise ? 1 : -1), 360f);
                 }
             }
         }

@@ -72,7 +72,7 @@ namespace Pritavex.Character
 			IReadOnlyList<EnemyBattleBrain> enemies = BattleManager.GetEnemies();
 			if (enemies.Count > 0)
 			{
-				if ((float)this.Agility < enemies.Average((EnemyBattleBrain x) => (float)x.Agility))
+				if (this.Agility < enemies.Average((EnemyBattleBrain x) => (float)x.Agility))
 				{
 					num++;
 				}
@@ -189,11 +189,11 @@ namespace Pritavex.Character
 				{
 					// The skill bonus rounds up. For example, 50 with parameter 10 gives 50 + 5 =
 					// 55.
-					num2 += Mathf.CeilToInt((float)num2 * (float)learnedSkill.GetParameter() / 100f);
+					num2 += Mathf.CeilToInt(num2 * (float)learnedSkill.GetParameter() / 100f);
 				}
 				// The buff percent sum rounds down and may be negative, and the result is clamped
 				// at 0. For example, 55 with a -20% sum gives floor(-11) = -11, so 44.
-				int num3 = Mathf.FloorToInt((float)num2 * ((float)this.Buffs.Sum((BuffEntity x) => x.GroupAttack) / 100f));
+				int num3 = Mathf.FloorToInt(num2 * (this.Buffs.Sum((BuffEntity x) => x.GroupAttack) / 100f));
 				num2 = Mathf.Max(num2 + num3, 0);
 				return num2;
 			}
@@ -208,7 +208,7 @@ namespace Pritavex.Character
 				int num2 = stamina + num;
 				// Unlike Attack, Defence is not clamped, so strong negative buffs can make it
 				// negative.
-				int num3 = Mathf.FloorToInt((float)num2 * ((float)this.Buffs.Sum((BuffEntity x) => x.GroupDefence) / 100f));
+				int num3 = Mathf.FloorToInt(num2 * (this.Buffs.Sum((BuffEntity x) => x.GroupDefence) / 100f));
 				return num2 + num3;
 			}
 		}
@@ -218,7 +218,7 @@ namespace Pritavex.Character
 			get
 			{
 				int agility = this._pcEntity.Agility;
-				int num = Mathf.FloorToInt((float)agility * ((float)this.Buffs.Sum((BuffEntity x) => x.GroupAgility) / 100f));
+				int num = Mathf.FloorToInt(agility * (this.Buffs.Sum((BuffEntity x) => x.GroupAgility) / 100f));
 				return Mathf.Max(agility + num, 0);
 			}
 		}
@@ -258,7 +258,7 @@ namespace Pritavex.Character
 				{
 					CriticalCoef *= x.CriticalCoef;
 				});
-				return Mathf.Max((int)((float)(num2 + num3 + num4) * CriticalCoef), 0);
+				return Mathf.Max((int)((num2 + num3 + num4) * CriticalCoef), 0);
 			}
 		}
 

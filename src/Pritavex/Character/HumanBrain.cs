@@ -1104,7 +1104,7 @@ namespace Pritavex.Character
             {
                 // Sex value 0 selects the punch weapon and any other value selects the kick
                 // weapon.
-                var weapon = ItemHumanWeaponEntity.Create((int)GetEntity().Sex == 0 ? "HUMAN_WEAPON_PUNCH" : "HUMAN_WEAPON_KICK");
+                var weapon = ItemHumanWeaponEntity.Create(GetEntity().Sex == 0 ? "HUMAN_WEAPON_PUNCH" : "HUMAN_WEAPON_KICK");
                 yield return Singleton<EffectAssetManager>.Instance.WaitReady(weapon.MasterData.EffectId);
                 yield return GetBattleBrain().AddBuffAndEffect(BuffEntity.Create(skill.MasterData.SelfBuff, 0, skill.GetParameter(), null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null));
                 yield return SkillEffectPlay(actionInfo, skill);
@@ -1404,7 +1404,7 @@ namespace Pritavex.Character
                 // Experience is the enemy's master Exp scaled by difficulty and rounded up. For
                 // example Exp 15 with a factor of 1.1 gives 16.5, which becomes 17. A result of 0
                 // or less shows no HUD and adds nothing.
-                int num2 = Mathf.CeilToInt(((float) Singleton<MasterManager>.Instance.Enemies.Find(entity.EnemyId).Exp) * AdjustEnemyParamByDifficulty.Exp);
+                int num2 = Mathf.CeilToInt(Singleton<MasterManager>.Instance.Enemies.Find(entity.EnemyId).Exp * AdjustEnemyParamByDifficulty.Exp);
                 if (num2 > 0)
                 {
                     Singleton<ExpHudController>.Instance.ReserveShowHud(num2);

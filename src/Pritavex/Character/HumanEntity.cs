@@ -476,7 +476,7 @@ namespace Pritavex.Character
 				if (skill != null)
 				{
 					// Percentage bonus rounded up: base 45 with parameter 10 gives ceil(4.5) = 5.
-					bySkill = Mathf.CeilToInt((float)BaseStrength * (float)skill.GetParameter() / 100f);
+					bySkill = Mathf.CeilToInt(BaseStrength * (float)skill.GetParameter() / 100f);
 				}
 				return bySkill;
 			}
@@ -514,7 +514,7 @@ namespace Pritavex.Character
 				SkillEntity skill = GetLearnedSkill("VITALITY_PLUS");
 				if (skill != null)
 				{
-					bySkill = Mathf.CeilToInt((float)BaseStamina * (float)skill.GetParameter() / 100f);
+					bySkill = Mathf.CeilToInt(BaseStamina * (float)skill.GetParameter() / 100f);
 				}
 				return bySkill;
 			}
@@ -552,7 +552,7 @@ namespace Pritavex.Character
 				SkillEntity skill = GetLearnedSkill("HP_PLUS");
 				if (skill != null)
 				{
-					bySkill = Mathf.CeilToInt((float)BaseHpMax * (float)skill.GetParameter() / 100f);
+					bySkill = Mathf.CeilToInt(BaseHpMax * (float)skill.GetParameter() / 100f);
 				}
 
 				return BaseHpMax + bySkill;
@@ -575,7 +575,7 @@ namespace Pritavex.Character
 				SkillEntity skill = GetLearnedSkill("NERVE_PLUS");
 				if (skill != null)
 				{
-					bySkill = Mathf.CeilToInt((float)BaseAgility * (float)skill.GetParameter() / 100f);
+					bySkill = Mathf.CeilToInt(BaseAgility * (float)skill.GetParameter() / 100f);
 				}
 				return bySkill;
 			}

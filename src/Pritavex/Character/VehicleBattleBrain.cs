@@ -148,7 +148,7 @@ namespace Pritavex.Character
 					}
 					// Example: accuracy 40 with chips summing 1.5 gives 60, and the roll of 0 to
 					// 99 succeeds on 61 of 100 values because the comparison is inclusive.
-					int num2 = Mathf.CeilToInt((float)itemVehicleWeaponEntity.Accuracy * num);
+					int num2 = Mathf.CeilToInt(itemVehicleWeaponEntity.Accuracy * num);
 					int num3 = UnityEngine.Random.Range(0, 100);
 					if (num2 >= num3)
 					{
@@ -209,11 +209,11 @@ namespace Pritavex.Character
 					SkillEntity learnedSkill = driver.GetLearnedSkill("SECRET_AIM");
 					if (learnedSkill != null)
 					{
-						num += Mathf.CeilToInt((float)num * (float)learnedSkill.GetParameter() / 100f);
+						num += Mathf.CeilToInt(num * (float)learnedSkill.GetParameter() / 100f);
 					}
 				}
 				// Buff percentages may be negative, which is why the final sum is clamped.
-				int a = Mathf.FloorToInt((float)num * ((float)Buffs.Sum((BuffEntity x) => x.GroupAttack) / 100f));
+				int a = Mathf.FloorToInt(num * (Buffs.Sum((BuffEntity x) => x.GroupAttack) / 100f));
 				int num2 = 0;
 				foreach (ItemVehicleTraitChipEntity itemVehicleTraitChipEntity in _vehicleEntity.GetAllTraitChip(false))
 				{
@@ -238,7 +238,7 @@ namespace Pritavex.Character
 				}
 				// Support chips only count when their weapon type matches the current weapon, and
 				// the summed percentage is turned into points here.
-				num2 = Mathf.FloorToInt((float)num * (float)num2 / 100f);
+				num2 = Mathf.FloorToInt(num * (float)num2 / 100f);
 				float num3 = 0f;
 				foreach (ItemVehicleWeaponEntity itemVehicleWeaponEntity in _vehicleEntity.GetAllWeapons(false, false))
 				{
@@ -249,7 +249,7 @@ namespace Pritavex.Character
 						num3 += Const.Get("MAIN_CANNON_SUPPORT_ENHANCEMENT");
 					}
 				}
-				int a2 = Mathf.FloorToInt((float)num * num3 / 100f);
+				int a2 = Mathf.FloorToInt(num * num3 / 100f);
 				return Mathf.Max(num + a + num2 + a2, 0);
 			}
 		}
@@ -259,7 +259,7 @@ namespace Pritavex.Character
 			get
 			{
 				int num = _vehicleEntity.Defence;
-				return num + Mathf.FloorToInt((float)num * ((float)Buffs.Sum((BuffEntity x) => x.GroupDefence) / 100f));
+				return num + Mathf.FloorToInt(num * (Buffs.Sum((BuffEntity x) => x.GroupDefence) / 100f));
 			}
 		}
 
@@ -268,7 +268,7 @@ namespace Pritavex.Character
 			get
 			{
 				int num = _vehicleEntity.Agility;
-				int a = Mathf.FloorToInt((float)num * ((float)Buffs.Sum((BuffEntity x) => x.GroupAgility) / 100f));
+				int a = Mathf.FloorToInt(num * (Buffs.Sum((BuffEntity x) => x.GroupAgility) / 100f));
 				return Mathf.Max(num + a, 0);
 			}
 		}
@@ -316,12 +316,12 @@ namespace Pritavex.Character
 				{
 					// Params[0] holds the mount index the chip applies to and Params[1] its
 					// multiplier.
-					if (itemVehicleTraitChipEntity.MasterData.ProcessType == ProcessType.KAISIN && itemVehicleTraitChipEntity.MasterData.Params[0] == (float)equippingMountIndex)
+					if (itemVehicleTraitChipEntity.MasterData.ProcessType == ProcessType.KAISIN && itemVehicleTraitChipEntity.MasterData.Params[0] == equippingMountIndex)
 					{
 						num2 *= itemVehicleTraitChipEntity.MasterData.Params[1];
 					}
 				}
-				return Mathf.Max((int)(((float)(criticalRate + a) + (float)num) * CriticalCoef * num2), 0);
+				return Mathf.Max((int)((criticalRate + a + (float)num) * CriticalCoef * num2), 0);
 			}
 		}
 
@@ -514,7 +514,7 @@ namespace Pritavex.Character
 						for (int i = 0; i < allTraitChip.Count; i++)
 						{
 							ItemVehicleTraitChipEntity itemVehicleTraitChipEntity = allTraitChip[i];
-							if (itemVehicleTraitChipEntity.MasterData.ProcessType == ProcessType.ANTIAIRCRAFT && (float)equippingMountIndex == itemVehicleTraitChipEntity.MasterData.Params[0])
+							if (itemVehicleTraitChipEntity.MasterData.ProcessType == ProcessType.ANTIAIRCRAFT && equippingMountIndex == itemVehicleTraitChipEntity.MasterData.Params[0])
 							{
 								return true;
 							}
@@ -580,7 +580,7 @@ namespace Pritavex.Character
 			// The attacker's hit buff fires only for landed hits that allow it.
 			if (!damageStatement.isMiss && damageStatement.actSpecialEnable)
 			{
-				((BattleBrainBase)damageStatement.Attacker).ActSpecialBuffHit(damageStatement.actionInfo, null, ReferenceHelper.Get(((Component)(BattleBrainBase)damageStatement.Defender).gameObject, true, true));
+				((BattleBrainBase)damageStatement.Attacker).ActSpecialBuffHit(damageStatement.actionInfo, null, ReferenceHelper.Get(((BattleBrainBase)damageStatement.Defender).gameObject, true, true));
 			}
 		}
 

@@ -678,7 +678,7 @@ namespace Pritavex.Character
 				// Number of armour tiles still shown is the ceiling of the remaining share; with
 				// 10 tiles at 35% of SpMax, 4 stay shown. SpMax of zero would give NaN or infinity
 				// here.
-				var rate = (float)vehicleEntity.Sp / (float)vehicleEntity.SpMax;
+				var rate = vehicleEntity.Sp / (float)vehicleEntity.SpMax;
 				var upper = Mathf.CeilToInt(_tiles.Length * rate);
 				MmColorPalette.ColorInfo colorInfo = null;
 				for (var i = 0; i < _tiles.Length; i++)

@@ -923,7 +923,7 @@ namespace Pritavex.Character
 				var list = new List<BrokenVehiclePartUtils.IBrokenVhiclePart>();
 				if (RequestDamagedCondition() != BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
 				{
-					list.Add(this as BrokenVehiclePartUtils.IBrokenVhiclePart);
+					list.Add(this);
 				}
 				list.AddRange(GetAllEngines(false));
 				list.AddRange(GetAllWeapons(false));

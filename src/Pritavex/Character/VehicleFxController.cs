@@ -22,7 +22,7 @@ namespace Pritavex.Character
             // The earliest record delay is used as the offset for muzzle and bullet timing; a
             // negative minimum is kept so records can start before the shot, any positive minimum
             // is clamped to zero.
-            float minDelay = ((IEnumerable<MmBattleEffect.EffectRecord>)fxInfo.effectDefine.EffectRecords).Min<MmBattleEffect.EffectRecord>((Func<MmBattleEffect.EffectRecord, float>)(x => x.DelayTime));
+            float minDelay = fxInfo.effectDefine.EffectRecords.Min<MmBattleEffect.EffectRecord>(x => x.DelayTime);
             if (minDelay >= 0f)
                 minDelay = 0.0f;
             this.Muzzle(fxInfo, minDelay);

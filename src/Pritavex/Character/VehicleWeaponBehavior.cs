@@ -46,7 +46,7 @@ namespace Pritavex.Character
 		{
 			// Effects flagged not required were never loaded, so only loaded ids are released,
 			// keeping load and release counts paired.
-			if ((UnityEngine.Object)Singleton<EffectAssetManager>.Instance != (UnityEngine.Object)null)
+			if (Singleton<EffectAssetManager>.Instance != null)
 			{
 				if (!_attackEffectNotRequired && _weaponEntity != null)
 				{
@@ -59,7 +59,7 @@ namespace Pritavex.Character
 			}
 			// The resource handed to Setup is owned here and released once when this object is
 			// destroyed.
-			if ((UnityEngine.Object)_originalResource != (UnityEngine.Object)null)
+			if (_originalResource != null)
 			{
 				UnityEngine.AddressableAssets.Addressables.Release(_originalResource);
 				_originalResource = null;
@@ -85,16 +85,16 @@ namespace Pritavex.Character
 		{
 			// The fade component is looked up lazily from the vehicle the fx controller sits on,
 			// because it may not exist yet when Setup runs.
-			if ((UnityEngine.Object)_ditherFade == (UnityEngine.Object)null && _weaponEntity != null)
+			if (_ditherFade == null && _weaponEntity != null)
 			{
 				_weaponEntity.GetOwner();
 				VehicleBrain vehicle = _fxListener.GetComponent<VehicleBrain>();
-				if ((UnityEngine.Object)vehicle != (UnityEngine.Object)null)
+				if (vehicle != null)
 				{
 					_ditherFade = vehicle.GetComponent<CharacterDitherFade>();
 				}
 			}
-			if (_brokenEffectLoaded && (UnityEngine.Object)_ditherFade != (UnityEngine.Object)null)
+			if (_brokenEffectLoaded && _ditherFade != null)
 			{
 				// Below half dither power the vehicle is treated as faded out, so break effects
 				// are removed and the condition is reset to NORMAL so they come back once it is
@@ -157,7 +157,7 @@ namespace Pritavex.Character
 			// cleared.
 			foreach (GameObject effect in _breakEffects)
 			{
-				if ((UnityEngine.Object)effect != (UnityEngine.Object)null)
+				if (effect != null)
 				{
 					Utils.StopParticleLoop(effect.transform);
 				}

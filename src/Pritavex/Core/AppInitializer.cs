@@ -100,7 +100,7 @@ namespace Pritavex.Core
 		{
 			var al = AssetUtils.LoadAsset<GameObject>(key, (GameObject asset) =>
 			{
-				var gameObj = (GameObject) Instantiate(asset);
+				var gameObj = Instantiate(asset);
 				// Without this the object would be destroyed when the title scene replaces the
 				// start-up scene.
 				DontDestroyOnLoad (gameObj);

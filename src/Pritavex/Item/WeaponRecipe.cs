@@ -121,7 +121,7 @@ namespace Pritavex.Item
 			howmany = Singleton<GameManager>.Instance.HasItem(recipe.MaterialA) ? Singleton<GameManager>.Instance.GetItemCount(recipe.MaterialA) : 0;
 			if(recipe.NumA > 0)
 			{
-				int tmp = (howmany > 0) ? (int)howmany / (int)recipe.NumA : 0;
+				int tmp = (howmany > 0) ? (int)howmany / recipe.NumA : 0;
 				if (max_num > tmp)
 				{
 					max_num = tmp;
@@ -138,7 +138,7 @@ namespace Pritavex.Item
 				howmany = Singleton<GameManager>.Instance.HasItem(recipe.MaterialB) ? Singleton<GameManager>.Instance.GetItemCount(recipe.MaterialB) : 0;
 				if(recipe.NumB > 0)
 				{
-					int tmp = (howmany > 0) ? (int)howmany / (int)recipe.NumB : 0;
+					int tmp = (howmany > 0) ? (int)howmany / recipe.NumB : 0;
 					if (max_num > tmp)
 					{
 						max_num = tmp;
@@ -187,7 +187,7 @@ namespace Pritavex.Item
 			howmany = Singleton<GameManager>.Instance.Gold;
 			if (recipe.Money > 0)
 			{
-				int tmp = (howmany > 0) ? (int)howmany / (int)recipe.Money : 0;
+				int tmp = (howmany > 0) ? (int)howmany / recipe.Money : 0;
 				if (max_num > tmp)
 				{
 					max_num = tmp;

@@ -50,7 +50,7 @@ namespace Pritavex.Library
             v1.Set(v1.x, 0.0f, v1.z);
             v2.Set(v2.x, 0.0f, v2.z);
             Vector3 cross = Vector3.Cross(v1, v2);
-            return Vector3.Angle(v1, v2) * ((double) cross.y < 0.0 ? -1 : 1);
+            return Vector3.Angle(v1, v2) * (cross.y < 0.0 ? -1 : 1);
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace Pritavex.Library
             AsyncOperator asyncOperator = new GameObject().AddComponent<AsyncOperator>();
             s_operators.Add(asyncOperator);
             asyncOperator.StartCoroutine(asyncOperator.Coroutine(action,
-                (UnityAction) (() =>
+                () =>
                 {
                     if (callback != null)
                     {
@@ -169,7 +169,7 @@ namespace Pritavex.Library
                         {
                         }
                     }
-                })));
+                }));
             return asyncOperator;
         }
 

@@ -337,7 +337,7 @@ namespace Pritavex.UI
         {
             // While the human is riding, the acting brain is the last vehicle's. Otherwise it is
             // the human's own brain.
-            CharacterBrainBase brain = _humanEntity.IsRiding ? (CharacterBrainBase)GameManager.Instance.FindVehicleGameObject(_humanEntity.GetLastVehicle()) : GameManager.Instance.FindHumanGameObject(_humanEntity);
+            CharacterBrainBase brain = _humanEntity.IsRiding ? GameManager.Instance.FindVehicleGameObject(_humanEntity.GetLastVehicle()) : GameManager.Instance.FindHumanGameObject(_humanEntity);
 
             return brain;
         }

@@ -304,7 +304,7 @@ namespace Pritavex.UI
                 // Rows stack downward from the template by row height plus gap. For example, with
                 // a height of 40 and a gap of 7, row 2 sits 94 units below the template.
                 factorBase.GetComponent<RectTransform>().localPosition = new Vector3(component.localPosition.x,
-                    component.localPosition.y - (component.sizeDelta.y + this._ajastFactorY) * (float)i,
+                    component.localPosition.y - (component.sizeDelta.y + this._ajastFactorY) * i,
                     component.localPosition.z);
                 ListFactor component2 = factorBase.GetComponent<ListFactor>();
                 int baseIndex = this._listFactorData[num].baseIndex;

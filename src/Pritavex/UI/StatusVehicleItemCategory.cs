@@ -34,7 +34,7 @@ namespace Pritavex.UI
             else {
                 // Integer division happens before the float cast, so 25 items at 10 per page gives
                 // 1 + 24/10 = 3 pages; an empty list still has one page.
-                this._pageCount = ((this._itemEntities.Count == 0) ? 1 : (1 + Mathf.FloorToInt(((float)((this._itemEntities.Count - 1)/MAX_ELEMENTS_COUNT)))));
+                this._pageCount = ((this._itemEntities.Count == 0) ? 1 : (1 + Mathf.FloorToInt((this._itemEntities.Count - 1)/MAX_ELEMENTS_COUNT)));
             }
             return;
         }

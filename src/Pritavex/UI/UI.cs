@@ -257,19 +257,19 @@ namespace Pritavex.UI
 				SetCostOnly(commandCost);
 				return;
 			}
-			((Component)((TMP_Text)_textMaterialA).transform.parent).gameObject.SetActive(true);
-			((Component)((TMP_Text)_textMaterialB).transform.parent).gameObject.SetActive(true);
-			((Component)((TMP_Text)_textScrap).transform.parent).gameObject.SetActive(true);
-			((Component)((TMP_Text)_textHighTecScrap).transform.parent).gameObject.SetActive(true);
+			_textMaterialA.transform.parent.gameObject.SetActive(true);
+			_textMaterialB.transform.parent.gameObject.SetActive(true);
+			_textScrap.transform.parent.gameObject.SetActive(true);
+			_textHighTecScrap.transform.parent.gameObject.SetActive(true);
 			// SetMaterialText returns false when the recipe has no material id. The matching tag
 			// object is then hidden.
 			bool flag = SetMaterialText(_textTag[2], _textMaterialA, _textMaterialA_Possesion, recipeParam.MaterialA, recipeParam.NumA);
 			bool flag2 = SetMaterialText(_textTag[3], _textMaterialB, _textMaterialB_Possesion, recipeParam.MaterialB, recipeParam.NumB);
 			_tagObject[1].SetActive(flag);
 			_tagObject[2].SetActive(flag2);
-			((TMP_Text)_textScrap).text = $"{recipeParam.IronScrap:0.00}";
-			((TMP_Text)_textHighTecScrap).text = $"{recipeParam.HighTechScrap:0.00}";
-			((TMP_Text)_textCost).text = recipeParam.Money.ToString();
+			_textScrap.text = $"{recipeParam.IronScrap:0.00}";
+			_textHighTecScrap.text = $"{recipeParam.HighTechScrap:0.00}";
+			_textCost.text = recipeParam.Money.ToString();
 			// Money is checked against Gold, and scrap against the total scrap weight held.
 			ChangeTextColor(Singleton<GameManager>.Instance.Gold, recipeParam.Money, _textTag[1]);
 			ChangeTextColor(Singleton<GameManager>.Instance.Gold, recipeParam.Money, _textCost);
@@ -279,45 +279,45 @@ namespace Pritavex.UI
 			ChangeTextColor(Singleton<GameManager>.Instance.GetAllHighTechScrapWeight(), recipeParam.HighTechScrap, _textHighTecScrap);
 			if (recipeParam.MaterialA == "")
 			{
-				((Component)((TMP_Text)_textMaterialA).transform.parent).gameObject.SetActive(false);
+				_textMaterialA.transform.parent.gameObject.SetActive(false);
 			}
 			else
 			{
-				((Component)((TMP_Text)_textMaterialA).transform.parent).gameObject.SetActive(true);
+				_textMaterialA.transform.parent.gameObject.SetActive(true);
 			}
 			if (recipeParam.MaterialB == "")
 			{
-				((Component)((TMP_Text)_textMaterialB).transform.parent).gameObject.SetActive(false);
+				_textMaterialB.transform.parent.gameObject.SetActive(false);
 			}
 			else
 			{
-				((Component)((TMP_Text)_textMaterialB).transform.parent).gameObject.SetActive(true);
+				_textMaterialB.transform.parent.gameObject.SetActive(true);
 			}
 			// Money and scrap are floats, so values under 0.001 count as not required and their
 			// rows are hidden.
 			if (recipeParam.Money < 0.001f)
 			{
-				((Component)((TMP_Text)_textCost).transform.parent).gameObject.SetActive(false);
+				_textCost.transform.parent.gameObject.SetActive(false);
 			}
 			else
 			{
-				((Component)((TMP_Text)_textCost).transform.parent).gameObject.SetActive(true);
+				_textCost.transform.parent.gameObject.SetActive(true);
 			}
 			if (recipeParam.IronScrap < 0.001f)
 			{
-				((Component)((TMP_Text)_textScrap).transform.parent).gameObject.SetActive(false);
+				_textScrap.transform.parent.gameObject.SetActive(false);
 			}
 			else
 			{
-				((Component)((TMP_Text)_textScrap).transform.parent).gameObject.SetActive(true);
+				_textScrap.transform.parent.gameObject.SetActive(true);
 			}
 			if (recipeParam.HighTechScrap < 0.001f)
 			{
-				((Component)((TMP_Text)_textHighTecScrap).transform.parent).gameObject.SetActive(false);
+				_textHighTecScrap.transform.parent.gameObject.SetActive(false);
 			}
 			else
 			{
-				((Component)((TMP_Text)_textHighTecScrap).transform.parent).gameObject.SetActive(true);
+				_textHighTecScrap.transform.parent.gameObject.SetActive(true);
 			}
 		}
 
@@ -326,7 +326,7 @@ namespace Pritavex.UI
 			bool result = true;
 			if (!string.IsNullOrEmpty(ItemID))
 			{
-				((TMP_Text)nameText).text = UiUtils.GetItemName(ItemID);
+				nameText.text = UiUtils.GetItemName(ItemID);
 				IReadOnlyList<ItemEntityBase> inventoryItems = Singleton<GameManager>.Instance.GetInventoryItems(ItemID);
 				int num = 0;
 				// Every inventory entry counts as one, whatever its type, so the held count is the
@@ -352,8 +352,8 @@ namespace Pritavex.UI
 						}
 					}
 				}
-				((TMP_Text)countTextA).text = num.ToString();
-				((TMP_Text)countTextB).text = needCount.ToString();
+				countTextA.text = num.ToString();
+				countTextB.text = needCount.ToString();
 				// Name, held count and needed count all turn red together when fewer are held than
 				// needed.
 				ChangeTextColor(num, needCount, nameText);
@@ -383,23 +383,23 @@ namespace Pritavex.UI
 				textColorTag2 = textColorTag3;
 				textColorTag3 = text2;
 			}
-			string input = ((TMP_Text)text).text;
+			string input = text.text;
 			// Existing tags are stripped before the new colour tag is added, so repeated refreshes
 			// replace the colour instead of stacking tags.
 			string text3 = Regex.Replace(input, "<[^>]*?>", string.Empty);
 			if (before > after)
 			{
-				((TMP_Text)text).text = textColorTag3 + text3;
+				text.text = textColorTag3 + text3;
 			}
 			else
 			{
-				((TMP_Text)text).text = textColorTag + text3;
+				text.text = textColorTag + text3;
 			}
 		}
 
 		public void SetVisible(bool setFlag)
 		{
-			((Component)this).gameObject.SetActive(setFlag);
+			this.gameObject.SetActive(setFlag);
 		}
 
 		/// <summary>
@@ -408,25 +408,25 @@ namespace Pritavex.UI
 		/// </summary>
 		private void SetCostOnly(int cost)
 		{
-			((Component)((TMP_Text)_textMaterialA).transform.parent).gameObject.SetActive(false);
-			((Component)((TMP_Text)_textMaterialB).transform.parent).gameObject.SetActive(false);
-			((Component)((TMP_Text)_textScrap).transform.parent).gameObject.SetActive(false);
-			((Component)((TMP_Text)_textHighTecScrap).transform.parent).gameObject.SetActive(false);
-			((Component)((TMP_Text)_textCost).transform.parent).gameObject.SetActive(true);
-			((TMP_Text)_textCost).text = cost.ToString();
+			_textMaterialA.transform.parent.gameObject.SetActive(false);
+			_textMaterialB.transform.parent.gameObject.SetActive(false);
+			_textScrap.transform.parent.gameObject.SetActive(false);
+			_textHighTecScrap.transform.parent.gameObject.SetActive(false);
+			_textCost.transform.parent.gameObject.SetActive(true);
+			_textCost.text = cost.ToString();
 			ChangeTextColor(Singleton<GameManager>.Instance.Gold, cost, _textTag[1]);
 			ChangeTextColor(Singleton<GameManager>.Instance.Gold, cost, _textCost);
 		}
 
 		private void SetDefaultStatus()
 		{
-			((TMP_Text)_textScrap).text = "0";
-			((TMP_Text)_textHighTecScrap).text = "0";
-			((TMP_Text)_textCost).text = "0";
-			((TMP_Text)_textMaterialA).text = "0";
-			((TMP_Text)_textMaterialB).text = "0";
-			((TMP_Text)_textMaterialA_Possesion).text = "0";
-			((TMP_Text)_textMaterialB_Possesion).text = "0";
+			_textScrap.text = "0";
+			_textHighTecScrap.text = "0";
+			_textCost.text = "0";
+			_textMaterialA.text = "0";
+			_textMaterialB.text = "0";
+			_textMaterialA_Possesion.text = "0";
+			_textMaterialB_Possesion.text = "0";
 		}
 	}
 	public abstract class MenuBase : MonoBehaviour
@@ -476,7 +476,7 @@ namespace Pritavex.UI
 			_onHideComplete?.Invoke();
 			Singleton<MenuCursor>.Instance.MoveBack();
 			Singleton<MenuCursor>.Instance.UnlockUserInput();
-			UnityEngine.Object.Destroy(((Component)this).gameObject);
+			UnityEngine.Object.Destroy(this.gameObject);
 		}
 
 		/// <summary>
@@ -685,13 +685,13 @@ namespace Pritavex.UI
 			Singleton<MenuCursor>.Instance.ResetCurrent();
 			Singleton<MenuCursor>.Instance.LockUserInput();
 			// The out sound is posted on the camera object before the animation starts.
-			AkSoundEngine.PostEvent("MenuOut", ((Component)Singleton<CamController>.Instance.Camera).gameObject);
+			AkSoundEngine.PostEvent("MenuOut", Singleton<CamController>.Instance.Camera.gameObject);
 			yield return StartCoroutine(MenuOut());
 			HideBlur();
 			// The static reference is cleared before destroying, so Open can create a new root
 			// afterwards.
 			_instance = null;
-			UnityEngine.Object.Destroy(((Component)this).gameObject);
+			UnityEngine.Object.Destroy(this.gameObject);
 			Singleton<MenuCursor>.Instance.UnlockUserInput();
 		}
 
@@ -721,7 +721,7 @@ namespace Pritavex.UI
 		protected virtual void MenuIn()
 		{
 			_menuInOutAnimator?.SetTrigger(MenuDefines.MenuInAnimationName);
-			AkSoundEngine.PostEvent(_sound, ((Component)Singleton<CamController>.Instance.Camera).gameObject);
+			AkSoundEngine.PostEvent(_sound, Singleton<CamController>.Instance.Camera.gameObject);
 		}
 
 		protected virtual IEnumerator MenuOut()

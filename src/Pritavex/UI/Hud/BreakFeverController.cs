@@ -65,7 +65,7 @@ namespace Pritavex.UI.Hud
 
 		public void AddGaugeValue(int atk_range, int atk_type)
 		{
-			AddGaugeValue((int) Const.Get(ADD_VAL_TBL[(int)atk_range, (int)atk_type]), (int)atk_type == (int)AtkType.Weakness);
+			AddGaugeValue((int) Const.Get(ADD_VAL_TBL[atk_range, atk_type]), atk_type == (int)AtkType.Weakness);
 		}
 
 		private void AddGaugeValue(int value, bool weakness = false)

@@ -102,7 +102,7 @@ namespace Pritavex.UI.Hud
 
 			// Fill is the progress inside the current level, e.g. levels at 100 and 200 with exp
 			// 150 gives (100-50)/100 = 0.5.
-			_gauge.fillAmount = Mathf.Clamp((float) (lapNextLvGaugeVal - restNextLvGaugeVal) / (float) lapNextLvGaugeVal, 0f, 1f);
+			_gauge.fillAmount = Mathf.Clamp((lapNextLvGaugeVal - restNextLvGaugeVal) / (float) lapNextLvGaugeVal, 0f, 1f);
 			_startValue = _gauge.fillAmount;
 		}
 
@@ -149,7 +149,7 @@ namespace Pritavex.UI.Hud
 						// E.g. start 150 of 100 to 200, award 80: the first lap adds 50/100 = 0.5,
 						// the remaining 30 against a 100-wide next level adds 0.3, giving 0.8.
 						getGaugeLapCount +=
-							Mathf.Clamp((float) gaugeVal / (float) lapNextLvGaugeVal, 0f, 1f);
+							Mathf.Clamp(gaugeVal / (float) lapNextLvGaugeVal, 0f, 1f);
 					}
 					else
 					{
@@ -161,7 +161,7 @@ namespace Pritavex.UI.Hud
 				}
 				else
 				{
-					getGaugeLapCount += Mathf.Clamp((float) rest / (float) lapNextLvGaugeVal, 0f, 1f);
+					getGaugeLapCount += Mathf.Clamp(rest / (float) lapNextLvGaugeVal, 0f, 1f);
 					rest = 0;
 				}
 			}

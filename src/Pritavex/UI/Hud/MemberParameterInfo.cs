@@ -238,7 +238,7 @@ namespace Pritavex.UI.Hud
 					_lastHpMax = pcData.HpMax;
 					// HpMax of 0 gives NaN or infinity; with NaN every comparison fails and normal
 					// colours are used.
-					_hpGauge.fillAmount = (float)pcData.Hp / (float)pcData.HpMax;
+					_hpGauge.fillAmount = pcData.Hp / (float)pcData.HpMax;
 
 					// Example: 30 of 100 gives 0.3, so Lv2 colour; 20 of 100 is exactly 0.2 and
 					// gets Lv3.
@@ -299,7 +299,7 @@ namespace Pritavex.UI.Hud
 
 							_lastSp = vehicle.Sp;
 							_lastSpMax = vehicle.SpMax;
-							_spGauge.fillAmount = (float)vehicle.Sp / (float)vehicle.SpMax;
+							_spGauge.fillAmount = vehicle.Sp / (float)vehicle.SpMax;
 
 							if ( _spGauge.fillAmount <= 0.0f ) {
 								_spPlate.color = ColorLv4;

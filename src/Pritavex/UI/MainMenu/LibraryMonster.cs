@@ -187,9 +187,9 @@ namespace Pritavex.UI.MainMenu
       this._dataMenu = dataMenu;
       this._callBack = callBack;
       this._callBackCancel = callBackCancel;
-      if ((bool) (UnityEngine.Object) menuTitle)
+      if ((bool) menuTitle)
         this._menuTitle = menuTitle;
-      if ((bool) (UnityEngine.Object) buttonGuide)
+      if ((bool) buttonGuide)
         this._buttonGuide = buttonGuide;
       // With a drop-item target the cursor is not moved or pushed onto the history.
       // SetDropItemTarget must therefore be called before Initialize for this mode to take effect.
@@ -228,7 +228,7 @@ namespace Pritavex.UI.MainMenu
         this._libraryEnemyData.SetModelLoadThrough();
       }
       IReadOnlyList<MmEnemy.Param> list = Singleton<MasterManager>.Instance.Enemies.List;
-      EnemyEntity entity = (EnemyEntity) null;
+      EnemyEntity entity = null;
       this._libraryEnemyData.SetUpParameter(entity);
       this._libraryEnemyData.gameObject.SetActive(true);
       this.SetListTitle();
@@ -237,7 +237,7 @@ namespace Pritavex.UI.MainMenu
       this.MakeMonsterList(this._listControllerCyber, this._listCyber, LibraryMonster.TabType.CYBER, listEnemySpawnerId);
       this.MakeMonsterList(this._listControllerSons, this._listSons, LibraryMonster.TabType.SONS, listEnemySpawnerId);
       this.MakeMonsterList(this._listControllerWanted, this._listWanted, LibraryMonster.TabType.WANTED, listEnemySpawnerId);
-      if ((UnityEngine.Object) this._menuTitle != (UnityEngine.Object) null)
+      if (this._menuTitle != null)
       {
         // The title stack is built in three levels: root, tab title, then sort name. Left, Right
         // and UpdateSortName address these as Count-2 and Count-1, and CancelMonster pops three
@@ -247,7 +247,7 @@ namespace Pritavex.UI.MainMenu
         this._menuTitle.Add(this._listControllerBio.GetTitle());
         this._menuTitle.Add(this._listControllerBio.GetNowSortName(0));
       }
-      if ((UnityEngine.Object) this._buttonGuide != (UnityEngine.Object) null)
+      if (this._buttonGuide != null)
       {
         // Clears the cached type first. SetButtonGuide skips work when the type is unchanged, so
         // without this the guide would not be redrawn on a second Initialize.
@@ -331,7 +331,7 @@ namespace Pritavex.UI.MainMenu
       if (listEnemySpawnerId == null)
       {
         IReadOnlyList<MmEnemy.Param> list = Singleton<MasterManager>.Instance.Enemies.List;
-        collection.AddRange((IEnumerable<MmEnemy.Param>) list);
+        collection.AddRange(list);
       }
       else
       {
@@ -449,7 +449,7 @@ namespace Pritavex.UI.MainMenu
       listControllerMonster.AddSortType(ListController.SortType.VALUE_B, UiUtils.GetSortName(UiUtils.SortType.GOLD, UiUtils.OrderType.ASCENDING));
       listControllerMonster.AddSortType(ListController.SortType.VALUE_B_REVERSE, UiUtils.GetSortName(UiUtils.SortType.GOLD, UiUtils.OrderType.DESCENDING));
       List<ListControllerParameterBase> items = new List<ListControllerParameterBase>();
-      items.AddRange((IEnumerable<ListControllerParameterBase>) listMonster);
+      items.AddRange(listMonster);
       listControllerMonster.SetMode(ListController.Mode.MAIN_MENU, false);
       switch (type)
       {
@@ -507,7 +507,7 @@ namespace Pritavex.UI.MainMenu
         MemberParameter.ReleaseHide("H:\\JenkinsWorkspace\\mmdogs_project_windows\\DOGS\\Assets\\PrineRa\\_mmxr_source\\Scripts\\MainMenu\\LibraryMonster.cs");
         this._uiMemberParameterHide = false;
       }
-      if ((UnityEngine.Object) this._dataMenu != (UnityEngine.Object) null)
+      if (this._dataMenu != null)
       {
         Singleton<MenuCursor>.Instance.MoveHistoryPop();
         this._dataMenu.OnCancelListItem_LibrarySubTab();
@@ -527,7 +527,7 @@ namespace Pritavex.UI.MainMenu
 
     private void FocusMonster(int id)
     {
-      if ((UnityEngine.Object) this._libraryEnemyData != (UnityEngine.Object) null)
+      if (this._libraryEnemyData != null)
       {
         // Uses _listBio whatever tab is current. It is only bound through the default case of the
         // tab switch, which the five TabType values never reach.
@@ -556,7 +556,7 @@ namespace Pritavex.UI.MainMenu
           this.StopCoroutine(this._updateCoroutine);
         if (!this._listBio[id].openFlag)
         {
-          EnemyEntity entity = (EnemyEntity) null;
+          EnemyEntity entity = null;
           this._libraryEnemyData.SetUpParameter(entity);
         }
       }
@@ -583,7 +583,7 @@ namespace Pritavex.UI.MainMenu
           this.StopCoroutine(this._updateCoroutine);
         if (!this._listMachine[id].openFlag)
         {
-          EnemyEntity entity = (EnemyEntity) null;
+          EnemyEntity entity = null;
           this._libraryEnemyData.SetUpParameter(entity);
         }
       }
@@ -610,7 +610,7 @@ namespace Pritavex.UI.MainMenu
           this.StopCoroutine(this._updateCoroutine);
         if (!this._listCyber[id].openFlag)
         {
-          EnemyEntity entity = (EnemyEntity) null;
+          EnemyEntity entity = null;
           this._libraryEnemyData.SetUpParameter(entity);
         }
       }
@@ -637,7 +637,7 @@ namespace Pritavex.UI.MainMenu
           this.StopCoroutine(this._updateCoroutine);
         if (!this._listSons[id].openFlag)
         {
-          EnemyEntity entity = (EnemyEntity) null;
+          EnemyEntity entity = null;
           this._libraryEnemyData.SetUpParameter(entity);
         }
       }
@@ -664,7 +664,7 @@ namespace Pritavex.UI.MainMenu
           this.StopCoroutine(this._updateCoroutine);
         if (!this._listWanted[id].openFlag)
         {
-          EnemyEntity entity = (EnemyEntity) null;
+          EnemyEntity entity = null;
           this._libraryEnemyData.SetUpParameter(entity);
         }
       }
@@ -695,14 +695,14 @@ namespace Pritavex.UI.MainMenu
         }
       }
       // The blur captured at open is released only in the DECOY and SCENT_OF_PREY skill modes.
-      if (!(this._skillID == "DECOY") && !(this._skillID == "SCENT_OF_PREY") || !((UnityEngine.Object) this._bluredScreen != (UnityEngine.Object) null))
+      if (!(this._skillID == "DECOY") && !(this._skillID == "SCENT_OF_PREY") || !(this._bluredScreen != null))
         return;
       this._bluredScreen.Release();
     }
 
     private void UpdateMonsterDetail(string enemyID, bool openFlag)
     {
-      if ((UnityEngine.Object) this._libraryEnemyData == (UnityEngine.Object) null)
+      if (this._libraryEnemyData == null)
         return;
       EnemyEntity entity = EnemyEntity.Create("monster:" + enemyID, enemyID);
       // Restarts the delay on each focus change, so fast scrolling only loads the row that stays
@@ -720,25 +720,25 @@ namespace Pritavex.UI.MainMenu
       while ((double) paramUpdateWaitTime < 0.5)
       {
         paramUpdateWaitTime += Time.unscaledDeltaTime;
-        yield return (object) null;
+        yield return null;
       }
       // A sealed monster clears the detail view instead of showing its data, although its entity
       // was already created.
       if (!openFlag)
       {
-        EnemyEntity entity1 = (EnemyEntity) null;
+        EnemyEntity entity1 = null;
         this._libraryEnemyData.SetUpParameter(entity1);
       }
       else
         this._libraryEnemyData.SetUpParameter(entity);
-      yield return (object) null;
+      yield return null;
     }
 
     private void Left()
     {
       this._listGroup.Back();
       AkSoundEngine.PostEvent("Play_Cursor", Singleton<CamController>.Instance.Camera.gameObject);
-      if (!((UnityEngine.Object) this._menuTitle != (UnityEngine.Object) null))
+      if (!(this._menuTitle != null))
         return;
       // Count-2 is the tab-title level in the root, tab, sort stack.
       this._menuTitle.Change(this._listGroup.GetCurrentListTitle(), this._menuTitle.GetCount() - 2);
@@ -748,7 +748,7 @@ namespace Pritavex.UI.MainMenu
     {
       this._listGroup.Next();
       AkSoundEngine.PostEvent("Play_Cursor", Singleton<CamController>.Instance.Camera.gameObject);
-      if (!((UnityEngine.Object) this._menuTitle != (UnityEngine.Object) null))
+      if (!(this._menuTitle != null))
         return;
       this._menuTitle.Change(this._listGroup.GetCurrentListTitle(), this._menuTitle.GetCount() - 2);
     }
@@ -764,9 +764,9 @@ namespace Pritavex.UI.MainMenu
 
     private void UpdateSortName()
     {
-      if ((bool) (UnityEngine.Object) this._menuTitle)
+      if ((bool) this._menuTitle)
         this._menuTitle.Change(this._listGroup.GetCurrentListController().GetNowSortName(0), this._menuTitle.GetCount() - 1);
-      if (!(bool) (UnityEngine.Object) this._buttonGuide)
+      if (!(bool) this._buttonGuide)
         return;
       this._buttonGuide.SetTextGuide(0, this._listGroup.GetCurrentListController().GetNowSortName(1));
     }

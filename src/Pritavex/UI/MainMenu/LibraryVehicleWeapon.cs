@@ -190,15 +190,15 @@ namespace Pritavex.UI.MainMenu
                         // The five sort values map in order to VALUE_A to VALUE_E as registered
                         // below. Weight is scaled by 100 before truncating to int, so fractional
                         // weights still order correctly; for example, 1.25 becomes 125.
-                        itemParameter.SetSortValue((int)param.Attack, (int)param.Defence, UiUtils.GetSortParamMagazine(param), (int)(param.Weight * 100), (int)param.RangeDistance);
+                        itemParameter.SetSortValue(param.Attack, param.Defence, UiUtils.GetSortParamMagazine(param), (int)(param.Weight * 100), (int)param.RangeDistance);
                         break;
                     case MmItemVehicleWeapon.VehicleWeaponType.MACHINE_GUN:
                         // The order here is attack, defence, weight, range, accuracy. It must
                         // match the machine-gun sort types registered below.
-                        itemParameter.SetSortValue((int)param.Attack, (int)param.Defence, (int)(param.Weight * 100), (int)param.RangeDistance, (int)param.Accuracy);
+                        itemParameter.SetSortValue(param.Attack, param.Defence, (int)(param.Weight * 100), (int)param.RangeDistance, param.Accuracy);
                         break;
                     case MmItemVehicleWeapon.VehicleWeaponType.SE:
-                        itemParameter.SetSortValue((int)param.Attack, (int)param.Defence, UiUtils.GetSortParamMagazine(param), (int)(param.Weight * 100), (int)param.RangeDistance);
+                        itemParameter.SetSortValue(param.Attack, param.Defence, UiUtils.GetSortParamMagazine(param), (int)(param.Weight * 100), (int)param.RangeDistance);
                         break;
                 }
                 if (!GameManager.Instance.IsKnownItem(param.ItemId))
@@ -446,7 +446,7 @@ namespace Pritavex.UI.MainMenu
                 itemParameter.SetSeal(true);
                 // Capacity and weight are scaled by 100 for integer sorting. Only three values are
                 // used, and the last two slots get -1.
-                itemParameter.SetSortValue((int)(param.LoadCapability * 100), (int)param.Defence, (int)(param.Weight * 100), -1, -1);
+                itemParameter.SetSortValue((int)(param.LoadCapability * 100), param.Defence, (int)(param.Weight * 100), -1, -1);
                 itemParameter.SetSortText(param.SortName, string.Empty, string.Empty, string.Empty, string.Empty);
                 if (!GameManager.Instance.IsKnownItem(param.ItemId))
                 {

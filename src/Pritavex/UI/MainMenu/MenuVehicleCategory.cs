@@ -70,7 +70,7 @@ namespace Pritavex.UI.MainMenu
 
 			for (int i = 0; i < iMax; i++)
 			{
-				VehicleEntity ent = (VehicleEntity)_entity[_currentPage * MAX_ELEMENTS_COUNT + i];
+				VehicleEntity ent = _entity[_currentPage * MAX_ELEMENTS_COUNT + i];
 				//アイテムの所持数超過による未登録分は表示しない
 				if(ent != null)
 				{

@@ -158,7 +158,7 @@ namespace Pritavex.UI.MainMenu
 			this._hpCurrent.text = humanEntity.Hp.ToString();
 			this._hpMax.text = humanEntity.HpMax.ToString();
 			// HP 30 of 120 fills 0.25. Overheal is capped at a full gauge.
-			this._hpGauge.fillAmount = Mathf.Clamp(((float)humanEntity.Hp / (float)humanEntity.HpMax), 0.0f, 1.0f);
+			this._hpGauge.fillAmount = Mathf.Clamp((humanEntity.Hp / (float)humanEntity.HpMax), 0.0f, 1.0f);
 			_human_Image_layout.gameObject.SetActive(true);
 			_human_Name.gameObject.SetActive(true);
 			_human_ParamHeader.gameObject.SetActive(true);
@@ -169,7 +169,7 @@ namespace Pritavex.UI.MainMenu
 				this._vehicleName.text = vehicle.VehicleName;
 				this._spCurrent.text = vehicle.Sp.ToString();
 				this._spMax.text = vehicle.SpMax.ToString();
-				this._spGauge.fillAmount = Mathf.Clamp(((float)vehicle.Sp / (float)vehicle.SpMax), 0.0f, 1.0f);
+				this._spGauge.fillAmount = Mathf.Clamp((vehicle.Sp / (float)vehicle.SpMax), 0.0f, 1.0f);
 				_vehicle_Text_name.gameObject.SetActive(true);
 				_vehicle_SP.gameObject.SetActive(true);
 				_vehicle_Gauge_bar_pivot.gameObject.SetActive(true);

@@ -99,7 +99,7 @@ namespace Pritavex.UI.MainMenu
 			this._hpCurrent.text = humanEntity.Hp.ToString();
 			this._hpMax.text = humanEntity.HpMax.ToString();
 			// Same clamp as the character panel: the gauge stays between 0 and 1.
-			this._hpGauge.fillAmount = Mathf.Clamp(((float)humanEntity.Hp / (float)humanEntity.HpMax), 0.0f, 1.0f);
+			this._hpGauge.fillAmount = Mathf.Clamp((humanEntity.Hp / (float)humanEntity.HpMax), 0.0f, 1.0f);
 			_human_Image_layout.gameObject.SetActive(true);
 			_human_Name.gameObject.SetActive(true);
 			_human_ParamHeader.gameObject.SetActive(true);

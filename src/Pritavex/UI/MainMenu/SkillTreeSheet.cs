@@ -555,7 +555,7 @@ namespace Pritavex.UI.MainMenu
                 Debug.LogWarning("SkillTreeSheet InstantiateCommonDialog Resources Not Found.");
                 return null;
             }
-            GameObject obj = Instantiate(resourceObj, gameObject.transform) as GameObject;
+            GameObject obj = Instantiate(resourceObj, gameObject.transform);
             CommonDialog component = obj.GetComponent<CommonDialog>();
             return component;
         }

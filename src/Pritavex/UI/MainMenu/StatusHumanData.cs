@@ -229,12 +229,12 @@ namespace Pritavex.UI.MainMenu
 
             // Hit points fill against the character's own maximum. Attack, defence and speed share
             // one scale, while accuracy and dodge share a second one.
-            var barHP = (float)_humanEntity.Hp / (float)_humanEntity.HpMax;
-            var barATK = (float)(_beforeHuman.attack + _beforeHuman.secretArmsMain) / (float)maxParameter;
-            var barDEF = (float)_beforeHuman.defense / (float)maxParameter;
-            var barSPD = (float)_beforeHuman.speed / (float)maxParameter;
-            var barAccuracy = (float)_beforeHuman.accuracy / (float)maxParameter2;
-            var barDodge = (float)_beforeHuman.dodge / (float)maxParameter2;
+            var barHP = _humanEntity.Hp / (float)_humanEntity.HpMax;
+            var barATK = (_beforeHuman.attack + _beforeHuman.secretArmsMain) / (float)maxParameter;
+            var barDEF = _beforeHuman.defense / (float)maxParameter;
+            var barSPD = _beforeHuman.speed / (float)maxParameter;
+            var barAccuracy = _beforeHuman.accuracy / (float)maxParameter2;
+            var barDodge = _beforeHuman.dodge / (float)maxParameter2;
 
             _gaugebar_barHP.fillAmount = Mathf.Clamp(barHP, 0f, 1f);
 
@@ -583,7 +583,7 @@ namespace Pritavex.UI.MainMenu
             var secretArmsSkill = _humanEntity.GetLearnedSkill("SECRET_ARMS");
             if (secretArmsSkill != null)
             {
-                param.secretArmsMain = Mathf.CeilToInt((float)param.attack * (float)secretArmsSkill.GetParameter() / 100f);
+                param.secretArmsMain = Mathf.CeilToInt(param.attack * (float)secretArmsSkill.GetParameter() / 100f);
             }
 
             // Resistances come only from protectors. Each piece's value is rounded up before
@@ -598,11 +598,11 @@ namespace Pritavex.UI.MainMenu
                 //各属性耐性
                 if (protector != null)
                 {
-                    param.resistancesFire += Mathf.CeilToInt((float)protector.MasterData.FireResistance);       //火
-                    param.resistancesLightning += Mathf.CeilToInt((float)protector.MasterData.LightningResistance); //雷
-                    param.resistancesSonic += Mathf.CeilToInt((float)protector.MasterData.SonicResistance);      //風
-                    param.resistancesCold += Mathf.CeilToInt((float)protector.MasterData.ColdResistance);       //氷
-                    param.resistancesBeam += Mathf.CeilToInt((float)protector.MasterData.BeamResistance);       //光
+                    param.resistancesFire += Mathf.CeilToInt(protector.MasterData.FireResistance);       //火
+                    param.resistancesLightning += Mathf.CeilToInt(protector.MasterData.LightningResistance); //雷
+                    param.resistancesSonic += Mathf.CeilToInt(protector.MasterData.SonicResistance);      //風
+                    param.resistancesCold += Mathf.CeilToInt(protector.MasterData.ColdResistance);       //氷
+                    param.resistancesBeam += Mathf.CeilToInt(protector.MasterData.BeamResistance);       //光
                 }
             }
             return param;
@@ -622,16 +622,16 @@ namespace Pritavex.UI.MainMenu
             var befATK = _beforeHuman.attack + _beforeHuman.secretArmsMain; //秘密腕を計算
             var aftATK = _afterHuman.attack + _afterHuman.secretArmsMain;   //秘密腕を計算
 
-            var barATK_Normal = (float)befATK / (float)maxParameter;
-            var barATK_After = (float)aftATK / (float)maxParameter;
-            var barDEF_Normal = (float)_beforeHuman.defense / (float)maxParameter;
-            var barDEF_After = (float)_afterHuman.defense / (float)maxParameter;
-            var barSPD_Normal = (float)_beforeHuman.speed / (float)maxParameter;
-            var barSPD_After = (float)_afterHuman.speed / (float)maxParameter;
-            var barAccuracy_Normal = (float)_beforeHuman.accuracy / (float)maxParameter2;
-            var barAccuracy_After = (float)_afterHuman.accuracy / (float)maxParameter2;
-            var barDodge_Normal = (float)_beforeHuman.dodge / (float)maxParameter2;
-            var barDodge_After = (float)_afterHuman.dodge / (float)maxParameter2;
+            var barATK_Normal = befATK / (float)maxParameter;
+            var barATK_After = aftATK / (float)maxParameter;
+            var barDEF_Normal = _beforeHuman.defense / (float)maxParameter;
+            var barDEF_After = _afterHuman.defense / (float)maxParameter;
+            var barSPD_Normal = _beforeHuman.speed / (float)maxParameter;
+            var barSPD_After = _afterHuman.speed / (float)maxParameter;
+            var barAccuracy_Normal = _beforeHuman.accuracy / (float)maxParameter2;
+            var barAccuracy_After = _afterHuman.accuracy / (float)maxParameter2;
+            var barDodge_Normal = _beforeHuman.dodge / (float)maxParameter2;
+            var barDodge_After = _afterHuman.dodge / (float)maxParameter2;
 
             //スキル補正値 
             _textATKBySkill.text = string.Format("+{0}", _afterHuman.secretArmsMain);

@@ -1370,7 +1370,7 @@ namespace Pritavex.UI.MainMenu
                             // all shows 0 instead of a negative number.
                             int itemCount = Singleton<GameManager>.Instance.HasItem(item.ItemId) ? Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId) - calcCount) : 0;
 
-                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, count: (int)itemCount, isOwner: IsOwner(item));
+                            param.Initialize(GetFactorType(item), item.MasterData.PublicName, count: itemCount, isOwner: IsOwner(item));
                             param.SetSortValue(
                                 ((ItemHumanWeaponEntity)item).MasterData.Attack,
                                 (int)((ItemHumanWeaponEntity)item).MasterData.RangeDistance,
@@ -1466,10 +1466,10 @@ namespace Pritavex.UI.MainMenu
                             // with the DEFENSE, ACCURACY, DODGE and CRITICAL sort names added
                             // below.
                             param.SetSortValue(
-                                (int)((ItemHumanProtectorEntity)item).MasterData.Defence,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.DodgeRate,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.CriticalRateGrowth,
+                                ((ItemHumanProtectorEntity)item).MasterData.Defence,
+                                ((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
+                                ((ItemHumanProtectorEntity)item).MasterData.DodgeRate,
+                                ((ItemHumanProtectorEntity)item).MasterData.CriticalRateGrowth,
                                 count
                             );
 
@@ -1491,10 +1491,10 @@ namespace Pritavex.UI.MainMenu
 
                             param.Initialize(GetFactorType(item), item.MasterData.PublicName, count: itemCount, isOwner: IsOwner(item));
                             param.SetSortValue(
-                                (int)((ItemHumanProtectorEntity)item).MasterData.Defence,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.DodgeRate,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.CriticalRateGrowth,
+                                ((ItemHumanProtectorEntity)item).MasterData.Defence,
+                                ((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
+                                ((ItemHumanProtectorEntity)item).MasterData.DodgeRate,
+                                ((ItemHumanProtectorEntity)item).MasterData.CriticalRateGrowth,
                                 count
                             );
 
@@ -1546,10 +1546,10 @@ namespace Pritavex.UI.MainMenu
                             param.SetItem(item);
                             param.Initialize(GetFactorType(item), item.MasterData.PublicName, isOwner: IsOwner(item));
                             param.SetSortValue(
-                                (int)((ItemHumanProtectorEntity)item).MasterData.Defence,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.DodgeRate,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.CriticalRateGrowth,
+                                ((ItemHumanProtectorEntity)item).MasterData.Defence,
+                                ((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
+                                ((ItemHumanProtectorEntity)item).MasterData.DodgeRate,
+                                ((ItemHumanProtectorEntity)item).MasterData.CriticalRateGrowth,
                                 count
                             );
 
@@ -1571,10 +1571,10 @@ namespace Pritavex.UI.MainMenu
 
                             param.Initialize(GetFactorType(item), item.MasterData.PublicName, count: itemCount, isOwner: IsOwner(item));
                             param.SetSortValue(
-                                (int)((ItemHumanProtectorEntity)item).MasterData.Defence,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.DodgeRate,
-                                (int)((ItemHumanProtectorEntity)item).MasterData.CriticalRateGrowth,
+                                ((ItemHumanProtectorEntity)item).MasterData.Defence,
+                                ((ItemHumanProtectorEntity)item).MasterData.AccuracyGrowth,
+                                ((ItemHumanProtectorEntity)item).MasterData.DodgeRate,
+                                ((ItemHumanProtectorEntity)item).MasterData.CriticalRateGrowth,
                                 count
                             );
 
@@ -1965,7 +1965,7 @@ namespace Pritavex.UI.MainMenu
                                             // Accessory slots are addressed as ACCESSORY_1 plus
                                             // the index, so ACCESSORY_2 must directly follow
                                             // ACCESSORY_1 in the enum.
-                                            owner.UnEquipProtector((HumanEntity.ProtectorType)(HumanEntity.ProtectorType.ACCESSORY_1 + i));
+                                            owner.UnEquipProtector(HumanEntity.ProtectorType.ACCESSORY_1 + i);
                                             break;
                                         }
                                     }

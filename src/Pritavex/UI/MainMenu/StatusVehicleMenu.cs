@@ -325,7 +325,7 @@ namespace Pritavex.UI.MainMenu
             int step = toForward ? 1 : -1;
             // Mathf.Repeat wraps the index in both directions. For example, with three vehicles,
             // index 0 with step -1 becomes 2, and index 2 with step +1 becomes 0.
-            this._currentChassisIndex = (int)Mathf.Repeat((float)(this._currentChassisIndex + step), (float)this._listChangeChassis.Count);
+            this._currentChassisIndex = (int)Mathf.Repeat(this._currentChassisIndex + step, this._listChangeChassis.Count);
             this.Setup(this._listChangeChassis[this._currentChassisIndex]);
             // The focus handler of the current cursor target is invoked again so the sub-panel is
             // rebuilt for the newly selected vehicle.

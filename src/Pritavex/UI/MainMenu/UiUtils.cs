@@ -206,7 +206,7 @@ namespace Pritavex.UI.MainMenu
             }
 
             GameObject parent = prefab;
-            var gameObject = GameObject.Instantiate(parent, root.transform) as GameObject;
+            var gameObject = GameObject.Instantiate(parent, root.transform);
             return gameObject.GetComponent<CommonDialog>();
         }
 
@@ -220,7 +220,7 @@ namespace Pritavex.UI.MainMenu
             }
 
             GameObject parent = prefab;
-            var gameObject = GameObject.Instantiate(parent, root.transform) as GameObject;
+            var gameObject = GameObject.Instantiate(parent, root.transform);
             return gameObject.GetComponent<CommonDialogForIB>();
         }
 
@@ -1290,7 +1290,7 @@ namespace Pritavex.UI.MainMenu
         {
             // Infinite-ammo weapons return int.MaxValue so that they sort past every finite
             // magazine.
-            return itemVehicleWeapon.IsBulletInfinity ? int.MaxValue : (int)itemVehicleWeapon.MasterData.Magazine;
+            return itemVehicleWeapon.IsBulletInfinity ? int.MaxValue : itemVehicleWeapon.MasterData.Magazine;
         }
 
         public static int GetSortParamMagazine(ItemVehicleWeaponMasterData itemVehicleWeapon)

@@ -420,9 +420,9 @@ namespace Pritavex.UI.MainMenu
         /// </summary>
         protected override void OnDestroy()
         {
-            if (!(bool)(Object)WeaponCustomMenu._instance)
+            if (!(bool)_instance)
                 return;
-            WeaponCustomMenu._instance = (WeaponCustomMenu)null;
+            WeaponCustomMenu._instance = null;
         }
         public void OnCancel_Common()
         {
@@ -466,11 +466,11 @@ namespace Pritavex.UI.MainMenu
         /// </summary>
         private void SelectWeapon()
         {
-            this._targetWeaponEntity = (ItemVehicleWeaponEntity)null;
-            this._targetEngineEntity = (ItemVehicleEngineEntity)null;
-            this._targetRecipeParam = (MmWeaponRecipe.Param)null;
-            this._resultEntity = (ItemEntityBase)null;
-            this._resultBeforeEntity = (ItemEntityBase)null;
+            this._targetWeaponEntity = null;
+            this._targetEngineEntity = null;
+            this._targetRecipeParam = null;
+            this._resultEntity = null;
+            this._resultBeforeEntity = null;
             this._selectedCustomType = WeaponCustomMenu.CustomType.NONE;
             this._moneyPlate.UpdateMoneyAndScrap();
             this._listControllerCustomMenu.gameObject.SetActive(false);
@@ -533,13 +533,13 @@ namespace Pritavex.UI.MainMenu
         {
             if (this._targetWeaponEntity == null && this._targetEngineEntity == null)
             {
-                Debug.LogWarning((object)"ApplyCustom Target is Null.");
+                Debug.LogWarning("ApplyCustom Target is Null.");
             }
             else
             {
                 if (this._selectedCustomType == WeaponCustomMenu.CustomType.NONE)
                 {
-                    Debug.LogWarning((object)"ApplyCustom Type is NONE.");
+                    Debug.LogWarning("ApplyCustom Type is NONE.");
                     return;
                 }
                 switch (this._selectedCustomType)
@@ -552,9 +552,9 @@ namespace Pritavex.UI.MainMenu
                     case WeaponCustomMenu.CustomType.STRENGTHEN:
                         if (this._targetWeaponEntity != null)
                         {
-                            this._resultBeforeEntity = this._targetWeaponEntity.Clone((string)null);
+                            this._resultBeforeEntity = this._targetWeaponEntity.Clone(null);
                             this._resultEntity = this._targetWeaponEntity.Clone(this._targetRecipeParam.WeaponId);
-                            ItemVehicleWeaponEntity vehicleWeaponEntity = (ItemVehicleWeaponEntity)WeaponRecipe.CreateExecute(this._targetRecipeParam.RecipeId, 1, this._targetWeaponEntity.Rarity, (ItemVehicleBase)this._targetWeaponEntity);
+                            ItemVehicleWeaponEntity vehicleWeaponEntity = (ItemVehicleWeaponEntity)WeaponRecipe.CreateExecute(this._targetRecipeParam.RecipeId, 1, this._targetWeaponEntity.Rarity, this._targetWeaponEntity);
                             // The S, M and L alloy levels of the old part are carried over, so
                             // remodelling is not lost when the part is upgraded.
                             vehicleWeaponEntity.ApplyModAlloyS(this._targetWeaponEntity.ModAlloyS);
@@ -564,9 +564,9 @@ namespace Pritavex.UI.MainMenu
                         }
                         else if (this._targetEngineEntity != null)
                         {
-                            this._resultBeforeEntity = this._targetEngineEntity.Clone((string)null);
+                            this._resultBeforeEntity = this._targetEngineEntity.Clone(null);
                             this._resultEntity = this._targetEngineEntity.Clone(this._targetRecipeParam.WeaponId);
-                            ItemVehicleEngineEntity vehicleEngineEntity = (ItemVehicleEngineEntity)WeaponRecipe.CreateExecute(this._targetRecipeParam.RecipeId, 1, this._targetEngineEntity.Rarity, (ItemVehicleBase)this._targetEngineEntity);
+                            ItemVehicleEngineEntity vehicleEngineEntity = (ItemVehicleEngineEntity)WeaponRecipe.CreateExecute(this._targetRecipeParam.RecipeId, 1, this._targetEngineEntity.Rarity, this._targetEngineEntity);
                             vehicleEngineEntity.ApplyModAlloyS(this._targetEngineEntity.ModAlloyS);
                             vehicleEngineEntity.ApplyModAlloyM(this._targetEngineEntity.ModAlloyM);
                             vehicleEngineEntity.ApplyModAlloyL(this._targetEngineEntity.ModAlloyL);
@@ -580,10 +580,10 @@ namespace Pritavex.UI.MainMenu
                     case WeaponCustomMenu.CustomType.REINFORCEMENT:
                         if (this._targetWeaponEntity != null)
                         {
-                            this._resultBeforeEntity = this._targetWeaponEntity.Clone((string)null);
+                            this._resultBeforeEntity = this._targetWeaponEntity.Clone(null);
                             int reinforceStep1 = this._targetWeaponEntity.ReinforceStep + 1;
                             this._targetWeaponEntity.Reinforce(reinforceStep1);
-                            this._resultEntity = (ItemEntityBase)this._targetWeaponEntity;
+                            this._resultEntity = this._targetWeaponEntity;
                             // Refills the owning vehicle's SP to its new maximum, because the
                             // change can alter SpMax.
                             this.UpdateVehicleSp();
@@ -591,46 +591,46 @@ namespace Pritavex.UI.MainMenu
                         }
                         if (this._targetEngineEntity == null)
                             break;
-                        this._resultBeforeEntity = this._targetEngineEntity.Clone((string)null);
+                        this._resultBeforeEntity = this._targetEngineEntity.Clone(null);
                         int reinforceStep2 = this._targetEngineEntity.ReinforceStep + 1;
                         this._targetEngineEntity.Reinforce(reinforceStep2);
-                        this._resultEntity = (ItemEntityBase)this._targetEngineEntity;
+                        this._resultEntity = this._targetEngineEntity;
                         this.UpdateVehicleSp();
                         break;
                     case WeaponCustomMenu.CustomType.WEIGHT_SAVE:
                         if (this._targetWeaponEntity != null)
                         {
-                            this._resultBeforeEntity = this._targetWeaponEntity.Clone((string)null);
+                            this._resultBeforeEntity = this._targetWeaponEntity.Clone(null);
                             int step1 = this._targetWeaponEntity.ReinforceStep - 1;
                             this._targetWeaponEntity.Reinforce(step1);
-                            this._resultEntity = (ItemEntityBase)this._targetWeaponEntity;
+                            this._resultEntity = this._targetWeaponEntity;
                             this.UpdateVehicleSp();
                             break;
                         }
                         if (this._targetEngineEntity == null)
                             break;
-                        this._resultBeforeEntity = this._targetEngineEntity.Clone((string)null);
+                        this._resultBeforeEntity = this._targetEngineEntity.Clone(null);
                         int step2 = this._targetEngineEntity.ReinforceStep - 1;
                         this._targetEngineEntity.Reinforce(step2);
-                        this._resultEntity = (ItemEntityBase)this._targetEngineEntity;
+                        this._resultEntity = this._targetEngineEntity;
                         this.UpdateVehicleSp();
                         break;
                     case WeaponCustomMenu.CustomType.UNDO:
                         if (this._targetWeaponEntity != null)
                         {
-                            this._resultBeforeEntity = this._targetWeaponEntity.Clone((string)null);
+                            this._resultBeforeEntity = this._targetWeaponEntity.Clone(null);
                             int step1 = 0;
                             this._targetWeaponEntity.Reinforce(step1);
-                            this._resultEntity = (ItemEntityBase)this._targetWeaponEntity;
+                            this._resultEntity = this._targetWeaponEntity;
                             this.UpdateVehicleSp();
                             break;
                         }
                         if (this._targetEngineEntity == null)
                             break;
-                        this._resultBeforeEntity = this._targetEngineEntity.Clone((string)null);
+                        this._resultBeforeEntity = this._targetEngineEntity.Clone(null);
                         int step2_1 = 0;
                         this._targetEngineEntity.Reinforce(step2_1);
-                        this._resultEntity = (ItemEntityBase)this._targetEngineEntity;
+                        this._resultEntity = this._targetEngineEntity;
                         this.UpdateVehicleSp();
                         break;
                     // Each remodel adds one level of the matching alloy to the part in place. The
@@ -638,39 +638,39 @@ namespace Pritavex.UI.MainMenu
                     case WeaponCustomMenu.CustomType.REMODELING_S:
                         if (this._targetWeaponEntity != null)
                         {
-                            this._resultBeforeEntity = this._targetWeaponEntity.Clone((string)null);
+                            this._resultBeforeEntity = this._targetWeaponEntity.Clone(null);
                             this._targetWeaponEntity.ApplyModAlloyS(1);
-                            this._resultEntity = (ItemEntityBase)this._targetWeaponEntity;
+                            this._resultEntity = this._targetWeaponEntity;
                             this.UpdateVehicleSp();
                             break;
                         }
                         if (this._targetEngineEntity == null)
                             break;
-                        this._resultBeforeEntity = this._targetEngineEntity.Clone((string)null);
+                        this._resultBeforeEntity = this._targetEngineEntity.Clone(null);
                         this._targetEngineEntity.ApplyModAlloyS(1);
-                        this._resultEntity = (ItemEntityBase)this._targetEngineEntity;
+                        this._resultEntity = this._targetEngineEntity;
                         this.UpdateVehicleSp();
                         break;
                     case WeaponCustomMenu.CustomType.REMODELING_M:
                         if (this._targetWeaponEntity != null)
                         {
-                            this._resultBeforeEntity = this._targetWeaponEntity.Clone((string)null);
+                            this._resultBeforeEntity = this._targetWeaponEntity.Clone(null);
                             this._targetWeaponEntity.ApplyModAlloyM(1);
-                            this._resultEntity = (ItemEntityBase)this._targetWeaponEntity;
+                            this._resultEntity = this._targetWeaponEntity;
                             this.UpdateVehicleSp();
                             break;
                         }
                         if (this._targetEngineEntity == null)
                             break;
-                        this._resultBeforeEntity = this._targetEngineEntity.Clone((string)null);
+                        this._resultBeforeEntity = this._targetEngineEntity.Clone(null);
                         this._targetEngineEntity.ApplyModAlloyM(1);
-                        this._resultEntity = (ItemEntityBase)this._targetEngineEntity;
+                        this._resultEntity = this._targetEngineEntity;
                         this.UpdateVehicleSp();
                         break;
                     case WeaponCustomMenu.CustomType.REMODELING_L:
                         if (this._targetWeaponEntity != null)
                         {
-                            this._resultBeforeEntity = this._targetWeaponEntity.Clone((string)null);
+                            this._resultBeforeEntity = this._targetWeaponEntity.Clone(null);
                             this._targetWeaponEntity.ApplyModAlloyL(1);
                             this._resultEntity =  this._targetWeaponEntity;
                             this.UpdateVehicleSp();
@@ -678,9 +678,9 @@ namespace Pritavex.UI.MainMenu
                         }
                         if (this._targetEngineEntity == null)
                             break;
-                        this._resultBeforeEntity = this._targetEngineEntity.Clone((string)null);
+                        this._resultBeforeEntity = this._targetEngineEntity.Clone(null);
                         this._targetEngineEntity.ApplyModAlloyL(1);
-                        this._resultEntity = (ItemEntityBase)this._targetEngineEntity;
+                        this._resultEntity = this._targetEngineEntity;
                         this.UpdateVehicleSp();
                         break;
                 }
@@ -731,16 +731,16 @@ namespace Pritavex.UI.MainMenu
                 {
                     // The comparison is by reference, so another copy of the same weapon in a
                     // different slot is left alone.
-                    if (listTemp[slotIndex] != null && (object)listTemp[slotIndex] == (object)this._targetWeaponEntity)
+                    if (listTemp[slotIndex] != null && listTemp[slotIndex] == this._targetWeaponEntity)
                     {
                         owner.EquipWeapon(customWeaponEntity, slotIndex);
                         owner.Sp = owner.SpMax;
-                        Singleton<GameManager>.Instance.RemoveItemFromInventory((ItemEntityBase)this._targetWeaponEntity);
+                        Singleton<GameManager>.Instance.RemoveItemFromInventory(this._targetWeaponEntity);
                     }
                 }
             }
             else
-                Singleton<GameManager>.Instance.RemoveItemFromInventory((ItemEntityBase)this._targetWeaponEntity);
+                Singleton<GameManager>.Instance.RemoveItemFromInventory(this._targetWeaponEntity);
         }
         /// <summary>
         /// Same swap as EquipCustomWeapon, for the engine slots.
@@ -756,16 +756,16 @@ namespace Pritavex.UI.MainMenu
                 for (int index1 = 0; index1 < engines.Count; ++index1)
                 {
                     ItemVehicleEngineEntity vehicleEngineEntity = engines[index1];
-                    if (vehicleEngineEntity != null && (object)vehicleEngineEntity == (object)this._targetEngineEntity)
+                    if (vehicleEngineEntity != null && vehicleEngineEntity == this._targetEngineEntity)
                     {
                         owner.EquipEngine(customEngineEntity, index1);
                         owner.Sp = owner.SpMax;
-                        Singleton<GameManager>.Instance.RemoveItemFromInventory((ItemEntityBase)this._targetEngineEntity);
+                        Singleton<GameManager>.Instance.RemoveItemFromInventory(this._targetEngineEntity);
                     }
                 }
             }
             else
-                Singleton<GameManager>.Instance.RemoveItemFromInventory((ItemEntityBase)this._targetEngineEntity);
+                Singleton<GameManager>.Instance.RemoveItemFromInventory(this._targetEngineEntity);
         }
         /// <summary>
         /// Charges for the current command. STRENGTHEN sets flag to false, so this method never
@@ -871,9 +871,9 @@ namespace Pritavex.UI.MainMenu
         {
             this.MakeWeaponList(this._listCannonParam, this._listControllerCannon, MmItemVehicleWeapon.VehicleWeaponType.CANNON, ListController.FactorType.MENU_CANNON);
             List<ListControllerParameterBase> list1 = new List<ListControllerParameterBase>();
-            list1.AddRange((IEnumerable<ListControllerParameterBase>)this._listCannonParam);
+            list1.AddRange(this._listCannonParam);
             this._listControllerCannon.SetMode(ListController.Mode.MAIN_MENU, false);
-            this._listControllerCannon.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideCannonList), new ListController.CancelCallback(this.CancelCannonList), new ListController.FocusCallback(this.FocusCannonList), (ListController.FunctionCallback)null, (ListController.FunctionCallback)null, (ListController.FunctionCallback)null);
+            this._listControllerCannon.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideCannonList), new ListController.CancelCallback(this.CancelCannonList), new ListController.FocusCallback(this.FocusCannonList), null, null, null);
             this._listControllerCannon.SetExtensionCallBack(new ListController.CallBack(this.LeftList), new ListController.CallBack(this.RightList));
             this._listControllerCannon.ClearSortType();
             this._listControllerCannon.AddSortType(ListController.SortType.TEXT_A, UiUtils.GetSortName(UiUtils.SortType.JAPANESE_SYLLABARY, UiUtils.OrderType.ASCENDING));
@@ -921,7 +921,7 @@ namespace Pritavex.UI.MainMenu
             }
             else
             {
-                this._statusVehicleDescription.SetUpWeapon((ItemVehicleBase)this._listCannonParam[id].entity);
+                this._statusVehicleDescription.SetUpWeapon(this._listCannonParam[id].entity);
                 this._menuTitle.Change(this._listControllerCannon.GetNowSortName(0), 2);
                 this.SetButtonGuide(WeaponCustomMenu.ButtonGuideType.CUSTOM);
                 this._buttonGuide.SetTextGuide(1, this._listControllerCannon.GetNowSortName(1));
@@ -935,9 +935,9 @@ namespace Pritavex.UI.MainMenu
         {
             this.MakeWeaponList(this._listMachineGunParam, this._listControllerMachineGun, MmItemVehicleWeapon.VehicleWeaponType.MACHINE_GUN, ListController.FactorType.MENU_MACHINEGUN);
             List<ListControllerParameterBase> list1 = new List<ListControllerParameterBase>();
-            list1.AddRange((IEnumerable<ListControllerParameterBase>)this._listMachineGunParam);
+            list1.AddRange(this._listMachineGunParam);
             this._listControllerMachineGun.SetMode(ListController.Mode.MAIN_MENU, false);
-            this._listControllerMachineGun.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideMachineGunList), new ListController.CancelCallback(this.CancelMachineGunList), new ListController.FocusCallback(this.FocusMachineGunList), (ListController.FunctionCallback)null, (ListController.FunctionCallback)null, (ListController.FunctionCallback)null);
+            this._listControllerMachineGun.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideMachineGunList), new ListController.CancelCallback(this.CancelMachineGunList), new ListController.FocusCallback(this.FocusMachineGunList), null, null, null);
             this._listControllerMachineGun.SetExtensionCallBack(new ListController.CallBack(this.LeftList), new ListController.CallBack(this.RightList));
             this._listControllerMachineGun.ClearSortType();
             this._listControllerMachineGun.AddSortType(ListController.SortType.TEXT_A, UiUtils.GetSortName(UiUtils.SortType.JAPANESE_SYLLABARY, UiUtils.OrderType.ASCENDING));
@@ -974,7 +974,7 @@ namespace Pritavex.UI.MainMenu
             }
             else
             {
-                this._statusVehicleDescription.SetUpWeapon((ItemVehicleBase)this._listMachineGunParam[id].entity);
+                this._statusVehicleDescription.SetUpWeapon(this._listMachineGunParam[id].entity);
                 this._menuTitle.Change(this._listControllerMachineGun.GetNowSortName(0), 2);
                 this.SetButtonGuide(WeaponCustomMenu.ButtonGuideType.CUSTOM);
                 this._buttonGuide.SetTextGuide(1, this._listControllerMachineGun.GetNowSortName(1));
@@ -987,9 +987,9 @@ namespace Pritavex.UI.MainMenu
         {
             this.MakeWeaponList(this._listSeParam, this._listControllerSe, MmItemVehicleWeapon.VehicleWeaponType.SE, ListController.FactorType.MENU_SE);
             List<ListControllerParameterBase> list1 = new List<ListControllerParameterBase>();
-            list1.AddRange((IEnumerable<ListControllerParameterBase>)this._listSeParam);
+            list1.AddRange(this._listSeParam);
             this._listControllerSe.SetMode(ListController.Mode.MAIN_MENU, false);
-            this._listControllerSe.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideSeList), new ListController.CancelCallback(this.CancelSeList), new ListController.FocusCallback(this.FocusSeList), (ListController.FunctionCallback)null, (ListController.FunctionCallback)null, (ListController.FunctionCallback)null);
+            this._listControllerSe.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideSeList), new ListController.CancelCallback(this.CancelSeList), new ListController.FocusCallback(this.FocusSeList), null, null, null);
             this._listControllerSe.SetExtensionCallBack(new ListController.CallBack(this.LeftList), new ListController.CallBack(this.RightList));
             this._listControllerSe.ClearSortType();
             this._listControllerSe.AddSortType(ListController.SortType.TEXT_A, UiUtils.GetSortName(UiUtils.SortType.JAPANESE_SYLLABARY, UiUtils.OrderType.ASCENDING));
@@ -1026,7 +1026,7 @@ namespace Pritavex.UI.MainMenu
             }
             else
             {
-                this._statusVehicleDescription.SetUpWeapon((ItemVehicleBase)this._listSeParam[id].entity);
+                this._statusVehicleDescription.SetUpWeapon(this._listSeParam[id].entity);
                 this._menuTitle.Change(this._listControllerSe.GetNowSortName(0), 2);
                 this.SetButtonGuide(WeaponCustomMenu.ButtonGuideType.CUSTOM);
                 this._buttonGuide.SetTextGuide(1, this._listControllerSe.GetNowSortName(1));
@@ -1065,9 +1065,9 @@ namespace Pritavex.UI.MainMenu
             }
             this.SetEmptyWeaponParam(this._listEngineParam);
             List<ListControllerParameterBase> list1 = new List<ListControllerParameterBase>();
-            list1.AddRange((IEnumerable<ListControllerParameterBase>)this._listEngineParam);
+            list1.AddRange(this._listEngineParam);
             this._listControllerEngine.SetMode(ListController.Mode.MAIN_MENU, false);
-            this._listControllerEngine.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideEngineList), new ListController.CancelCallback(this.CancelEngineList), new ListController.FocusCallback(this.FocusEngineList), (ListController.FunctionCallback)null, (ListController.FunctionCallback)null, (ListController.FunctionCallback)null);
+            this._listControllerEngine.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideEngineList), new ListController.CancelCallback(this.CancelEngineList), new ListController.FocusCallback(this.FocusEngineList), null, null, null);
             this._listControllerEngine.SetExtensionCallBack(new ListController.CallBack(this.LeftList), new ListController.CallBack(this.RightList));
             this._listControllerEngine.ClearSortType();
             // This is the only tab that offers the default sort.
@@ -1104,7 +1104,7 @@ namespace Pritavex.UI.MainMenu
             }
             else
             {
-                this._statusVehicleDescription.SetUpEngine((ItemVehicleBase)this._listEngineParam[id].entity);
+                this._statusVehicleDescription.SetUpEngine(this._listEngineParam[id].entity);
                 this._menuTitle.Change(this._listControllerEngine.GetNowSortName(0), 2);
                 this.SetButtonGuide(WeaponCustomMenu.ButtonGuideType.CUSTOM);
                 this._buttonGuide.SetTextGuide(1, this._listControllerEngine.GetNowSortName(1));
@@ -1140,7 +1140,7 @@ namespace Pritavex.UI.MainMenu
         {
             this._listCustomTypeParam.Clear();
             List<MmWeaponRecipe.Param> list = WeaponRecipe.GetCreateableListByWeapon(true);
-            list.AddRange((IEnumerable<MmWeaponRecipe.Param>)WeaponRecipe.GetCreateableListByEngine(true));
+            list.AddRange(WeaponRecipe.GetCreateableListByEngine(true));
             string b = "";
             int num1 = 0;
             List<MmWeaponRecipe.Param> param = new List<MmWeaponRecipe.Param>();
@@ -1217,17 +1217,17 @@ namespace Pritavex.UI.MainMenu
             customTypeListParam3.SetPrice(num2);
             customTypeListParam3.customType = WeaponCustomMenu.CustomType.UNDO;
             // The label shows the number of alloys owned at the time the list was built.
-            string message4 = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.REMODELING_S]) + "[所持数:" + (object)Singleton<GameManager>.Instance.GetInventoryItems("HOID_MOD_ALLOY_S").Count + "]";
+            string message4 = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.REMODELING_S]) + "[所持数:" + Singleton<GameManager>.Instance.GetInventoryItems("HOID_MOD_ALLOY_S").Count + "]";
             WeaponCustomMenu.CustomTypeListParam customTypeListParam4 = new WeaponCustomMenu.CustomTypeListParam();
             customTypeListParam4.Initialize(ListController.FactorType.NAME_ONLY, message4);
             customTypeListParam4.SetPrice(num3);
             customTypeListParam4.customType = WeaponCustomMenu.CustomType.REMODELING_S;
-            string message5 = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.REMODELING_M]) + "[所持数:" + (object)Singleton<GameManager>.Instance.GetInventoryItems("HOID_MOD_ALLOY_M").Count + "]";
+            string message5 = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.REMODELING_M]) + "[所持数:" + Singleton<GameManager>.Instance.GetInventoryItems("HOID_MOD_ALLOY_M").Count + "]";
             WeaponCustomMenu.CustomTypeListParam customTypeListParam5 = new WeaponCustomMenu.CustomTypeListParam();
             customTypeListParam5.Initialize(ListController.FactorType.NAME_ONLY, message5);
             customTypeListParam5.SetPrice(num3);
             customTypeListParam5.customType = WeaponCustomMenu.CustomType.REMODELING_M;
-            string message6 = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.REMODELING_L]) + "[所持数:" + (object)Singleton<GameManager>.Instance.GetInventoryItems("HOID_MOD_ALLOY_L").Count + "]";
+            string message6 = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.REMODELING_L]) + "[所持数:" + Singleton<GameManager>.Instance.GetInventoryItems("HOID_MOD_ALLOY_L").Count + "]";
             WeaponCustomMenu.CustomTypeListParam customTypeListParam6 = new WeaponCustomMenu.CustomTypeListParam();
             customTypeListParam6.Initialize(ListController.FactorType.NAME_ONLY, message6);
             customTypeListParam6.SetPrice(num3);
@@ -1249,11 +1249,11 @@ namespace Pritavex.UI.MainMenu
             if (Singleton<GameManager>.Instance.GetInventoryItems("HOID_MOD_ALLOY_L").Count > 0)
                 this._listCustomTypeParam.Add(customTypeListParam6);
             List<ListControllerParameterBase> list1 = new List<ListControllerParameterBase>();
-            list1.AddRange((IEnumerable<ListControllerParameterBase>)this._listCustomTypeParam);
+            list1.AddRange(this._listCustomTypeParam);
             this._listControllerCustomMenu.SetMode(ListController.Mode.MAIN_MENU, false);
             // The function button opens the material popup for STRENGTHEN rows; OpenMaterialMenu
             // ignores all other rows.
-            this._listControllerCustomMenu.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideMenu), new ListController.CancelCallback(this.CancelMenu), new ListController.FocusCallback(this.FocusMenu), new ListController.FunctionCallback(this.OpenMaterialMenu), (ListController.FunctionCallback)null, (ListController.FunctionCallback)null);
+            this._listControllerCustomMenu.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideMenu), new ListController.CancelCallback(this.CancelMenu), new ListController.FocusCallback(this.FocusMenu), new ListController.FunctionCallback(this.OpenMaterialMenu), null, null);
             // Left and right do nothing on the command list, so the tabs cannot be switched while
             // a part is selected.
             this._listControllerCustomMenu.SetExtensionCallBack(new ListController.CallBack(this.dummyCallback), new ListController.CallBack(this.dummyCallback));
@@ -1322,8 +1322,8 @@ namespace Pritavex.UI.MainMenu
             {
                 if (this._targetWeaponEntity != null)
                 {
-                    ItemVehicleBase entity1 = (ItemVehicleBase)this._targetWeaponEntity.Clone((string)null);
-                    ItemVehicleBase entity2 = (ItemVehicleBase)this._targetWeaponEntity.Clone(this._listCustomTypeParam[id].modifyRecipeParam.WeaponId);
+                    ItemVehicleBase entity1 = this._targetWeaponEntity.Clone(null);
+                    ItemVehicleBase entity2 = this._targetWeaponEntity.Clone(this._listCustomTypeParam[id].modifyRecipeParam.WeaponId);
                     this._statusVehicleDescription.SetUpWeapon(entity2, false, entity1);
                     // STRENGTHEN shows the recipe's material needs. All other commands pass null
                     // and show only the price.
@@ -1331,8 +1331,8 @@ namespace Pritavex.UI.MainMenu
                 }
                 else if (this._targetEngineEntity != null)
                 {
-                    ItemVehicleBase vehicleBase1 = this._targetEngineEntity.Clone((string)null);
-                    ItemVehicleBase vehicleBase2 = (ItemVehicleBase)this._targetEngineEntity.Clone(this._listCustomTypeParam[id].modifyRecipeParam.WeaponId);
+                    ItemVehicleBase vehicleBase1 = this._targetEngineEntity.Clone(null);
+                    ItemVehicleBase vehicleBase2 = this._targetEngineEntity.Clone(this._listCustomTypeParam[id].modifyRecipeParam.WeaponId);
                     this._statusVehicleDescription.SetUpEngine(vehicleBase2, false, vehicleBase1);
                     this._materialsPanel.Initialize(vehicleBase2, this._listCustomTypeParam[id].modifyRecipeParam, this._listCustomTypeParam[id].GetPrice());
                 }
@@ -1340,19 +1340,19 @@ namespace Pritavex.UI.MainMenu
             }
             else
             {
-                ItemVehicleBase entity1 = (ItemVehicleBase)null;
-                ItemVehicleBase entity2 = (ItemVehicleBase)null;
+                ItemVehicleBase entity1 = null;
+                ItemVehicleBase entity2 = null;
                 bool is_weapon = false;
                 if (this._targetWeaponEntity != null)
                 {
-                    entity1 = this._targetWeaponEntity.Clone((string)null);
-                    entity2 = this._targetWeaponEntity.Clone((string)null);
+                    entity1 = this._targetWeaponEntity.Clone(null);
+                    entity2 = this._targetWeaponEntity.Clone(null);
                     is_weapon = true;
                 }
                 else if (this._targetEngineEntity != null)
                 {
-                    entity1 = this._targetEngineEntity.Clone((string)null);
-                    entity2 = this._targetEngineEntity.Clone((string)null);
+                    entity1 = this._targetEngineEntity.Clone(null);
+                    entity2 = this._targetEngineEntity.Clone(null);
                     is_weapon = false;
                 }
                 if (this._listCustomTypeParam[id].customType == WeaponCustomMenu.CustomType.REINFORCEMENT)
@@ -1388,7 +1388,7 @@ namespace Pritavex.UI.MainMenu
                     this._statusVehicleDescription.SetUpWeapon(entity2, false, entity1);
                 else
                     this._statusVehicleDescription.SetUpEngine(entity2, false, entity1);
-                this._materialsPanel.Initialize((ItemVehicleBase)null, (MmWeaponRecipe.Param)null, this._listCustomTypeParam[id].GetPrice());
+                this._materialsPanel.Initialize(null, null, this._listCustomTypeParam[id].GetPrice());
                 this.SetButtonGuide(WeaponCustomMenu.ButtonGuideType.CANCEL_DECISION);
             }
         }
@@ -1408,7 +1408,7 @@ namespace Pritavex.UI.MainMenu
                     if (this._targetWeaponEntity.GetOwner() != null)
                     {
                         VehicleEntity owner = this._targetWeaponEntity.GetOwner();
-                        ItemVehicleWeaponEntity vehicleWeaponEntity = (ItemVehicleWeaponEntity)this._targetWeaponEntity.Clone((string)null);
+                        ItemVehicleWeaponEntity vehicleWeaponEntity = (ItemVehicleWeaponEntity)this._targetWeaponEntity.Clone(null);
                         int step = vehicleWeaponEntity.ReinforceStep + 1;
                         if (customType == WeaponCustomMenu.CustomType.UNDO)
                             step = 0;
@@ -1428,7 +1428,7 @@ namespace Pritavex.UI.MainMenu
                 else if (this._targetEngineEntity != null && this._targetEngineEntity.GetOwner() != null)
                 {
                     VehicleEntity owner = this._targetEngineEntity.GetOwner();
-                    ItemVehicleEngineEntity vehicleEngineEntity = (ItemVehicleEngineEntity)this._targetEngineEntity.Clone((string)null);
+                    ItemVehicleEngineEntity vehicleEngineEntity = (ItemVehicleEngineEntity)this._targetEngineEntity.Clone(null);
                     int step = vehicleEngineEntity.ReinforceStep + 1;
                     if (customType == WeaponCustomMenu.CustomType.UNDO)
                         step = 0;
@@ -1478,7 +1478,7 @@ namespace Pritavex.UI.MainMenu
             LibraryMonster component = this._monsterSelect.transform.Find("LeftPanel/Library_Monster").gameObject.GetComponent<LibraryMonster>();
             this._monsterSelect.GetComponent<RectTransform>().localPosition = new Vector3(0.0f, 0.0f, 0.0f);
             component.SetDropItemTarget(itemID);
-            component.Initialize((DataMenu)null, Singleton<MenuCursor>.Instance.Current, new LibraryMonster.DecideCallback(this.DecideMonsterList), new LibraryMonster.DecideCallback(this.CancelMonsterList));
+            component.Initialize(null, Singleton<MenuCursor>.Instance.Current, new LibraryMonster.DecideCallback(this.DecideMonsterList), new LibraryMonster.DecideCallback(this.CancelMonsterList));
         }
         /// <summary>
         /// Choosing a monster does nothing; the list is left only through cancel.
@@ -1488,8 +1488,8 @@ namespace Pritavex.UI.MainMenu
         }
         private void CancelMonsterList(string id)
         {
-            if ((Object)this._monsterSelect != (Object)null)
-                Object.Destroy((Object)this._monsterSelect);
+            if (this._monsterSelect != null)
+                Object.Destroy(this._monsterSelect);
             this.gameObject.SetActive(true);
             this._listControllerCustomMenu.SetActive(true);
         }
