@@ -72,7 +72,7 @@ namespace Game.Tests
 			// it turns to face the dog; the shell comes down on it and bursts on its body: struck in
 			// front, the cannon's 20-30 leaves it alive, and a second shell kills it
 			var shell = Fire(run, cannon);
-			Assert.True(((dynamic)(shell.transform.position - enemy.transform.position)).magnitude < 1.5f);
+			Assert.True((shell.transform.position - enemy.transform.position).magnitude < 1.5f);
 			Assert.InRange((int)entity.Hp, 10, 20);
 			Fire(run, cannon);
 			Assert.Equal(0, (int)entity.Hp);

@@ -83,7 +83,7 @@ namespace Game.Tests
 			Assert.True(RunUntil(run, () => (bool)dog.GetEntity().IsDead(), 60));
 			Assert.True(RunUntil(run, () => run.Find("Garvaren.UI.GameOverMenu") != null, 5));
 			var guide = run.T("Garvaren.UI.GameOverMenu").GetField("_buttonGuideText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run.Find("Garvaren.UI.GameOverMenu"));
-			Assert.Equal("Back to the camp", (string)((dynamic)guide).text);
+			Assert.Equal("Back to the camp", (string)guide.text);
 			run.Run(120);
 			run.Press(Enter);
 			run.Run(300);
@@ -109,7 +109,7 @@ namespace Game.Tests
 			}, 3600));
 			Assert.Equal((int)entity.GetMaxHp(), (int)entity.Hp);
 			run.Run(2);
-			Assert.True((bool)((dynamic)run.T("Garvaren.UI.LevelUpHudController").GetField("_levelUpImage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run.Find("Garvaren.UI.LevelUpHudController"))).activeSelf);
+			Assert.True((bool)run.T("Garvaren.UI.LevelUpHudController").GetField("_levelUpImage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(run.Find("Garvaren.UI.LevelUpHudController")).activeSelf);
 			Assert.True(run.RunUntil(() => Enemies(run).Count == 0, 120));
 			Assert.Equal(exp, (int)entity.Exp);
 		}
@@ -136,7 +136,7 @@ namespace Game.Tests
 			run.Run(2);
 			var bar = run.Find("Garvaren.UI.BossEnemyHpHud");
 			Assert.True((bool)bar.gameObject.activeInHierarchy);
-			Assert.Equal("Cave King", (string)((dynamic)run.T("Garvaren.UI.BossEnemyHpHud").GetField("_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bar)).text);
+			Assert.Equal("Cave King", (string)run.T("Garvaren.UI.BossEnemyHpHud").GetField("_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bar).text);
 
 			// the cannon brings it down: the kill counts as the quest's wanted kill
 			var tutorial = run.Find("Garvaren.UI.MenuManager");
@@ -158,7 +158,7 @@ namespace Game.Tests
 			run.Press(Enter);
 			run.Run(60);
 			var poster = run.Find("Garvaren.UI.WantedReward");
-			Assert.Equal("Cave King", (string)((dynamic)run.T("Garvaren.UI.WantedReward").GetField("_text_name", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(poster)).text);
+			Assert.Equal("Cave King", (string)run.T("Garvaren.UI.WantedReward").GetField("_text_name", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(poster).text);
 			run.Press(Enter);
 			run.Run(60);
 			Assert.Equal(gold + 500, run.Gold);	// MmWanted's prize for EC00010

@@ -162,7 +162,7 @@ namespace Game.Tests
 			run.Press(Enter, "OpenMainMenu");	// the clear terms' tutorial closed
 			Assert.Contains("_journalTitle: The Main Menu", run.Screen);
 			run.Press(Enter);
-			Assert.Equal((true, 1), ((bool)Is(run, "ROOT"), run.Flag("F_TUTORIAL_MAINMENU_OPENED")));
+			Assert.Equal((true, 1), (Is(run, "ROOT"), run.Flag("F_TUTORIAL_MAINMENU_OPENED")));
 			Assert.False((bool)Menus(run).IsActiveTutorialWindow());
 		}
 

@@ -96,7 +96,7 @@ namespace Game.Tests
 			run.Play(Enter, Down, Enter);
 			var root = run.Find("Garvaren.UI.OptionMenuRoot");
 			dynamic module = ((object)root).GetType().GetField("_optionRootMenuList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(root);
-			Func<string> focused = () => (string)((dynamic)module.GetComponent(run.T("Garvaren.UI.MenuCursorBase"))).Current.name;
+			Func<string> focused = () => (string)module.GetComponent(run.T("Garvaren.UI.MenuCursorBase")).Current.name;
 			Func<string, string> row = id => "Factor:" + (string)run.Call("Garvaren.UI.UiUtils", "GetTextMessageMaster", id);
 			Assert.Equal(row("OPTION_DISPLAY_TITLE"), focused());
 			Assert.Equal("1/2", (string)module.GetPageCountText());

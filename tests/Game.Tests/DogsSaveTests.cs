@@ -38,7 +38,7 @@ namespace Game.Tests
 			var r = run = new ProgramRun(folder);
 			run.Run(60 * 20);
 			foreach (var b in new[] { Enter, Enter, Enter }) { run.Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { b }); run.Run(30); }
-			Assert.True((bool)run.Call("UnityEngine.EngineHost", "RunUntil", (Func<bool>)(() => r.Scene == "Camp"), 60 * 10));
+			Assert.True((bool)run.Call("UnityEngine.EngineHost", "RunUntil", () => r.Scene == "Camp", 60 * 10));
 			// the camp sends a new game on to its first quest at once; the save starts on this frame, in the camp
 			var start = State(run);
 			run.Call("Dogs.Core.GameManager", "AddGold", 1234);
@@ -96,7 +96,7 @@ namespace Game.Tests
 		{
 			var saved = SaveInTheCamp(folder, out var first);
 			var auto = Path.Combine(folder, "save_data0");
-			Assert.True((bool)first.Call("UnityEngine.EngineHost", "RunUntil", (Func<bool>)(() => File.Exists(auto)), 60 * 10));
+			Assert.True((bool)first.Call("UnityEngine.EngineHost", "RunUntil", () => File.Exists(auto), 60 * 10));
 			first.Run(10);
 
 			var second = new ProgramRun(folder);

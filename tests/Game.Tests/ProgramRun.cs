@@ -72,7 +72,7 @@ namespace Game.Tests
 		public void Run(int frames) => Call("UnityEngine.EngineHost", "Run", frames);
 		public bool RunUntil(Func<bool> cond, int frames) => (bool)Call("UnityEngine.EngineHost", "RunUntil", cond, frames);
 		/// <summary>Each button in turn, with the start's wait before and half a second between.</summary>
-		public void Play(params string[] buttons) => Call("Start.Program", "Play", (IEnumerable<string>)buttons, 30);
+		public void Play(params string[] buttons) => Call("Start.Program", "Play", buttons, 30);
 		/// <summary>Each button in turn, half a second apart, without the start's wait.</summary>
 		public void Press(params string[] buttons) { foreach (var b in buttons) { Call("UnityEngine.EngineHost", "QueueButtons", (IEnumerable<string>)new[] { b }); Run(30); } }
 		public string Scene => (string)((dynamic)Call("UnityEngine.SceneManagement.SceneManager", "GetActiveScene")).name;
