@@ -511,11 +511,11 @@ namespace Pritavex.Character
 		/// </summary>
 		private int CalcActNumber()
 		{
-			int num = 0;
-			int[] array = new int[6];
-			int[] array2 = new int[6];
-			int num2 = 0;
-			int num3 = 0;
+			int chosen = 0;
+			int[] totals = new int[6];
+			int[] slots = new int[6];
+			int total = 0;
+			int count = 0;
 			MmEnemy.ActPattern patternValue = _enemyEntity.MasterData.ActPattern;
 			// KAHEN_R changes with the AI count: GAKE_R for counts 0 and 1, SAKA_R for 2 and 3,
 			// then KANZEN_R.
@@ -538,79 +538,79 @@ namespace Pritavex.Character
 			{
 			case MmEnemy.ActPattern.GAKE_R:
 			{
-				int[] array3 = new int[6] { 128, 64, 32, 20, 10, 2 };
-				for (int k = 0; k < array.Length; k++)
+				int[] weights = new int[6] { 128, 64, 32, 20, 10, 2 };
+				for (int k = 0; k < totals.Length; k++)
 				{
 					if (!CheckSkipAction(_enemyEntity.MasterData.EnemyActIds[k]))
 					{
-						num2 += array3[k];
-						array[num3] = num2;
-						array2[num3] = k;
-						num3++;
+						total += weights[k];
+						totals[count] = total;
+						slots[count] = k;
+						count++;
 					}
 				}
 				goto case MmEnemy.ActPattern.HIMO_R;
 			}
 			case MmEnemy.ActPattern.SAKA_R:
 			{
-				int[] array3 = new int[6] { 96, 72, 48, 24, 12, 4 };
-				for (int j = 0; j < array.Length; j++)
+				int[] weights = new int[6] { 96, 72, 48, 24, 12, 4 };
+				for (int j = 0; j < totals.Length; j++)
 				{
 					if (!CheckSkipAction(_enemyEntity.MasterData.EnemyActIds[j]))
 					{
-						num2 += array3[j];
-						array[num3] = num2;
-						array2[num3] = j;
-						num3++;
+						total += weights[j];
+						totals[count] = total;
+						slots[count] = j;
+						count++;
 					}
 				}
 				goto case MmEnemy.ActPattern.HIMO_R;
 			}
 			case MmEnemy.ActPattern.KANZEN_R:
 			{
-				for (int l = 0; l < array.Length; l++)
+				for (int l = 0; l < totals.Length; l++)
 				{
 					if (!CheckSkipAction(_enemyEntity.MasterData.EnemyActIds[l]))
 					{
-						num2++;
-						array[num3] = num2;
-						array2[num3] = l;
-						num3++;
+						total++;
+						totals[count] = total;
+						slots[count] = l;
+						count++;
 					}
 				}
 				goto case MmEnemy.ActPattern.HIMO_R;
 			}
 			case MmEnemy.ActPattern.KANZEN_K:
 			{
-				for (int m = 0; m < array.Length; m++)
+				for (int m = 0; m < totals.Length; m++)
 				{
 					if (!CheckSkipAction(_enemyEntity.MasterData.EnemyActIds[m]))
 					{
-						num2++;
-						array[num3] = num2;
-						array2[num3] = m;
-						num3++;
+						total++;
+						totals[count] = total;
+						slots[count] = m;
+						count++;
 					}
 				}
 				// KANZEN_K cycles through the filled slots in order, one per AI count, with no
 				// randomness.
-				int num4 = GetBattleBrain().AiCount % num3;
-				return array2[num4];
+				int index = GetBattleBrain().AiCount % count;
+				return slots[index];
 			}
 			case MmEnemy.ActPattern.NIJYU_K:
 			{
-				int[] array3 = new int[2] { 176, 80 };
+				int[] weights = new int[2] { 176, 80 };
 				for (int i = 0; i < 2; i++)
 				{
 					// This reads as i + ((AiCount * 2) % 6), so the pair of slots moves forward
 					// each count. For example, AiCount 4 gives slots 2 and 3, weighted 176 and 80.
-					int num5 = i + GetBattleBrain().AiCount * 2 % 6;
-					if (!CheckSkipAction(_enemyEntity.MasterData.EnemyActIds[num5]))
+					int slot = i + GetBattleBrain().AiCount * 2 % 6;
+					if (!CheckSkipAction(_enemyEntity.MasterData.EnemyActIds[slot]))
 					{
-						num2 += array3[i];
-						array[num3] = num2;
-						array2[num3] = num5;
-						num3++;
+						total += weights[i];
+						totals[count] = total;
+						slots[count] = slot;
+						count++;
 					}
 				}
 				goto case MmEnemy.ActPattern.HIMO_R;
@@ -619,19 +619,19 @@ namespace Pritavex.Character
 				return 0;
 			case MmEnemy.ActPattern.HIMO_R:
 			case MmEnemy.ActPattern.KANZEN_K2:
-				if (num3 > 0)
+				if (count > 0)
 				{
-					int num5 = UnityEngine.Random.Range(0, num2);
-					for (int n = 0; n < num3; n++)
+					int roll = UnityEngine.Random.Range(0, total);
+					for (int n = 0; n < count; n++)
 					{
-						if (num5 < array[n])
+						if (roll < totals[n])
 						{
-							num = array2[n];
+							chosen = slots[n];
 							break;
 						}
 					}
 				}
-				return num;
+				return chosen;
 			}
 		}
 
