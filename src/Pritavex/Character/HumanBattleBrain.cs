@@ -68,16 +68,16 @@ namespace Pritavex.Character
 		protected override float CalcTimeToAction(float basis)
 		{
 			float[] pcAgilities = base.GetPcAgilities();
-			int num = base.GetAgilityRank(this.Agility);
+			int rank = base.GetAgilityRank(this.Agility);
 			IReadOnlyList<EnemyBattleBrain> enemies = BattleManager.GetEnemies();
 			if (enemies.Count > 0)
 			{
 				if (this.Agility < enemies.Average((EnemyBattleBrain x) => (float)x.Agility))
 				{
-					num++;
+					rank++;
 				}
 			}
-			return basis * base.RankToTimeCoef(num, pcAgilities.Length);
+			return basis * base.RankToTimeCoef(rank, pcAgilities.Length);
 		}
 
 		protected override void OnTargeted(BattleBrainBase from)
@@ -182,20 +182,20 @@ namespace Pritavex.Character
 				int strength = this._pcEntity.Strength;
 				// Base power comes from a weapon, or from an other-item whose process type is
 				// DAMAGE or GRENADE. Every other source adds 0.
-				int num = (this._currentBattleCalculateSource as ItemHumanWeaponEntity != null) ? ((ItemHumanWeaponEntity)this._currentBattleCalculateSource).MasterData.Attack : ((this._currentBattleCalculateSource as ItemHumanOtherEntity == null || ((ItemHumanOtherEntity)this._currentBattleCalculateSource).MasterData.ProcessType != ProcessType.DAMAGE) ? ((this._currentBattleCalculateSource as ItemHumanOtherEntity == null || ((ItemHumanOtherEntity)this._currentBattleCalculateSource).MasterData.ProcessType != ProcessType.GRENADE) ? 0 : ((ItemHumanOtherEntity)this._currentBattleCalculateSource).MasterData.Attack) : ((ItemHumanOtherEntity)this._currentBattleCalculateSource).MasterData.Attack);
-				int num2 = strength + num;
+				int itemAttack = (this._currentBattleCalculateSource as ItemHumanWeaponEntity != null) ? ((ItemHumanWeaponEntity)this._currentBattleCalculateSource).MasterData.Attack : ((this._currentBattleCalculateSource as ItemHumanOtherEntity == null || ((ItemHumanOtherEntity)this._currentBattleCalculateSource).MasterData.ProcessType != ProcessType.DAMAGE) ? ((this._currentBattleCalculateSource as ItemHumanOtherEntity == null || ((ItemHumanOtherEntity)this._currentBattleCalculateSource).MasterData.ProcessType != ProcessType.GRENADE) ? 0 : ((ItemHumanOtherEntity)this._currentBattleCalculateSource).MasterData.Attack) : ((ItemHumanOtherEntity)this._currentBattleCalculateSource).MasterData.Attack);
+				int attack = strength + itemAttack;
 				SkillEntity learnedSkill = this._pcEntity.GetLearnedSkill("SECRET_ARMS");
 				if (learnedSkill != null)
 				{
 					// The skill bonus rounds up. For example, 50 with parameter 10 gives 50 + 5 =
 					// 55.
-					num2 += Mathf.CeilToInt(num2 * (float)learnedSkill.GetParameter() / 100f);
+					attack += Mathf.CeilToInt(attack * (float)learnedSkill.GetParameter() / 100f);
 				}
 				// The buff percent sum rounds down and may be negative, and the result is clamped
 				// at 0. For example, 55 with a -20% sum gives floor(-11) = -11, so 44.
-				int num3 = Mathf.FloorToInt(num2 * (this.Buffs.Sum((BuffEntity x) => x.GroupAttack) / 100f));
-				num2 = Mathf.Max(num2 + num3, 0);
-				return num2;
+				int buffBonus = Mathf.FloorToInt(attack * (this.Buffs.Sum((BuffEntity x) => x.GroupAttack) / 100f));
+				attack = Mathf.Max(attack + buffBonus, 0);
+				return attack;
 			}
 		}
 
@@ -204,12 +204,12 @@ namespace Pritavex.Character
 			get
 			{
 				int stamina = this._pcEntity.Stamina;
-				int num = this._pcEntity.GetAllProtectors().Sum((ItemHumanProtectorEntity x) => x.MasterData.Defence);
-				int num2 = stamina + num;
+				int protectorDefence = this._pcEntity.GetAllProtectors().Sum((ItemHumanProtectorEntity x) => x.MasterData.Defence);
+				int defence = stamina + protectorDefence;
 				// Unlike Attack, Defence is not clamped, so strong negative buffs can make it
 				// negative.
-				int num3 = Mathf.FloorToInt(num2 * (this.Buffs.Sum((BuffEntity x) => x.GroupDefence) / 100f));
-				return num2 + num3;
+				int buffBonus = Mathf.FloorToInt(defence * (this.Buffs.Sum((BuffEntity x) => x.GroupDefence) / 100f));
+				return defence + buffBonus;
 			}
 		}
 
@@ -218,8 +218,8 @@ namespace Pritavex.Character
 			get
 			{
 				int agility = this._pcEntity.Agility;
-				int num = Mathf.FloorToInt(agility * (this.Buffs.Sum((BuffEntity x) => x.GroupAgility) / 100f));
-				return Mathf.Max(agility + num, 0);
+				int buffBonus = Mathf.FloorToInt(agility * (this.Buffs.Sum((BuffEntity x) => x.GroupAgility) / 100f));
+				return Mathf.Max(agility + buffBonus, 0);
 			}
 		}
 
@@ -228,12 +228,12 @@ namespace Pritavex.Character
 			get
 			{
 				int accuracy = this._pcEntity.Accuracy;
-				int num = (this._currentBattleCalculateSource as ItemHumanWeaponEntity != null) ? ((ItemHumanWeaponEntity)this._currentBattleCalculateSource).MasterData.Accuracy : 0;
-				int num2 = accuracy + num;
+				int weaponAccuracy = (this._currentBattleCalculateSource as ItemHumanWeaponEntity != null) ? ((ItemHumanWeaponEntity)this._currentBattleCalculateSource).MasterData.Accuracy : 0;
+				int withWeapon = accuracy + weaponAccuracy;
 				// Accuracy buffs add flat points, not percentages as Attack, Defence and Agility
 				// do.
-				int num3 = this.Buffs.Sum((BuffEntity x) => x.GroupAccuracy);
-				return Mathf.Max(num2 + num3, 0);
+				int buffBonus = this.Buffs.Sum((BuffEntity x) => x.GroupAccuracy);
+				return Mathf.Max(withWeapon + buffBonus, 0);
 			}
 		}
 
@@ -243,13 +243,13 @@ namespace Pritavex.Character
 			{
 				int criticalRate = this._pcEntity.CriticalRate;
 				ItemHumanWeaponEntity itemHumanWeaponEntity = this._currentBattleCalculateSource as ItemHumanWeaponEntity;
-				int num = (itemHumanWeaponEntity != null) ? itemHumanWeaponEntity.MasterData.CriticalRate : 0;
-				int num2 = criticalRate + num;
-				int num3 = this.Buffs.Sum((BuffEntity x) => x.GroupCriticalRate);
-				int num4 = 0;
+				int weaponRate = (itemHumanWeaponEntity != null) ? itemHumanWeaponEntity.MasterData.CriticalRate : 0;
+				int withWeapon = criticalRate + weaponRate;
+				int buffBonus = this.Buffs.Sum((BuffEntity x) => x.GroupCriticalRate);
+				int jobBonus = 0;
 				if (itemHumanWeaponEntity != null && itemHumanWeaponEntity.MasterData.Profession == this.GetBrain().GetEntity().JobId)
 				{
-					num4 = itemHumanWeaponEntity.MasterData.CriticalRateJobBonus;
+					jobBonus = itemHumanWeaponEntity.MasterData.CriticalRateJobBonus;
 				}
 				// Buff coefficients multiply together and apply after the flat terms, then
 				// truncate. For example, (20+5+10) × 1.5 × 0.8 = 42.
@@ -258,7 +258,7 @@ namespace Pritavex.Character
 				{
 					CriticalCoef *= x.CriticalCoef;
 				});
-				return Mathf.Max((int)((num2 + num3 + num4) * CriticalCoef), 0);
+				return Mathf.Max((int)((withWeapon + buffBonus + jobBonus) * CriticalCoef), 0);
 			}
 		}
 
@@ -279,8 +279,8 @@ namespace Pritavex.Character
 			get
 			{
 				int dodge = this._pcEntity.Dodge;
-				int num = this.Buffs.Sum((BuffEntity x) => x.GroupDodgeRate);
-				return dodge + num;
+				int buffBonus = this.Buffs.Sum((BuffEntity x) => x.GroupDodgeRate);
+				return dodge + buffBonus;
 			}
 		}
 
@@ -416,8 +416,8 @@ namespace Pritavex.Character
 			get
 			{
 				int physicalResistance = this._pcEntity.PhysicalResistance;
-				int num = this.Buffs.Sum((BuffEntity x) => x.GroupPhysicalResistance);
-				return physicalResistance + num;
+				int buffBonus = this.Buffs.Sum((BuffEntity x) => x.GroupPhysicalResistance);
+				return physicalResistance + buffBonus;
 			}
 		}
 
@@ -426,8 +426,8 @@ namespace Pritavex.Character
 			get
 			{
 				int fireResistance = this._pcEntity.FireResistance;
-				int num = this.Buffs.Sum((BuffEntity x) => x.GroupFireResistance);
-				return fireResistance + num;
+				int buffBonus = this.Buffs.Sum((BuffEntity x) => x.GroupFireResistance);
+				return fireResistance + buffBonus;
 			}
 		}
 
@@ -436,8 +436,8 @@ namespace Pritavex.Character
 			get
 			{
 				int beamResistance = this._pcEntity.BeamResistance;
-				int num = this.Buffs.Sum((BuffEntity x) => x.GroupBeamResistance);
-				return beamResistance + num;
+				int buffBonus = this.Buffs.Sum((BuffEntity x) => x.GroupBeamResistance);
+				return beamResistance + buffBonus;
 			}
 		}
 
@@ -446,8 +446,8 @@ namespace Pritavex.Character
 			get
 			{
 				int lightningResistance = this._pcEntity.LightningResistance;
-				int num = this.Buffs.Sum((BuffEntity x) => x.GroupLightningResistance);
-				return lightningResistance + num;
+				int buffBonus = this.Buffs.Sum((BuffEntity x) => x.GroupLightningResistance);
+				return lightningResistance + buffBonus;
 			}
 		}
 
@@ -456,8 +456,8 @@ namespace Pritavex.Character
 			get
 			{
 				int sonicResistance = this._pcEntity.SonicResistance;
-				int num = this.Buffs.Sum((BuffEntity x) => x.GroupSonicResistance);
-				return sonicResistance + num;
+				int buffBonus = this.Buffs.Sum((BuffEntity x) => x.GroupSonicResistance);
+				return sonicResistance + buffBonus;
 			}
 		}
 
@@ -466,8 +466,8 @@ namespace Pritavex.Character
 			get
 			{
 				int coldResistance = this._pcEntity.ColdResistance;
-				int num = this.Buffs.Sum((BuffEntity x) => x.GroupColdResistance);
-				return coldResistance + num;
+				int buffBonus = this.Buffs.Sum((BuffEntity x) => x.GroupColdResistance);
+				return coldResistance + buffBonus;
 			}
 		}
 
@@ -476,8 +476,8 @@ namespace Pritavex.Character
 			get
 			{
 				int instadeathResistance = this._pcEntity.InstadeathResistance;
-				int num = this.Buffs.Sum((BuffEntity x) => x.GroupInstadeathResistance);
-				return instadeathResistance + num;
+				int buffBonus = this.Buffs.Sum((BuffEntity x) => x.GroupInstadeathResistance);
+				return instadeathResistance + buffBonus;
 			}
 		}
 
