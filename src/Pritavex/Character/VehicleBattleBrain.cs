@@ -37,13 +37,13 @@ namespace Pritavex.Character
 		protected override float CalcTimeToAction(float basis)
 		{
 			float[] pcAgilities = GetPcAgilities();
-			int num = GetAgilityRank(Agility);
+			int rank = GetAgilityRank(Agility);
 			IReadOnlyList<EnemyBattleBrain> enemies = BattleManager.GetEnemies();
 			if (enemies.Count > 0 && Agility < enemies.Average((EnemyBattleBrain x) => x.Agility))
 			{
-				num++;
+				rank++;
 			}
-			float time = RankToTimeCoef(num, pcAgilities.Length);
+			float time = RankToTimeCoef(rank, pcAgilities.Length);
 			return basis * time;
 		}
 
@@ -139,18 +139,18 @@ namespace Pritavex.Character
 				{
 					// GEIGEKI chip parameters add up into a multiplier on intercept accuracy; with
 					// no such chips the sum is 0 and is treated as 1 so accuracy is kept as is.
-					float num = _vehicleEntity.GetAllTraitChip(false).
+					float chipMultiplier = _vehicleEntity.GetAllTraitChip(false).
 						Where((ItemVehicleTraitChipEntity traitChip) => traitChip.MasterData.ProcessType == ProcessType.GEIGEKI).ToArray<
 							ItemVehicleTraitChipEntity>().Sum((ItemVehicleTraitChipEntity x) => x.MasterData.Params[0]);
-					if (num == 0f)
+					if (chipMultiplier == 0f)
 					{
-						num = 1f;
+						chipMultiplier = 1f;
 					}
 					// Example: accuracy 40 with chips summing 1.5 gives 60, and the roll of 0 to
 					// 99 succeeds on 61 of 100 values because the comparison is inclusive.
-					int num2 = Mathf.CeilToInt(itemVehicleWeaponEntity.Accuracy * num);
-					int num3 = UnityEngine.Random.Range(0, 100);
-					if (num2 >= num3)
+					int hitChance = Mathf.CeilToInt(itemVehicleWeaponEntity.Accuracy * chipMultiplier);
+					int roll = UnityEngine.Random.Range(0, 100);
+					if (hitChance >= roll)
 					{
 						itemVehicleWeaponEntity.UseBullet();
 						GetBrain().Intercept(bullet, itemVehicleWeaponEntity);
@@ -202,55 +202,55 @@ namespace Pritavex.Character
 		{
 			get
 			{
-				int num = _currentWeapon.Attack;
+				int attack = _currentWeapon.Attack;
 				HumanEntity driver = _vehicleEntity.GetDriver();
 				if (driver != null)
 				{
 					SkillEntity learnedSkill = driver.GetLearnedSkill("SECRET_AIM");
 					if (learnedSkill != null)
 					{
-						num += Mathf.CeilToInt(num * (float)learnedSkill.GetParameter() / 100f);
+						attack += Mathf.CeilToInt(attack * (float)learnedSkill.GetParameter() / 100f);
 					}
 				}
 				// Buff percentages may be negative, which is why the final sum is clamped.
-				int a = Mathf.FloorToInt(num * (Buffs.Sum((BuffEntity x) => x.GroupAttack) / 100f));
-				int num2 = 0;
+				int buffBonus = Mathf.FloorToInt(attack * (Buffs.Sum((BuffEntity x) => x.GroupAttack) / 100f));
+				int supportBonus = 0;
 				foreach (ItemVehicleTraitChipEntity itemVehicleTraitChipEntity in _vehicleEntity.GetAllTraitChip(false))
 				{
 					if (itemVehicleTraitChipEntity.MasterData.ProcessType == ProcessType.CANNON_SUPPORT)
 					{
 						if (_currentWeapon.MasterData.Type == MmItemVehicleWeapon.VehicleWeaponType.CANNON)
 						{
-							num2 += (int)itemVehicleTraitChipEntity.MasterData.Params[0];
+							supportBonus += (int)itemVehicleTraitChipEntity.MasterData.Params[0];
 						}
 					}
 					else if (itemVehicleTraitChipEntity.MasterData.ProcessType == ProcessType.VULCAN_SUPPORT)
 					{
 						if (_currentWeapon.MasterData.Type == MmItemVehicleWeapon.VehicleWeaponType.MACHINE_GUN)
 						{
-							num2 += (int)itemVehicleTraitChipEntity.MasterData.Params[0];
+							supportBonus += (int)itemVehicleTraitChipEntity.MasterData.Params[0];
 						}
 					}
 					else if (itemVehicleTraitChipEntity.MasterData.ProcessType == ProcessType.SE_SUPPORT && _currentWeapon.MasterData.Type == MmItemVehicleWeapon.VehicleWeaponType.SE)
 					{
-						num2 += (int)itemVehicleTraitChipEntity.MasterData.Params[0];
+						supportBonus += (int)itemVehicleTraitChipEntity.MasterData.Params[0];
 					}
 				}
 				// Support chips only count when their weapon type matches the current weapon, and
 				// the summed percentage is turned into points here.
-				num2 = Mathf.FloorToInt(num * (float)num2 / 100f);
-				float num3 = 0f;
+				supportBonus = Mathf.FloorToInt(attack * (float)supportBonus / 100f);
+				float mainCannonPercent = 0f;
 				foreach (ItemVehicleWeaponEntity itemVehicleWeaponEntity in _vehicleEntity.GetAllWeapons(false, false))
 				{
 					// Each equipped VWID_S_MAIN_CANNON_SUPPORT item adds the constant percentage
 					// again, so duplicates stack.
 					if (itemVehicleWeaponEntity.ItemId == "VWID_S_MAIN_CANNON_SUPPORT")
 					{
-						num3 += Const.Get("MAIN_CANNON_SUPPORT_ENHANCEMENT");
+						mainCannonPercent += Const.Get("MAIN_CANNON_SUPPORT_ENHANCEMENT");
 					}
 				}
-				int a2 = Mathf.FloorToInt(num * num3 / 100f);
-				return Mathf.Max(num + a + num2 + a2, 0);
+				int mainCannonBonus = Mathf.FloorToInt(attack * mainCannonPercent / 100f);
+				return Mathf.Max(attack + buffBonus + supportBonus + mainCannonBonus, 0);
 			}
 		}
 
@@ -258,8 +258,8 @@ namespace Pritavex.Character
 		{
 			get
 			{
-				int num = _vehicleEntity.Defence;
-				return num + Mathf.FloorToInt(num * (Buffs.Sum((BuffEntity x) => x.GroupDefence) / 100f));
+				int defence = _vehicleEntity.Defence;
+				return defence + Mathf.FloorToInt(defence * (Buffs.Sum((BuffEntity x) => x.GroupDefence) / 100f));
 			}
 		}
 
@@ -267,9 +267,9 @@ namespace Pritavex.Character
 		{
 			get
 			{
-				int num = _vehicleEntity.Agility;
-				int a = Mathf.FloorToInt(num * (Buffs.Sum((BuffEntity x) => x.GroupAgility) / 100f));
-				return Mathf.Max(num + a, 0);
+				int agility = _vehicleEntity.Agility;
+				int buffBonus = Mathf.FloorToInt(agility * (Buffs.Sum((BuffEntity x) => x.GroupAgility) / 100f));
+				return Mathf.Max(agility + buffBonus, 0);
 			}
 		}
 
@@ -278,8 +278,8 @@ namespace Pritavex.Character
 			get
 			{
 				int accuracy = _currentWeapon.Accuracy;
-				int num = Buffs.Sum((BuffEntity x) => x.GroupAccuracy);
-				return accuracy + num;
+				int buffBonus = Buffs.Sum((BuffEntity x) => x.GroupAccuracy);
+				return accuracy + buffBonus;
 			}
 		}
 
@@ -293,35 +293,35 @@ namespace Pritavex.Character
 			get
 			{
 				int criticalRate = _currentWeapon.MasterData.CriticalRate;
-				int a = Buffs.Sum((BuffEntity x) => x.GroupCriticalRate);
+				int buffBonus = Buffs.Sum((BuffEntity x) => x.GroupCriticalRate);
 				float CriticalCoef = 1f;
 				Buffs.ForEach(delegate(BuffEntity x)
 				{
 					CriticalCoef *= x.CriticalCoef;
 				});
-				int num = 0;
+				int skillBonus = 0;
 				HumanEntity driver = _vehicleEntity.GetDriver();
 				if (driver != null)
 				{
 					SkillEntity learnedSkill = driver.GetLearnedSkill("SATISFACTION");
 					if (learnedSkill != null)
 					{
-						num = learnedSkill.GetParameter();
+						skillBonus = learnedSkill.GetParameter();
 					}
 				}
 				int equippingMountIndex = GetEntity().GetEquippingMountIndex(_currentWeapon);
 				IReadOnlyList<ItemVehicleTraitChipEntity> allTraitChip = _vehicleEntity.GetAllTraitChip(false);
-				float num2 = 1f;
+				float chipCoef = 1f;
 				foreach (ItemVehicleTraitChipEntity itemVehicleTraitChipEntity in allTraitChip)
 				{
 					// Params[0] holds the mount index the chip applies to and Params[1] its
 					// multiplier.
 					if (itemVehicleTraitChipEntity.MasterData.ProcessType == ProcessType.KAISIN && itemVehicleTraitChipEntity.MasterData.Params[0] == equippingMountIndex)
 					{
-						num2 *= itemVehicleTraitChipEntity.MasterData.Params[1];
+						chipCoef *= itemVehicleTraitChipEntity.MasterData.Params[1];
 					}
 				}
-				return Mathf.Max((int)((criticalRate + a + (float)num) * CriticalCoef * num2), 0);
+				return Mathf.Max((int)((criticalRate + buffBonus + (float)skillBonus) * CriticalCoef * chipCoef), 0);
 			}
 		}
 
@@ -338,18 +338,18 @@ namespace Pritavex.Character
 			get
 			{
 				int dodge = _vehicleEntity.Dodge;
-				int num = 0;
+				int skillBonus = 0;
 				HumanEntity driver = _vehicleEntity.GetDriver();
 				if (driver != null)
 				{
 					SkillEntity learnedSkill = driver.GetLearnedSkill("DODGE_PLUS");
 					if (learnedSkill != null)
 					{
-						num = learnedSkill.GetParameter();
+						skillBonus = learnedSkill.GetParameter();
 					}
 				}
-				int num2 = Buffs.Sum((BuffEntity x) => x.GroupDodgeRate);
-				return dodge + num2 + num;
+				int buffBonus = Buffs.Sum((BuffEntity x) => x.GroupDodgeRate);
+				return dodge + buffBonus + skillBonus;
 			}
 		}
 
@@ -422,8 +422,8 @@ namespace Pritavex.Character
 			get
 			{
 				int physicalResistance = _vehicleEntity.PhysicalResistance;
-				int num = Buffs.Sum((BuffEntity x) => x.GroupPhysicalResistance);
-				return physicalResistance + num;
+				int buffBonus = Buffs.Sum((BuffEntity x) => x.GroupPhysicalResistance);
+				return physicalResistance + buffBonus;
 			}
 		}
 
@@ -432,8 +432,8 @@ namespace Pritavex.Character
 			get
 			{
 				int fireResistance = _vehicleEntity.FireResistance;
-				int num = Buffs.Sum((BuffEntity x) => x.GroupFireResistance);
-				return fireResistance + num;
+				int buffBonus = Buffs.Sum((BuffEntity x) => x.GroupFireResistance);
+				return fireResistance + buffBonus;
 			}
 		}
 
@@ -442,8 +442,8 @@ namespace Pritavex.Character
 			get
 			{
 				int beamResistance = _vehicleEntity.BeamResistance;
-				int num = Buffs.Sum((BuffEntity x) => x.GroupBeamResistance);
-				return beamResistance + num;
+				int buffBonus = Buffs.Sum((BuffEntity x) => x.GroupBeamResistance);
+				return beamResistance + buffBonus;
 			}
 		}
 
@@ -452,8 +452,8 @@ namespace Pritavex.Character
 			get
 			{
 				int lightningResistance = _vehicleEntity.LightningResistance;
-				int num = Buffs.Sum((BuffEntity x) => x.GroupLightningResistance);
-				return lightningResistance + num;
+				int buffBonus = Buffs.Sum((BuffEntity x) => x.GroupLightningResistance);
+				return lightningResistance + buffBonus;
 			}
 		}
 
@@ -462,8 +462,8 @@ namespace Pritavex.Character
 			get
 			{
 				int sonicResistance = _vehicleEntity.SonicResistance;
-				int num = Buffs.Sum((BuffEntity x) => x.GroupSonicResistance);
-				return sonicResistance + num;
+				int buffBonus = Buffs.Sum((BuffEntity x) => x.GroupSonicResistance);
+				return sonicResistance + buffBonus;
 			}
 		}
 
@@ -472,8 +472,8 @@ namespace Pritavex.Character
 			get
 			{
 				int coldResistance = _vehicleEntity.ColdResistance;
-				int num = Buffs.Sum((BuffEntity x) => x.GroupColdResistance);
-				return coldResistance + num;
+				int buffBonus = Buffs.Sum((BuffEntity x) => x.GroupColdResistance);
+				return coldResistance + buffBonus;
 			}
 		}
 
@@ -482,8 +482,8 @@ namespace Pritavex.Character
 			get
 			{
 				int instadeathResistance = _vehicleEntity.InstadeathResistance;
-				int num = Buffs.Sum((BuffEntity x) => x.GroupInstadeathResistance);
-				return instadeathResistance + num;
+				int buffBonus = Buffs.Sum((BuffEntity x) => x.GroupInstadeathResistance);
+				return instadeathResistance + buffBonus;
 			}
 		}
 
