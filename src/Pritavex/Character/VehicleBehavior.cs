@@ -1416,7 +1416,7 @@ namespace Pritavex.Character
 			{
 				// Without ignoring the navmesh, the point must be within 6 units of the navmesh or
 				// placement fails.
-				if (UnityEngine.AI.NavMesh.SamplePosition(point, out var pn, 6f, -1))
+				if (UnityEngine.AI.NavMesh.SamplePosition(point, out var pn, 6f, UnityEngine.AI.NavMesh.AllAreas))
 				{
 					pos = pn.position + Vector3.up * 2f;
 				}

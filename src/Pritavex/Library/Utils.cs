@@ -602,7 +602,7 @@ namespace Pritavex.Library
                 NavMeshHit hit;
                 if (Physics.Raycast(origin, Vector3.down, out hitInfo, 10f,
                         LayerMask.GetMask(Const.FIELD_COLLISION, "Characters")) &&
-                    NavMesh.SamplePosition(hitInfo.point, out hit, 0.5f, -1))
+                    NavMesh.SamplePosition(hitInfo.point, out hit, 0.5f, NavMesh.AllAreas))
                 {
                     NavMeshPath navMeshPath = new NavMeshPath();
                     if (NavMesh.CalculatePath(center.transform.position, hit.position, NavMesh.AllAreas, navMeshPath) &&

@@ -601,7 +601,7 @@ namespace Pritavex.Map
 				Vector2 v = Random.insideUnitCircle * _homeRadius;
 				var vec = transform.position + new Vector3(v.x, 0, v.y);
 				if (CheckDuplicated(brain, vec, brain.Movement.Radius) &&
-						NavMesh.SamplePosition(vec, out NavMeshHit hit, 5/*5m*/, -1))
+						NavMesh.SamplePosition(vec, out NavMeshHit hit, 5/*5m*/, NavMesh.AllAreas))
 				{
 					vec = hit.position;
 					// navmesh上の座標として見つかった。
