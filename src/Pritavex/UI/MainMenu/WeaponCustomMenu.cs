@@ -870,10 +870,10 @@ namespace Pritavex.UI.MainMenu
         private void MakeCannonList()
         {
             this.MakeWeaponList(this._listCannonParam, this._listControllerCannon, MmItemVehicleWeapon.VehicleWeaponType.CANNON, ListController.FactorType.MENU_CANNON);
-            List<ListControllerParameterBase> list1 = new List<ListControllerParameterBase>();
-            list1.AddRange(this._listCannonParam);
+            List<ListControllerParameterBase> parameters = new List<ListControllerParameterBase>();
+            parameters.AddRange(this._listCannonParam);
             this._listControllerCannon.SetMode(ListController.Mode.MAIN_MENU, false);
-            this._listControllerCannon.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideCannonList), new ListController.CancelCallback(this.CancelCannonList), new ListController.FocusCallback(this.FocusCannonList), null, null, null);
+            this._listControllerCannon.Initialize(parameters, 0, 8, new ListController.DecideCallback(this.DecideCannonList), new ListController.CancelCallback(this.CancelCannonList), new ListController.FocusCallback(this.FocusCannonList), null, null, null);
             this._listControllerCannon.SetExtensionCallBack(new ListController.CallBack(this.LeftList), new ListController.CallBack(this.RightList));
             this._listControllerCannon.ClearSortType();
             this._listControllerCannon.AddSortType(ListController.SortType.TEXT_A, UiUtils.GetSortName(UiUtils.SortType.JAPANESE_SYLLABARY, UiUtils.OrderType.ASCENDING));
@@ -934,10 +934,10 @@ namespace Pritavex.UI.MainMenu
         private void MakeMachineGunList()
         {
             this.MakeWeaponList(this._listMachineGunParam, this._listControllerMachineGun, MmItemVehicleWeapon.VehicleWeaponType.MACHINE_GUN, ListController.FactorType.MENU_MACHINEGUN);
-            List<ListControllerParameterBase> list1 = new List<ListControllerParameterBase>();
-            list1.AddRange(this._listMachineGunParam);
+            List<ListControllerParameterBase> parameters = new List<ListControllerParameterBase>();
+            parameters.AddRange(this._listMachineGunParam);
             this._listControllerMachineGun.SetMode(ListController.Mode.MAIN_MENU, false);
-            this._listControllerMachineGun.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideMachineGunList), new ListController.CancelCallback(this.CancelMachineGunList), new ListController.FocusCallback(this.FocusMachineGunList), null, null, null);
+            this._listControllerMachineGun.Initialize(parameters, 0, 8, new ListController.DecideCallback(this.DecideMachineGunList), new ListController.CancelCallback(this.CancelMachineGunList), new ListController.FocusCallback(this.FocusMachineGunList), null, null, null);
             this._listControllerMachineGun.SetExtensionCallBack(new ListController.CallBack(this.LeftList), new ListController.CallBack(this.RightList));
             this._listControllerMachineGun.ClearSortType();
             this._listControllerMachineGun.AddSortType(ListController.SortType.TEXT_A, UiUtils.GetSortName(UiUtils.SortType.JAPANESE_SYLLABARY, UiUtils.OrderType.ASCENDING));
@@ -986,10 +986,10 @@ namespace Pritavex.UI.MainMenu
         private void MakeSeList()
         {
             this.MakeWeaponList(this._listSeParam, this._listControllerSe, MmItemVehicleWeapon.VehicleWeaponType.SE, ListController.FactorType.MENU_SE);
-            List<ListControllerParameterBase> list1 = new List<ListControllerParameterBase>();
-            list1.AddRange(this._listSeParam);
+            List<ListControllerParameterBase> parameters = new List<ListControllerParameterBase>();
+            parameters.AddRange(this._listSeParam);
             this._listControllerSe.SetMode(ListController.Mode.MAIN_MENU, false);
-            this._listControllerSe.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideSeList), new ListController.CancelCallback(this.CancelSeList), new ListController.FocusCallback(this.FocusSeList), null, null, null);
+            this._listControllerSe.Initialize(parameters, 0, 8, new ListController.DecideCallback(this.DecideSeList), new ListController.CancelCallback(this.CancelSeList), new ListController.FocusCallback(this.FocusSeList), null, null, null);
             this._listControllerSe.SetExtensionCallBack(new ListController.CallBack(this.LeftList), new ListController.CallBack(this.RightList));
             this._listControllerSe.ClearSortType();
             this._listControllerSe.AddSortType(ListController.SortType.TEXT_A, UiUtils.GetSortName(UiUtils.SortType.JAPANESE_SYLLABARY, UiUtils.OrderType.ASCENDING));
@@ -1064,10 +1064,10 @@ namespace Pritavex.UI.MainMenu
                 }
             }
             this.SetEmptyWeaponParam(this._listEngineParam);
-            List<ListControllerParameterBase> list1 = new List<ListControllerParameterBase>();
-            list1.AddRange(this._listEngineParam);
+            List<ListControllerParameterBase> parameters = new List<ListControllerParameterBase>();
+            parameters.AddRange(this._listEngineParam);
             this._listControllerEngine.SetMode(ListController.Mode.MAIN_MENU, false);
-            this._listControllerEngine.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideEngineList), new ListController.CancelCallback(this.CancelEngineList), new ListController.FocusCallback(this.FocusEngineList), null, null, null);
+            this._listControllerEngine.Initialize(parameters, 0, 8, new ListController.DecideCallback(this.DecideEngineList), new ListController.CancelCallback(this.CancelEngineList), new ListController.FocusCallback(this.FocusEngineList), null, null, null);
             this._listControllerEngine.SetExtensionCallBack(new ListController.CallBack(this.LeftList), new ListController.CallBack(this.RightList));
             this._listControllerEngine.ClearSortType();
             // This is the only tab that offers the default sort.
@@ -1141,29 +1141,29 @@ namespace Pritavex.UI.MainMenu
             this._listCustomTypeParam.Clear();
             List<MmWeaponRecipe.Param> list = WeaponRecipe.GetCreateableListByWeapon(true);
             list.AddRange(WeaponRecipe.GetCreateableListByEngine(true));
-            string b = "";
-            int num1 = 0;
+            string itemId = "";
+            int defence = 0;
             List<MmWeaponRecipe.Param> param = new List<MmWeaponRecipe.Param>();
             param.Clear();
             if (this._targetWeaponEntity != null)
             {
-                b = this._targetWeaponEntity.MasterData.ItemId;
-                num1 = this._targetWeaponEntity.Defence;
+                itemId = this._targetWeaponEntity.MasterData.ItemId;
+                defence = this._targetWeaponEntity.Defence;
             }
             else if (this._targetEngineEntity != null)
             {
-                b = this._targetEngineEntity.MasterData.ItemId;
-                num1 = this._targetEngineEntity.Defence;
+                itemId = this._targetEngineEntity.MasterData.ItemId;
+                defence = this._targetEngineEntity.Defence;
             }
             // A recipe matches when its first material is the target's own item id. A recipe with
             // no second material is offered only for engines; for weapons a second material is
             // required.
             foreach (MmWeaponRecipe.Param paramTemp in list)
             {
-                if (paramTemp.MaterialA == b)
+                if (paramTemp.MaterialA == itemId)
                 {
-                    string str = paramTemp.MaterialB;
-                    if (string.IsNullOrEmpty(str))
+                    string materialB = paramTemp.MaterialB;
+                    if (string.IsNullOrEmpty(materialB))
                     {
                         if (this._targetEngineEntity != null)
                             param.Add(paramTemp);
@@ -1177,18 +1177,18 @@ namespace Pritavex.UI.MainMenu
                 // One row per matching recipe: the name of the resulting part followed by the
                 // STRENGTHEN label.
                 string message = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.STRENGTHEN]);
-                string str1 = "";
+                string partName = "";
                 if (this._targetWeaponEntity != null)
-                    str1 = Singleton<MasterManager>.Instance.ItemVehicleWeapons.Find(param[index].WeaponId).PublicName;
+                    partName = Singleton<MasterManager>.Instance.ItemVehicleWeapons.Find(param[index].WeaponId).PublicName;
                 else if (this._targetEngineEntity != null)
-                    str1 = Singleton<MasterManager>.Instance.ItemVehicleEngines.Find(param[index].WeaponId).PublicName;
+                    partName = Singleton<MasterManager>.Instance.ItemVehicleEngines.Find(param[index].WeaponId).PublicName;
                 // The name is shown in red when the player cannot currently afford the gold,
                 // materials or scrap for the recipe. The row can still be chosen, and OpenDialog
                 // then shows the shortage.
                 if (param[index] != null && !this.IsOverMaterialCount(param[index]))
-                    str1 = UiUtils.GetTextColorTag(UiUtils.ColorType.RED) + str1;
+                    partName = UiUtils.GetTextColorTag(UiUtils.ColorType.RED) + partName;
                 WeaponCustomMenu.CustomTypeListParam customTypeListParam = new WeaponCustomMenu.CustomTypeListParam();
-                customTypeListParam.Initialize(ListController.FactorType.NAME_ONLY, str1 + message);
+                customTypeListParam.Initialize(ListController.FactorType.NAME_ONLY, partName + message);
                 customTypeListParam.SetPrice(param[index].Money);
                 customTypeListParam.customType = WeaponCustomMenu.CustomType.STRENGTHEN;
                 customTypeListParam.modifyRecipeParam = param[index];
@@ -1196,11 +1196,11 @@ namespace Pritavex.UI.MainMenu
             }
             // Reinforcement and weight saving are both priced from the target's current defence
             // band.
-            int commandPrice1 = this.GetCommandPrice(num1);
-            int commandPrice2 = this.GetCommandPrice(num1);
-            int num2 = (int)Const.Get("WEAPON_CUSTOM_PRICE_UNDO");
+            int commandPrice1 = this.GetCommandPrice(defence);
+            int commandPrice2 = this.GetCommandPrice(defence);
+            int undoPrice = (int)Const.Get("WEAPON_CUSTOM_PRICE_UNDO");
             // Every remodel size uses the price stored under the MAX band key.
-            int num3 = (int)Const.Get("WEAPON_CUSTOM_PRICE_MAX");
+            int remodelPrice = (int)Const.Get("WEAPON_CUSTOM_PRICE_MAX");
             string message1 = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.REINFORCEMENT]);
             WeaponCustomMenu.CustomTypeListParam customTypeListParam1 = new WeaponCustomMenu.CustomTypeListParam();
             customTypeListParam1.Initialize(ListController.FactorType.NAME_ONLY, message1);
@@ -1214,23 +1214,23 @@ namespace Pritavex.UI.MainMenu
             string message3 = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.UNDO]);
             WeaponCustomMenu.CustomTypeListParam customTypeListParam3 = new WeaponCustomMenu.CustomTypeListParam();
             customTypeListParam3.Initialize(ListController.FactorType.NAME_ONLY, message3);
-            customTypeListParam3.SetPrice(num2);
+            customTypeListParam3.SetPrice(undoPrice);
             customTypeListParam3.customType = WeaponCustomMenu.CustomType.UNDO;
             // The label shows the number of alloys owned at the time the list was built.
             string message4 = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.REMODELING_S]) + "[所持数:" + Singleton<GameManager>.Instance.GetInventoryItems("HOID_MOD_ALLOY_S").Count + "]";
             WeaponCustomMenu.CustomTypeListParam customTypeListParam4 = new WeaponCustomMenu.CustomTypeListParam();
             customTypeListParam4.Initialize(ListController.FactorType.NAME_ONLY, message4);
-            customTypeListParam4.SetPrice(num3);
+            customTypeListParam4.SetPrice(remodelPrice);
             customTypeListParam4.customType = WeaponCustomMenu.CustomType.REMODELING_S;
             string message5 = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.REMODELING_M]) + "[所持数:" + Singleton<GameManager>.Instance.GetInventoryItems("HOID_MOD_ALLOY_M").Count + "]";
             WeaponCustomMenu.CustomTypeListParam customTypeListParam5 = new WeaponCustomMenu.CustomTypeListParam();
             customTypeListParam5.Initialize(ListController.FactorType.NAME_ONLY, message5);
-            customTypeListParam5.SetPrice(num3);
+            customTypeListParam5.SetPrice(remodelPrice);
             customTypeListParam5.customType = WeaponCustomMenu.CustomType.REMODELING_M;
             string message6 = TextUtils.GetMessage(this._customNameDictionary[WeaponCustomMenu.CustomType.REMODELING_L]) + "[所持数:" + Singleton<GameManager>.Instance.GetInventoryItems("HOID_MOD_ALLOY_L").Count + "]";
             WeaponCustomMenu.CustomTypeListParam customTypeListParam6 = new WeaponCustomMenu.CustomTypeListParam();
             customTypeListParam6.Initialize(ListController.FactorType.NAME_ONLY, message6);
-            customTypeListParam6.SetPrice(num3);
+            customTypeListParam6.SetPrice(remodelPrice);
             customTypeListParam6.customType = WeaponCustomMenu.CustomType.REMODELING_L;
             this._listCustomTypeParam.Add(customTypeListParam1);
             this._listCustomTypeParam.Add(customTypeListParam2);
@@ -1248,12 +1248,12 @@ namespace Pritavex.UI.MainMenu
                 this._listCustomTypeParam.Add(customTypeListParam5);
             if (Singleton<GameManager>.Instance.GetInventoryItems("HOID_MOD_ALLOY_L").Count > 0)
                 this._listCustomTypeParam.Add(customTypeListParam6);
-            List<ListControllerParameterBase> list1 = new List<ListControllerParameterBase>();
-            list1.AddRange(this._listCustomTypeParam);
+            List<ListControllerParameterBase> parameters = new List<ListControllerParameterBase>();
+            parameters.AddRange(this._listCustomTypeParam);
             this._listControllerCustomMenu.SetMode(ListController.Mode.MAIN_MENU, false);
             // The function button opens the material popup for STRENGTHEN rows; OpenMaterialMenu
             // ignores all other rows.
-            this._listControllerCustomMenu.Initialize(list1, 0, 8, new ListController.DecideCallback(this.DecideMenu), new ListController.CancelCallback(this.CancelMenu), new ListController.FocusCallback(this.FocusMenu), new ListController.FunctionCallback(this.OpenMaterialMenu), null, null);
+            this._listControllerCustomMenu.Initialize(parameters, 0, 8, new ListController.DecideCallback(this.DecideMenu), new ListController.CancelCallback(this.CancelMenu), new ListController.FocusCallback(this.FocusMenu), new ListController.FunctionCallback(this.OpenMaterialMenu), null, null);
             // Left and right do nothing on the command list, so the tabs cannot be switched while
             // a part is selected.
             this._listControllerCustomMenu.SetExtensionCallBack(new ListController.CallBack(this.dummyCallback), new ListController.CallBack(this.dummyCallback));
@@ -1322,72 +1322,72 @@ namespace Pritavex.UI.MainMenu
             {
                 if (this._targetWeaponEntity != null)
                 {
-                    ItemVehicleBase entity1 = this._targetWeaponEntity.Clone(null);
-                    ItemVehicleBase entity2 = this._targetWeaponEntity.Clone(this._listCustomTypeParam[id].modifyRecipeParam.WeaponId);
-                    this._statusVehicleDescription.SetUpWeapon(entity2, false, entity1);
+                    ItemVehicleBase current = this._targetWeaponEntity.Clone(null);
+                    ItemVehicleBase preview = this._targetWeaponEntity.Clone(this._listCustomTypeParam[id].modifyRecipeParam.WeaponId);
+                    this._statusVehicleDescription.SetUpWeapon(preview, false, current);
                     // STRENGTHEN shows the recipe's material needs. All other commands pass null
                     // and show only the price.
-                    this._materialsPanel.Initialize(entity2, this._listCustomTypeParam[id].modifyRecipeParam, this._listCustomTypeParam[id].GetPrice());
+                    this._materialsPanel.Initialize(preview, this._listCustomTypeParam[id].modifyRecipeParam, this._listCustomTypeParam[id].GetPrice());
                 }
                 else if (this._targetEngineEntity != null)
                 {
-                    ItemVehicleBase vehicleBase1 = this._targetEngineEntity.Clone(null);
-                    ItemVehicleBase vehicleBase2 = this._targetEngineEntity.Clone(this._listCustomTypeParam[id].modifyRecipeParam.WeaponId);
-                    this._statusVehicleDescription.SetUpEngine(vehicleBase2, false, vehicleBase1);
-                    this._materialsPanel.Initialize(vehicleBase2, this._listCustomTypeParam[id].modifyRecipeParam, this._listCustomTypeParam[id].GetPrice());
+                    ItemVehicleBase current = this._targetEngineEntity.Clone(null);
+                    ItemVehicleBase preview = this._targetEngineEntity.Clone(this._listCustomTypeParam[id].modifyRecipeParam.WeaponId);
+                    this._statusVehicleDescription.SetUpEngine(preview, false, current);
+                    this._materialsPanel.Initialize(preview, this._listCustomTypeParam[id].modifyRecipeParam, this._listCustomTypeParam[id].GetPrice());
                 }
                 this.SetButtonGuide(WeaponCustomMenu.ButtonGuideType.UPGRADE);
             }
             else
             {
-                ItemVehicleBase entity1 = null;
-                ItemVehicleBase entity2 = null;
+                ItemVehicleBase current = null;
+                ItemVehicleBase preview = null;
                 bool is_weapon = false;
                 if (this._targetWeaponEntity != null)
                 {
-                    entity1 = this._targetWeaponEntity.Clone(null);
-                    entity2 = this._targetWeaponEntity.Clone(null);
+                    current = this._targetWeaponEntity.Clone(null);
+                    preview = this._targetWeaponEntity.Clone(null);
                     is_weapon = true;
                 }
                 else if (this._targetEngineEntity != null)
                 {
-                    entity1 = this._targetEngineEntity.Clone(null);
-                    entity2 = this._targetEngineEntity.Clone(null);
+                    current = this._targetEngineEntity.Clone(null);
+                    preview = this._targetEngineEntity.Clone(null);
                     is_weapon = false;
                 }
                 if (this._listCustomTypeParam[id].customType == WeaponCustomMenu.CustomType.REINFORCEMENT)
                 {
-                    int step = entity2.ReinforceStep + 1;
-                    if (entity2.CanReinforceableTo(step))
-                        entity2.Reinforce(step);
+                    int step = preview.ReinforceStep + 1;
+                    if (preview.CanReinforceableTo(step))
+                        preview.Reinforce(step);
                 }
                 else if (this._listCustomTypeParam[id].customType == WeaponCustomMenu.CustomType.WEIGHT_SAVE)
                 {
-                    int step = entity2.ReinforceStep - 1;
-                    if (entity2.CanReinforceableTo(step))
-                        entity2.Reinforce(step);
+                    int step = preview.ReinforceStep - 1;
+                    if (preview.CanReinforceableTo(step))
+                        preview.Reinforce(step);
                 }
                 else if (this._listCustomTypeParam[id].customType == WeaponCustomMenu.CustomType.UNDO)
                 {
                     int step = 0;
-                    entity2.Reinforce(step);
+                    preview.Reinforce(step);
                 }
                 else if (this._listCustomTypeParam[id].customType == WeaponCustomMenu.CustomType.REMODELING_S)
                 {
-                    entity2.ApplyModAlloyS(1);
+                    preview.ApplyModAlloyS(1);
                 }
                 else if (this._listCustomTypeParam[id].customType == WeaponCustomMenu.CustomType.REMODELING_M)
                 {
-                    entity2.ApplyModAlloyM(1);
+                    preview.ApplyModAlloyM(1);
                 }
                 else if (this._listCustomTypeParam[id].customType == WeaponCustomMenu.CustomType.REMODELING_L)
                 {
-                    entity2.ApplyModAlloyL(1);
+                    preview.ApplyModAlloyL(1);
                 }
                 if (is_weapon)
-                    this._statusVehicleDescription.SetUpWeapon(entity2, false, entity1);
+                    this._statusVehicleDescription.SetUpWeapon(preview, false, current);
                 else
-                    this._statusVehicleDescription.SetUpEngine(entity2, false, entity1);
+                    this._statusVehicleDescription.SetUpEngine(preview, false, current);
                 this._materialsPanel.Initialize(null, null, this._listCustomTypeParam[id].GetPrice());
                 this.SetButtonGuide(WeaponCustomMenu.ButtonGuideType.CANCEL_DECISION);
             }
