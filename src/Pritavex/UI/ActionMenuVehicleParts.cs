@@ -54,31 +54,31 @@ namespace Pritavex.UI
 						{
 							ItemHumanOtherEntity itemHumanOtherEntity = (ItemHumanOtherEntity)_info.data1;
 							TargetType targetType = itemHumanOtherEntity.MasterData.TargetType;
-							bool flag = false;
-							bool flag2 = false;
-							// flag marks partial repair, allowing SMALL and MEDIUM broken parts;
-							// flag2 marks wreck repair, which also allows LARGE broken. The two
+							bool partialRepair = false;
+							bool wreckRepair = false;
+							// partialRepair allows SMALL and MEDIUM broken parts; wreckRepair
+							// also allows LARGE broken. The two
 							// process types are exclusive, so at most one is set.
 							if (itemHumanOtherEntity.MasterData.ProcessType == ProcessType.HASON_SYUURI)
 							{
-								flag = true;
+								partialRepair = true;
 							}
 							if (itemHumanOtherEntity.MasterData.ProcessType == ProcessType.TAIHA_SYUURI)
 							{
-								flag2 = true;
+								wreckRepair = true;
 							}
 							// Hull and engines are offered only to PARTY_VEHICLE_PARTS items; gun
 							// and SE items skip straight to the weapon passes.
 							if (targetType == TargetType.PARTY_VEHICLE_PARTS)
 							{
-								if (flag)
+								if (partialRepair)
 								{
 									if (vehicle.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || vehicle.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN)
 									{
 										AddPartsData(vehicle, gameObject, -1, -1);
 									}
 								}
-								else if (flag2)
+								else if (wreckRepair)
 								{
 									if (vehicle.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || vehicle.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN || vehicle.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
 									{
@@ -91,14 +91,14 @@ namespace Pritavex.UI
 								}
 								foreach (ItemVehicleEngineEntity itemVehicleEngineEntity in vehicle.GetAllEngines(true, false))
 								{
-									if (flag)
+									if (partialRepair)
 									{
 										if (itemVehicleEngineEntity.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || itemVehicleEngineEntity.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN)
 										{
 											AddPartsData(itemVehicleEngineEntity, gameObject, -1, -1);
 										}
 									}
-									else if (flag2)
+									else if (wreckRepair)
 									{
 										if (itemVehicleEngineEntity.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || itemVehicleEngineEntity.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN || itemVehicleEngineEntity.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
 										{
@@ -111,10 +111,10 @@ namespace Pritavex.UI
 									}
 								}
 							}
-							bool flag3 = false;
+							bool ammoRefill = false;
 							if (itemHumanOtherEntity.MasterData.ProcessType == ProcessType.DANYAKU_KAIFUKU)
 							{
-								flag3 = true;
+								ammoRefill = true;
 							}
 							// PARTY_VEHICLE_PARTS items run both weapon passes, so they reach
 							// cannons, machine guns and SE weapons; GUN items reach only the first
@@ -128,7 +128,7 @@ namespace Pritavex.UI
 									// listed for items.
 									if (type == MmItemVehicleWeapon.VehicleWeaponType.CANNON || type == MmItemVehicleWeapon.VehicleWeaponType.MACHINE_GUN)
 									{
-										if (flag)
+										if (partialRepair)
 										{
 											if (itemVehicleWeaponEntity.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || itemVehicleWeaponEntity.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN)
 											{
@@ -137,14 +137,14 @@ namespace Pritavex.UI
 												AddPartsData(itemVehicleWeaponEntity, gameObject, itemVehicleWeaponEntity.BulletCount, itemVehicleWeaponEntity.MasterData.Magazine);
 											}
 										}
-										else if (flag2)
+										else if (wreckRepair)
 										{
 											if (itemVehicleWeaponEntity.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || itemVehicleWeaponEntity.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN || itemVehicleWeaponEntity.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
 											{
 												AddPartsData(itemVehicleWeaponEntity, gameObject, itemVehicleWeaponEntity.BulletCount, itemVehicleWeaponEntity.MasterData.Magazine);
 											}
 										}
-										else if (flag3)
+										else if (ammoRefill)
 										{
 											// Ammo refill skips infinite weapons and full ones; a
 											// weapon at 10 of 10 is left out.
@@ -160,10 +160,10 @@ namespace Pritavex.UI
 									}
 								}
 							}
-							bool flag4 = false;
+							bool seAmmoRefill = false;
 							if (itemHumanOtherEntity.MasterData.ProcessType == ProcessType.SE_DANYAKU_KAIFUKU)
 							{
-								flag4 = true;
+								seAmmoRefill = true;
 							}
 							if (targetType == TargetType.PARTY_VEHICLE_SE || targetType == TargetType.PARTY_VEHICLE_PARTS)
 							{
@@ -172,21 +172,21 @@ namespace Pritavex.UI
 									MmItemVehicleWeapon.VehicleWeaponType type2 = itemVehicleWeaponEntity2.MasterData.Type;
 									if (type2 == MmItemVehicleWeapon.VehicleWeaponType.SE)
 									{
-										if (flag)
+										if (partialRepair)
 										{
 											if (itemVehicleWeaponEntity2.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || itemVehicleWeaponEntity2.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN)
 											{
 												AddPartsData(itemVehicleWeaponEntity2, gameObject, itemVehicleWeaponEntity2.BulletCount, itemVehicleWeaponEntity2.MasterData.Magazine);
 											}
 										}
-										else if (flag2)
+										else if (wreckRepair)
 										{
 											if (itemVehicleWeaponEntity2.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || itemVehicleWeaponEntity2.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN || itemVehicleWeaponEntity2.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
 											{
 												AddPartsData(itemVehicleWeaponEntity2, gameObject, itemVehicleWeaponEntity2.BulletCount, itemVehicleWeaponEntity2.MasterData.Magazine);
 											}
 										}
-										else if (flag4)
+										else if (seAmmoRefill)
 										{
 											if (!itemVehicleWeaponEntity2.IsBulletInfinity && itemVehicleWeaponEntity2.BulletCount < itemVehicleWeaponEntity2.MasterData.Magazine)
 											{
@@ -208,8 +208,8 @@ namespace Pritavex.UI
 						// For a skill, DAMAGED_REPAIR and WRECK_REPAIR use the same damage ranges
 						// as the item repair flags; any other skill, or a non-skill action, lists
 						// every part.
-						bool flag5 = false;
-						bool flag6 = false;
+						bool skillPartialRepair = false;
+						bool skillWreckRepair = false;
 						if (_info.actionType == ActionType.SKILL)
 						{
 							// A non-skill data1 is not read, but a SKILL action whose data1 is not
@@ -217,21 +217,21 @@ namespace Pritavex.UI
 							SkillEntity skillEntity = _info.data1 as SkillEntity;
 							if (skillEntity.MasterData.SkillId == "DAMAGED_REPAIR")
 							{
-								flag5 = true;
+								skillPartialRepair = true;
 							}
 							if (skillEntity.MasterData.SkillId == "WRECK_REPAIR")
 							{
-								flag6 = true;
+								skillWreckRepair = true;
 							}
 						}
-						if (flag5)
+						if (skillPartialRepair)
 						{
 							if (vehicle.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || vehicle.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN)
 							{
 								AddPartsData(vehicle, gameObject, -1, -1);
 							}
 						}
-						else if (flag6)
+						else if (skillWreckRepair)
 						{
 							if (vehicle.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || vehicle.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN || vehicle.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
 							{
@@ -244,14 +244,14 @@ namespace Pritavex.UI
 						}
 						foreach (ItemVehicleEngineEntity itemVehicleEngineEntity2 in vehicle.GetAllEngines(true, false))
 						{
-							if (flag5)
+							if (skillPartialRepair)
 							{
 								if (itemVehicleEngineEntity2.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || itemVehicleEngineEntity2.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN)
 								{
 									AddPartsData(itemVehicleEngineEntity2, gameObject, -1, -1);
 								}
 							}
-							else if (flag6)
+							else if (skillWreckRepair)
 							{
 								if (itemVehicleEngineEntity2.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || itemVehicleEngineEntity2.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN || itemVehicleEngineEntity2.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
 								{
@@ -267,14 +267,14 @@ namespace Pritavex.UI
 						// unlike item rows.
 						foreach (ItemVehicleWeaponEntity itemVehicleWeaponEntity3 in vehicle.GetAllWeapons(true, false))
 						{
-							if (flag5)
+							if (skillPartialRepair)
 							{
 								if (itemVehicleWeaponEntity3.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || itemVehicleWeaponEntity3.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN)
 								{
 									AddPartsData(itemVehicleWeaponEntity3, gameObject, -1, -1);
 								}
 							}
-							else if (flag6)
+							else if (skillWreckRepair)
 							{
 								if (itemVehicleWeaponEntity3.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.SMALL_BROKEN || itemVehicleWeaponEntity3.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.MEDIUM_BROKEN || itemVehicleWeaponEntity3.RequestDamagedCondition() == BrokenVehiclePartUtils.DamagedCondition.LARGE_BROKEN)
 								{
