@@ -116,7 +116,7 @@ namespace Pritavex.Battle
 		public static IReadOnlyList<BattleBrainBase> GetAlivePlayers(bool includeDog = false)
 		{
 			IReadOnlyList<HumanEntity> allPartyMembers = Singleton<GameManager>.Instance.GetAllPartyMembers(includeDog);
-			List<BattleBrainBase> list = new List<BattleBrainBase>();
+			List<BattleBrainBase> players = new List<BattleBrainBase>();
 			using (IEnumerator<HumanEntity> enumerator = allPartyMembers.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -128,23 +128,23 @@ namespace Pritavex.Battle
 						if (vehicle != null)
 						{
 							VehicleBrain vehicleBrain = Singleton<GameManager>.Instance.FindVehicleGameObject(vehicle);
-							list.Add(vehicleBrain.GetBattleBrain());
+							players.Add(vehicleBrain.GetBattleBrain());
 						}
 						else
 						{
 							HumanBrain humanBrain = Singleton<GameManager>.Instance.FindHumanGameObject(humanEntity);
-							list.Add(humanBrain.GetBattleBrain());
+							players.Add(humanBrain.GetBattleBrain());
 						}
 					}
 				}
 			}
-			return list.AsReadOnly();
+			return players.AsReadOnly();
 		}
 
 		public static IReadOnlyList<HumanBattleBrain> GetAliveHumans(bool includeDog = false)
 		{
 			IReadOnlyList<HumanEntity> allPartyMembers = Singleton<GameManager>.Instance.GetAllPartyMembers(includeDog);
-			List<HumanBattleBrain> list = new List<HumanBattleBrain>();
+			List<HumanBattleBrain> humans = new List<HumanBattleBrain>();
 			using (IEnumerator<HumanEntity> enumerator = allPartyMembers.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -153,11 +153,11 @@ namespace Pritavex.Battle
 					if (humanEntity.Hp > 0)
 					{
 						HumanBrain humanBrain = Singleton<GameManager>.Instance.FindHumanGameObject(humanEntity);
-						list.Add(humanBrain.GetBattleBrain());
+						humans.Add(humanBrain.GetBattleBrain());
 					}
 				}
 			}
-			return list.AsReadOnly();
+			return humans.AsReadOnly();
 		}
 
 		public List<BuffEntity> Buffs
@@ -375,14 +375,14 @@ namespace Pritavex.Battle
 			// this bypasses RemoveGroupBuffs, so no awake voice plays for that removal.
 			if (count < this._buffs.Count)
 			{
-				List<BuffEntity> list = new List<BuffEntity>();
+				List<BuffEntity> groups = new List<BuffEntity>();
 				foreach (BuffEntity buffEntity7 in this._buffs)
 				{
-					list.Add(buffEntity7);
+					groups.Add(buffEntity7);
 				}
-				if (list.Count > 5)
+				if (groups.Count > 5)
 				{
-					foreach (BuffEntity buffEntity8 in list[0]._groupList)
+					foreach (BuffEntity buffEntity8 in groups[0]._groupList)
 					{
 						if (buffEntity8.ContinuousEffectList != null)
 						{
@@ -392,7 +392,7 @@ namespace Pritavex.Battle
 							}
 						}
 					}
-					this._buffs.Remove(list[0]);
+					this._buffs.Remove(groups[0]);
 				}
 			}
 			// The result is non-null only when OVERWRITE replaced an existing entry.
@@ -610,10 +610,10 @@ namespace Pritavex.Battle
 
 		public IEnumerator ActSpecialBuffStart(SelectionInfo actionInfo, string forceAttackTypeID = null, ReferenceHelper selectTarget = null, bool battleIn = false)
 		{
-			string text = string.IsNullOrEmpty(forceAttackTypeID) ? this.AttackTypeID : forceAttackTypeID;
-			if (text != "")
+			string attackTypeId = string.IsNullOrEmpty(forceAttackTypeID) ? this.AttackTypeID : forceAttackTypeID;
+			if (attackTypeId != "")
 			{
-				MmActSpecial.Param ActSpecial = Singleton<MasterManager>.Instance.ActSpecials.Find(text);
+				MmActSpecial.Param ActSpecial = Singleton<MasterManager>.Instance.ActSpecials.Find(attackTypeId);
 				// The miss roll is stored on the instance. ActSpecialBuffHit and
 				// ActSpecialBuffEnum read it later, so this method must run first for each action.
 				// Example: Percent 30 succeeds when the roll 0..99 is below 30, which is a 30
@@ -691,12 +691,12 @@ namespace Pritavex.Battle
 		{
 			// Unlike ActSpecialBuffStart, an empty string is not treated as absent here. An empty
 			// override therefore skips everything.
-			string text = (forceAttackTypeID != null) ? forceAttackTypeID : this.AttackTypeID;
-			if (text != "")
+			string attackTypeId = (forceAttackTypeID != null) ? forceAttackTypeID : this.AttackTypeID;
+			if (attackTypeId != "")
 			{
 				if (!this._actSpecialMiss)
 				{
-					MmActSpecial.Param param = Singleton<MasterManager>.Instance.ActSpecials.Find(text);
+					MmActSpecial.Param param = Singleton<MasterManager>.Instance.ActSpecials.Find(attackTypeId);
 					for (int i = 0; i < param.BuffId.Count; i++)
 					{
 						string name = param.BuffId[i];
@@ -736,12 +736,12 @@ namespace Pritavex.Battle
 					}
 				}
 				// These attack types toggle the ground state even when the buff roll missed.
-				if (text == "AT_SINK_AND_FIRE" || text == "AT_SINK")
+				if (attackTypeId == "AT_SINK_AND_FIRE" || attackTypeId == "AT_SINK")
 				{
 					this.SetGround(true);
 					return;
 				}
-				if (text == "AT_RISE")
+				if (attackTypeId == "AT_RISE")
 				{
 					this.SetGround(false);
 				}
@@ -750,15 +750,15 @@ namespace Pritavex.Battle
 
 		public List<MmBuff.Param> ActSpecialBuffEnum(bool timingIsHit, string forceAttackTypeID = null)
 		{
-			List<MmBuff.Param> list = new List<MmBuff.Param>();
+			List<MmBuff.Param> buffs = new List<MmBuff.Param>();
 			if (this._actSpecialMiss)
 			{
-				return list;
+				return buffs;
 			}
-			string text = (forceAttackTypeID != null) ? forceAttackTypeID : this.AttackTypeID;
-			if (text != "")
+			string attackTypeId = (forceAttackTypeID != null) ? forceAttackTypeID : this.AttackTypeID;
+			if (attackTypeId != "")
 			{
-				MmActSpecial.Param param = Singleton<MasterManager>.Instance.ActSpecials.Find(text);
+				MmActSpecial.Param param = Singleton<MasterManager>.Instance.ActSpecials.Find(attackTypeId);
 				for (int i = 0; i < param.BuffId.Count; i++)
 				{
 					string buffId = param.BuffId[i];
@@ -767,12 +767,12 @@ namespace Pritavex.Battle
 						MmBuff.Param param2 = Singleton<MasterManager>.Instance.Buffs.Find(buffId);
 						if (param2 != null)
 						{
-							list.Add(param2);
+							buffs.Add(param2);
 						}
 					}
 				}
 			}
-			return list;
+			return buffs;
 		}
 
 		public void ActSpecialPlayActVoice(SelectionInfo actionInfo, string forceAttackTypeID = null)
@@ -781,23 +781,23 @@ namespace Pritavex.Battle
 			// interrupt the action.
 			try
 			{
-				string text = (forceAttackTypeID != null) ? forceAttackTypeID : this.AttackTypeID;
-				if (text != "")
+				string attackTypeId = (forceAttackTypeID != null) ? forceAttackTypeID : this.AttackTypeID;
+				if (attackTypeId != "")
 				{
-					string actVoiceId = Singleton<MasterManager>.Instance.ActSpecials.Find(text).ActVoiceId;
-					if (text == "AT_PARTY_CALL")
+					string actVoiceId = Singleton<MasterManager>.Instance.ActSpecials.Find(attackTypeId).ActVoiceId;
+					if (attackTypeId == "AT_PARTY_CALL")
 					{
 						// Counts the decided targets. A single target gets a personal call line
 						// built from the driver's or the human's PcId. Any other count, including
 						// zero, uses the call-to-all line.
-						int num = 0;
+						int targetCount = 0;
 						ReferenceHelper referenceHelper = null;
 						foreach (ReferenceHelper referenceHelper2 in actionInfo.decidedTargets)
 						{
 							referenceHelper = referenceHelper2;
-							num++;
+							targetCount++;
 						}
-						if (num == 1)
+						if (targetCount == 1)
 						{
 							BattleBrainBase battleBrain = referenceHelper.BattleBrain;
 							HumanEntity humanEntity = null;
@@ -846,40 +846,40 @@ namespace Pritavex.Battle
 				if (!BattleManager.IsInWar && ((!(this is EnemyBattleBrain) && target is EnemyBattleBrain) || (this is EnemyBattleBrain && !(target is EnemyBattleBrain))) && (!(playerBrain.GetBattleBrain() is VehicleBattleBrain) || !(UnityEngine.Random.value < 0.3f)))
 				{
 					IReadOnlyList<HumanEntity> allPartyMembers = Singleton<GameManager>.Instance.GetAllPartyMembers(false);
-					int num = 0;
-					int num2 = 0;
+					int pooled = 0;
+					int pooledMax = 0;
 					foreach (HumanEntity humanEntity in allPartyMembers)
 					{
 						if (humanEntity.Hp > 0)
 						{
 							if (humanEntity.IsRiding)
 							{
-								num += humanEntity.GetVehicle().Sp;
-								num2 += humanEntity.GetVehicle().SpMax;
+								pooled += humanEntity.GetVehicle().Sp;
+								pooledMax += humanEntity.GetVehicle().SpMax;
 							}
 							else
 							{
-								num += humanEntity.Hp;
-								num2 += humanEntity.HpMax;
+								pooled += humanEntity.Hp;
+								pooledMax += humanEntity.HpMax;
 							}
 						}
 					}
-					if (num > 0)
+					if (pooled > 0)
 					{
-						int num3 = 0;
-						if (num2 > 0)
+						int percent = 0;
+						if (pooledMax > 0)
 						{
 							// Pooled health as a percentage. Example: 30 out of 200 gives 15,
 							// which plays the tongue line. A value of 21 to 50 plays the
 							// motivation line, and anything above 50 plays nothing.
-							num3 = num * 100 / num2;
+							percent = pooled * 100 / pooledMax;
 						}
 						string key = null;
-						if (num3 <= 20)
+						if (percent <= 20)
 						{
 							key = HumanBrain.Voice.V_part_tongue;
 						}
-						else if (num3 <= 50)
+						else if (percent <= 50)
 						{
 							key = HumanBrain.Voice.V_part_motivation;
 						}
@@ -1100,12 +1100,12 @@ namespace Pritavex.Battle
 		{
 			// Agility below 1 is raised to 1 so the logarithm never receives zero or a negative
 			// number.
-			float num = (this.Agility >= 1f) ? this.Agility : 1f;
+			float agility = (this.Agility >= 1f) ? this.Agility : 1f;
 			// The logarithm to base 0.17 is negative for agility above 1, so higher agility
 			// shortens the wait. Example: agility 10 gives log0.17(10) ≈ -1.30, so the base is
 			// about 5.2 seconds. Agility 1 gives exactly 6.5. Very high agility can drive the base
 			// to zero or below.
-			float maximum = 6.5f + Mathf.Log(num, 0.17f);
+			float maximum = 6.5f + Mathf.Log(agility, 0.17f);
 			this._remainingTimeToAction = this.CalcTimeToAction(maximum);
 		}
 
@@ -1123,21 +1123,21 @@ namespace Pritavex.Battle
 			// even if the party changed in between.
 			if (Time.frameCount != BattleBrainBase.s_frameAgilities)
 			{
-				List<float> list = new List<float>();
+				List<float> agilities = new List<float>();
 				IReadOnlyList<HumanEntity> allPartyMembers = Singleton<GameManager>.Instance.GetAllPartyMembers(true);
 				for (int i = 0; i < allPartyMembers.Count; i++)
 				{
 					HumanEntity humanEntity = allPartyMembers[i];
 					if (humanEntity.IsRiding)
 					{
-						list.Add(Singleton<GameManager>.Instance.FindVehicleGameObject(humanEntity.GetVehicle()).GetComponent<BattleBrainBase>().Agility);
+						agilities.Add(Singleton<GameManager>.Instance.FindVehicleGameObject(humanEntity.GetVehicle()).GetComponent<BattleBrainBase>().Agility);
 					}
 					else
 					{
-						list.Add(Singleton<GameManager>.Instance.FindHumanGameObject(humanEntity).GetComponent<BattleBrainBase>().Agility);
+						agilities.Add(Singleton<GameManager>.Instance.FindHumanGameObject(humanEntity).GetComponent<BattleBrainBase>().Agility);
 					}
 				}
-				BattleBrainBase.s_cacheAgilities = (from x in list
+				BattleBrainBase.s_cacheAgilities = (from x in agilities
 				orderby x descending
 				select x).ToArray<float>();
 				BattleBrainBase.s_frameAgilities = Time.frameCount;
@@ -1172,11 +1172,11 @@ namespace Pritavex.Battle
 			// members, rank 0 gives -2 and rank 3 gives +1. Each step adds 0.15, and a random
 			// spread of plus or minus 0.15 is added on top. Rank 0 of 4 therefore yields a
 			// coefficient between 0.55 and 0.85.
-			int num = rank - Mathf.FloorToInt(nPcs / 2f);
-			float num2 = 0.15f * num;
-			float num3 = num2 - 0.15f;
-			float num4 = num2 + 0.15f;
-			return 1f + UnityEngine.Random.Range(num3, num4);
+			int offset = rank - Mathf.FloorToInt(nPcs / 2f);
+			float centre = 0.15f * offset;
+			float min = centre - 0.15f;
+			float max = centre + 0.15f;
+			return 1f + UnityEngine.Random.Range(min, max);
 		}
 
 		protected virtual void IntoBattle()
@@ -1314,7 +1314,7 @@ namespace Pritavex.Battle
 		public List<ItemHumanOtherEntity> EnumItemHumanOtherType(MmItemHumanOther.OtherItemType type, bool one_stop = false)
 		{
 			IReadOnlyList<ItemEntityBase> inventoryItems = Singleton<GameManager>.Instance.GetInventoryItems<ItemHumanOtherEntity>();
-			List<ItemHumanOtherEntity> list = new List<ItemHumanOtherEntity>();
+			List<ItemHumanOtherEntity> found = new List<ItemHumanOtherEntity>();
 			for (int i = 0; i < inventoryItems.Count; i++)
 			{
 				if (inventoryItems[i] is ItemHumanOtherEntity)
@@ -1322,7 +1322,7 @@ namespace Pritavex.Battle
 					ItemHumanOtherEntity itemHumanOtherEntity = (ItemHumanOtherEntity)inventoryItems[i];
 					if (itemHumanOtherEntity.MasterData.Type == type)
 					{
-						list.Add(itemHumanOtherEntity);
+						found.Add(itemHumanOtherEntity);
 						if (one_stop)
 						{
 							break;
@@ -1330,13 +1330,13 @@ namespace Pritavex.Battle
 					}
 				}
 			}
-			return list;
+			return found;
 		}
 
 		public List<ItemHumanOtherEntity> EnumItemHumanOtherId(string id, bool one_stop = false)
 		{
 			IReadOnlyList<ItemEntityBase> inventoryItems = Singleton<GameManager>.Instance.GetInventoryItems<ItemHumanOtherEntity>();
-			List<ItemHumanOtherEntity> list = new List<ItemHumanOtherEntity>();
+			List<ItemHumanOtherEntity> found = new List<ItemHumanOtherEntity>();
 			for (int i = 0; i < inventoryItems.Count; i++)
 			{
 				if (inventoryItems[i] is ItemHumanOtherEntity)
@@ -1344,7 +1344,7 @@ namespace Pritavex.Battle
 					ItemHumanOtherEntity itemHumanOtherEntity = (ItemHumanOtherEntity)inventoryItems[i];
 					if (itemHumanOtherEntity.MasterData.Id == id)
 					{
-						list.Add(itemHumanOtherEntity);
+						found.Add(itemHumanOtherEntity);
 						if (one_stop)
 						{
 							break;
@@ -1352,7 +1352,7 @@ namespace Pritavex.Battle
 					}
 				}
 			}
-			return list;
+			return found;
 		}
 
 		public IEnumerator MoveToLineOfFire(float timeout, Action<bool> result)
