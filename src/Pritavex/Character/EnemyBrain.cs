@@ -74,8 +74,8 @@ namespace Pritavex.Character
 			{
 				// The dead effect waits as long as the longest-lived BROKEN_3_TRIGGER record in
 				// the enemy's body effect.
-				float num = Singleton<MasterManager>.Instance.BattleEffects.Find(_enemyEntity.MasterData.EffectId).EffectRecords.Where((MmBattleEffect.EffectRecord x) => x.FrameType == MmBattleEffect.FrameType.BROKEN_3_TRIGGER).Max((MmBattleEffect.EffectRecord x) => x.DestroyDelayTime);
-				_ai.SetDeadEffect(num, _deadFadeDuration);
+				float destroyDelay = Singleton<MasterManager>.Instance.BattleEffects.Find(_enemyEntity.MasterData.EffectId).EffectRecords.Where((MmBattleEffect.EffectRecord x) => x.FrameType == MmBattleEffect.FrameType.BROKEN_3_TRIGGER).Max((MmBattleEffect.EffectRecord x) => x.DestroyDelayTime);
+				_ai.SetDeadEffect(destroyDelay, _deadFadeDuration);
 			}
 		}
 
@@ -151,7 +151,7 @@ namespace Pritavex.Character
 					}
 					else if (param.AttackTypeID == "AT_HEDO_UNITE")
 					{
-						List<ReferenceHelper> list = new List<ReferenceHelper>();
+						List<ReferenceHelper> partners = new List<ReferenceHelper>();
 						foreach (EnemyBattleBrain enemyBattleBrain in BattleBrainBase.Enemies)
 						{
 							// A merge partner must be a different living, in-battle enemy with the
@@ -159,21 +159,21 @@ namespace Pritavex.Character
 							// now. This keeps two enemies from each picking the other at once.
 							if (enemyBattleBrain.IsInBattle() && !enemyBattleBrain.IsDead && enemyBattleBrain.GetEntity() != GetEntity() && enemyBattleBrain.GetEntity().MasterData.EnemyId == GetEntity().MasterData.EnemyId && (!enemyBattleBrain.IsInBattleActionSequence() || !(enemyBattleBrain.AttackTypeID == "AT_HEDO_UNITE")))
 							{
-								list.Add(ReferenceHelper.Get(enemyBattleBrain.gameObject, true, true));
+								partners.Add(ReferenceHelper.Get(enemyBattleBrain.gameObject, true, true));
 							}
 						}
-						List<ReferenceHelper> list2 = new List<ReferenceHelper>();
-						if (list.Count > 0)
+						List<ReferenceHelper> targets = new List<ReferenceHelper>();
+						if (partners.Count > 0)
 						{
-							list2.Add(list[UnityEngine.Random.Range(0, list.Count)]);
+							targets.Add(partners[UnityEngine.Random.Range(0, partners.Count)]);
 						}
 						else
 						{
-							list2.Add(ReferenceHelper.Get(base.gameObject, true, true));
+							targets.Add(ReferenceHelper.Get(base.gameObject, true, true));
 						}
 						actionInfo.data1 = param;
-						actionInfo.selectTarget = list2[0];
-						actionInfo.decidedTargets = list2;
+						actionInfo.selectTarget = targets[0];
+						actionInfo.decidedTargets = targets;
 						if (actionInfo.selectTarget.BattleBrain == GetBattleBrain())
 						{
 							breakSequence = true;
@@ -291,8 +291,8 @@ namespace Pritavex.Character
 							// The new form's ID is built from a number parameter. For example, 12
 							// becomes "EC00012". AT_POLI_RECOVER reads the second parameter and
 							// the change types read the first.
-							int num = ((act.AttackTypeID == "AT_POLI_RECOVER") ? ((int)act.AttackTypeParam2) : ((int)act.AttackTypeParam1));
-							_enemyEntity.ChangeID($"EC{num:00000}");
+							int formNumber = ((act.AttackTypeID == "AT_POLI_RECOVER") ? ((int)act.AttackTypeParam2) : ((int)act.AttackTypeParam1));
+							_enemyEntity.ChangeID($"EC{formNumber:00000}");
 						}
 						// ChangeID can lower HpMax, so HP is clamped down. The AI count is reset
 						// so the new form's act pattern starts from the beginning.
@@ -341,23 +341,23 @@ namespace Pritavex.Character
 
 		public override void PlayBattleVoice(string name)
 		{
-			BattleBrainBase[] array = Singleton<GameManager>.Instance.GetAllPartyMembers(includeDog: true).Select(delegate(HumanEntity x)
+			BattleBrainBase[] partyBrains = Singleton<GameManager>.Instance.GetAllPartyMembers(includeDog: true).Select(delegate(HumanEntity x)
 				{
 					HumanBrain obj = Singleton<GameManager>.Instance.FindHumanGameObject(x);
 					return obj.GetComponent<BattleBrainBase>();
 				}).ToArray();
-			List<BattleBrainBase> list = new List<BattleBrainBase>();
-			BattleBrainBase[] array2 = array;
+			List<BattleBrainBase> alive = new List<BattleBrainBase>();
+			BattleBrainBase[] array2 = partyBrains;
 			foreach (BattleBrainBase battleBrainBase in array2)
 			{
 				if (!battleBrainBase.IsDead && battleBrainBase.IsInBattle())
 				{
-					list.Add(battleBrainBase);
+					alive.Add(battleBrainBase);
 				}
 			}
-			if (list.Count > 0)
+			if (alive.Count > 0)
 			{
-				((HumanBattleBrain)list[UnityEngine.Random.Range(0, list.Count)]).GetBrain().PlayBattleVoice(name);
+				((HumanBattleBrain)alive[UnityEngine.Random.Range(0, alive.Count)]).GetBrain().PlayBattleVoice(name);
 			}
 		}
 
@@ -389,9 +389,9 @@ namespace Pritavex.Character
 						yield return Singleton<EffectAssetManager>.Instance.WaitReady(various.EffectId);
 					}
 					AttackRangeParam attackRangeParam = new AttackRangeParam(various);
-					string text = GetFxListener().PrepareFxInfo(effectDefine, attackRangeParam, base.gameObject, actionInfo, actionInfo.decidedTargets, true, act.Interceptable, false);
-					fxAccessKeys[i] = text;
-					accessKeys.Add(text);
+					string accessKey = GetFxListener().PrepareFxInfo(effectDefine, attackRangeParam, base.gameObject, actionInfo, actionInfo.decidedTargets, true, act.Interceptable, false);
+					fxAccessKeys[i] = accessKey;
+					accessKeys.Add(accessKey);
 				}
 			}
 			GetFxListener().SetVariousAccessKeys(fxAccessKeys);
@@ -448,8 +448,8 @@ namespace Pritavex.Character
 					Vector3 position = actionInfo.decidedTargets[0].CharacterBrain.gameObject.transform.position;
 					// This is a linear blend over 0.5 s toward the partner's current position. For
 					// example, at 0.25 s the enemy is halfway along.
-					float num = time / 0.5f;
-					Vector3 position2 = from * (1f - num) + position * num;
+					float blend = time / 0.5f;
+					Vector3 position2 = from * (1f - blend) + position * blend;
 					base.transform.position = position2;
 					yield return null;
 					time += TimeManager.SystemTime.DeltaTime;
@@ -703,14 +703,14 @@ namespace Pritavex.Character
 			// from slip damage.
 			if (!(statement.Attacker is EnemyBattleBrain) || statement.isSlipDamage)
 			{
-				int num = Mathf.CeilToInt(_enemyEntity.MasterData.Gold * AdjustEnemyParamByDifficulty.Gold);
+				int gold = Mathf.CeilToInt(_enemyEntity.MasterData.Gold * AdjustEnemyParamByDifficulty.Gold);
 				string supplierId = GetSupplierId();
 				if (!string.IsNullOrEmpty(supplierId))
 				{
 					// The drop rate starts at 100 percent. Each in-battle living party member with
 					// TREASURE_SCENT adds that skill's parameter. For example, 100 + 25 gives a
 					// factor of 1.25.
-					int num2 = 100;
+					int dropRatePercent = 100;
 					IReadOnlyList<HumanEntity> allPartyMembers = Singleton<GameManager>.Instance.GetAllPartyMembers(includeDog: true);
 					foreach (HumanEntity humanEntity in allPartyMembers)
 					{
@@ -718,32 +718,32 @@ namespace Pritavex.Character
 						{
 							continue;
 						}
-						bool flag = Singleton<GameManager>.Instance.FindHumanGameObject(humanEntity).GetComponent<HumanBattleBrain>().IsInBattle();
+						bool inBattle = Singleton<GameManager>.Instance.FindHumanGameObject(humanEntity).GetComponent<HumanBattleBrain>().IsInBattle();
 						// A rider counts as in battle if either the human or its vehicle is.
 						if (humanEntity.IsRiding)
 						{
 							VehicleBattleBrain component = Singleton<GameManager>.Instance.FindVehicleGameObject(humanEntity.GetVehicle()).GetComponent<VehicleBattleBrain>();
 							if (component != null && component.IsInBattle())
 							{
-								flag = true;
+								inBattle = true;
 							}
 						}
-						if (flag)
+						if (inBattle)
 						{
 							SkillEntity learnedSkill = humanEntity.GetLearnedSkill("TREASURE_SCENT");
 							if (learnedSkill != null)
 							{
-								num2 += learnedSkill.GetParameter();
+								dropRatePercent += learnedSkill.GetParameter();
 							}
 						}
 					}
-					ItemSupplier.Supply(supplierId, out var expPoint, out var items, dryRun: true, num2 * 0.01f);
+					ItemSupplier.Supply(supplierId, out var expPoint, out var items, dryRun: true, dropRatePercent * 0.01f);
 					if (items.Length != 0)
 					{
 						statement.isVoiceLvupItemBoss = true;
 					}
 					_ = expPoint;
-					ItemSupplier.Accept(num, items);
+					ItemSupplier.Accept(gold, items);
 				}
 			}
 			// Bosses count for the level-up item voice even when they drop no items: an SoNz
@@ -843,17 +843,17 @@ namespace Pritavex.Character
 
 		private void GetClosestPc(HumanBattleBrain[] targets, BattleBrainBase ignore, ref BattleBrainBase closestBrain)
 		{
-			float num = float.MaxValue;
+			float closestDistance = float.MaxValue;
 			HumanBattleBrain[] array = targets;
 			foreach (HumanBattleBrain humanBattleBrain in array)
 			{
 				if (humanBattleBrain != ignore)
 				{
 					float charaToCharaDistance = Utils.GetCharaToCharaDistance(this, humanBattleBrain.GetBrain());
-					if (charaToCharaDistance < num)
+					if (charaToCharaDistance < closestDistance)
 					{
 						closestBrain = humanBattleBrain;
-						num = charaToCharaDistance;
+						closestDistance = charaToCharaDistance;
 					}
 				}
 			}
