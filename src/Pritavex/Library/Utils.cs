@@ -70,12 +70,12 @@ namespace Pritavex.Library
         /// </summary>
         public static float GetAngleOnPlane(float d1, float d2)
         {
-            float num1 = Mathf.Repeat(d1, 360f);
-            float num2 = Mathf.Repeat(d2, 360f);
-            float num3 = Mathf.Abs(num1 - num2);
-            if (num3 > 180.0)
-                return 360f - num3;
-            return num3;
+            float wrapped1 = Mathf.Repeat(d1, 360f);
+            float wrapped2 = Mathf.Repeat(d2, 360f);
+            float gap = Mathf.Abs(wrapped1 - wrapped2);
+            if (gap > 180.0)
+                return 360f - gap;
+            return gap;
         }
 
         /// <summary>
@@ -271,9 +271,9 @@ namespace Pritavex.Library
                     {
                         float sqrMagnitude = (battleBrainBase.transform.position - pos).sqrMagnitude;
                         float radius = center.Radius;
-                        float num = battleBrainBase.GetComponent<CharacterBrainBase>().Radius;
-                        float num2 = radius + num;
-                        if ((double) sqrMagnitude < (double) num2 * (double) num2)
+                        float otherRadius = battleBrainBase.GetComponent<CharacterBrainBase>().Radius;
+                        float minDistance = radius + otherRadius;
+                        if ((double) sqrMagnitude < (double) minDistance * (double) minDistance)
                         {
                             return true;
                         }
@@ -371,31 +371,31 @@ namespace Pritavex.Library
                 gameObject.transform.LookAt(from.transform, Vector3.up);
 
                 //作成地点の大きさを攻撃範囲エリアにも反映する
-                float num1 = center.transform.lossyScale.x;
-                float num2 = center.transform.lossyScale.y;
-                float num3 = center.transform.lossyScale.z;
+                float scaleX = center.transform.lossyScale.x;
+                float scaleY = center.transform.lossyScale.y;
+                float scaleZ = center.transform.lossyScale.z;
                 try
                 {
                     // Inverse scale cancels the parent's world scale, so the marker keeps its own
                     // size whatever size the character is.
-                    gameObject.transform.localScale = new Vector3(1f / num1, 1f / num2, 1f / num3);
+                    gameObject.transform.localScale = new Vector3(1f / scaleX, 1f / scaleY, 1f / scaleZ);
                 }
                 catch (DivideByZeroException ex)
                 {
                 }
 
                 RaycastHit hitInfo;
-                float num4;
+                float groundY;
                 // Casts down from 1 unit above the centre, over at most 100 units, to drop the
                 // marker onto field collision. If nothing is hit, the attacker's height is used.
                 if (Physics.Raycast(new Ray(center.transform.position + Vector3.up, Vector3.down), out hitInfo, 100f,
                         LayerMask.GetMask(Const.FIELD_COLLISION)))
-                    num4 = hitInfo.point.y;
+                    groundY = hitInfo.point.y;
                 else
-                    num4 = attacker.transform.position.y;
+                    groundY = attacker.transform.position.y;
 
                 Vector3 position = gameObject.transform.position;
-                position.y = num4;
+                position.y = groundY;
                 gameObject.transform.position = position;
             }
 
@@ -407,13 +407,13 @@ namespace Pritavex.Library
         /// "A", then (26 - 0) / 26 - 1 = 0 gives another "A", so the result is "AA". Negative input
         /// is not handled.
         /// </summary>
-        public static string ToBase26(int num)
+        public static string ToBase26(int value)
         {
-            int num1 = num % 26;
-            string str = ((char) (65 + num1)).ToString();
-            if (num != num1)
-                return ToBase26((num - num1) / 26 - 1) + str;
-            return str;
+            int digit = value % 26;
+            string letter = ((char) (65 + digit)).ToString();
+            if (value != digit)
+                return ToBase26((value - digit) / 26 - 1) + letter;
+            return letter;
         }
 
         /// <summary>
@@ -422,15 +422,15 @@ namespace Pritavex.Library
         /// </summary>
         public static int ParseBase26(string base26)
         {
-            int num1 = 0;
-            char[] array = base26.Reverse().ToArray<char>();
-            for (int index = 0; index < array.Length; ++index)
+            int value = 0;
+            char[] reversed = base26.Reverse().ToArray<char>();
+            for (int index = 0; index < reversed.Length; ++index)
             {
-                int num2 = array[index] - 65;
-                num1 += num2 * (int) Mathf.Pow(26f, index);
+                int digit = reversed[index] - 65;
+                value += digit * (int) Mathf.Pow(26f, index);
             }
 
-            return num1;
+            return value;
         }
 
         /// <summary>
@@ -462,30 +462,30 @@ namespace Pritavex.Library
             Vector3 center,
             float forward, float radiusStart = 5f, float radiusStep = 1f, float targetAngle = 0.0f)
         {
-            bool flag = false;
-            Vector3? nullable1 = new Vector3?();
-            Quaternion? nullable2 = new Quaternion?();
+            bool found = false;
+            Vector3? foundPosition = new Vector3?();
+            Quaternion? foundRotation = new Quaternion?();
             RaycastHit hitInfo;
             // Snaps center to the ground when field collision lies within 5 units below it.
             if (Physics.Raycast(center + Vector3.up, Vector3.down, out hitInfo, 5f,
                     LayerMask.GetMask(Const.FIELD_COLLISION)))
                 center = hitInfo.point;
-            float num1 = radiusStart;
-            float num2 = targetAngle;
-            float num3;
+            float radius = radiusStart;
+            float angle = targetAngle;
+            float angleStep;
             do
             {
                 // The allowed path length is twice the ring radius, with the radius treated as at
                 // least 1. At radius 5 the limit is 10.
-                float num4 = ((double) num1 < 1.0 ? 1f : num1) * 2f;
-                float f = num2 * ((float) Math.PI / 180f);
-                float num5 = Mathf.Sin(f) * num1;
-                float num6 = Mathf.Cos(f) * num1;
+                float pathLimit = ((double) radius < 1.0 ? 1f : radius) * 2f;
+                float f = angle * ((float) Math.PI / 180f);
+                float offsetX = Mathf.Sin(f) * radius;
+                float offsetZ = Mathf.Cos(f) * radius;
                 NavMeshHit hit;
-                if (NavMesh.SamplePosition(center + new Vector3(num5, 5f, num6), out hit, 10f,
+                if (NavMesh.SamplePosition(center + new Vector3(offsetX, 5f, offsetZ), out hit, 10f,
                         NavMesh.AllAreas))
                 {
-                    bool flag1 = false;
+                    bool crowded = false;
                     foreach (VehicleBrain vehicleGameObject in GameManager.Instance.VehicleGameObjects)
                     {
                         if (!(vehicleGameObject == null) && vehicleGameObject.GetComponent<VehicleAiInput>().AiState !=
@@ -493,30 +493,30 @@ namespace Pritavex.Library
                             Vector3.ProjectOnPlane(vehicleGameObject.transform.position - hit.position, Vector3.up)
                                 .magnitude < 7.0)
                         {
-                            flag1 = true;
+                            crowded = true;
                             break;
                         }
                     }
 
-                    Vector3 resultPosition1;
-                    Quaternion resultRotation1;
+                    Vector3 placedPosition;
+                    Quaternion placedRotation;
                     // BoxCast gives the placement the vehicle would end up at. The path from the
                     // sampled point to that placement is what gets measured.
-                    if (!flag1 && VehicleBehavior.BoxCast(hit.position, forward, out resultPosition1,
-                            out resultRotation1))
+                    if (!crowded && VehicleBehavior.BoxCast(hit.position, forward, out placedPosition,
+                            out placedRotation))
                     {
                         NavMeshPath navMeshPath = new NavMeshPath();
-                        if (NavMesh.CalculatePath(hit.position, resultPosition1, NavMesh.AllAreas, navMeshPath) &&
+                        if (NavMesh.CalculatePath(hit.position, placedPosition, NavMesh.AllAreas, navMeshPath) &&
                             navMeshPath.status == NavMeshPathStatus.PathComplete)
                         {
-                            float num7 = 0.0f;
+                            float pathLength = 0.0f;
                             Vector3 from = hit.position;
                             int index = 0;
                             while (index < navMeshPath.corners.Length)
                             {
                                 Vector3 corner = navMeshPath.corners[index];
                                 float maxDistance = Vector3.Distance(from, corner);
-                                num7 += maxDistance;
+                                pathLength += maxDistance;
                                 RaycastHit raycastHit;
                                 // Any wheel-stop collider along a path segment sets the length to
                                 // MaxValue, so the spot is rejected.
@@ -524,7 +524,7 @@ namespace Pritavex.Library
                                         maxDistance,
                                         LayerMask.GetMask(Const.WHEEL_STOP)))
                                 {
-                                    num7 = float.MaxValue;
+                                    pathLength = float.MaxValue;
                                     break;
                                 }
                                 else
@@ -533,11 +533,11 @@ namespace Pritavex.Library
                                 ++index;
                             }
 
-                            if ((double) num7 <= num4)
+                            if ((double) pathLength <= pathLimit)
                             {
-                                flag = true;
-                                nullable1 = resultPosition1;
-                                nullable2 = resultRotation1;
+                                found = true;
+                                foundPosition = placedPosition;
+                                foundRotation = placedRotation;
                                 break;
                             }
                         }
@@ -547,31 +547,31 @@ namespace Pritavex.Library
                 // Below radius 13 the step is 16 degrees. From 13 outward the step keeps about 5
                 // units of arc between samples: at radius 20 it is 360 / (2 * pi * 20 / 5), about
                 // 14.3 degrees. Radius 0 takes one sample and then moves outward.
-                num3 = num1 != 0.0
-                    ? (double) num1 >= 13.0 ? 360f / ((float) (2.0 * num1 * Math.PI / 5.0)) : 16f
+                angleStep = radius != 0.0
+                    ? (double) radius >= 13.0 ? 360f / ((float) (2.0 * radius * Math.PI / 5.0)) : 16f
                     : 360f;
-                num2 += num3;
+                angle += angleStep;
                 // A full turn from targetAngle finishes the ring. The angle is wrapped back and
                 // the radius grows by radiusStep.
-                if ((double) num2 - (double) targetAngle - 360.0 >= 0.0)
+                if ((double) angle - (double) targetAngle - 360.0 >= 0.0)
                 {
-                    num2 = Mathf.Repeat(num2 - 360f, 360f);
-                    num1 += radiusStep;
+                    angle = Mathf.Repeat(angle - 360f, 360f);
+                    radius += radiusStep;
                 }
-            } while ((double) num1 <= 100.0);
+            } while ((double) radius <= 100.0);
 
-            if (!nullable1.HasValue || !nullable2.HasValue)
+            if (!foundPosition.HasValue || !foundRotation.HasValue)
             {
                 resultPosition = center;
                 resultRotation = Quaternion.Euler(0.0f, forward, 0.0f);
             }
             else
             {
-                resultPosition = nullable1.Value;
-                resultRotation = nullable2.Value;
+                resultPosition = foundPosition.Value;
+                resultRotation = foundRotation.Value;
             }
 
-            return flag;
+            return found;
         }
 
         /// <summary>
@@ -584,20 +584,20 @@ namespace Pritavex.Library
             float degree = float.NaN, float degreeRange = 30f, bool strict = false)
         {
             float radiusStep = distanceError, pathLengthLimit = maxPathLength, targetAngle = degree, angleStep = degreeRange;
-            Vector3? nullable1 = new Vector3?();
-            Vector3? nullable2 = new Vector3?();
-            float num = float.MaxValue;
+            Vector3? foundPosition = new Vector3?();
+            Vector3? fallbackPosition = new Vector3?();
+            float fallbackLength = float.MaxValue;
             if (float.IsNaN(targetAngle))
                 targetAngle = Random.Range(0.0f, 360f);
-            float num1 = radiusStart;
-            float num2 = targetAngle;
+            float radius = radiusStart;
+            float angle = targetAngle;
             do
             {
-                float num3 = float.IsNaN(pathLengthLimit) ? num1 * 2f : pathLengthLimit;
-                float f = num2 * ((float) Math.PI / 180f);
-                float num4 = Mathf.Sin(f) * num1;
-                float num5 = Mathf.Cos(f) * num1;
-                Vector3 origin = center.transform.position + new Vector3(num4, 3f, num5);
+                float pathLimit = float.IsNaN(pathLengthLimit) ? radius * 2f : pathLengthLimit;
+                float f = angle * ((float) Math.PI / 180f);
+                float offsetX = Mathf.Sin(f) * radius;
+                float offsetZ = Mathf.Cos(f) * radius;
+                Vector3 origin = center.transform.position + new Vector3(offsetX, 3f, offsetZ);
                 RaycastHit hitInfo;
                 NavMeshHit hit;
                 if (Physics.Raycast(origin, Vector3.down, out hitInfo, 10f,
@@ -608,46 +608,46 @@ namespace Pritavex.Library
                     if (NavMesh.CalculatePath(center.transform.position, hit.position, NavMesh.AllAreas, navMeshPath) &&
                         navMeshPath.status == NavMeshPathStatus.PathComplete)
                     {
-                        float num6 = 0.0f;
+                        float pathLength = 0.0f;
                         Vector3 from = center.transform.position;
                         for (int index = 0; index < navMeshPath.corners.Length; ++index)
                         {
                             Vector3 corner = navMeshPath.corners[index];
-                            num6 += Vector3.Distance(from, corner);
+                            pathLength += Vector3.Distance(from, corner);
                             from = corner;
                         }
 
                         // Only spots within the path limit are checked for overlap. Longer ones
                         // just track the shortest path seen, for use as a fallback.
-                        if ((double) num6 <= num3)
+                        if ((double) pathLength <= pathLimit)
                         {
                             if (!IsOverlapped(center, hit.position))
                             {
-                                nullable1 = hit.position;
+                                foundPosition = hit.position;
                                 break;
                             }
                         }
-                        else if ((double) num6 < (double) num)
+                        else if ((double) pathLength < (double) fallbackLength)
                         {
-                            num = num6;
-                            nullable2 = hit.position;
+                            fallbackLength = pathLength;
+                            fallbackPosition = hit.position;
                         }
                     }
                 }
 
-                num2 += angleStep;
-                if ((double) num2 - (double) targetAngle - 360.0 >= 0.0)
+                angle += angleStep;
+                if ((double) angle - (double) targetAngle - 360.0 >= 0.0)
                 {
-                    num2 -= 360f;
-                    num1 += radiusStep;
+                    angle -= 360f;
+                    radius += radiusStep;
                 }
-            } while ((double) num1 <= (double) radiusMax);
+            } while ((double) radius <= (double) radiusMax);
 
             // Without strict, the nearest reachable spot beyond the path limit is used when no
             // spot within it was free.
-            if (!nullable1.HasValue && !strict && nullable2.HasValue)
-                nullable1 = nullable2;
-            return nullable1.HasValue ? nullable1.Value : center.transform.position;
+            if (!foundPosition.HasValue && !strict && fallbackPosition.HasValue)
+                foundPosition = fallbackPosition;
+            return foundPosition.HasValue ? foundPosition.Value : center.transform.position;
         }
 
         /// <summary>
