@@ -72,7 +72,7 @@ namespace Pritavex.UI
 		public override int RefreshElements()
 		{
 			// Zero-based index of the last page, compared against _currentPage.
-			int num = _pageCount - 1;
+			int lastPage = _pageCount - 1;
 			// Every slot is cleared and unbound first, so slots from a longer previous page do not
 			// keep stale items.
 			for (int i = 0; i < _elements.Count; i++)
@@ -81,25 +81,25 @@ namespace Pritavex.UI
 				_elements[i].Index = i;
 				((MainMenuItemElement)(object)_elements[i]).SetItemEntity(null);
 			}
-			int num2;
-			if (_currentPage == num)
+			int filledCount;
+			if (_currentPage == lastPage)
 			{
 				// The last page holds the remainder. An exact multiple leaves 0, which means a
 				// full page unless the list is empty: with 8 per page, 16 items give 16 % 8 = 0,
 				// so 8 slots fill.
-				num2 = _itemEntities.Count % MAX_ELEMENTS_COUNT;
-				if (num2 == 0 && _itemEntities.Count != 0)
+				filledCount = _itemEntities.Count % MAX_ELEMENTS_COUNT;
+				if (filledCount == 0 && _itemEntities.Count != 0)
 				{
-					num2 = MAX_ELEMENTS_COUNT;
+					filledCount = MAX_ELEMENTS_COUNT;
 				}
 			}
 			else
 			{
-				num2 = MAX_ELEMENTS_COUNT;
+				filledCount = MAX_ELEMENTS_COUNT;
 			}
 			for (int j = 0; j < MAX_ELEMENTS_COUNT; j++)
 			{
-				if (j < num2)
+				if (j < filledCount)
 				{
 					// Index into the flat list: page 2 with 8 per page starts at item 16.
 					ItemEntityBase itemEntityBase = _itemEntities[_currentPage * MAX_ELEMENTS_COUNT + j];
@@ -263,10 +263,10 @@ namespace Pritavex.UI
 			_textHighTecScrap.transform.parent.gameObject.SetActive(true);
 			// SetMaterialText returns false when the recipe has no material id. The matching tag
 			// object is then hidden.
-			bool flag = SetMaterialText(_textTag[2], _textMaterialA, _textMaterialA_Possesion, recipeParam.MaterialA, recipeParam.NumA);
-			bool flag2 = SetMaterialText(_textTag[3], _textMaterialB, _textMaterialB_Possesion, recipeParam.MaterialB, recipeParam.NumB);
-			_tagObject[1].SetActive(flag);
-			_tagObject[2].SetActive(flag2);
+			bool hasMaterialA = SetMaterialText(_textTag[2], _textMaterialA, _textMaterialA_Possesion, recipeParam.MaterialA, recipeParam.NumA);
+			bool hasMaterialB = SetMaterialText(_textTag[3], _textMaterialB, _textMaterialB_Possesion, recipeParam.MaterialB, recipeParam.NumB);
+			_tagObject[1].SetActive(hasMaterialA);
+			_tagObject[2].SetActive(hasMaterialB);
 			_textScrap.text = $"{recipeParam.IronScrap:0.00}";
 			_textHighTecScrap.text = $"{recipeParam.HighTechScrap:0.00}";
 			_textCost.text = recipeParam.Money.ToString();
@@ -328,7 +328,7 @@ namespace Pritavex.UI
 			{
 				nameText.text = UiUtils.GetItemName(ItemID);
 				IReadOnlyList<ItemEntityBase> inventoryItems = Singleton<GameManager>.Instance.GetInventoryItems(ItemID);
-				int num = 0;
+				int heldCount = 0;
 				// Every inventory entry counts as one, whatever its type, so the held count is the
 				// number of entries for this id.
 				using (IEnumerator<ItemEntityBase> enumerator = inventoryItems.GetEnumerator())
@@ -340,25 +340,25 @@ namespace Pritavex.UI
 						ItemVehicleEngineEntity itemVechicleEntity = current as ItemVehicleEngineEntity;
 						if (itemVehicleWeaponEntity != null)
 						{
-							num++;
+							heldCount++;
 						}
 						else if (itemVechicleEntity != null)
 						{
-							num++;
+							heldCount++;
 						}
 						else
 						{
-							num++;
+							heldCount++;
 						}
 					}
 				}
-				countTextA.text = num.ToString();
+				countTextA.text = heldCount.ToString();
 				countTextB.text = needCount.ToString();
 				// Name, held count and needed count all turn red together when fewer are held than
 				// needed.
-				ChangeTextColor(num, needCount, nameText);
-				ChangeTextColor(num, needCount, countTextA);
-				ChangeTextColor(num, needCount, countTextB);
+				ChangeTextColor(heldCount, needCount, nameText);
+				ChangeTextColor(heldCount, needCount, countTextA);
+				ChangeTextColor(heldCount, needCount, countTextB);
 			}
 			else
 			{
@@ -374,26 +374,26 @@ namespace Pritavex.UI
 		/// </summary>
 		private void ChangeTextColor(float after, float before, TextMeshProUGUI text, bool reverseColorFlag = false)
 		{
-			string textColorTag = UiUtils.GetTextColorTag(UiUtils.ColorType.NORMAL);
-			string textColorTag2 = UiUtils.GetTextColorTag(UiUtils.ColorType.BLUE);
-			string textColorTag3 = UiUtils.GetTextColorTag(UiUtils.ColorType.RED);
+			string normalTag = UiUtils.GetTextColorTag(UiUtils.ColorType.NORMAL);
+			string otherTag = UiUtils.GetTextColorTag(UiUtils.ColorType.BLUE);
+			string shortfallTag = UiUtils.GetTextColorTag(UiUtils.ColorType.RED);
 			if (reverseColorFlag)
 			{
-				string text2 = textColorTag2;
-				textColorTag2 = textColorTag3;
-				textColorTag3 = text2;
+				string swap = otherTag;
+				otherTag = shortfallTag;
+				shortfallTag = swap;
 			}
 			string input = text.text;
 			// Existing tags are stripped before the new colour tag is added, so repeated refreshes
 			// replace the colour instead of stacking tags.
-			string text3 = Regex.Replace(input, "<[^>]*?>", string.Empty);
+			string plainText = Regex.Replace(input, "<[^>]*?>", string.Empty);
 			if (before > after)
 			{
-				text.text = textColorTag3 + text3;
+				text.text = shortfallTag + plainText;
 			}
 			else
 			{
-				text.text = textColorTag + text3;
+				text.text = normalTag + plainText;
 			}
 		}
 
