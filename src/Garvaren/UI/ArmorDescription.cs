@@ -73,10 +73,10 @@ namespace Garvaren.UI
 			}
 			// The comparison uses base plus rounded mod HP for both items, so a mod bonus counts
 			// toward the difference.
-			int num = item.HpAdd + Mathf.RoundToInt(this.ModEffecientSum(MmMod.ProcessType.ADD_MAX_HP, item.Mods));
-			int num2 = preveiousItem.HpAdd + Mathf.RoundToInt(this.ModEffecientSum(MmMod.ProcessType.ADD_MAX_HP, preveiousItem.Mods));
+			int newHp = item.HpAdd + Mathf.RoundToInt(this.ModEffecientSum(MmMod.ProcessType.ADD_MAX_HP, item.Mods));
+			int oldHp = preveiousItem.HpAdd + Mathf.RoundToInt(this.ModEffecientSum(MmMod.ProcessType.ADD_MAX_HP, preveiousItem.Mods));
 			// Example: new 50 with mods 10, old 55 with none gives 60 against 55.
-			this.SetHpAdd(item.HpAdd, item.Mods, this.CompareDiff(num, num2, false));
+			this.SetHpAdd(item.HpAdd, item.Mods, this.CompareDiff(newHp, oldHp, false));
 		}
 
 		private void SetNullItem()
@@ -113,27 +113,27 @@ namespace Garvaren.UI
 
 		public void SetHpAdd(int hpAdd, List<ModEntity> mods = null)
 		{
-			float num = 0f;
+			float modBonus = 0f;
 			if (mods != null)
 			{
-				num = this.ModEffecientSum(MmMod.ProcessType.ADD_MAX_HP, mods);
+				modBonus = this.ModEffecientSum(MmMod.ProcessType.ADD_MAX_HP, mods);
 			}
 			this.stringBuilder.Clear();
 			this.stringBuilder.Append(hpAdd);
 			// Rounded before display so the total and the bracketed bonus agree, e.g. base 50 and
 			// mod sum 7.6 show "58(+8)".
-			num = Mathf.RoundToInt(num);
+			modBonus = Mathf.RoundToInt(modBonus);
 			// The first Append is cleared here, so only the total is kept.
 			this.stringBuilder.Clear();
-			this.stringBuilder.Append(hpAdd + (int)num);
+			this.stringBuilder.Append(hpAdd + (int)modBonus);
 			// The bracket appears only for a nonzero rounded bonus; a negative one still shows as
 			// "(+-3)".
-			if (num != 0f)
+			if (modBonus != 0f)
 			{
 				this.stringBuilder.Append(this.fontSizeTag);
 				this.stringBuilder.Append("(");
 				this.stringBuilder.Append("+");
-				this.stringBuilder.Append(num);
+				this.stringBuilder.Append(modBonus);
 				this.stringBuilder.Append(")");
 			}
 			this.SetHpAdd(this.stringBuilder.ToString());
@@ -141,20 +141,20 @@ namespace Garvaren.UI
 
 		public void SetHpAdd(int hpAdd, List<ModEntity> mods, EquipItemDescriptionBase.DiffParam diffParam)
 		{
-			float num = 0f;
+			float modBonus = 0f;
 			if (mods != null)
 			{
-				num = this.ModEffecientSum(MmMod.ProcessType.ADD_MAX_HP, mods);
+				modBonus = this.ModEffecientSum(MmMod.ProcessType.ADD_MAX_HP, mods);
 			}
-			num = Mathf.RoundToInt(num);
+			modBonus = Mathf.RoundToInt(modBonus);
 			this.stringBuilder.Clear();
-			this.stringBuilder.Append(hpAdd + (int)num);
-			if (num != 0f)
+			this.stringBuilder.Append(hpAdd + (int)modBonus);
+			if (modBonus != 0f)
 			{
 				this.stringBuilder.Append(this.fontSizeTag);
 				this.stringBuilder.Append("(");
 				this.stringBuilder.Append("+");
-				this.stringBuilder.Append(num);
+				this.stringBuilder.Append(modBonus);
 				this.stringBuilder.Append(")");
 			}
 			this._hpAddUnit.SetValues(this.stringBuilder.ToString(), diffParam);
@@ -166,42 +166,42 @@ namespace Garvaren.UI
 		/// </summary>
 		private void SetModEfficientsText(List<ModEntity> modList)
 		{
-			int num = 0;
-			float num2 = this.ModEffecientSum(MmMod.ProcessType.CURE_OF_TIME, modList);
-			if (num2 != 0f)
+			int slot = 0;
+			float cureOfTime = this.ModEffecientSum(MmMod.ProcessType.CURE_OF_TIME, modList);
+			if (cureOfTime != 0f)
 			{
 				this.stringBuilder.Clear();
 				this.stringBuilder.Append(this.cureOfTimeTitle);
 				this.stringBuilder.Append(" ");
-				this.stringBuilder.Append(num2);
-				this._modEfficientsText[num].text = this.stringBuilder.ToString();
-				num++;
+				this.stringBuilder.Append(cureOfTime);
+				this._modEfficientsText[slot].text = this.stringBuilder.ToString();
+				slot++;
 			}
-			float num3 = this.ModEffecientSum(MmMod.ProcessType.DAMAGE_REDUCTION_RATIO, modList);
-			if (num3 != 0f)
+			float damageReduction = this.ModEffecientSum(MmMod.ProcessType.DAMAGE_REDUCTION_RATIO, modList);
+			if (damageReduction != 0f)
 			{
 				this.stringBuilder.Clear();
 				this.stringBuilder.Append(this.damageReductionTitle);
 				this.stringBuilder.Append(" ");
-				this.stringBuilder.Append(num3);
+				this.stringBuilder.Append(damageReduction);
 				this.stringBuilder.Append("%");
-				this._modEfficientsText[num].text = this.stringBuilder.ToString();
-				num++;
+				this._modEfficientsText[slot].text = this.stringBuilder.ToString();
+				slot++;
 			}
-			float num4 = this.ModEffecientSum(MmMod.ProcessType.QUICK_DODGE, modList);
-			if (num4 != 0f)
+			float quickDodge = this.ModEffecientSum(MmMod.ProcessType.QUICK_DODGE, modList);
+			if (quickDodge != 0f)
 			{
 				this.stringBuilder.Clear();
 				this.stringBuilder.Append(this.quickDodgeTitle);
 				this.stringBuilder.Append(" ");
-				this.stringBuilder.Append(num4);
+				this.stringBuilder.Append(quickDodge);
 				this.stringBuilder.Append("%");
-				this._modEfficientsText[num].text = this.stringBuilder.ToString();
-				num++;
+				this._modEfficientsText[slot].text = this.stringBuilder.ToString();
+				slot++;
 			}
 			// Clears the unused slots so text left by a previous item does not stay on screen;
 			// only nonempty slots are written.
-			for (int i = num; i < this._modEfficientsText.Length; i++)
+			for (int i = slot; i < this._modEfficientsText.Length; i++)
 			{
 				if (this._modEfficientsText[i].text != string.Empty)
 				{
