@@ -20,7 +20,7 @@ namespace Garvaren.UI
 		{
 			this._listType = ItemLotMenu.ListType.LOT;
 			this._lotList = MasterManager.ItemLotteries.List;
-			List<MenuListModuleParameterBase> list = new List<MenuListModuleParameterBase>();
+			List<MenuListModuleParameterBase> rows = new List<MenuListModuleParameterBase>();
 			// An empty master table still yields one placeholder row so the list module always has
 			// a row to show; it only accepts cancel and the list switch.
 			if (this._lotList.Count <= 0)
@@ -33,7 +33,7 @@ namespace Garvaren.UI
 				menuListModuleParameterBase.function1CallBack = null;
 				menuListModuleParameterBase.function2CallBack = null;
 				menuListModuleParameterBase.function3CallBack = new MenuListModuleParameterBase.Callback(this.Function3Callback);
-				list.Add(menuListModuleParameterBase);
+				rows.Add(menuListModuleParameterBase);
 			}
 			else
 			{
@@ -49,19 +49,19 @@ namespace Garvaren.UI
 					// overlay for the focused entry.
 					menuListModuleParameterBase2.function2CallBack = new MenuListModuleParameterBase.Callback(this.ShowLotteryDesctiption);
 					menuListModuleParameterBase2.function3CallBack = new MenuListModuleParameterBase.Callback(this.Function3Callback);
-					list.Add(menuListModuleParameterBase2);
+					rows.Add(menuListModuleParameterBase2);
 				}
 			}
 			// Both lists are built with the same row count, so switching with function 3 keeps the
 			// layout.
-			this._menuListModule.Initialize(list, 7, true);
+			this._menuListModule.Initialize(rows, 7, true);
 		}
 
 		private void MakeListDropItem()
 		{
 			this._listType = ItemLotMenu.ListType.DROP;
 			this._dropList = MasterManager.ItemSuppliers.List;
-			List<MenuListModuleParameterBase> list = new List<MenuListModuleParameterBase>();
+			List<MenuListModuleParameterBase> rows = new List<MenuListModuleParameterBase>();
 			if (this._dropList.Count <= 0)
 			{
 				MenuListModuleParameterBase menuListModuleParameterBase = new MenuListModuleParameterBase();
@@ -74,7 +74,7 @@ namespace Garvaren.UI
 				// The empty drop list has no function 3, so once it is reached the view cannot
 				// switch back to lotteries.
 				menuListModuleParameterBase.function3CallBack = null;
-				list.Add(menuListModuleParameterBase);
+				rows.Add(menuListModuleParameterBase);
 			}
 			else
 			{
@@ -88,10 +88,10 @@ namespace Garvaren.UI
 					menuListModuleParameterBase2.function1CallBack = null;
 					menuListModuleParameterBase2.function2CallBack = null;
 					menuListModuleParameterBase2.function3CallBack = new MenuListModuleParameterBase.Callback(this.Function3Callback);
-					list.Add(menuListModuleParameterBase2);
+					rows.Add(menuListModuleParameterBase2);
 				}
 			}
-			this._menuListModule.Initialize(list, 7, true);
+			this._menuListModule.Initialize(rows, 7, true);
 		}
 
 		public void MakeItem(int id)
@@ -116,23 +116,23 @@ namespace Garvaren.UI
 		}
 
 		/// <summary>
-		/// Runs the selected supplier num times and tallies items by display name; num comes from
+		/// Runs the selected supplier rolls times and tallies items by display name; rolls comes from
 		/// the value dialog, 0 to 9999, and 0 reports zero rolls and zero money.
 		/// </summary>
-		public void DropTest(int num)
+		public void DropTest(int rolls)
 		{
 			string id = this._dropList[this._selectSupplierId].Id;
 			Dictionary<string, int> dictionary = new Dictionary<string, int>();
-			int num2 = 0;
-			int num4;
-			for (int i = 0; i < num; i++)
+			int totalMoney = 0;
+			int money;
+			for (int i = 0; i < rolls; i++)
 			{
-				string[] array;
+				string[] lotIds;
 				// The last two arguments are passed as constants; each call yields money and an
 				// array of lottery ids.
-				ItemSupplier.Supply(id, out num4, out array, false, 1f);
-				num2 += num4;
-				foreach (string id2 in array)
+				ItemSupplier.Supply(id, out money, out lotIds, false, 1f);
+				totalMoney += money;
+				foreach (string id2 in lotIds)
 				{
 					// Tallying by display name merges different lottery ids that produce the same
 					// name into one count.
@@ -141,8 +141,8 @@ namespace Garvaren.UI
 					{
 						Dictionary<string, int> dictionary2 = dictionary;
 						string key2 = key;
-						int num3 = dictionary2[key2];
-						dictionary2[key2] = num3 + 1;
+						int tally = dictionary2[key2];
+						dictionary2[key2] = tally + 1;
 					}
 					else
 					{
@@ -152,21 +152,21 @@ namespace Garvaren.UI
 			}
 			// Example: 3 runs giving 10, 0 and 5 money read "抽選回数：3回" and "累計獲得金額：15", then one
 			// "name：count個" line per item.
-			string text = "抽選回数：" + num + "回\n";
-			text = text + "累計獲得金額：" + num2 + "\n";
-			foreach (string text2 in dictionary.Keys)
+			string report = "抽選回数：" + rolls + "回\n";
+			report = report + "累計獲得金額：" + totalMoney + "\n";
+			foreach (string name in dictionary.Keys)
 			{
-				text = string.Concat(new object[]
+				report = string.Concat(new object[]
 				{
-					text,
-					text2,
+					report,
+					name,
 					"：",
-					dictionary[text2],
+					dictionary[name],
 					"個\n"
 				});
 			}
 			// Deferred to a coroutine because the value dialog that called this may still be open.
-			base.StartCoroutine(this.DropResult(text));
+			base.StartCoroutine(this.DropResult(report));
 		}
 
 		private IEnumerator DropResult(string text)
