@@ -86,23 +86,23 @@ namespace Pritavex.DebugMenu
 			{
 				if (Input.GetButtonDown("Cursor Right"))
 				{
-					int num = Singleton<GameManager>.Instance.GetIntegerFlag(_currentFlgId);
-					Singleton<GameManager>.Instance.SetFlag(_currentFlgId, ++num);
+					int value = Singleton<GameManager>.Instance.GetIntegerFlag(_currentFlgId);
+					Singleton<GameManager>.Instance.SetFlag(_currentFlgId, ++value);
 					// The value is read back from the GameManager after setting, so the label
 					// shows the stored value rather than the local one.
-					string text = $"{_currentFlgId}({Singleton<GameManager>.Instance.GetIntegerFlag(_currentFlgId)})";
-					_currentFlagCursor.transform.Find("Text").GetComponent<Text>().text = text;
+					string label = $"{_currentFlgId}({Singleton<GameManager>.Instance.GetIntegerFlag(_currentFlgId)})";
+					_currentFlagCursor.transform.Find("Text").GetComponent<Text>().text = label;
 				}
 				if (Input.GetButtonDown("Cursor Left"))
 				{
-					int num2 = Singleton<GameManager>.Instance.GetIntegerFlag(_currentFlgId);
+					int value = Singleton<GameManager>.Instance.GetIntegerFlag(_currentFlgId);
 					// The counter is never lowered below zero. The label is redrawn either way.
-					if (num2 > 0)
+					if (value > 0)
 					{
-						Singleton<GameManager>.Instance.SetFlag(_currentFlgId, --num2);
+						Singleton<GameManager>.Instance.SetFlag(_currentFlgId, --value);
 					}
-					string text2 = $"{_currentFlgId}({Singleton<GameManager>.Instance.GetIntegerFlag(_currentFlgId)})";
-					_currentFlagCursor.transform.Find("Text").GetComponent<Text>().text = text2;
+					string label = $"{_currentFlgId}({Singleton<GameManager>.Instance.GetIntegerFlag(_currentFlgId)})";
+					_currentFlagCursor.transform.Find("Text").GetComponent<Text>().text = label;
 				}
 			}
 		}
@@ -121,23 +121,23 @@ namespace Pritavex.DebugMenu
 			// Children are destroyed from last to first with DestroyImmediate so that childCount
 			// and the indices shrink right away. The list is then empty before new rows are added
 			// in the same frame.
-			for (int num = list.transform.childCount; num > 0; num--)
+			for (int remaining = list.transform.childCount; remaining > 0; remaining--)
 			{
-				Object.DestroyImmediate(list.transform.GetChild(num - 1).gameObject);
+				Object.DestroyImmediate(list.transform.GetChild(remaining - 1).gameObject);
 			}
 		}
 
 		private void RefreshFlagCountList()
 		{
 			ClearItemList(_flagCountList);
-			IReadOnlyList<MmFlag.Param> list = Singleton<MasterManager>.Instance.Flags.List;
+			IReadOnlyList<MmFlag.Param> flags = Singleton<MasterManager>.Instance.Flags.List;
 			MenuCursorTarget menuCursorTarget = null;
 			MenuCursorTarget menuCursorTarget2 = null;
-			foreach (MmFlag.Param flag in list)
+			foreach (MmFlag.Param flag in flags)
 			{
 				MenuCursorTarget menuCursorTarget3 = Object.Instantiate(_prefabItem).GetComponent<MenuCursorTarget>();
-				string text = $"{flag.FlagId}({Singleton<GameManager>.Instance.GetIntegerFlag(flag.FlagId)})";
-				menuCursorTarget3.transform.Find("Text").GetComponent<Text>().text = text;
+				string label = $"{flag.FlagId}({Singleton<GameManager>.Instance.GetIntegerFlag(flag.FlagId)})";
+				menuCursorTarget3.transform.Find("Text").GetComponent<Text>().text = label;
 				menuCursorTarget3.transform.SetParent(_flagCountList.transform);
 				menuCursorTarget3.transform.localScale = Vector3.one;
 				// The first row is kept but not used afterwards; only the Up and Down links
@@ -170,10 +170,10 @@ namespace Pritavex.DebugMenu
 		private void RefreshQuestFlagList()
 		{
 			ClearItemList(_questFlagList);
-			IReadOnlyList<MmQuestGuide.Param> list = Singleton<MasterManager>.Instance.QuestGuides.List;
+			IReadOnlyList<MmQuestGuide.Param> quests = Singleton<MasterManager>.Instance.QuestGuides.List;
 			MenuCursorTarget menuCursorTarget = null;
 			MenuCursorTarget menuCursorTarget2 = null;
-			foreach (MmQuestGuide.Param quest in list)
+			foreach (MmQuestGuide.Param quest in quests)
 			{
 				MenuCursorTarget cursorTarget = Object.Instantiate(_prefabItem).GetComponent<MenuCursorTarget>();
 				cursorTarget.transform.Find("Text").GetComponent<Text>().text = quest.QuestId;
@@ -212,8 +212,8 @@ namespace Pritavex.DebugMenu
 			// This throws if the quest id is not in the guide dictionary.
 			IReadOnlyList<ICheckPointMaster> checkPoints = Singleton<MasterManager>.Instance.QuestGuides.Dict[questId].CheckPoints;
 			MenuCursorTarget menuCursorTarget = Object.Instantiate(_prefabItem).GetComponent<MenuCursorTarget>();
-			string text = (Singleton<GameManager>.Instance.IsActiveQuest(questId) ? "ON" : "OFF");
-			menuCursorTarget.transform.Find("Text").GetComponent<Text>().text = "ACTIVE QUEST : " + text;
+			string state = (Singleton<GameManager>.Instance.IsActiveQuest(questId) ? "ON" : "OFF");
+			menuCursorTarget.transform.Find("Text").GetComponent<Text>().text = "ACTIVE QUEST : " + state;
 			menuCursorTarget.transform.SetParent(_questBitList.transform);
 			menuCursorTarget.transform.localScale = Vector3.one;
 			MenuCursorTarget previous = menuCursorTarget;
@@ -226,8 +226,8 @@ namespace Pritavex.DebugMenu
 				OnCancelCommon();
 			});
 			menuCursorTarget = Object.Instantiate(_prefabItem).GetComponent<MenuCursorTarget>();
-			text = (Singleton<QuestFlagManager>.Instance.GetQuestReleaseFlag(questId, 0) ? "ON" : "OFF");
-			menuCursorTarget.transform.Find("Text").GetComponent<Text>().text = "QUEST ORDER : " + text;
+			state = (Singleton<QuestFlagManager>.Instance.GetQuestReleaseFlag(questId, 0) ? "ON" : "OFF");
+			menuCursorTarget.transform.Find("Text").GetComponent<Text>().text = "QUEST ORDER : " + state;
 			menuCursorTarget.transform.SetParent(_questBitList.transform);
 			menuCursorTarget.transform.localScale = Vector3.one;
 			menuCursorTarget.Up = previous;
@@ -259,11 +259,11 @@ namespace Pritavex.DebugMenu
 					{
 						OnCancelCommon();
 					});
-					string text2 = "";
+					string label = "";
 					if (j == 0)
 					{
-						text = (Singleton<QuestFlagManager>.Instance.GetQuestReleaseFlag(questId, i) ? "ON" : "OFF");
-						text2 = $"CheckPoint[{i}] RELEASE : {text}";
+						state = (Singleton<QuestFlagManager>.Instance.GetQuestReleaseFlag(questId, i) ? "ON" : "OFF");
+						label = $"CheckPoint[{i}] RELEASE : {state}";
 						menuCursorTarget.OnDecide.AddListener(delegate(MenuCursorTarget cursor)
 						{
 							// The bit is recomputed from the row's sibling index rather than
@@ -275,8 +275,8 @@ namespace Pritavex.DebugMenu
 					}
 					else
 					{
-						text = (Singleton<QuestFlagManager>.Instance.GetQuestClearFlag(questId, i) ? "ON" : "OFF");
-						text2 = $"CheckPoint[{i}] CLEAR : {text}";
+						state = (Singleton<QuestFlagManager>.Instance.GetQuestClearFlag(questId, i) ? "ON" : "OFF");
+						label = $"CheckPoint[{i}] CLEAR : {state}";
 						menuCursorTarget.OnDecide.AddListener(delegate(MenuCursorTarget cursor)
 						{
 							// The CLEAR row sits at index 2i+1, so integer division gives i; for
@@ -284,12 +284,12 @@ namespace Pritavex.DebugMenu
 							OnDecideQuestBit_ClearFlag(questId, cursor.transform.GetSiblingIndex() / 2);
 						});
 					}
-					menuCursorTarget.transform.Find("Text").GetComponent<Text>().text = text2;
+					menuCursorTarget.transform.Find("Text").GetComponent<Text>().text = label;
 				}
 			}
 			menuCursorTarget = Object.Instantiate(_prefabItem).GetComponent<MenuCursorTarget>();
-			text = (Singleton<QuestFlagManager>.Instance.GetQuestClearFlag(questId, 0) ? "ON" : "OFF");
-			menuCursorTarget.transform.Find("Text").GetComponent<Text>().text = "QUEST COMPLETE : " + text;
+			state = (Singleton<QuestFlagManager>.Instance.GetQuestClearFlag(questId, 0) ? "ON" : "OFF");
+			menuCursorTarget.transform.Find("Text").GetComponent<Text>().text = "QUEST COMPLETE : " + state;
 			menuCursorTarget.transform.SetParent(_questBitList.transform);
 			menuCursorTarget.transform.localScale = Vector3.one;
 			menuCursorTarget.Up = previous;
@@ -359,26 +359,26 @@ namespace Pritavex.DebugMenu
 					{
 						if (item.EndsWith("_RELEASE"))
 						{
-							string text = $"{item}→{Singleton<MasterManager>.Instance.Flags.GetFlagPatterns(pattern, item)}";
-							cursorTarget.transform.Find("Text").GetComponent<Text>().text = text;
+							string patternLabel = $"{item}→{Singleton<MasterManager>.Instance.Flags.GetFlagPatterns(pattern, item)}";
+							cursorTarget.transform.Find("Text").GetComponent<Text>().text = patternLabel;
 						}
 						else if (item.EndsWith("_CLEAR"))
 						{
-							string text2 = $"{item}→{Singleton<MasterManager>.Instance.Flags.GetFlagPatterns(pattern, item)}";
-							cursorTarget.transform.Find("Text").GetComponent<Text>().text = text2;
+							string patternLabel = $"{item}→{Singleton<MasterManager>.Instance.Flags.GetFlagPatterns(pattern, item)}";
+							cursorTarget.transform.Find("Text").GetComponent<Text>().text = patternLabel;
 						}
 						else
 						{
-							string text3 = $"{item}→{Singleton<MasterManager>.Instance.Flags.GetFlagPatterns(pattern, item)}";
-							cursorTarget.transform.Find("Text").GetComponent<Text>().text = text3;
+							string patternLabel = $"{item}→{Singleton<MasterManager>.Instance.Flags.GetFlagPatterns(pattern, item)}";
+							cursorTarget.transform.Find("Text").GetComponent<Text>().text = patternLabel;
 							cursorTarget.transform.Find("Text").GetComponent<Text>().color = Color.red;
 						}
 						continue;
 					}
 					// Counter flags show the current value followed by the value the pattern would
 					// set.
-					string text4 = $"{item}({Singleton<GameManager>.Instance.GetIntegerFlag(item)})→{Singleton<MasterManager>.Instance.Flags.GetFlagPatterns(pattern, item)}";
-					cursorTarget.transform.Find("Text").GetComponent<Text>().text = text4;
+					string counterLabel = $"{item}({Singleton<GameManager>.Instance.GetIntegerFlag(item)})→{Singleton<MasterManager>.Instance.Flags.GetFlagPatterns(pattern, item)}";
+					cursorTarget.transform.Find("Text").GetComponent<Text>().text = counterLabel;
 				}
 			}
 		}
@@ -489,8 +489,8 @@ namespace Pritavex.DebugMenu
 		private void OnDecideQuestBit_ReleaseFlag(string questId, int bit)
 		{
 			// The flag is toggled by reading its current value and writing back the negation.
-			bool flag = !Singleton<QuestFlagManager>.Instance.GetQuestReleaseFlag(questId, bit);
-			Singleton<QuestFlagManager>.Instance.SetQuestReleaseFlag(questId, bit, flag);
+			bool released = !Singleton<QuestFlagManager>.Instance.GetQuestReleaseFlag(questId, bit);
+			Singleton<QuestFlagManager>.Instance.SetQuestReleaseFlag(questId, bit, released);
 			Singleton<QuestMarkerManager>.Instance.Refresh();
 			// Same re-entry pattern as the active-quest toggle. The index is captured, the cursor
 			// backs out, the list is rebuilt, and the cursor moves into the same index.
@@ -502,8 +502,8 @@ namespace Pritavex.DebugMenu
 
 		private void OnDecideQuestBit_ClearFlag(string questId, int bit)
 		{
-			bool flag = !Singleton<QuestFlagManager>.Instance.GetQuestClearFlag(questId, bit);
-			Singleton<QuestFlagManager>.Instance.SetQuestClearFlag(questId, bit, flag);
+			bool cleared = !Singleton<QuestFlagManager>.Instance.GetQuestClearFlag(questId, bit);
+			Singleton<QuestFlagManager>.Instance.SetQuestClearFlag(questId, bit, cleared);
 			Singleton<QuestMarkerManager>.Instance.Refresh();
 			int siblingIndex = Singleton<MenuCursor>.Instance.Current.transform.GetSiblingIndex();
 			Singleton<MenuCursor>.Instance.MoveBack();
