@@ -179,16 +179,16 @@ public class SaveManager : MonoBehaviour
 
 	public static bool IsSaveDataPresence()
 	{
-		int num = 0;
-		SaveDataHeader[] array = m_allHeader;
-		for (int i = 0; i < array.Length; i++)
+		int count = 0;
+		SaveDataHeader[] headers = m_allHeader;
+		for (int i = 0; i < headers.Length; i++)
 		{
-			if (array[i] != null)
+			if (headers[i] != null)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num > 0;
+		return count > 0;
 	}
 
 	public static SaveDataHeader GetSaveDataHeader(int slot)
@@ -214,13 +214,13 @@ public class SaveManager : MonoBehaviour
 	{
 		// The system file is read before the slots. prod_load false keeps only headers and system
 		// settings and leaves the live game state untouched.
-		int num = 10;
-		if (CommonSaveLoad.IsSaveData(num))
+		int systemSlot = 10;
+		if (CommonSaveLoad.IsSaveData(systemSlot))
 		{
 			// Must be set before reading, because SetReadFile stores the header at
 			// m_allHeader[ms_saveLoadSlot].
-			ms_saveLoadSlot = num;
-			ReadFile(num);
+			ms_saveLoadSlot = systemSlot;
+			ReadFile(systemSlot);
 			while (!IsGetReadFileWait())
 			{
 				yield return null;
@@ -276,30 +276,30 @@ public class SaveManager : MonoBehaviour
 	/// </summary>
 	private static int GetAutoSaveSlot()
 	{
-		int num = -1;
-		int num2 = -1;
+		int emptySlot = -1;
+		int oldestSlot = -1;
 		for (int i = 0; i < 4; i++)
 		{
 			if (m_allHeader[i] == null)
 			{
-				num = i;
+				emptySlot = i;
 				break;
 			}
-			if (num2 < 0)
+			if (oldestSlot < 0)
 			{
-				num2 = i;
+				oldestSlot = i;
 				continue;
 			}
-			if (m_allHeader[i].m_time < m_allHeader[num2].m_time)
+			if (m_allHeader[i].m_time < m_allHeader[oldestSlot].m_time)
 			{
-				num2 = i;
+				oldestSlot = i;
 			}
 		}
-		if (num < 0)
+		if (emptySlot < 0)
 		{
-			num = num2;
+			emptySlot = oldestSlot;
 		}
-		return num;
+		return emptySlot;
 	}
 
 	private static void SerializeSystemSaveData(JsonSaveData jsonSaveData)
@@ -404,14 +404,14 @@ public class SaveManager : MonoBehaviour
 		{
 			return;
 		}
-		int num = 10;
+		int systemSlot = 10;
 		JsonSaveData jsonSaveData = new JsonSaveData();
 		SerializeSystemSaveData(jsonSaveData);
 		SavingPanel.Show();
-		if (WriteFile(jsonSaveData, num))
+		if (WriteFile(jsonSaveData, systemSlot))
 		{
 			ms_state = STATE.SAVE;
-			ms_saveLoadSlot = num;
+			ms_saveLoadSlot = systemSlot;
 		}
 	}
 
@@ -421,11 +421,11 @@ public class SaveManager : MonoBehaviour
 		{
 			return;
 		}
-		int num = 10;
-		if (ReadFile(num))
+		int systemSlot = 10;
+		if (ReadFile(systemSlot))
 		{
 			ms_state = STATE.LOAD;
-			ms_saveLoadSlot = num;
+			ms_saveLoadSlot = systemSlot;
 		}
 	}
 
@@ -498,17 +498,17 @@ public class SaveManager : MonoBehaviour
 
 	private static void SetReadFile(bool prod_load = true)
 	{
-		string text = Crypt.Decrypt(CommonSaveLoad.GetReadFile());
-		text = Regex.Replace(text, "\\[END\\].*$", "");
+		string json = Crypt.Decrypt(CommonSaveLoad.GetReadFile());
+		json = Regex.Replace(json, "\\[END\\].*$", "");
 		// An empty or unparsable file returns with nothing changed.
-		if (text == null || !(text.Length > 0))
+		if (json == null || !(json.Length > 0))
 		{
 			return;
 		}
 		JsonSaveData jsonSaveData;
 		try
 		{
-			jsonSaveData = JsonUtility.FromJson<JsonSaveData>(text);
+			jsonSaveData = JsonUtility.FromJson<JsonSaveData>(json);
 		}
 		catch (Exception)
 		{
