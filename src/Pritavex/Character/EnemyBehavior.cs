@@ -255,8 +255,8 @@ namespace Pritavex.Character
 			// Radius is half the capsule's bounds width plus 40 units. A 10-unit-wide body gives
 			// 45, stored squared as 2025, so Update can compare squared distances without a square
 			// root.
-			float num = ((!(_collider != null)) ? 40f : (_collider.bounds.size.x / 2f + 40f));
-			_sqrRootColliderEffectiveRange = num * num;
+			float range = ((!(_collider != null)) ? 40f : (_collider.bounds.size.x / 2f + 40f));
+			_sqrRootColliderEffectiveRange = range * range;
 			_rigidbody.constraints = RigidbodyConstraints.FreezeRotation;
 			_animator.applyRootMotion = false;
 			_animator.logWarnings = false;
@@ -462,36 +462,36 @@ namespace Pritavex.Character
 			if (++_updateIntervl % 5 == 0)
 			{
 				Transform playerTransform = Singleton<GameManager>.Instance.GetPlayerTransform(true);
-				Vector3 vector = ((!(playerTransform != null)) ? Singleton<CamController>.Instance.Camera.transform.position : playerTransform.position);
+				Vector3 playerPosition = ((!(playerTransform != null)) ? Singleton<CamController>.Instance.Camera.transform.position : playerTransform.position);
 				Vector3 position = base.transform.position;
-				Vector3 vector2 = vector - position;
+				Vector3 offset = playerPosition - position;
 				// Only horizontal distance counts. Height difference between the player and the
 				// enemy is ignored for both the collider and the sound range.
-				float num = vector2.x * vector2.x + vector2.z * vector2.z;
+				float sqrDistance = offset.x * offset.x + offset.z * offset.z;
 				if (_collider.enabled)
 				{
 					// The hit collider is switched off only when all three allow it. It must not
 					// be flagged always effective, the target must be out of range, and no
 					// activation request may be pending.
-					if (!_isColliderAlwaysEffective && num > _sqrRootColliderEffectiveRange && !_requiredActivateHitCollider)
+					if (!_isColliderAlwaysEffective && sqrDistance > _sqrRootColliderEffectiveRange && !_requiredActivateHitCollider)
 					{
 						_collider.enabled = false;
 						_rigidbody.detectCollisions = false;
 					}
 				}
-				else if (_isColliderAlwaysEffective || num < _sqrRootColliderEffectiveRange || _requiredActivateHitCollider)
+				else if (_isColliderAlwaysEffective || sqrDistance < _sqrRootColliderEffectiveRange || _requiredActivateHitCollider)
 				{
 					_collider.enabled = true;
 					_rigidbody.detectCollisions = true;
 				}
 				if (_akGameObj.enabled)
 				{
-					if (!_inBattle && num > _sqrSeEffectiveRange)
+					if (!_inBattle && sqrDistance > _sqrSeEffectiveRange)
 					{
 						_akGameObj.enabled = false;
 					}
 				}
-				else if (_inBattle || num < _sqrSeEffectiveRange)
+				else if (_inBattle || sqrDistance < _sqrSeEffectiveRange)
 				{
 					_akGameObj.enabled = true;
 				}
@@ -620,14 +620,14 @@ namespace Pritavex.Character
 			_animator.SetBool("InBattle", IsInBattle);
 			if (_ajustWalkingAnimation && _agent != null)
 			{
-				float num = _turnAmount * _agent.speed;
+				float turnSpeed = _turnAmount * _agent.speed;
 				// Walk playback follows the larger of forward amount and turn angle times agent
 				// speed, scaled so that _ostensibleWalkingSpeed plays at 1x. Forward 2, turn 0.5
 				// and speed 3.5 give max(2, 1.75) = 2, which is 2x.
-				float num2 = ((!(_forwardAmount > num)) ? num : _forwardAmount) / _ostensibleWalkingSpeed;
+				float walkSpeedRate = ((!(_forwardAmount > turnSpeed)) ? turnSpeed : _forwardAmount) / _ostensibleWalkingSpeed;
 				// Playback never falls below 0.2 times the multiplier, so slow turns still show
 				// movement.
-				float value = _animationSpeedMultipilier * ((!(num2 >= 0.2f)) ? 0.2f : num2);
+				float value = _animationSpeedMultipilier * ((!(walkSpeedRate >= 0.2f)) ? 0.2f : walkSpeedRate);
 				_animator.SetFloat("WalkAnimationSpeedMultiplier", value);
 			}
 			else
