@@ -917,22 +917,22 @@ namespace Pritavex.Character
 
         private IEnumerator SkillItemUseOneAction(SelectionInfo actionInfo, SkillEntity skill, ItemHumanOtherEntity item)
         {
-            List<ItemHumanOtherEntity> list = this.GetBattleBrain().EnumItemHumanOtherId(item.ItemId, false);
-            if (list.Count > 0)
+            List<ItemHumanOtherEntity> stock = this.GetBattleBrain().EnumItemHumanOtherId(item.ItemId, false);
+            if (stock.Count > 0)
             {
                 // Targets are trimmed from the end to match the stock. For example 4 targets with
                 // 3 items keeps the first 3 targets.
-                int num = actionInfo.decidedTargets.Count - list.Count;
-                for (int i = 0; i < num; i++)
+                int excess = actionInfo.decidedTargets.Count - stock.Count;
+                for (int i = 0; i < excess; i++)
                 {
                     actionInfo.decidedTargets.RemoveAt(actionInfo.decidedTargets.Count - 1);
                 }
                 List<ItemHumanOtherEntity> useItems = new List<ItemHumanOtherEntity>();
                 for (int i = 0; i < actionInfo.decidedTargets.Count; i++)
                 {
-                    useItems.Add(list[i]);
+                    useItems.Add(stock[i]);
                     // One item is consumed per remaining target before any effect plays.
-                    Singleton<GameManager>.Instance.RemoveItemFromInventory(list[i]);
+                    Singleton<GameManager>.Instance.RemoveItemFromInventory(stock[i]);
                 }
                 // With no targets left the items are already consumed and nothing is shown.
                 if (actionInfo.decidedTargets.Count == 0)
@@ -1016,11 +1016,11 @@ namespace Pritavex.Character
         private IEnumerator Skill_SINK_OR_SWIM(SelectionInfo actionInfo, SkillEntity skill)
         {
             yield return this.SkillEffectPlay(actionInfo, skill);
-            // Number of attacks is 2 + parameter, because the pre-decrement loop runs until num
+            // Number of attacks is 2 + parameter, because the pre-decrement loop runs until attacksLeft
             // drops below 0. For example parameter 1 gives 3 attacks.
-            int num = 2 + skill.GetParameter();
+            int attacksLeft = 2 + skill.GetParameter();
             ReferenceHelper reference = actionInfo.decidedTargets[0];
-            while (--num >= 0)
+            while (--attacksLeft >= 0)
             {
                 if (this.GetBattleBrain().IsCancelBattleActionSequence())
                 {
@@ -1143,11 +1143,11 @@ namespace Pritavex.Character
             string itemId = item.ItemId;
             int parameter = skill.GetParameter();
 
-            List<ItemHumanOtherEntity> list = GetBattleBrain().EnumItemHumanOtherId(itemId, false);
+            List<ItemHumanOtherEntity> stock = GetBattleBrain().EnumItemHumanOtherId(itemId, false);
             // Number of throws, from 1 to parameter inclusive, then capped by how many of this
             // item are held. For example parameter 3 with 2 held gives at most 2 throws.
             int attempts = UnityEngine.Random.Range(1, parameter + 1);
-            attempts = attempts > list.Count ? list.Count : attempts;
+            attempts = attempts > stock.Count ? stock.Count : attempts;
 
             List<ReferenceHelper> targets = new List<ReferenceHelper>();
             IReadOnlyList<EnemyBattleBrain> enemies = BattleManager.GetEnemies();
@@ -1165,7 +1165,7 @@ namespace Pritavex.Character
             for (int i = 0; i < targets.Count; ++i)
             {
                 ReferenceHelper target = targets[i];
-                ItemHumanOtherEntity item2 = list[i];
+                ItemHumanOtherEntity item2 = stock[i];
                 itemList.Add(item2);
                 // Items are removed here, so the later Item call is passed remove = false to avoid
                 // consuming them twice.
@@ -1404,11 +1404,11 @@ namespace Pritavex.Character
                 // Experience is the enemy's master Exp scaled by difficulty and rounded up. For
                 // example Exp 15 with a factor of 1.1 gives 16.5, which becomes 17. A result of 0
                 // or less shows no HUD and adds nothing.
-                int num2 = Mathf.CeilToInt(Singleton<MasterManager>.Instance.Enemies.Find(entity.EnemyId).Exp * AdjustEnemyParamByDifficulty.Exp);
-                if (num2 > 0)
+                int exp = Mathf.CeilToInt(Singleton<MasterManager>.Instance.Enemies.Find(entity.EnemyId).Exp * AdjustEnemyParamByDifficulty.Exp);
+                if (exp > 0)
                 {
-                    Singleton<ExpHudController>.Instance.ReserveShowHud(num2);
-                    Singleton<GameManager>.Instance.AddExp(num2, false, false);
+                    Singleton<ExpHudController>.Instance.ReserveShowHud(exp);
+                    Singleton<GameManager>.Instance.AddExp(exp, false, false);
                 }
             }
             if (this.GetEntity().Level > level)
@@ -1425,7 +1425,7 @@ namespace Pritavex.Character
 
         private void OnBeHit(DamageStatement statement)
         {
-            bool flag = false;
+            bool countered = false;
             if (!statement.isMiss && (!statement.isOnBeHitVoiceOff && !((BattleBrainBase) statement.Defender).IsDead))
             {
                 string name = null;
@@ -1463,7 +1463,7 @@ namespace Pritavex.Character
                     // sequence.
                     if ((GetBattleBrain().FindBuff("BF_COUNTER_PG") != null) && !GetBattleBrain().IsInBattleActionSequence())
                     {
-                        flag = true;
+                        countered = true;
                         ItemHumanWeaponEntity weapon = GetEntity().GetWeapon(0);
                         weapon = (weapon != null) ? weapon : ItemHumanWeaponEntity.Create("HUMAN_WEAPON_SUDE");
                         MmItemHumanWeapon.Param masterData = weapon.MasterData;
@@ -1484,7 +1484,7 @@ namespace Pritavex.Character
             }
             // The normal hit reaction is skipped when a counter was started, so the two animations
             // do not conflict.
-            if (!flag)
+            if (!countered)
             {
                 this._behavior.Hit(statement);
             }
@@ -1539,12 +1539,12 @@ namespace Pritavex.Character
             // Integer percentage of remaining HP, truncated. For example Hp 30 of HpMax 200 gives
             // 3000/200 = 15, which is below 20, so the heavy injury line plays. Hp 90 of 200 gives
             // 45, so the normal injury line plays. At 50 or above nothing plays.
-            int num = (this.GetBattleBrain().Hp * 100) / this.GetBattleBrain().HpMax;
-            if (num < 20)
+            int hpPercent = (this.GetBattleBrain().Hp * 100) / this.GetBattleBrain().HpMax;
+            if (hpPercent < 20)
             {
                 name = Voice.V_part_injury_L;
             }
-            else if (num < 50)
+            else if (hpPercent < 50)
             {
                 name = Voice.V_part_injury;
             }
