@@ -51,19 +51,19 @@ namespace Pritavex.UI.MainMenu
 		private void MakeMonsterList(ListController listControllerMonster, List<ListControllerParameterMonster> listMonster)
 		{
 			listControllerMonster.gameObject.SetActive(true);
-			IReadOnlyList<MmWanted.Param> list = Singleton<MasterManager>.Instance.Wanteds.List;
+			IReadOnlyList<MmWanted.Param> wanteds = Singleton<MasterManager>.Instance.Wanteds.List;
 			listMonster.Clear();
-			foreach (MmWanted.Param item in list)
+			foreach (MmWanted.Param item in wanteds)
 			{
-				bool flag = false;
+				bool listed = false;
 				// Only entries whose enemy exists in the enemy master and is not omitted are
 				// listed; Find below relies on this check.
-				flag = !UiUtils.IsOmitMonster(item.EnemyId) && Singleton<MasterManager>.Instance.Enemies.Dict.ContainsKey(item.EnemyId);
-				if (flag)
+				listed = !UiUtils.IsOmitMonster(item.EnemyId) && Singleton<MasterManager>.Instance.Enemies.Dict.ContainsKey(item.EnemyId);
+				if (listed)
 				{
 					ListControllerParameterMonster listControllerParameterMonster = new ListControllerParameterMonster();
 					MmEnemy.Param param = Singleton<MasterManager>.Instance.Enemies.Find(item.EnemyId);
-					string text = param.Name;
+					string enemyName = param.Name;
 					MmWanted.Param param2 = Singleton<MasterManager>.Instance.Wanteds.Dict[item.EnemyId];
 					// Flag value 2 or more means encountered and defeated, 1 means encountered
 					// only, and 0 or below hides the name as "？？？".
@@ -79,11 +79,11 @@ namespace Pritavex.UI.MainMenu
 					}
 					else
 					{
-						text = "？？？";
+						enemyName = "？？？";
 						listControllerParameterMonster.openFlag = false;
 						listControllerParameterMonster.destroyedFlag = false;
 					}
-					listControllerParameterMonster.Initialize(ListController.FactorType.NAME_ONLY, text, false);
+					listControllerParameterMonster.Initialize(ListController.FactorType.NAME_ONLY, enemyName, false);
 					listControllerParameterMonster.SetSeal(true);
 					listControllerParameterMonster.masterData = param;
 					listControllerParameterMonster.SetSortValue(param.HpMax, param.Attack, param.Defend, param.Agility, param.Exp);
@@ -100,12 +100,12 @@ namespace Pritavex.UI.MainMenu
 			}
 			EnemyEntity entity = null;
 			_libraryWantedInfo.SetUpParameter(entity, isNew: false, enable: true);
-			List<ListControllerParameterBase> list2 = new List<ListControllerParameterBase>();
-			list2.AddRange(listMonster);
+			List<ListControllerParameterBase> rows = new List<ListControllerParameterBase>();
+			rows.AddRange(listMonster);
 			listControllerMonster.SetMode(ListController.Mode.MAIN_MENU, false);
 			// The list starts at index 0; callback ids index _listMonster, which holds the same
-			// items in the same order as list2.
-			listControllerMonster.Initialize(list2, 0, 8, DecideMonster, CancelMonster, FocusMonster);
+			// items in the same order as rows.
+			listControllerMonster.Initialize(rows, 0, 8, DecideMonster, CancelMonster, FocusMonster);
 			listControllerMonster.SetExtensionCallBack(Left, Right);
 		}
 
