@@ -58,26 +58,26 @@ namespace Pritavex.UI
         }
         public override int RefreshElements() {
             // Index of the last page; only that page may hold fewer than a full page of items.
-            int num = this._pageCount - 1;
+            int lastPage = this._pageCount - 1;
             for ( int i = 0; i < this._elements.Count; i = i + 1 ) {
                 this._elements[i].HideAll();
                 this._elements[i].Index = i;
                 (this._elements[i] as MainMenuItemElement).SetItemEntity(null);
             }
-            int num2;
-            if ((this._currentPage == num)) {
-                num2 = (this._itemEntities.Count % this.MAX_ELEMENTS_COUNT);
+            int filledCount;
+            if ((this._currentPage == lastPage)) {
+                filledCount = (this._itemEntities.Count % this.MAX_ELEMENTS_COUNT);
                 // A full last page gives a remainder of 0, which means a whole page, except when
                 // the list is empty.
-                if ((num2 == 0 && this._itemEntities.Count != 0)) {
-                    num2 = this.MAX_ELEMENTS_COUNT;
+                if ((filledCount == 0 && this._itemEntities.Count != 0)) {
+                    filledCount = this.MAX_ELEMENTS_COUNT;
                 }
             }
             else {
-                num2 = this.MAX_ELEMENTS_COUNT;
+                filledCount = this.MAX_ELEMENTS_COUNT;
             }
 
-            for ( int j = 0; j < num2; j = j + 1 ) {
+            for ( int j = 0; j < filledCount; j = j + 1 ) {
                 // With a fixed page count larger than the items need, this index can run past the
                 // list on earlier pages.
                 ItemEntityBase itemEntityBase = this._itemEntities[((this._currentPage * this.MAX_ELEMENTS_COUNT) + j)];
