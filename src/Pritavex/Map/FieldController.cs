@@ -123,15 +123,15 @@ namespace Pritavex.Map
 				// Set on inactive objects too, since the search includes them.
 				meshRenderer.motionVectorGenerationMode = MotionVectorGenerationMode.Camera;
 			}
-			CinemachineVirtualCamera[] array = UnityEngine.Object.FindObjectsOfType<CinemachineVirtualCamera>();
-			foreach (CinemachineVirtualCamera cinemachineVirtualCamera in array)
+			CinemachineVirtualCamera[] virtualCameras = UnityEngine.Object.FindObjectsOfType<CinemachineVirtualCamera>();
+			foreach (CinemachineVirtualCamera cinemachineVirtualCamera in virtualCameras)
 			{
 				cinemachineVirtualCamera.Priority = 0;
 			}
 			Singleton<CamController>.Instance.ResetToInitialCamera();
 			InitPostEffectSettings();
-			Light[] array2 = UnityEngine.Object.FindObjectsOfType<Light>();
-			foreach (Light light in array2)
+			Light[] lights = UnityEngine.Object.FindObjectsOfType<Light>();
+			foreach (Light light in lights)
 			{
 				// Lights that reach characters are extended to the Enemy layer so both are lit the
 				// same.
@@ -140,8 +140,8 @@ namespace Pritavex.Map
 					light.cullingMask |= LayerMask.GetMask("Enemy");
 				}
 			}
-			PlayMakerGUI[] array3 = UnityEngine.Object.FindObjectsOfType<PlayMakerGUI>();
-			foreach (PlayMakerGUI obj in array3)
+			PlayMakerGUI[] playMakerGuis = UnityEngine.Object.FindObjectsOfType<PlayMakerGUI>();
+			foreach (PlayMakerGUI obj in playMakerGuis)
 			{
 				UnityEngine.Object.Destroy(obj);
 			}
@@ -342,10 +342,10 @@ namespace Pritavex.Map
 			}
 			// The meter display updates only when the value moved by 3 or more since last shown,
 			// e.g. 10 to 13 shows +3, 10 to 12 waits.
-			float num = Singleton<GameManager>.Instance.GetDeathMeter() - Singleton<GameManager>.Instance.GetDeathMeterAtLastShow();
-			if (Mathf.Abs(num) >= 3f)
+			float deathMeterChange = Singleton<GameManager>.Instance.GetDeathMeter() - Singleton<GameManager>.Instance.GetDeathMeterAtLastShow();
+			if (Mathf.Abs(deathMeterChange) >= 3f)
 			{
-				Singleton<DeathMeterController>.Instance.SetDeathMeter((int)num, (int)Singleton<GameManager>.Instance.GetDeathMeterAtLastShow());
+				Singleton<DeathMeterController>.Instance.SetDeathMeter((int)deathMeterChange, (int)Singleton<GameManager>.Instance.GetDeathMeterAtLastShow());
 				Singleton<GameManager>.Instance.UpdateDeathMeterAtLastShow(Singleton<GameManager>.Instance.GetDeathMeter());
 			}
 		}
@@ -369,25 +369,25 @@ namespace Pritavex.Map
 		public static T[] GetComponentsInScene<T>(Scene scene, bool includeInactive = true)
 		{
 			GameObject[] rootGameObjects = scene.GetRootGameObjects();
-			List<T> list = new List<T>();
+			List<T> components = new List<T>();
 			GameObject[] array = rootGameObjects;
 			foreach (GameObject gameObject in array)
 			{
 				T[] componentsInChildren = gameObject.GetComponentsInChildren<T>(includeInactive);
-				list.AddRange(componentsInChildren);
+				components.AddRange(componentsInChildren);
 			}
-			return list.ToArray();
+			return components.ToArray();
 		}
 
 		public static T[] GetComponentsInAllScene<T>(bool includeInactive = true)
 		{
-			List<T> list = new List<T>();
+			List<T> components = new List<T>();
 			for (int i = 0; i < SceneManager.sceneCount; i++)
 			{
 				T[] componentsInScene = GetComponentsInScene<T>(SceneManager.GetSceneAt(i), includeInactive);
-				list.AddRange(componentsInScene);
+				components.AddRange(componentsInScene);
 			}
-			return list.ToArray();
+			return components.ToArray();
 		}
 
 		private void InitLightObject()
@@ -468,11 +468,11 @@ namespace Pritavex.Map
 				{
 					// Example: submesh counts 30 and 60, triangle 12 gives index 36; 36 minus 30
 					// leaves 6, so submesh 1.
-					int num = hit.triangleIndex * 3;
+					int vertexIndex = hit.triangleIndex * 3;
 					int i;
-					for (i = 0; i < collisionInfo.m_triangles.Length && collisionInfo.m_triangles[i] <= num; i++)
+					for (i = 0; i < collisionInfo.m_triangles.Length && collisionInfo.m_triangles[i] <= vertexIndex; i++)
 					{
-						num -= collisionInfo.m_triangles[i];
+						vertexIndex -= collisionInfo.m_triangles[i];
 					}
 					Material material = collisionInfo.m_materials[i];
 					if (material != null)
