@@ -97,15 +97,15 @@ namespace Pritavex.UI
 				ItemHumanOtherEntity itemHumanOtherEntity2 = items[i];
 				if (itemHumanOtherEntity2 != null && !IsNotListUpItem(itemHumanOtherEntity2.MasterData.ItemId) && IsSelectableItem(itemHumanOtherEntity2))
 				{
-					bool flag = false;
+					bool listed = false;
 					foreach (ListControllerParamItem item in _itemListData)
 					{
 						if (item.GetName() == itemHumanOtherEntity2.MasterData.PublicName)
 						{
-							flag = true;
+							listed = true;
 						}
 					}
-					if (!flag && IsExtractionType(itemHumanOtherEntity2))
+					if (!listed && IsExtractionType(itemHumanOtherEntity2))
 					{
 						ListControllerParamItem listControllerParamItem = new ListControllerParamItem();
 						// The last argument is the item's index in the inventory snapshot, not in
@@ -149,21 +149,21 @@ namespace Pritavex.UI
 			{
 				SetDummyData();
 			}
-			List<ListControllerParameterBase> list = new List<ListControllerParameterBase>();
+			List<ListControllerParameterBase> rows = new List<ListControllerParameterBase>();
 			foreach (ListControllerParamItem itemListDatum in _itemListData)
 			{
 				if (_itemListData.Count > 0 && itemListDatum.itemEntity != null)
 				{
 					itemListDatum.SetSortText(itemListDatum.itemEntity.MasterData.SortName);
 				}
-				list.Add(itemListDatum);
+				rows.Add(itemListDatum);
 			}
 			// The cursor index is taken before the list is initialised, so information lookups
 			// start at the saved position.
 			_cursorID = _cursorPositon;
 			_listController.SetPageFowerdIcon(false);
 			_listController.SetSortType(ListController.SortType.TEXT_A);
-			_listController.Initialize(list, 0, 5, Decide, Cancel, Focus);
+			_listController.Initialize(rows, 0, 5, Decide, Cancel, Focus);
 			_listController.gameObject.SetActive(value: true);
 			_nowLoadingIcon.SetActive(value: false);
 			_nowLoadingFlag = false;
@@ -201,11 +201,11 @@ namespace Pritavex.UI
 			// Counts the live inventory rather than the built rows. An empty inventory cancels
 			// instead of reading an item.
 			int count = Singleton<GameManager>.Instance.GetInventoryItems<ItemHumanOtherEntity>().Cast<ItemHumanOtherEntity>().ToList().Count;
-			bool flag = true;
+			bool infoPanelClose = true;
 			if (count == 0)
 			{
 				_cancelCallBack(id);
-				Exit(id, flag);
+				Exit(id, infoPanelClose);
 				return;
 			}
 			TargetType targetType = _itemListData[id].itemEntity.MasterData.TargetType;
@@ -230,14 +230,14 @@ namespace Pritavex.UI
 			case TargetType.ENEMY_ALL:
 			case TargetType.ENEMY_SINGLE:
 			{
-				bool flag2 = true;
+				bool opensEnemyMenu = true;
 				// WILD_THROW picks its enemy target elsewhere, so no enemy menu is opened and the
 				// action is decided at once.
 				if (_info.actionType == ActionType.SKILL && ((SkillEntity)_info.data1).MasterData.SkillId == "WILD_THROW")
 				{
-					flag2 = false;
+					opensEnemyMenu = false;
 				}
-				if (!flag2)
+				if (!opensEnemyMenu)
 				{
 					CharacterBrainBase characterBrainBase = Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity);
 					_info.actionCharacter = ReferenceHelper.Get(characterBrainBase.gameObject, true, true);
@@ -248,7 +248,7 @@ namespace Pritavex.UI
 					_decideCallBack(ActionMenuRoot.MenuListType.ENEMY, id);
 					// The enemy menu takes over, so Exit is told not to close as it does when the
 					// action is decided here.
-					flag = false;
+					infoPanelClose = false;
 				}
 				break;
 			}
@@ -291,7 +291,7 @@ namespace Pritavex.UI
 				CharacterBrainBase characterBrainBase = Singleton<GameManager>.Instance.FindHumanGameObject(_humanEntity);
 				_info.actionCharacter = ReferenceHelper.Get(characterBrainBase.gameObject, true, true);
 				IReadOnlyList<HumanEntity> allPartyMembers = Singleton<GameManager>.Instance.GetAllPartyMembers();
-				List<ReferenceHelper> list = new List<ReferenceHelper>();
+				List<ReferenceHelper> vehicles = new List<ReferenceHelper>();
 				foreach (HumanEntity item in allPartyMembers)
 				{
 					VehicleEntity lastVehicle = item.GetLastVehicle();
@@ -300,10 +300,10 @@ namespace Pritavex.UI
 					if (lastVehicle != null && item.CanRide)
 					{
 						GameObject gameObject = Singleton<GameManager>.Instance.FindVehicleGameObject(lastVehicle).gameObject;
-						list.Add(ReferenceHelper.Get(gameObject, true, true));
+						vehicles.Add(ReferenceHelper.Get(gameObject, true, true));
 					}
 				}
-				_info.decidedTargets = list;
+				_info.decidedTargets = vehicles;
 				_decideCallBack(ActionMenuRoot.MenuListType.ACTION, 0);
 				break;
 			}
@@ -314,7 +314,7 @@ namespace Pritavex.UI
 				_decideCallBack(ActionMenuRoot.MenuListType.VEHICLE_PARTS, id);
 				break;
 			}
-			Exit(id, flag);
+			Exit(id, infoPanelClose);
 		}
 
 		protected override void Cancel(int id)
@@ -508,11 +508,11 @@ namespace Pritavex.UI
 		private bool IsNotListUpItem(string targetItemID)
 		{
 			bool result = false;
-			List<string> list = new List<string>();
-			list.Clear();
-			list.Add("HOID_NEPH_MATERIAL");
-			list.Add("HOID_METAL_DETECTOR");
-			if (list.Contains(targetItemID))
+			List<string> unlisted = new List<string>();
+			unlisted.Clear();
+			unlisted.Add("HOID_NEPH_MATERIAL");
+			unlisted.Add("HOID_METAL_DETECTOR");
+			if (unlisted.Contains(targetItemID))
 			{
 				result = true;
 			}
