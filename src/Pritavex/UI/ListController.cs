@@ -127,14 +127,14 @@ namespace Pritavex.UI
             this._leftCallback = null;
             this._rightCallback = null;
             this._listFactorData.Clear();
-            int num = 0;
+            int index = 0;
             foreach (ListControllerParameterBase item in listData)
             {
                 // baseIndex records each entry's position in the caller's list before any sort, so
                 // row ids, Decide and Focus keep referring to the caller's order even after the
                 // data is reordered. The caller's objects are changed in place.
-                item.baseIndex = num;
-                num++;
+                item.baseIndex = index;
+                index++;
                 this._listFactorData.Add(item);
             }
 
@@ -289,8 +289,8 @@ namespace Pritavex.UI
             {
                 // Absolute data index of row i on the current page. The loop stops early on a last
                 // page that is only partly full.
-                int num = this._nowPage * this._listFactorMaxCount + i;
-                if (num >= this._listFactorData.Count)
+                int dataIndex = this._nowPage * this._listFactorMaxCount + i;
+                if (dataIndex >= this._listFactorData.Count)
                 {
                     break;
                 }
@@ -307,7 +307,7 @@ namespace Pritavex.UI
                     component.localPosition.y - (component.sizeDelta.y + this._ajastFactorY) * i,
                     component.localPosition.z);
                 ListFactor component2 = factorBase.GetComponent<ListFactor>();
-                int baseIndex = this._listFactorData[num].baseIndex;
+                int baseIndex = this._listFactorData[dataIndex].baseIndex;
                 // Rows carry baseIndex, not their position on screen, so every callback id is in
                 // the caller's original numbering.
                 component2.SetID(baseIndex);
@@ -324,53 +324,53 @@ namespace Pritavex.UI
                         FunctionCallBackX, FunctionCallBackY, FunctionCallBackZR);
                 }
 
-                component2.SetShop(this._listFactorData[num].GetShop());
+                component2.SetShop(this._listFactorData[dataIndex].GetShop());
                 // The color tag is opened before the name and closed after it with a TextMesh Pro
                 // rich-text "</color>", so GetTextColorTag must return an opening color tag, or an
                 // empty string.
-                component2.SetName(this._listFactorData[num].GetTextColorTag() + this._listFactorData[num].GetName() + "</color>",
-                    this._listFactorData[num].GetNowCount(), this._listFactorData[num].GetMaxCount(),
-                    this._listFactorData[num].GetWeight());
-                component2.SetSeal(this._listFactorData[num].GetSeal());
-                component2.SetCanCancel(this._listFactorData[num].IsCanCancel());
-                component2.SetEquip(this._listFactorData[num].GetEquip());
-                component2.SetFollow(this._listFactorData[num].IsFollow());
-                component2.SetQuestClear(this._listFactorData[num].IsQuestClear());
-                component2.SetPrice(this._listFactorData[num].GetPrice(), this._listFactorData[num].GetSell());
-                if (this._listFactorData[num].GetBgName() != "")
+                component2.SetName(this._listFactorData[dataIndex].GetTextColorTag() + this._listFactorData[dataIndex].GetName() + "</color>",
+                    this._listFactorData[dataIndex].GetNowCount(), this._listFactorData[dataIndex].GetMaxCount(),
+                    this._listFactorData[dataIndex].GetWeight());
+                component2.SetSeal(this._listFactorData[dataIndex].GetSeal());
+                component2.SetCanCancel(this._listFactorData[dataIndex].IsCanCancel());
+                component2.SetEquip(this._listFactorData[dataIndex].GetEquip());
+                component2.SetFollow(this._listFactorData[dataIndex].IsFollow());
+                component2.SetQuestClear(this._listFactorData[dataIndex].IsQuestClear());
+                component2.SetPrice(this._listFactorData[dataIndex].GetPrice(), this._listFactorData[dataIndex].GetSell());
+                if (this._listFactorData[dataIndex].GetBgName() != "")
                 {
                     // A BgNumber of -1 means the background index follows the row slot, 1 through
                     // the page size.
-                    if (this._listFactorData[num].GetBgNumber() == -1)
+                    if (this._listFactorData[dataIndex].GetBgNumber() == -1)
                     {
-                        component2.SetBgName(this._listFactorData[num].GetBgName(), i + 1);
+                        component2.SetBgName(this._listFactorData[dataIndex].GetBgName(), i + 1);
                     }
                     else
                     {
-                        component2.SetBgName(this._listFactorData[num].GetBgName(),
-                            this._listFactorData[num].GetBgNumber());
+                        component2.SetBgName(this._listFactorData[dataIndex].GetBgName(),
+                            this._listFactorData[dataIndex].GetBgNumber());
                     }
                 }
-                else if (this.BgName.ContainsKey(this._listFactorData[num].GetFactorType()))
+                else if (this.BgName.ContainsKey(this._listFactorData[dataIndex].GetFactorType()))
                 {
-                    component2.SetBgName(this.BgName[this._listFactorData[num].GetFactorType()], i + 1);
+                    component2.SetBgName(this.BgName[this._listFactorData[dataIndex].GetFactorType()], i + 1);
                 }
 
-                if (!this.IsNecessaryFactorIcon(this._listFactorData[num]))
+                if (!this.IsNecessaryFactorIcon(this._listFactorData[dataIndex]))
                 {
                     component2.SetIconVisible(false);
                 }
                 else
                 {
                     component2.SetIconVisible(true);
-                    component2.SetIcon(this._listFactorData[num].GetFactorType());
+                    component2.SetIcon(this._listFactorData[dataIndex].GetFactorType());
                 }
 
                 // There is only one caution object, and each row overwrites it, so it ends up
                 // showing only the GetEmpty state of the last row built.
                 if (this._cautionPrefab != null)
                 {
-                    this._cautionPrefab.SetActive(this._listFactorData[num].GetEmpty());
+                    this._cautionPrefab.SetActive(this._listFactorData[dataIndex].GetEmpty());
                 }
 
                 factorBase.SetActive(true);
@@ -492,15 +492,15 @@ namespace Pritavex.UI
                     this._pageNumber.gameObject.SetActive(true);
                     // The counter is shown 1-based, for example "3/5" for _nowPage 2 of _maxPage
                     // 4.
-                    int num = this._nowPage + 1;
-                    this._pageNumber.text = num.ToString();
+                    int shownPage = this._nowPage + 1;
+                    this._pageNumber.text = shownPage.ToString();
                 }
 
                 if (this._pageMax != null)
                 {
                     this._pageMax.gameObject.SetActive(true);
-                    int num2 = this._maxPage + 1;
-                    this._pageMax.text = num2.ToString();
+                    int shownMax = this._maxPage + 1;
+                    this._pageMax.text = shownMax.ToString();
                 }
             }
         }
@@ -731,7 +731,7 @@ namespace Pritavex.UI
                 return;
             }
 
-            int num = 0;
+            int position = 0;
             // Scans the data for the entry with this baseIndex. A BLANK entry ends the method
             // before any sound or animation.
             foreach (ListControllerParameterBase listControllerParameterBase in this._listFactorData)
@@ -745,10 +745,10 @@ namespace Pritavex.UI
 
                     // Saves the sorted index, not baseIndex, because Initialize and SetActive use
                     // it to index _listFactorData.
-                    this._lastSelectPosition = num;
+                    this._lastSelectPosition = position;
                 }
 
-                num++;
+                position++;
             }
 
             AkSoundEngine.PostEvent("Play_Decide", Singleton<CamController>.Instance.Camera.gameObject);
@@ -866,15 +866,15 @@ namespace Pritavex.UI
             // Only the main menu remembers the focused row, so that it can come back to it later.
             if (this._controllMode == Mode.MAIN_MENU)
             {
-                int num = 0;
+                int position = 0;
                 foreach (ListControllerParameterBase listControllerParameterBase in this._listFactorData)
                 {
                     if (listControllerParameterBase.baseIndex == id)
                     {
-                        this._lastSelectPosition = num;
+                        this._lastSelectPosition = position;
                     }
 
-                    num++;
+                    position++;
                 }
             }
 
@@ -975,7 +975,7 @@ namespace Pritavex.UI
         // Token: 0x060056BB RID: 22203 RVA: 0x00092296 File Offset: 0x00007496
         private void ActivateNowPageIcon(int nowPageCount)
         {
-            bool num = this._pageCountIconArray.Length != 0;
+            bool hasIcons = this._pageCountIconArray.Length != 0;
         }
 
         // Token: 0x060056BC RID: 22204 RVA: 0x0024C5C0 File Offset: 0x0024A7C0
