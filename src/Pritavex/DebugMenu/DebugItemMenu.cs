@@ -87,12 +87,12 @@ namespace Pritavex.DebugMenu
 				// Left jumps back 28 rows, so 28 rows make one column of the list. From row 30 the
 				// cursor lands on row 2. Any result of 0 or below (rows 0 to 28) clamps to the
 				// first row.
-				int num = Singleton<MenuCursor>.Instance.Current.transform.GetSiblingIndex() - 28;
-				if(num > 0)
+				int row = Singleton<MenuCursor>.Instance.Current.transform.GetSiblingIndex() - 28;
+				if(row > 0)
 				{
 					// _currentList is set only by OnFocusItem. Left and right are ignored unless
 					// the cursor is on a row of that list.
-					Singleton<MenuCursor>.Instance.Move(_currentList.transform.GetChild(num).GetComponent<MenuCursorTarget>());
+					Singleton<MenuCursor>.Instance.Move(_currentList.transform.GetChild(row).GetComponent<MenuCursorTarget>());
 				}
 				else
 				{
@@ -104,15 +104,15 @@ namespace Pritavex.DebugMenu
 				// Right jumps 28 rows ahead and clamps to the last child. In a 40-row list, row 5
 				// goes to row 33 and row 20 goes to row 39. A result equal to the last index also
 				// takes the clamp branch and reaches the same row.
-				int num2 = Singleton<MenuCursor>.Instance.Current.transform.GetSiblingIndex() + 28;
-				int num3 = _currentList.transform.childCount - 1;
-				if(num2 < num3)
+				int row = Singleton<MenuCursor>.Instance.Current.transform.GetSiblingIndex() + 28;
+				int lastRow = _currentList.transform.childCount - 1;
+				if(row < lastRow)
 				{
-					Singleton<MenuCursor>.Instance.Move(_currentList.transform.GetChild(num2).GetComponent<MenuCursorTarget>());
+					Singleton<MenuCursor>.Instance.Move(_currentList.transform.GetChild(row).GetComponent<MenuCursorTarget>());
 				}
 				else
 				{
-					Singleton<MenuCursor>.Instance.Move(_currentList.transform.GetChild(num3).GetComponent<MenuCursorTarget>());
+					Singleton<MenuCursor>.Instance.Move(_currentList.transform.GetChild(lastRow).GetComponent<MenuCursorTarget>());
 				}
 			}
 		}
