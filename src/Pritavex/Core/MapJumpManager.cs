@@ -297,12 +297,12 @@ namespace Pritavex.Core
         {
             // Only objects with the jump-point tag are searched. The first matching PointName
             // wins, and null is returned when none match.
-            GameObject[] array = GameObject.FindGameObjectsWithTag(MapJumpTo.TAG_NAME);
+            GameObject[] jumpPoints = GameObject.FindGameObjectsWithTag(MapJumpTo.TAG_NAME);
             MapJumpTo result = null;
-            GameObject[] array2 = array;
-            for (int i = 0; i < array2.Length; i++)
+            GameObject[] candidates = jumpPoints;
+            for (int i = 0; i < candidates.Length; i++)
             {
-                MapJumpTo mapJumpTo = array2[i].GetComponent<MapJumpTo>();
+                MapJumpTo mapJumpTo = candidates[i].GetComponent<MapJumpTo>();
                 if (mapJumpTo.PointName == pointName)
                 {
                     result = mapJumpTo;
