@@ -92,16 +92,16 @@ namespace Pritavex.Character.Movement
 				// AngularSpeed*deltaTime; e.g. 30 deg/s at 0.02 s gives 0.6 degrees, and a smaller
 				// remaining angle is taken whole to avoid overshoot.
 				float signedAngleOnPlane = Utils.GetSignedAngleOnPlane(_brain.transform.forward, PositionMoveTo - _brain.transform.position);
-				float num = AngularSpeed * TimeManager.SystemTime.DeltaTime;
-				num = Mathf.Abs(signedAngleOnPlane) < num ? signedAngleOnPlane : (Mathf.Sign(signedAngleOnPlane) * num);
-				_brain.transform.Rotate(Vector3.up, num, Space.Self);
+				float step = AngularSpeed * TimeManager.SystemTime.DeltaTime;
+				step = Mathf.Abs(signedAngleOnPlane) < step ? signedAngleOnPlane : (Mathf.Sign(signedAngleOnPlane) * step);
+				_brain.transform.Rotate(Vector3.up, step, Space.Self);
 			}
 			if (IsAutoTurning())
 			{
 				float signedAngleOnPlane2 = Utils.GetSignedAngleOnPlane(_brain.transform.forward, PositionTurnTo - _brain.transform.position);
-				float num2 = AngularSpeed * TimeManager.SystemTime.DeltaTime;
-				num2 = Mathf.Abs(signedAngleOnPlane2) < num2 ? signedAngleOnPlane2 : (Mathf.Sign(signedAngleOnPlane2) * num2);
-				_brain.transform.Rotate(Vector3.up, num2, Space.Self);
+				float step = AngularSpeed * TimeManager.SystemTime.DeltaTime;
+				step = Mathf.Abs(signedAngleOnPlane2) < step ? signedAngleOnPlane2 : (Mathf.Sign(signedAngleOnPlane2) * step);
+				_brain.transform.Rotate(Vector3.up, step, Space.Self);
 				// A hard lock keeps tracking the target indefinitely; otherwise turning ends
 				// within 3 degrees, matching TURN_TO_THRESHOLD.
 				if (!_hardLock && Mathf.Abs(GetRemainingAngle()) < 3f)
