@@ -127,16 +127,16 @@ namespace Pritavex.Character.Movement
 			if (vector.HasValue)
 			{
 				Vector3 value = vector.Value;
-				Vector3 vector2 = value - base.transform.position;
+				Vector3 toTarget = value - base.transform.position;
 				Quaternion rotation = base.transform.rotation;
-				Quaternion rotation2 = Quaternion.LookRotation(vector2, Vector3.up);
-				float num = Quaternion.Angle(rotation, rotation2);
+				Quaternion rotation2 = Quaternion.LookRotation(toTarget, Vector3.up);
+				float angle = Quaternion.Angle(rotation, rotation2);
 				// Lerp fraction per frame equals angularSpeed/angle*deltaTime; e.g. 90 degrees at
 				// 30 deg/s gives 1/3 per second. A zero angle gives infinity, which Lerp clamps to
 				// 1.
-				float num2 = 1f / (num / _angularSpeed);
-				num2 *= TimeManager.SystemTime.DeltaTime;
-				base.transform.rotation = Quaternion.Lerp(base.transform.rotation, rotation2, num2);
+				float fraction = 1f / (angle / _angularSpeed);
+				fraction *= TimeManager.SystemTime.DeltaTime;
+				base.transform.rotation = Quaternion.Lerp(base.transform.rotation, rotation2, fraction);
 			}
 			if (_moving)
 			{
