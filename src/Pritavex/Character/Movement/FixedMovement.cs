@@ -58,21 +58,21 @@ namespace Pritavex.Character.Movement
 			// within 1 unit, turning ends.
 			if (m_IKTargetList != null && IsAutoTurning())
 			{
-				int num = 0;
+				int arrived = 0;
 				for (int i = 0; i < m_IKTargetList.Count; i++)
 				{
 					GameObject gameObject = m_IKTargetList[i];
 					Vector3 position = gameObject.transform.position;
-					Vector3 vector = PositionTurnTo - position;
-					if (Mathf.Sqrt(vector.x * vector.x + vector.y * vector.y + vector.z * vector.z) < 1f)
+					Vector3 toTurnPoint = PositionTurnTo - position;
+					if (Mathf.Sqrt(toTurnPoint.x * toTurnPoint.x + toTurnPoint.y * toTurnPoint.y + toTurnPoint.z * toTurnPoint.z) < 1f)
 					{
-						num++;
+						arrived++;
 						continue;
 					}
-					float num2 = 10f * TimeManager.SystemTime.DeltaTime;
-					gameObject.transform.position = position + vector.normalized * num2;
+					float step = 10f * TimeManager.SystemTime.DeltaTime;
+					gameObject.transform.position = position + toTurnPoint.normalized * step;
 				}
-				if (num == m_IKTargetList.Count)
+				if (arrived == m_IKTargetList.Count)
 				{
 					StopTurning();
 				}
