@@ -75,15 +75,15 @@ namespace Pritavex.Character
             }
             m_radius = Random.Range(m_minRadius, m_maxRadius);
             m_speed = Random.Range(m_minMps, m_maxMps);
-            float num = m_radius * 2f * 3.1415927f;
+            float circumference = m_radius * 2f * 3.1415927f;
             // Degrees per second for one lap: e.g. radius 5, speed 10 gives circumference 31.4 and
             // 114.6 deg/s.
-            m_rotate = 360f / (num / m_speed);
+            m_rotate = 360f / (circumference / m_speed);
             m_rps = m_rotate;
             // Quarter of a circle whose radius is the orbit plus the drop to the bottom; the dive
             // takes as long as flying that arc.
-            float num2 = 3.1415927f * (m_radius + (m_height - m_bottomHeight)) / 2f;
-            m_totalTime = num2 / m_speed;
+            float diveArc = 3.1415927f * (m_radius + (m_height - m_bottomHeight)) / 2f;
+            m_totalTime = diveArc / m_speed;
             // Scales the animation so its return frame ends with the dive; the frame timings below
             // are in seconds at that speed.
             m_animSpeed = m_returnFrame / 30f * 3f / m_totalTime;
