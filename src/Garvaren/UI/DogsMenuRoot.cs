@@ -43,31 +43,31 @@ namespace Garvaren.UI
 
 		public override void MenuInitualize ()
 		{
-			List<string> list = new List<string> ();
-			list.Add (UiUtils.GetTextMessageMaster ("EQUIP_MENU_TITLE"));
-			list.Add (UiUtils.GetTextMessageMaster ("ITEM_MENU_TITLE"));
+			List<string> names = new List<string> ();
+			names.Add (UiUtils.GetTextMessageMaster ("EQUIP_MENU_TITLE"));
+			names.Add (UiUtils.GetTextMessageMaster ("ITEM_MENU_TITLE"));
 
 			// The retire entry is added only while this flag is 0. When it is left out, the list
 			// holds just two entries and id 2 can never be chosen.
 			if (FlagManager.GetIntegerFlag ("SF_EXTEND_FLAG_001") == 0) {
-				list.Add (UiUtils.GetTextMessageMaster ("IN_GAME_MENU_QUEST_RETIRE"));
+				names.Add (UiUtils.GetTextMessageMaster ("IN_GAME_MENU_QUEST_RETIRE"));
 			}
 
-			List<MenuListModuleParameterBase> list2 = new List<MenuListModuleParameterBase> ();
-			for (int i = 0; i < list.Count; i++) {
+			List<MenuListModuleParameterBase> rows = new List<MenuListModuleParameterBase> ();
+			for (int i = 0; i < names.Count; i++) {
 				MenuListModuleParameterBase menuListModuleParameterBase = new MenuListModuleParameterBase ();
-				menuListModuleParameterBase.SetName (list [i]);
+				menuListModuleParameterBase.SetName (names [i]);
 				menuListModuleParameterBase.decideCallback = new MenuListModuleParameterBase.Callback(this.DecideCallBack);
 				menuListModuleParameterBase.cancelCallback = null;
 				menuListModuleParameterBase.focusCallback = null;
 				menuListModuleParameterBase.function1CallBack = null;
 				menuListModuleParameterBase.function2CallBack = null;
 				menuListModuleParameterBase.function3CallBack = null;
-				list2.Add (menuListModuleParameterBase);
+				rows.Add (menuListModuleParameterBase);
 			}
 			// Entries are built hidden and shown only in MenuStart, so the list never appears
 			// before the quest text and gold are filled in.
-			this._menuListModule.Initialize (list2, 10, true);
+			this._menuListModule.Initialize (rows, 10, true);
 			this._menuListModule.gameObject.SetActive (false);
 
 			// Reset on every open, so a retire from an earlier session does not block input here.
