@@ -114,7 +114,7 @@ namespace Pritavex.DebugMenu
 			for (int i = 0; i < 5; i++)
 			{
 				ItemVehicleWeaponEntity weapon = vehicleEntity.GetWeapon(i);
-				string text = (weapon != null) ? weapon.EntityId : "NONE";
+				string weaponId = (weapon != null) ? weapon.EntityId : "NONE";
 				MenuCursorTarget component = UnityEngine.Object.Instantiate<MenuCursorTarget>(this._prefabItem).GetComponent<MenuCursorTarget>();
 				MmItemVehicleWeapon.VehicleWeaponType hallType = vehicleEntity.Mounts[i].Type;
 				// A mount type with no matching case leaves the row with the prefab's default
@@ -130,7 +130,7 @@ namespace Pritavex.DebugMenu
 						"WEAPON",
 						i,
 						" CANNON:",
-						text
+						weaponId
 					});
 					break;
 				case MmItemVehicleWeapon.VehicleWeaponType.MACHINE_GUN:
@@ -139,7 +139,7 @@ namespace Pritavex.DebugMenu
 						"WEAPON",
 						i,
 						" MACHINE_GUN:",
-						text
+						weaponId
 					});
 					break;
 				case MmItemVehicleWeapon.VehicleWeaponType.SE:
@@ -148,7 +148,7 @@ namespace Pritavex.DebugMenu
 						"WEAPON",
 						i,
 						" SE:",
-						text
+						weaponId
 					});
 					break;
 				}
@@ -187,18 +187,18 @@ namespace Pritavex.DebugMenu
 			// but gets no OnDecide handler, so the cursor cannot enter the item list from it.
 			for (int j = 0; j < 2; j++)
 			{
-				string text;
+				string engineId;
 				if (allEngines.Count > j)
 				{
-					text = allEngines[j].EntityId;
+					engineId = allEngines[j].EntityId;
 				}
 				else if (j == 1 && !vehicleEntity.IsDoubleEngine())
 				{
-					text = "NONE(NotDoubleEngine)";
+					engineId = "NONE(NotDoubleEngine)";
 				}
 				else
 				{
-					text = "NONE";
+					engineId = "NONE";
 				}
 				MenuCursorTarget component2 = UnityEngine.Object.Instantiate<MenuCursorTarget>(this._prefabItem).GetComponent<MenuCursorTarget>();
 				component2.transform.Find("Text").GetComponent<Text>().text = string.Concat(new object[]
@@ -206,7 +206,7 @@ namespace Pritavex.DebugMenu
 					"ENGINE",
 					j + 1,
 					":",
-					text
+					engineId
 				});
 				component2.transform.SetParent(this._EquipmentTargetList.transform);
 				component2.transform.localScale = Vector3.one;
@@ -242,14 +242,14 @@ namespace Pritavex.DebugMenu
 			// data. Chips beyond the equipped count show as NONE.
 			for (int k = 0; k < param.MountRecords[0].TraitChips; k++)
 			{
-				string text2 = (allTraitChip.Count > k) ? allTraitChip[k].EntityId : "NONE";
+				string chipId = (allTraitChip.Count > k) ? allTraitChip[k].EntityId : "NONE";
 				MenuCursorTarget component3 = UnityEngine.Object.Instantiate<MenuCursorTarget>(this._prefabItem).GetComponent<MenuCursorTarget>();
 				component3.transform.Find("Text").GetComponent<Text>().text = string.Concat(new object[]
 				{
 					"TRAIT_CHIP",
 					k + 1,
 					":",
-					text2
+					chipId
 				});
 				component3.transform.SetParent(this._EquipmentTargetList.transform);
 				component3.transform.localScale = Vector3.one;
@@ -319,22 +319,22 @@ namespace Pritavex.DebugMenu
 					menuCursorTarget2 = UnityEngine.Object.Instantiate<MenuCursorTarget>(this._prefabItem).GetComponent<MenuCursorTarget>();
 					menuCursorTarget2.transform.SetParent(this._itemList.transform);
 					menuCursorTarget2.transform.localScale = Vector3.one;
-					Text text = menuCursorTarget2.transform.Find("Text").GetComponent<Text>();
-					text.text = weaponEntity.EntityId;
+					Text label = menuCursorTarget2.transform.Find("Text").GetComponent<Text>();
+					label.text = weaponEntity.EntityId;
 					// The colours show ownership. White means unowned, red means equipped on this
 					// vehicle, and gray means on another vehicle. Selecting a red or gray item
 					// still calls Equip.
 					if (weaponEntity.GetOwner() == null)
 					{
-						text.color = Color.white;
+						label.color = Color.white;
 					}
 					else if (weaponEntity?.GetOwner() == ownerEntity)
 					{
-						text.color = Color.red;
+						label.color = Color.red;
 					}
 					else if (weaponEntity.GetOwner() != ownerEntity)
 					{
-						text.color = Color.gray;
+						label.color = Color.gray;
 					}
 					if (menuCursorTarget != null)
 					{
@@ -389,19 +389,19 @@ namespace Pritavex.DebugMenu
 				menuCursorTarget2 = UnityEngine.Object.Instantiate<MenuCursorTarget>(this._prefabItem).GetComponent<MenuCursorTarget>();
 				menuCursorTarget2.transform.SetParent(this._itemList.transform);
 				menuCursorTarget2.transform.localScale = Vector3.one;
-				Text text = menuCursorTarget2.transform.Find("Text").GetComponent<Text>();
-				text.text = engineEntity.EntityId;
+				Text label = menuCursorTarget2.transform.Find("Text").GetComponent<Text>();
+				label.text = engineEntity.EntityId;
 				if (engineEntity.GetOwner() == null)
 				{
-					text.color = Color.white;
+					label.color = Color.white;
 				}
 				else if (engineEntity?.GetOwner() == ownerEntity)
 				{
-					text.color = Color.red;
+					label.color = Color.red;
 				}
 				else if (engineEntity.GetOwner() != ownerEntity)
 				{
-					text.color = Color.gray;
+					label.color = Color.gray;
 				}
 				if (menuCursorTarget != null)
 				{
@@ -453,19 +453,19 @@ namespace Pritavex.DebugMenu
 				menuCursorTarget2 = UnityEngine.Object.Instantiate<MenuCursorTarget>(this._prefabItem).GetComponent<MenuCursorTarget>();
 				menuCursorTarget2.transform.SetParent(this._itemList.transform);
 				menuCursorTarget2.transform.localScale = Vector3.one;
-				Text text = menuCursorTarget2.transform.Find("Text").GetComponent<Text>();
-				text.text = traitChipEntity.EntityId;
+				Text label = menuCursorTarget2.transform.Find("Text").GetComponent<Text>();
+				label.text = traitChipEntity.EntityId;
 				if (traitChipEntity.GetOwner() == null)
 				{
-					text.color = Color.white;
+					label.color = Color.white;
 				}
 				else if (traitChipEntity?.GetOwner() == ownerEntity)
 				{
-					text.color = Color.red;
+					label.color = Color.red;
 				}
 				else if (traitChipEntity.GetOwner() != ownerEntity)
 				{
-					text.color = Color.gray;
+					label.color = Color.gray;
 				}
 				if (menuCursorTarget != null)
 				{
