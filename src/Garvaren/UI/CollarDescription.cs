@@ -334,9 +334,9 @@ namespace Garvaren.UI
         /// </summary>
         private void SetModEfficientsText(List<ModEntity> modList)
         {
-            // num counts filled lines. Only non-zero effects take a line, packed from the top in
+            // slot counts filled lines. Only non-zero effects take a line, packed from the top in
             // fixed order: speed, cure, cure over time, damage reduction, quick dodge.
-            int num = 0;
+            int slot = 0;
             var speedRatio = ModEffecientSum(MmMod.ProcessType.SPEED_RATIO, modList);
             if (speedRatio != 0)
             {
@@ -347,8 +347,8 @@ namespace Garvaren.UI
                 stringBuilder.Append("%");
                 // If more effects are non-zero than there are text slots, this index is out of
                 // range.
-                _modEfficientsText[num].text = stringBuilder.ToString();
-                num++;
+                _modEfficientsText[slot].text = stringBuilder.ToString();
+                slot++;
             }
 
             var cureUp = ModEffecientSum(MmMod.ProcessType.CURE_UP, modList);
@@ -359,8 +359,8 @@ namespace Garvaren.UI
                 stringBuilder.Append(" ");
                 stringBuilder.Append(cureUp);
                 stringBuilder.Append("%");
-                _modEfficientsText[num].text = stringBuilder.ToString();
-                num++;
+                _modEfficientsText[slot].text = stringBuilder.ToString();
+                slot++;
             }
 
             var cureOfTime = ModEffecientSum(MmMod.ProcessType.CURE_OF_TIME, modList);
@@ -372,8 +372,8 @@ namespace Garvaren.UI
                 stringBuilder.Append(" ");
                 // Unlike the other effects, cure over time has no % appended.
                 stringBuilder.Append(cureOfTime);
-                _modEfficientsText[num].text = stringBuilder.ToString();
-                num++;
+                _modEfficientsText[slot].text = stringBuilder.ToString();
+                slot++;
             }
 
             var damageReductionRatio = ModEffecientSum(MmMod.ProcessType.DAMAGE_REDUCTION_RATIO, modList);
@@ -384,8 +384,8 @@ namespace Garvaren.UI
                 stringBuilder.Append(" ");
                 stringBuilder.Append(damageReductionRatio);
                 stringBuilder.Append("%");
-                _modEfficientsText[num].text = stringBuilder.ToString();
-                num++;
+                _modEfficientsText[slot].text = stringBuilder.ToString();
+                slot++;
             }
 
             var quickDodge = ModEffecientSum(MmMod.ProcessType.QUICK_DODGE, modList);
@@ -396,14 +396,14 @@ namespace Garvaren.UI
                 stringBuilder.Append(" ");
                 stringBuilder.Append(quickDodge);
                 stringBuilder.Append("%");
-                _modEfficientsText[num].text = stringBuilder.ToString();
-                num++;
+                _modEfficientsText[slot].text = stringBuilder.ToString();
+                slot++;
             }
 
 
             // Unused slots below the filled lines are blanked. The check skips assigning text that
             // is already empty.
-            for (int i = num; i < _modEfficientsText.Length; i++)
+            for (int i = slot; i < _modEfficientsText.Length; i++)
             {
                 if (_modEfficientsText[i].text != string.Empty)
                 {
