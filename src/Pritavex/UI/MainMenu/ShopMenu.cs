@@ -336,21 +336,21 @@ namespace Pritavex.UI.MainMenu
 			{
 				// shopCount, already capped by stock, the select limit and inventory space, is the
 				// most the quantity popup lets the player pick.
-				this._popupOrder.OpenShopCount(this._createMessageDictionary[ShopMenu.MessageType.SELECT_BUY], shopCount, ShopItem.GetItemBuyPrice(itemEntity.ItemId, itemEntity.Rarity), delegate (int num)
+				this._popupOrder.OpenShopCount(this._createMessageDictionary[ShopMenu.MessageType.SELECT_BUY], shopCount, ShopItem.GetItemBuyPrice(itemEntity.ItemId, itemEntity.Rarity), delegate (int amount)
 				{
 					// A quantity of 0 means the popup was dismissed, so no confirmation dialog
 					// opens.
-					if (num > 0)
+					if (amount > 0)
 					{
 						this._shopDialogComponent = UiUtils.InstantiateCommonDialogForIB(this._dialogRootObject);
 
 						// メッセージ作成
 						List<string> Params = new List<string>();
 						Params.Add(itemEntity.MasterData.PublicName);
-						Params.Add(num.ToString());
-						this._shopDialogComponent.OpenYesNo_Shop("タイトル", this.GetMessageDialog(ShopMenu.MessageType.SHOP_BUY, Params), ShopItem.GetItemBuyPrice(itemEntity.ItemId, itemEntity.Rarity) * num, delegate ()
+						Params.Add(amount.ToString());
+						this._shopDialogComponent.OpenYesNo_Shop("タイトル", this.GetMessageDialog(ShopMenu.MessageType.SHOP_BUY, Params), ShopItem.GetItemBuyPrice(itemEntity.ItemId, itemEntity.Rarity) * amount, delegate ()
 						{
-							this.BuyExecution(itemEntity, num);
+							this.BuyExecution(itemEntity, amount);
 						}, new CommonDialog.Callback(this.CallBackDialog_Common));
 					}
 				});
@@ -398,22 +398,22 @@ namespace Pritavex.UI.MainMenu
 					// instances. It can be zero, and the check below then keeps a quantity of zero
 					// from selling anything.
 					int count = UiUtils.GetItemCount(itemEntity.ItemId) - owherCount;
-					this._popupOrder.OpenShopCount(this._createMessageDictionary[ShopMenu.MessageType.SELECT_SELL], count, ShopItem.GetItemSellPrice(itemEntity.ItemId, itemEntity.Rarity), delegate (int num)
+					this._popupOrder.OpenShopCount(this._createMessageDictionary[ShopMenu.MessageType.SELECT_SELL], count, ShopItem.GetItemSellPrice(itemEntity.ItemId, itemEntity.Rarity), delegate (int amount)
 					{
 						// Both checks are needed. num can be 0 when the player cancels the
 						// quantity popup, and count can be 0 when every copy is equipped
 						// elsewhere.
-						if (num > 0 && count > 0)
+						if (amount > 0 && count > 0)
 						{
 							this._shopDialogComponent = UiUtils.InstantiateCommonDialogForIB(this._dialogRootObject);
 
 							// メッセージ作成
 							List<string> Params = new List<string>();
 							Params.Add(itemEntity.MasterData.PublicName);
-							Params.Add(num.ToString());
-							this._shopDialogComponent.OpenYesNo_Shop("タイトル", this.GetMessageDialog(ShopMenu.MessageType.SHOP_SELL, Params), ShopItem.GetItemSellPrice(itemEntity.ItemId, itemEntity.Rarity) * num, delegate ()
+							Params.Add(amount.ToString());
+							this._shopDialogComponent.OpenYesNo_Shop("タイトル", this.GetMessageDialog(ShopMenu.MessageType.SHOP_SELL, Params), ShopItem.GetItemSellPrice(itemEntity.ItemId, itemEntity.Rarity) * amount, delegate ()
 							{
-								this.SellExecution(itemEntity, num);
+								this.SellExecution(itemEntity, amount);
 							}, new CommonDialog.Callback(this.CallBackDialog_Common));
 						}
 					});
@@ -425,11 +425,11 @@ namespace Pritavex.UI.MainMenu
 			});
 		}
 
-		private void BuyExecution(ItemEntityBase itemEntity, int num)
+		private void BuyExecution(ItemEntityBase itemEntity, int amount)
 		{
 			// BuyExecute may still fail, for example on price or stock, after the earlier checks.
 			// The failure branch shows the same message as the sold-out case.
-			if (ShopItem.BuyExecute(itemEntity.ItemId, itemEntity.Rarity, num))
+			if (ShopItem.BuyExecute(itemEntity.ItemId, itemEntity.Rarity, amount))
 			{
 				// サウンド再生
 				if (this._type == ShopMenu.Type.VendingMachine)
@@ -462,7 +462,7 @@ namespace Pritavex.UI.MainMenu
 			}
 		}
 
-		private void SellExecution(ItemEntityBase itemEntity, int num)
+		private void SellExecution(ItemEntityBase itemEntity, int amount)
 		{
 			// サウンド再生
 			AkSoundEngine.PostEvent("Play_Trade", Singleton<CamController>.Instance.Camera.gameObject);
@@ -479,7 +479,7 @@ namespace Pritavex.UI.MainMenu
 			}
 
 
-			ShopItem.SellExecute(itemEntity, num);
+			ShopItem.SellExecute(itemEntity, amount);
 			// リスト更新
 			this.RefreshList();
 
