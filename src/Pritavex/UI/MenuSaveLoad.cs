@@ -186,8 +186,8 @@ namespace Pritavex.UI
             int saveStarter = 0;
             bool saveNew = false;
 
-            Dictionary<int, DateTime> dic1 = new Dictionary<int, DateTime>();
-            Dictionary<int, DateTime> dic2 = new Dictionary<int, DateTime>();
+            Dictionary<int, DateTime> autoTimes = new Dictionary<int, DateTime>();
+            Dictionary<int, DateTime> manualTimes = new Dictionary<int, DateTime>();
 
             if (isSave)
             {
@@ -223,11 +223,11 @@ namespace Pritavex.UI
                     // time; manual saves stay in slot order.
                     if (i <= 3)
                     {
-                        dic1.Add(i, h.m_time);
+                        autoTimes.Add(i, h.m_time);
                     }
                     else
                     {
-                        dic2.Add(i, h.m_time);
+                        manualTimes.Add(i, h.m_time);
                     }
                     saveTotal++;
                 }
@@ -293,10 +293,10 @@ namespace Pritavex.UI
 
             // Auto saves are listed newest first; manual saves keep ascending slot order from the
             // loop above.
-            List<KeyValuePair<int, DateTime>> val1 = new List<KeyValuePair<int, DateTime>>(dic1);
-            List<KeyValuePair<int, DateTime>> val2 = new List<KeyValuePair<int, DateTime>>(dic2);
-            val1.Sort(CompareKeyValuePair);
-            val1.Reverse();
+            List<KeyValuePair<int, DateTime>> autoSaves = new List<KeyValuePair<int, DateTime>>(autoTimes);
+            List<KeyValuePair<int, DateTime>> manualSaves = new List<KeyValuePair<int, DateTime>>(manualTimes);
+            autoSaves.Sort(CompareKeyValuePair);
+            autoSaves.Reverse();
 
             m_listTbl = new List<int>();
             
@@ -306,12 +306,12 @@ namespace Pritavex.UI
                 m_listTbl.Add(NEW_SAVE_SLOT_NUM);
             }
 
-            foreach(var p in val1)
+            foreach(var p in autoSaves)
             {
                 m_listTbl.Add(p.Key);
             }
 
-            foreach (var p in val2)
+            foreach (var p in manualSaves)
             {
                 m_listTbl.Add(p.Key);
             }
@@ -321,28 +321,28 @@ namespace Pritavex.UI
             {
                 // Each row prefab must contain these child paths; Find returns null and the next
                 // line throws if one is missing.
-                var p1 = m_selectObjList[i].transform.Find("BG/Text_Date");
-                var typo1 = p1.gameObject.GetComponent<TextMeshProUGUI>();
-                var p2 = m_selectObjList[i].transform.Find("BG/Text_MapName");
-                var typo2 = p2.gameObject.GetComponent<TextMeshProUGUI>();
-                var p3 = m_selectObjList[i].transform.Find("BG/IconCleared");
-                var img1 = p3.gameObject.GetComponent<CanvasGroup>();
-                var p4 = m_selectObjList[i].transform.Find("BG/AutoSavePlate");
-                var plate1 = p4.gameObject.GetComponent<CanvasGroup>();
-                var p5 = m_selectObjList[i].transform.Find("BG/AutoSavePlate/Text_AutoSave");
-                var typo3 = p5.gameObject.GetComponent<TextMeshProUGUI>();
-                var p6 = m_selectObjList[i].transform.Find("BG/SurvivalPlate");
-                var plate2 = p6.gameObject.GetComponent<CanvasGroup>();
+                var dateNode = m_selectObjList[i].transform.Find("BG/Text_Date");
+                var dateText = dateNode.gameObject.GetComponent<TextMeshProUGUI>();
+                var mapNameNode = m_selectObjList[i].transform.Find("BG/Text_MapName");
+                var mapNameText = mapNameNode.gameObject.GetComponent<TextMeshProUGUI>();
+                var clearedNode = m_selectObjList[i].transform.Find("BG/IconCleared");
+                var clearedIcon = clearedNode.gameObject.GetComponent<CanvasGroup>();
+                var autoSavePlateNode = m_selectObjList[i].transform.Find("BG/AutoSavePlate");
+                var autoSavePlate = autoSavePlateNode.gameObject.GetComponent<CanvasGroup>();
+                var autoSaveTextNode = m_selectObjList[i].transform.Find("BG/AutoSavePlate/Text_AutoSave");
+                var autoSaveText = autoSaveTextNode.gameObject.GetComponent<TextMeshProUGUI>();
+                var survivalPlateNode = m_selectObjList[i].transform.Find("BG/SurvivalPlate");
+                var survivalPlate = survivalPlateNode.gameObject.GetComponent<CanvasGroup>();
 
                 if(m_listTbl[i] == NEW_SAVE_SLOT_NUM)
                 {
-                    typo1.text = "";
+                    dateText.text = "";
                     var param = Singleton<MasterManager>.Instance.MessageTexts.Find("MSGID_SAVELOAD_NEWSAVE");
 
-                    typo2.text = param.TextSelectLanguage;
-                    plate1.alpha = 0f;
-                    img1.alpha = 0f;
-                    plate2.alpha = 0f;
+                    mapNameText.text = param.TextSelectLanguage;
+                    autoSavePlate.alpha = 0f;
+                    clearedIcon.alpha = 0f;
+                    survivalPlate.alpha = 0f;
                     continue;
                 }
 
@@ -350,47 +350,47 @@ namespace Pritavex.UI
 
                 if (s != null)
                 {
-                    typo1.text = s.m_time.ToString();
-                    typo2.text = s.m_place;
+                    dateText.text = s.m_time.ToString();
+                    mapNameText.text = s.m_place;
 
                     // Slot numbers up to 3 are auto saves.
                     if (m_listTbl[i] <= 3)
                     {
-                        plate1.alpha = 1f;
+                        autoSavePlate.alpha = 1f;
                         var param = Singleton<MasterManager>.Instance.MessageTexts.Find("MSGID_SAVELOAD_AUTOSAVE");
 
-                        typo3.text = param.TextSelectLanguage;
-                        typo3.color = new Color32(234, 80, 27, 255);
+                        autoSaveText.text = param.TextSelectLanguage;
+                        autoSaveText.color = new Color32(234, 80, 27, 255);
                     }
                     else
                     {
-                        plate1.alpha = 1f;
+                        autoSavePlate.alpha = 1f;
                         var param = Singleton<MasterManager>.Instance.MessageTexts.Find("MSGID_SAVELOAD_MANUALSAVE");
 
                         // Manual saves are shown numbered from 1: slot 4 shows as 1 and slot 9 as
                         // 6.
-                        string s1 = param.TextSelectLanguage.Replace("<NUM>", (m_listTbl[i] - 3).ToString());
+                        string slotLabel = param.TextSelectLanguage.Replace("<NUM>", (m_listTbl[i] - 3).ToString());
 
-                        typo3.text = s1;
-                        typo3.color = new Color32(255, 255, 255, 255);
+                        autoSaveText.text = slotLabel;
+                        autoSaveText.color = new Color32(255, 255, 255, 255);
                     }
 
                     if (s.m_cleared)
                     {
-                        img1.alpha = 1f;
+                        clearedIcon.alpha = 1f;
                     }
                     else
                     {
-                        img1.alpha = 0f;
+                        clearedIcon.alpha = 0f;
                     }
 
                     if (s.m_survival)
                     {
-                        plate2.alpha = 1f;
+                        survivalPlate.alpha = 1f;
                     }
                     else
                     {
-                        plate2.alpha = 0f;
+                        survivalPlate.alpha = 0f;
                     }
                 }
             }
