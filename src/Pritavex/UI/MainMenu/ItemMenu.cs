@@ -742,8 +742,8 @@ namespace Pritavex.UI.MainMenu
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 // Count is floored, so a fractional quantity such as 2.7 shows as 2.
-                int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                int count = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, count);
                 listControllerParameterItem.SetItem(item);
                 // Only acquisition order is sortable besides name, in slot A, matching the GET
                 // entries below.
@@ -836,8 +836,8 @@ namespace Pritavex.UI.MainMenu
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
                 listControllerParameterItem.SetItem(item);
-                int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                int count = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, count);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
                 listControllerParameterItem.SetSeal(seal: true);
@@ -881,8 +881,8 @@ namespace Pritavex.UI.MainMenu
             foreach (ItemEntityBase item in list)
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
-                int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                int count = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, count);
                 listControllerParameterItem.SetItem(item);
                 // Stats come from master data: A attack, B range (truncated), C accuracy, D
                 // critical rate, E acquisition order. The cast assumes every entry from both
@@ -938,8 +938,8 @@ namespace Pritavex.UI.MainMenu
             foreach (ItemEntityBase item in list)
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
-                int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                int count = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, count);
                 listControllerParameterItem.SetItem(item);
                 // A defence, B accuracy growth, C dodge rate, D critical growth, E acquisition
                 // order. The sort types below name these slots as DEFENSE, ACCURACY, DODGE and
@@ -991,8 +991,8 @@ namespace Pritavex.UI.MainMenu
             foreach (ItemEntityBase item in list)
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
-                int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                int count = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, count);
                 listControllerParameterItem.SetItem(item);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
@@ -1043,8 +1043,8 @@ namespace Pritavex.UI.MainMenu
             foreach (ItemEntityBase item in list)
             {
                 ListControllerParameterItem listControllerParameterItem = new ListControllerParameterItem();
-                int num = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
-                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, num);
+                int count = Mathf.FloorToInt(Singleton<GameManager>.Instance.GetItemCount(item.ItemId));
+                listControllerParameterItem.Initialize(ListController.FactorType.NAME_ONLY, item.MasterData.PublicName, isFocus: false, count);
                 listControllerParameterItem.SetItem(item);
                 listControllerParameterItem.SetSortValue(getCount, -1, -1, -1, -1);
                 listControllerParameterItem.SetSortText(item.MasterData.SortName, "", "", "", "");
