@@ -105,31 +105,31 @@ namespace Pritavex.UI
 
 			if (_release_bits.Count > 0)
 			{
-				int num = _use_list_num;
+				int row = _use_list_num;
 
 				// New checkpoints fill the rows after those used in Init; extras beyond the last
 				// row are dropped without setting their release flag.
 				for (int i = 0; i < _release_bits.Count; i++)
 				{
-					if (num == _list_obj.Length)
+					if (row == _list_obj.Length)
 					{
 						break;
 					}
-					_list_obj[num].SetActive(true);
+					_list_obj[row].SetActive(true);
 					QuestFlagManager.Instance.SetQuestReleaseFlag(_quest.QuestId, _release_bits[i], true);
 
 					ICheckPointMaster cp_mst = _quest.CheckPoints[_release_bits[i]];
-					_list_text[num].text = cp_mst.QuestName;
+					_list_text[row].text = cp_mst.QuestName;
 
-					_list_anim[num].SetTrigger("In");
+					_list_anim[row].SetTrigger("In");
 
-					num++;
+					row++;
 				}
 
 				int now_num = _use_list_num;
-				_use_list_num = num;
+				_use_list_num = row;
 				// Waits on the first newly shown row only, and only if at least one row was added.
-				if (now_num < num)
+				if (now_num < row)
 				{
 					yield return StartCoroutine(WaitEndAnim(_list_anim[now_num], "QuestFieldContents_On"));
 				}
