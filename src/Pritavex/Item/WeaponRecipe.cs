@@ -323,18 +323,18 @@ namespace Pritavex.Item
 
 		private static bool IsOwner(ItemEntityBase itemEntity)
 		{
-			bool flag = false;
+			bool owned = false;
 
 			if(itemEntity is ItemHumanWeaponEntity)
 			{
 				var person = (ItemHumanWeaponEntity)itemEntity;
 				if(((Pritavex.Character.HumanEntity.IHumanOwnership)person).GetOwner() == null)
 				{
-					flag = false;
+					owned = false;
 				}
 				else
 				{
-					flag = true;
+					owned = true;
 				}
 			}
 			else
@@ -343,11 +343,11 @@ namespace Pritavex.Item
 				var person = (ItemHumanProtectorEntity)itemEntity;
 				if(((Pritavex.Character.HumanEntity.IHumanOwnership)person).GetOwner() == null)
 				{
-					flag = false;
+					owned = false;
 				}
 				else
 				{
-					flag = true;
+					owned = true;
 				}
 			}
 			else
@@ -356,11 +356,11 @@ namespace Pritavex.Item
 				var vehicle = (ItemVehicleWeaponEntity)itemEntity;
 				if(((Pritavex.Character.VehicleEntity.IVehicleOwnership)vehicle).GetOwner() == null)
 				{
-					flag = false;
+					owned = false;
 				}
 				else
 				{
-					flag = true;
+					owned = true;
 				}
 			}
 			else
@@ -369,11 +369,11 @@ namespace Pritavex.Item
 				var vehicle = (ItemVehicleEngineEntity)itemEntity;
 				if(((Pritavex.Character.VehicleEntity.IVehicleOwnership)vehicle).GetOwner() == null)
 				{
-					flag = false;
+					owned = false;
 				}
 				else
 				{
-					flag = true;
+					owned = true;
 				}
 			}
 			else
@@ -382,14 +382,14 @@ namespace Pritavex.Item
 				var vehicle = (ItemVehicleTraitChipEntity)itemEntity;
 				if(((Pritavex.Character.VehicleEntity.IVehicleOwnership)vehicle).GetOwner() == null)
 				{
-					flag = false;
+					owned = false;
 				}
 				else
 				{
-					flag = true;
+					owned = true;
 				}
 			}
-			return flag;
+			return owned;
 		}
 	}
 }
