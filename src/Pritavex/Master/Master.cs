@@ -640,12 +640,12 @@ namespace Pritavex.Master
 		public int GetFlagPatterns(string pattern, string flagId)
 		{
 			int result = 0;
-			int num = _flagSettingPatterns.IndexOf(pattern);
-			if (0 <= num)
+			int column = _flagSettingPatterns.IndexOf(pattern);
+			if (0 <= column)
 			{
 				try
 				{
-					result = Find(flagId).FlagPatterns[num];
+					result = Find(flagId).FlagPatterns[column];
 				}
 				catch (IdNotFoundException)
 				{
@@ -993,12 +993,12 @@ namespace Pritavex.Master
 		public bool GetSkillsValue(string itemId, string skillId)
 		{
 			bool result = false;
-			int num = _useItemSkills.IndexOf(skillId);
-			if (0 <= num)
+			int column = _useItemSkills.IndexOf(skillId);
+			if (0 <= column)
 			{
 				try
 				{
-					result = Find(itemId).Skills[num];
+					result = Find(itemId).Skills[column];
 				}
 				catch (IdNotFoundException)
 				{
@@ -1014,12 +1014,12 @@ namespace Pritavex.Master
 		public string GetAiPatternsValue(string itemId, string aiPattern)
 		{
 			string result = "";
-			int num = _useItemAiPatterns.IndexOf(aiPattern);
-			if (0 <= num)
+			int column = _useItemAiPatterns.IndexOf(aiPattern);
+			if (0 <= column)
 			{
 				try
 				{
-					result = Find(itemId).AiPatterns[num];
+					result = Find(itemId).AiPatterns[column];
 				}
 				catch (IdNotFoundException)
 				{
