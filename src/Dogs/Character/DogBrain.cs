@@ -485,7 +485,7 @@ namespace Dogs.Character
                 // returns before the regular boosts.
                 m_entity.AddBuff("BF_INCREASE_DAMAGE_LV1_TOY", false, true);
                 m_entity.AddBuff("BF_REDUCE_DAMAGE_LV1_TOY", false, true);
-                m_entity.AddBuff("BF_REDUCE_DAMAGE_LV1_TOY", false, true);
+                m_entity.AddBuff("BF_SPEED_UP_LV1_TOY", false, true);
 
                 return;
             }
