@@ -330,6 +330,23 @@ namespace Game.Tests
 			Assert.Equal((0, 0), (none, nothing.Length));
 		}
 
+		// The cave king's supplier draws one of its two weighted lots or, by its count rates
+		// [0, 60, 40], both: each draw picks among the lots still left, so two draws give both.
+		[Fact]
+		public void ASuppliersSecondDrawPicksFromTheLotsStillLeft()
+		{
+			World.Dogs();
+			int both = 0;
+			for (int seed = 0; seed < 100; seed++)
+			{
+				UnityEngine.Random.InitState(seed);
+				global::Dogs.Core.ItemSupplier.Supply("IS_EC00010", out int gold, out string[] ids);
+				Assert.InRange(ids.Length, 1, 2);
+				if (ids.Length == 2) both++;
+			}
+			Assert.InRange(both, 30, 50);
+		}
+
 		// A lottery draws its base item from its base lottery's rows by rate, and a mod for each of
 		// its mod lotteries up to the item's rarity, the empty outcome included unless it is
 		// barred; a fixed lottery gives its item with its own mods.

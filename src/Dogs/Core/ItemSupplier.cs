@@ -167,8 +167,6 @@ namespace Dogs.Core
 				}
 
 				//	残った抽選枠内で比率に従って排出
-				//	ここは排出位置なのでTotal値は抽選枠数-1 が本来の意味ではある。
-				//	しかし、エラーを吐かないように、「対象の値を減らさない」task-153
 				int  lotId = UnityEngine.Random.Range( 0 , total);
 				int  rate  = 0;
 				int  sum   = 0;
@@ -182,6 +180,7 @@ namespace Dogs.Core
 						AddId( ref listByItemLot ,itemLotList[k].ItemId);
 
 						//	排出した物を除去する
+						total -= rate;
 						itemLotList.RemoveAt(k);
 					
 						break;
