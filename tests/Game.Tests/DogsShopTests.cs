@@ -95,6 +95,19 @@ namespace Game.Tests
 			Assert.DoesNotContain(Bag.GetInventoryItems(), i => i.ItemId == "WP_CANNON_01");
 		}
 
+		// A row whose fixed lot names no lottery makes no item: its buy takes no gold either.
+		[Fact]
+		public void ABuyWhoseLotMakesNoItemKeepsTheGold()
+		{
+			ToTheCamp(300);
+			var rows = (List<Dogs.Master.MmShop.ShopItem>)MasterManager.MmShops.Find("DEFAULT_SHOP_ID").ShopItems;
+			rows.Insert(0, new Dogs.Master.MmShop.ShopItem("WP_CANNON_01", 1, "", "", "FIX_NOT_IN_ANY_LOTTERY", 0));
+			Press(ToTheCannon);
+			Press(Left, Enter);	// the dialog's Yes
+			Assert.Equal(300, GameManager.Gold);
+			Assert.DoesNotContain(Bag.GetInventoryItems(), i => i.ItemId == "WP_CANNON_01");
+		}
+
 		// The sell price: the item's price times DOGS_SALE_CORRECTION (0.5), raised by the mods' total
 		// score as a percentage (a score of 20 gives 1.2).
 		[Fact]

@@ -366,9 +366,6 @@ namespace Garvaren.UI
 		{
 			string itemId = _listShopParameter[_selectedItemID].id;
 			string fixLotId = _listShopParameter[_selectedItemID].fixLotId;
-			// Gold is paid before the entity is made; if lot creation returns null the method
-			// returns with the gold already spent and nothing delivered.
-			GameManager.PayGold(_listShopParameter[_selectedItemID].price);
 
 			ItemEntity itemEntity = null;
 			// 補正付きの商品の場合はロットから生成
@@ -385,6 +382,9 @@ namespace Garvaren.UI
 			{
 				return;
 			}
+			// Gold is paid once the entity is made; if lot creation returns null the method
+			// returns with nothing paid and nothing delivered.
+			GameManager.PayGold(_listShopParameter[_selectedItemID].price);
 
 			if (_storeFlag == true)
 			{
