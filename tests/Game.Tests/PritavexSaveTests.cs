@@ -194,6 +194,28 @@ namespace Game.Tests
 			Assert.False(TimeManager.SystemTime.IsStopped);
 		}
 
+		// Saved under Thai (its Buddhist calendar's year) and read after the locale became English: the slot keeps its time.
+		[Fact]
+		public void ASaveKeepsItsTimeWhenTheLocaleChangesBeforeTheNextStart()
+		{
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			try
+			{
+				StartAnew("Decide", "Decide");
+				System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("th-TH");
+				SaveAsTheMenuDoes(4);
+				var saved = SaveManager.GetSaveDataHeader(4).m_time;
+				System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+				StartAnew("Decide");
+				Assert.NotNull(SaveManager.GetSaveDataHeader(4));
+				Assert.InRange(SaveManager.GetSaveDataHeader(4).m_time, saved.AddSeconds(-1), saved);
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
+		}
+
 		[Fact]
 		public void ContinueRefusesAGameSavedWithAnAddOnThatIsNotInstalled()
 		{

@@ -39,9 +39,9 @@ public class SaveManager : MonoBehaviour
 		public SaveDataHeader(string place)
 		{
 			m_time = DateTime.Now;
-			// JsonUtility does not serialize DateTime, so the time is stored as text and parsed
-			// back in SetReadFile, using the current culture both ways.
-			m_strtime = m_time.ToString();
+			// JsonUtility does not serialize DateTime, so the time is stored as text in the invariant
+			// culture and parsed back in SetReadFile.
+			m_strtime = m_time.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			m_place = place;
 			m_cleared = Singleton<GameManager>.Instance.GetIntegerFlag("F_SYS_GAME_CLEARED") != 0;
 			m_survival = Singleton<GameManager>.Instance.SurvivalModeFlag;
@@ -522,9 +522,12 @@ public class SaveManager : MonoBehaviour
 		SaveDataHeader saveDataHeader = JsonUtility.FromJson<SaveDataHeader>(jsonSaveData.m_SaveDataHeader);
 		if (saveDataHeader.m_strtime != null && saveDataHeader.m_strtime != "")
 		{
-			// DateTime.Parse throws if the stored text does not parse in the current culture.
-			// Without a time, the header is not cached.
-			saveDataHeader.m_time = DateTime.Parse(saveDataHeader.m_strtime);
+			// Older saves hold the time in the culture they were written in: these are read in the
+			// current one, and a text that reads in neither leaves the oldest time.
+			if (!DateTime.TryParse(saveDataHeader.m_strtime, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out saveDataHeader.m_time))
+			{
+				DateTime.TryParse(saveDataHeader.m_strtime, out saveDataHeader.m_time);
+			}
 			m_allHeader[ms_saveLoadSlot] = saveDataHeader;
 		}
 		GameManager.SaveData saveData = JsonUtility.FromJson<GameManager.SaveData>(jsonSaveData.m_SaveDataClass);
