@@ -125,6 +125,24 @@ namespace Game.Tests
 			Assert.Equal(100f, (float)third.Get("Dogs.Core.SystemConfig", "SeVolume"));
 		}
 
+		// Slot 1 listed at the title, its file gone before it is loaded: the read ends in an error, and the
+		// settings changed after it are saved.
+		[Fact]
+		public void LoadingASlotWhoseFileIsGoneEndsTheReadAndLaterSavesGoOn()
+		{
+			SaveInTheCamp(folder);
+			var second = new ProgramRun(folder);
+			second.Play(Enter, Down, Enter, Down, Enter); // any key; Load; "manual 1"
+			File.Delete(Path.Combine(folder, "save_data1"));
+			second.Play(Left, Enter); // yes
+			Assert.False((bool)second.Call("Garvaren.Core.SaveManager", "IsCurrentSaveLoad"));
+			Assert.True((bool)second.Call("Garvaren.Platform.CommonSaveLoad", "IsWriteReadError"));
+			// back to the title's menu, on Load; Language, three under it; English; back: the settings slot is written
+			second.Play("Cancel KeyBoard", Down, Down, Down, Enter, Down, Enter, "Cancel KeyBoard");
+			Assert.Equal("ENG", second.Get("Dogs.Core.SystemConfig", "Language").ToString());
+			Assert.True(File.Exists(Path.Combine(folder, "save_data3")));
+		}
+
 		// The title's entries, as its menu lists them.
 		static List<string> TitleCommands(ProgramRun run)
 		{

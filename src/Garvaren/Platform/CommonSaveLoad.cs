@@ -146,7 +146,7 @@ namespace Garvaren.Platform
 		private void ReadFile()
 		{
 			string filePath = GetFilePath(ms_slot);
-			// With no file, the state stays READ_START and never reaches success or error.
+			// With no file, the read ends in a storage error.
 			if (File.Exists(filePath))
 			{
 				FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
@@ -169,6 +169,10 @@ namespace Garvaren.Platform
 					fileStream.Close();
 					ms_state = STATE.READ_GET_WAIT;
 				}
+			}
+			else
+			{
+				ms_state = STATE.STORAGE_ERROR;
 			}
 		}
 
