@@ -86,7 +86,7 @@ public class SaveManager : MonoBehaviour
         public SaveDataHeader(string place)
         {
             m_time = System.DateTime.Now;
-            m_strtime = m_time.ToString();
+            m_strtime = m_time.ToString(System.Globalization.CultureInfo.InvariantCulture);
             m_place = place;
             m_cleared = FlagManager.GetIntegerFlag("F_SYS_GAME_CLEARED") != 0;
 
@@ -430,10 +430,10 @@ public class SaveManager : MonoBehaviour
 				// 文字列で保持しているのでパース
 				if (header.m_strtime != null && header.m_strtime != "")
 				{
-					if (DateTime.TryParse(header.m_strtime, out time))
+					if (DateTime.TryParse(header.m_strtime, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out time))
 					{
 						// 年月日時分秒
-						header.m_time = DateTime.Parse(header.m_strtime);
+						header.m_time = time;
 					}
 					else
 					{
