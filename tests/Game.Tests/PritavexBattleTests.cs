@@ -428,6 +428,19 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => enemy.GetEntity().Hp < hp, 1200));
 		}
 
+		// EquipTraitChip by entity id (the debug menus' call) puts that chip from the inventory in the buggy's socket, opened as the garage's custom menu does.
+		[Fact]
+		public void ATraitChipEquippedByItsIdGoesIntoTheSocket()
+		{
+			OnTheField();
+			var buggy = VehicleEntity.Create("CHASSIS_BUGGY_010", "CHASSIS_BUGGY_010", true);
+			buggy.Sockets[0].ChangeSocketState(true);
+			var chip = (ItemVehicleTraitChipEntity)GameManager.Instance.AddItemIntoInventory(ItemVehicleTraitChipEntity.Create("VCID_W_ENGINE"));
+			Assert.Null(buggy.EquipTraitChip(chip.EntityId, 0));
+			Assert.Same(chip, buggy.GetTraitChip(0));
+			Assert.Same(buggy, chip.GetOwner());
+		}
+
 		// The member's buggy parked 10 m off: its near exit point is 8 m from the member, within the ride limit (15 m).
 		[Fact]
 		public void AVehicleParkedWithinTheRideLimitCanBeRidden()

@@ -809,7 +809,7 @@ namespace Pritavex.Character
 
 		public ItemVehicleTraitChipEntity EquipTraitChip(string entityId, int index)
 		{
-			var entity = Sockets[index].GetTraitChip();
+			var entity = GetEquipment(entityId, Core.Singleton<Core.GameManager>.Instance.GetVehicleTraitChipEntity);
 			return EquipTraitChip(entity, index);
 		}
 
