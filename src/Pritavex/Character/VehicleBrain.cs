@@ -528,11 +528,11 @@ public class VehicleBrain : CharacterBrainBase
                     {
                         BattleCalculator.Calculate(GetBattleBrain(), target.BattleBrain, actionInfo, item).Apply();
                     }
+                }
 
-                    if(remove)
-                    {
-                        GameManager.Instance.RemoveItemFromInventory(item);
-                    }
+                if(remove)
+                {
+                    GameManager.Instance.RemoveItemFromInventory(item);
                 }
             }
         }
