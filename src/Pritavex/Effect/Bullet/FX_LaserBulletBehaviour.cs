@@ -159,8 +159,8 @@ namespace Pritavex.Effect.Bullet
             }
         }
         /// <summary>
-        /// This runs once: it freezes the aim point, fires the release callback and applies damage,
-        /// so queued damage is applied even on a miss.
+        /// This runs once: it freezes the aim point and, unless NoHitProcess, fires the release
+        /// callback and applies damage, so queued damage is applied even on a miss.
         /// </summary>
         private void LostAndRelease()
         {
@@ -169,8 +169,11 @@ namespace Pritavex.Effect.Bullet
                 _lostPosition = Target.HitLocatorPosition + TargetOffset;
                 _lostLifetime = _lifetime + 1f;
                 _isCalledOnReleaseEvent = true;
-                OnReleased?.Invoke(this);
-                ApplyDamageStatements();
+                if (!NoHitProcess)
+                {
+                    OnReleased?.Invoke(this);
+                    ApplyDamageStatements();
+                }
             }
         }
         private void Hit(Vector3 point, Vector3 normal, bool miss, bool explosion)
