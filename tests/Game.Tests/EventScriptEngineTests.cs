@@ -7,7 +7,7 @@ namespace Game.Tests
 {
 	// The Dogs script engine's callback: a script that is not there answers -1 at once; one that runs
 	// answers once, with the value its end passes, and its runner goes; a callback into a destroyed
-	// behaviour is dropped.
+	// behaviour is dropped. Pritavex's engine resumes system time only for a sender that paused it.
 	[Collection("EngineHost")]
 	public class EventScriptEngineTests
 	{
@@ -40,6 +40,25 @@ namespace Game.Tests
 			EngineHost.Run(1);
 			EventScriptEngine.Call("NoSuchScript", listener.Answer);
 			Assert.Empty(listener.Got);
+		}
+
+		[Fact]
+		public void PritavexsSystemTimeResumesOnlyForASenderThatPausedIt()
+		{
+			Start.Program.Launch("pritavex", World.Root, System.IO.Path.Combine(System.IO.Path.GetTempPath(), "pritavex-engine-" + System.Guid.NewGuid().ToString("N")));
+			PritavexSaveTests.AsAFreshProcess();
+			Start.Program.Play(new[] { "Decide", "Decide", "-@3" });
+			var engine = Pritavex.ScriptEngine.EventScriptEngine.Instance;
+			var time = Pritavex.Core.TimeManager.SystemTime;
+			GameObject menu = new GameObject("Menu"), talk = new GameObject("Talk");
+			engine.PauseSystemTime(menu);
+			engine.PauseSystemTime(talk);
+			engine.ResumeSystemTime(talk);
+			engine.ResumeSystemTime(talk);	// it holds no pause now
+			engine.ResumeSystemTime(null);
+			Assert.True(time.IsStopped);
+			engine.ResumeSystemTime(menu);
+			Assert.False(time.IsStopped);
 		}
 	}
 }

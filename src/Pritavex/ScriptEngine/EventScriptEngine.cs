@@ -314,9 +314,9 @@ namespace Pritavex.ScriptEngine
                 if (_systemTimeStoppers.Contains(sendor))
                 {
                     _systemTimeStoppers.Remove(sendor);
+                    TimeManager.SystemTime.Resume();
                 }
             }
-            TimeManager.SystemTime.Resume();
         }
     }
 }
