@@ -16,7 +16,8 @@ namespace Game.Tests
 {
 	// The supporting code of src/Pritavex as the game uses it: Singleton<T>'s Instance for the
 	// managers the scenes put in, TimeUtils through the debug time menu, ConditionFlag through a
-	// spawner's flags, and the IBattleCalculateSource that decides BattleCalculator's branch.
+	// spawner's flags, the IBattleCalculateSource that decides BattleCalculator's branch, and an
+	// IdentifiedObject's id that a newer object took.
 	[Collection("EngineHost")]
 	public class PritavexSupportTests
 	{
@@ -171,6 +172,19 @@ namespace Game.Tests
 			Assert.Equal(120, self.HpMax);
 			Assert.Equal(30, statement.damage);
 			Assert.False(statement.isNonDamage);
+		}
+
+		[Fact]
+		public void DestroyingAnObjectWhoseIdANewerOneTookLeavesTheNewerRegistered()
+		{
+			Fresh();
+			var older = new GameObject("Rat").AddComponent<IdentifiedObject>();
+			older.Register("EVENT_RAT");
+			var newer = new GameObject("Rat").AddComponent<IdentifiedObject>();
+			newer.Register("EVENT_RAT");
+			UnityEngine.Object.Destroy(older.gameObject);
+			EngineHost.Step();
+			Assert.Same(newer.gameObject, IdentifiedObjectManager.Get("EVENT_RAT"));
 		}
 	}
 }

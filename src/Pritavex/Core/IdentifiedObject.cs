@@ -53,7 +53,7 @@ namespace Pritavex.Core
         /// </summary>
         private void OnDestroy()
         {
-            if (_registered)
+            if (_registered && IdentifiedObjectManager.Get(Id) == gameObject)
             {
                 IdentifiedObjectManager.Unregister(Id);
             }
