@@ -11,7 +11,7 @@ namespace Game.Tests
 {
 	// The Pritavex field from the start: the guard's talk and its choice, the treasure box, the
 	// barricade, the day's light, the road to the iron base and back, its door and terminal, a travel
-	// point chosen on the menu's map; then the rules of the map-in script (a greeting on the first visit only) and of a
+	// point chosen on the menu's map, the detector's events as the player nears and leaves the guard; then the rules of the map-in script (a greeting on the first visit only) and of a
 	// map-out script that refuses.
 	[Collection("EngineHost")]
 	public class PritavexFieldTests
@@ -192,6 +192,23 @@ namespace Game.Tests
 			Assert.False(GameManager.Instance.IsUserControlLocked);
 			Press("-Move Vertical@0.5");
 			Assert.True(Player.position.z < -3.5f);
+		}
+
+		[Fact]
+		public void TheDetectorTellsOfTheGuardAsThePlayerNearsHimAndOfHisLossAsThePlayerLeaves()
+		{
+			OnTheField();
+			Press("-@3");
+			var detector = Player.GetComponentInChildren<Pritavex.Interact.ActionDetector>();
+			var heard = new System.Collections.Generic.List<string>();
+			foreach (var e in new[] { "_onDetectEvent", "_onLostEvent" })
+				((Pritavex.Interact.ActionDetector.ActionTargetEvent)typeof(Pritavex.Interact.ActionDetector).GetField(e, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(detector)).AddListener(t => heard.Add(e + " " + t.name));
+			// the guard stands a second's walk ahead
+			Press("+Move Vertical@1");
+			Assert.StartsWith("_onDetectEvent NPC001", Assert.Single(heard));
+			Press("-Move Vertical@1");
+			Assert.Equal(2, heard.Count);
+			Assert.StartsWith("_onLostEvent NPC001", heard[1]);
 		}
 
 		[Fact]

@@ -145,7 +145,7 @@ namespace Pritavex.Interact
 				if ( this.Handling == null || !this.Handling.Interactable)
 				{
 					this.Handling = target;
-					this._onLostEvent.Invoke(target);
+					this._onDetectEvent.Invoke(target);
 				}
 			}
 		}
@@ -165,7 +165,7 @@ namespace Pritavex.Interact
 				if(this.Handling == target)
 				{
 					this.Handling = null;
-					this._onDetectEvent.Invoke(target);
+					this._onLostEvent.Invoke(target);
 				}
 			}
 		}
