@@ -28,7 +28,7 @@ public class IdentifiedObject : MonoBehaviour
 
 	void OnDestroy()
 	{
-		if (_registered) IdentifiedObjectManager.Unregister(Id);
+		if (_registered && IdentifiedObjectManager.Get(Id) == gameObject) IdentifiedObjectManager.Unregister(Id);
 	}
 
 

@@ -290,12 +290,6 @@ namespace Garvaren.UI
 		/// <summary>アイテム交換処理（確定）</summary>
 		private void ItemExchange()
 		{
-			var currentHave = FlagManager.GetIntegerFlag(_exchangeItemNumFlag);
-			// Tokens are taken before the item is built, so if building fails below, the tokens
-			// are already spent.
-			currentHave -= _listShopParameter[this._selectedItemID].exchangeItemNum;
-			FlagManager.SetFlag(_exchangeItemNumFlag, currentHave);
-
 			var entity = (ItemEntity)null;
 			string id = _listShopParameter[this._selectedItemID].id;
 			var fixlotid = _listShopParameter[this._selectedItemID].fixLotId;
@@ -312,6 +306,10 @@ namespace Garvaren.UI
 			{
 				return;
 			}
+			var currentHave = FlagManager.GetIntegerFlag(_exchangeItemNumFlag);
+			// Tokens are taken once the item is built, so a failed build spends none.
+			currentHave -= _listShopParameter[this._selectedItemID].exchangeItemNum;
+			FlagManager.SetFlag(_exchangeItemNumFlag, currentHave);
 			//リストから選択したアイテムをインベントリに
 			InventoryManager.Instance.SendToInventory(entity);
 
