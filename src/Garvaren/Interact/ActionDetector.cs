@@ -212,7 +212,7 @@ namespace Garvaren.Interact
                 if (null == Handling || false == Handling.Interactable)
                 {
                     Handling = action;
-                    _onLostEvent.Invoke(action);
+                    _onDetectEvent.Invoke(action);
                 }
             }
         }
@@ -232,7 +232,7 @@ namespace Garvaren.Interact
             if (null != action && action.Interactable && Handling == action)
             {
                 Handling = null;
-                _onDetectEvent.Invoke(action);
+                _onLostEvent.Invoke(action);
             }
         }
 
