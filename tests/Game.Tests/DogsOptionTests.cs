@@ -86,6 +86,18 @@ namespace Game.Tests
 			Assert.DoesNotContain("出撃", Shown(next));
 		}
 
+		// The Buttons page opens on the plate of the stored swap (on a PC the game starts swapped: the
+		// B button decides), so moving to the other plate, the A button, unswaps it.
+		[Fact]
+		public void TheButtonsPageOpensOnTheStoredSwapAndTheOtherPlateChangesIt()
+		{
+			var run = new ProgramRun(folder);
+			run.Play(Enter, Down, Enter, "Cursor Down", "Cursor Down", Enter);	// any key; Option; Buttons (third)
+			Assert.True((bool)run.Call("Dogs.Core.GameManager", "IsControllerButtonSwap"));
+			run.Play("Cursor Left");
+			Assert.False((bool)run.Call("Dogs.Core.GameManager", "IsControllerButtonSwap"));
+		}
+
 		// A list shows three rows a page: moving down past a page's last row turns to the next page
 		// (a page of one row too), past the last page back to the first, and up past the first row
 		// to the last page's last row; left or right moves nowhere. The title's option list has four rows.

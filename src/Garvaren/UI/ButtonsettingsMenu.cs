@@ -54,14 +54,14 @@ namespace Garvaren.UI
             var buttonType = GetDecideButton();
             if (buttonType == DecideButton.CIRCLE)
             {
-                // Plate mapping is RIGHT for CIRCLE and LEFT for CROSS, while ChangeDecideButton
+                // Plate mapping is LEFT for CIRCLE and RIGHT for CROSS, as ChangeDecideButton
                 // treats LEFT as unswapped. These two mappings must be kept consistent with each
                 // other.
-                _decideButtonSelect.SetLevel(SelectPlateController.Plate.RIGHT);
+                _decideButtonSelect.SetLevel(SelectPlateController.Plate.LEFT);
             }
             else if (buttonType == DecideButton.CROSS)
             {
-                _decideButtonSelect.SetLevel(SelectPlateController.Plate.LEFT);
+                _decideButtonSelect.SetLevel(SelectPlateController.Plate.RIGHT);
             }
 
             _menuCursor.SetStickLeftRightCallBack(true);
