@@ -131,6 +131,15 @@ namespace Game.Tests
 			Assert.False((bool)run.T("Dogs.Core.GameManager").GetProperty("IsUserControlLocked").GetValue(null));
 		}
 
+		// The clear terms' HUD opens with the dungeon, as its other HUDs do: its menu sequence goes
+		// on to its update phase.
+		[Fact]
+		public void TheClearTermsHudOpensWithTheDungeonToItsUpdatePhase()
+		{
+			var run = NewGame();
+			Assert.Equal("UPDATE", run.Find("Garvaren.UI.QuestAchievementHudController").GetNowSequenceType().ToString());
+		}
+
 		[Fact]
 		public void TheNextQuestsGoalOpensTheResultWithItsRewardsAndTheGameGoesBackToTheCamp()
 		{

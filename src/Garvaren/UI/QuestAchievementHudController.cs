@@ -47,6 +47,7 @@ namespace Garvaren.UI
             currentTime = 0f;
             isShow = false;
             _animator.keepAnimatorControllerStateOnDisable = true;
+            Singleton<MenuManager>.Instance.MenuSequenceNext(this);
         }
 
         public override void MenuStartWait()
